@@ -1,0 +1,350 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace BelsaNor
+{
+    public partial class MigrationLevel
+    {
+        /// <summary>
+        /// Returns the folder actually used, which can differ from strDownload by cleaned
+        /// characters, a "\\?\" or "\\?\UNC\" prefix, or a "(n)" suffix. Returns "" when iTotal is
+        /// 0 or less with m_BoolEmptyFolder set, when the illegal-characters message is shown, or
+        /// when every attempt fails.
+        /// </summary>
+        public string strToCreateDirectory(string strDownload, int iTotal)
+        {
+            string strDownloadday = "";
+            try
+            {
+                // When m_BoolEmptyFolder is set, a folder is made only if iTotal is above zero;
+                // otherwise the result stays "".
+                if (Export_Operation.m_BoolEmptyFolder)
+                {
+                    if (iTotal > 0)
+                    {
+                        // A folder that already exists is returned unchanged; the cleaning and
+                        // "(n)" numbering below apply only to a path that is not there yet.
+                        if (!Directory.Exists(strDownload))
+                        {
+                            try
+                            {
+                                // Loops because one Replace pass can leave a new ".\" behind; for
+                                // example "a..\b" becomes "a.\b" after the first pass and "a\b"
+                                // after the second.
+                                while (strDownload.Contains(".\\"))
+                                {
+                                    strDownload = strDownload.Replace(".\\", "\\");
+                                }
+                                // Trailing dots are trimmed because Windows drops them from folder
+                                // names, so the created folder would not match the returned
+                                // string.
+                                strDownload = strDownload.TrimEnd('.');
+                                char[] invalidPathChars = Path.GetInvalidPathChars();
+                                // Only the characters from GetInvalidPathChars are replaced;
+                                // characters that are legal in a path but not in a name, such as
+                                // ':' or '?', are left in place.
+                                foreach (char item in invalidPathChars)
+                                {
+                                    if (strDownload.Contains(item))
+                                    {
+                                        strDownload = strDownload.Replace(item, '_');
+                                    }
+                                }
+                                // The second check is needed because cleaning can turn the path
+                                // into one that already exists.
+                                if (!Directory.Exists(strDownload))
+                                {
+                                    Directory.CreateDirectory(strDownload);
+                                }
+                                else
+                                {
+                                    string str = strDownload;
+                                    int value = 0;
+                                    // Numbering starts at zero and appends to the base each time
+                                    // rather than stacking suffixes: "Inbox" becomes "Inbox(0)",
+                                    // then "Inbox(1)", until a free name is found.
+                                    while (Directory.Exists(strDownload))
+                                    {
+                                        strDownload = str + "(" + value + ")";
+                                        value++;
+                                    }
+                                    Directory.CreateDirectory(strDownload);
+                                }
+
+                                strDownloadday = strDownload;
+                                return strDownloadday;
+                            }
+                            catch (Exception ex)
+                            {
+                                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                // The exception message is compared as an exact English string, so
+                                // under a localized framework this branch is not taken and the
+                                // long-path retries run instead.
+                                if (ex.Message.Equals("Illegal characters in path."))
+                                {
+                                    // Invoke marshals the message box onto objTop's UI thread,
+                                    // which suggests this method runs on a worker thread.
+                                    // strDownloadday stays "" in this branch.
+                                    objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+                                }
+                                else
+                                {
+                                    try
+                                    {
+                                        string strDownloaddayout = "";
+                                        // "\\?\" is the Win32 extended-length prefix; it lets
+                                        // paths longer than MAX_PATH through on .NET Framework
+                                        // 4.7.2.
+                                        string str2 = "\\\\?\\";
+                                        // The prefix is added only once, so a path that already
+                                        // carries it is not doubled.
+                                        if (strDownload.Contains(str2))
+                                        {
+                                            strDownloaddayout = strDownload;
+                                        }
+                                        else
+                                        {
+                                            strDownloaddayout = str2 + strDownload;
+                                        }
+                                        // The invalid-character pass runs again because the
+                                        // prefixed string is a new value; the prefix characters
+                                        // themselves are not in the invalid set.
+                                        char[] invalidPathChars2 = Path.GetInvalidPathChars();
+                                        foreach (char item2 in invalidPathChars2)
+                                        {
+                                            if (strDownloaddayout.Contains(item2))
+                                            {
+                                                strDownloaddayout = strDownloaddayout.Replace(item2, '_');
+                                            }
+                                        }
+                                        if (!Directory.Exists(strDownloaddayout))
+                                        {
+                                            Directory.CreateDirectory(strDownloaddayout);
+                                        }
+                                        else
+                                        {
+                                            string str3 = strDownloaddayout;
+                                            int value2 = 0;
+                                            while (Directory.Exists(strDownloaddayout))
+                                            {
+                                                strDownloaddayout = str3 + "(" + value2 + ")";
+                                                value2++;
+                                            }
+                                            Directory.CreateDirectory(strDownloaddayout);
+                                        }
+                                        // This catch does not return early; the value set here
+                                        // reaches the return after the whole retry chain.
+                                        strDownloadday = strDownloaddayout;
+                                    }
+                                    catch (Exception exc)
+                                    {
+                                        WriteLog(DateTime.Now.ToString() + "___" + exc.Message + "\n" + exc.StackTrace + "\n______________________________________\n\n\n");
+                                        string path3 = "";
+                                        // Any "\\?\" already present is removed so the UNC form is
+                                        // not prefixed twice.
+                                        if (strDownload.Contains("\\\\?\\"))
+                                        {
+                                            strDownload = strDownload.Replace("\\\\?\\", "");
+                                            // "\\?\UNC\" followed by the path is the
+                                            // extended-length form for a network share, written
+                                            // here without the share's leading backslashes. It is
+                                            // only valid when strDownload names a server share, so
+                                            // a local path fails here too.
+                                            path3 = "\\\\?\\UNC\\" + strDownload;
+                                        }
+                                        else
+                                        {
+                                            // strDownload is used as it stands; only the "\\?\"
+                                            // prefix is stripped, and any leading "\\" of a share
+                                            // is kept.
+                                            path3 = "\\\\?\\UNC\\" + strDownload;
+                                        }
+                                        char[] invalidPathChars3 = Path.GetInvalidPathChars();
+                                        foreach (char item3 in invalidPathChars3)
+                                        {
+                                            if (path3.Contains(item3))
+                                            {
+                                                path3 = path3.Replace(item3, '_');
+                                            }
+                                        }
+                                        if (!Directory.Exists(path3))
+                                        {
+                                            Directory.CreateDirectory(path3);
+                                        }
+                                        else
+                                        {
+                                            string str4 = path3;
+                                            int value3 = 0;
+                                            while (Directory.Exists(path3))
+                                            {
+                                                path3 = str4 + "(" + value3 + ")";
+                                                value3++;
+                                            }
+                                            Directory.CreateDirectory(path3);
+                                        }
+                                        // If this third attempt throws, the outer catch swallows
+                                        // the error and the method returns "".
+                                        strDownloadday = path3;
+                                    }
+                                }
+                                // After a failure this returns whatever the retries produced,
+                                // which can be "" when only the message box was shown.
+                                return strDownloadday;
+                            }
+                        }
+
+                        // This is reached only when the folder already existed, and it is returned
+                        // unchanged and unnumbered.
+                        strDownloadday = strDownload;
+                    }
+                }
+                else
+                {
+                    // With m_BoolEmptyFolder off, iTotal is ignored, so a folder is made even for
+                    // zero items. The steps below repeat the branch above.
+                    if (!Directory.Exists(strDownload))
+                    {
+                        try
+                        {
+                            while (strDownload.Contains(".\\"))
+                            {
+                                strDownload = strDownload.Replace(".\\", "\\");
+                            }
+                            strDownload = strDownload.TrimEnd('.');
+                            char[] invalidPathChars4 = Path.GetInvalidPathChars();
+                            foreach (char item4 in invalidPathChars4)
+                            {
+                                if (strDownload.Contains(item4))
+                                {
+                                    strDownload = strDownload.Replace(item4, '_');
+                                }
+                            }
+                            if (!Directory.Exists(strDownload))
+                            {
+                                Directory.CreateDirectory(strDownload);
+                            }
+                            else
+                            {
+                                string str5 = strDownload;
+                                int value4 = 0;
+                                while (Directory.Exists(strDownload))
+                                {
+                                    strDownload = str5 + "(" + value4 + ")";
+                                    value4++;
+                                }
+                                Directory.CreateDirectory(strDownload);
+                            }
+
+                            strDownloadday = strDownload;
+                            return strDownloadday;
+                        }
+                        catch (Exception ex2)
+                        {
+                            WriteLog(DateTime.Now.ToString() + "___" + ex2.Message + "\n" + ex2.StackTrace + "\n______________________________________\n\n\n");
+                            // The same exact English message match as above; on a non-English
+                            // framework this falls through to the retry chain.
+                            if (ex2.Message.Equals("Illegal characters in path."))
+                            {
+                                objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex2.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+                            }
+                            else
+                            {
+                                try
+                                {
+                                    string strDownloaddayout2 = "";
+                                    string str6 = "\\\\?\\";
+                                    if (strDownload.Contains(str6))
+                                    {
+                                        strDownloaddayout2 = strDownload;
+                                    }
+                                    else
+                                    {
+                                        strDownloaddayout2 = str6 + strDownload;
+                                    }
+                                    char[] invalidPathChars5 = Path.GetInvalidPathChars();
+                                    foreach (char item5 in invalidPathChars5)
+                                    {
+                                        if (strDownloaddayout2.Contains(item5))
+                                        {
+                                            strDownloaddayout2 = strDownloaddayout2.Replace(item5, '_');
+                                        }
+                                    }
+                                    if (!Directory.Exists(strDownloaddayout2))
+                                    {
+                                        Directory.CreateDirectory(strDownloaddayout2);
+                                    }
+                                    else
+                                    {
+                                        string str7 = strDownloaddayout2;
+                                        int value5 = 0;
+                                        while (Directory.Exists(strDownloaddayout2))
+                                        {
+                                            strDownloaddayout2 = str7 + "(" + value5 + ")";
+                                            value5++;
+                                        }
+                                        Directory.CreateDirectory(strDownloaddayout2);
+                                    }
+                                    strDownloadday = strDownloaddayout2;
+                                }
+                                catch (Exception exc2)
+                                {
+                                    WriteLog(DateTime.Now.ToString() + "___" + exc2.Message + "\n" + exc2.StackTrace + "\n______________________________________\n\n\n");
+                                    string path8 = "";
+                                    // This has the same UNC fallback as above; a "\\?\" left in
+                                    // strDownload is removed before "\\?\UNC\" is added.
+                                    if (strDownload.Contains("\\\\?\\"))
+                                    {
+                                        strDownload = strDownload.Replace("\\\\?\\", "");
+                                        path8 = "\\\\?\\UNC\\" + strDownload;
+                                    }
+                                    else
+                                    {
+                                        path8 = "\\\\?\\UNC\\" + strDownload;
+                                    }
+                                    char[] invalidPathChars6 = Path.GetInvalidPathChars();
+                                    foreach (char item6 in invalidPathChars6)
+                                    {
+                                        if (path8.Contains(item6))
+                                        {
+                                            path8 = path8.Replace(item6, '_');
+                                        }
+                                    }
+                                    if (!Directory.Exists(path8))
+                                    {
+                                        Directory.CreateDirectory(path8);
+                                    }
+                                    else
+                                    {
+                                        string str8 = path8;
+                                        int value6 = 0;
+                                        while (Directory.Exists(path8))
+                                        {
+                                            path8 = str8 + "(" + value6 + ")";
+                                            value6++;
+                                        }
+                                        Directory.CreateDirectory(path8);
+                                    }
+                                    strDownloadday = path8;
+                                }
+                            }
+                            return strDownloadday;
+                        }
+                    }
+
+                    // An existing folder is reused as is, even if it already holds earlier output.
+                    strDownloadday = strDownload;
+                }
+
+                return strDownloadday;
+            }
+            catch (Exception)
+            {
+            }
+            // Errors from the outermost try are discarded without logging, so callers must treat
+            // "" as "no folder available".
+            return strDownloadday;
+        }
+    }
+}
