@@ -11,8 +11,6 @@ using Aspose.Email.Mapi;
 using Aspose.Email;
 using Aspose.Email.Storage.Pst;
 using Aspose.Email.Storage.Mbox;
-using Aspose.Cells;
-using Aspose.Email.Mime;
 using System.Net.Sockets;
 
 namespace BelsaNor

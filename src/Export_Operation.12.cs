@@ -9,8 +9,6 @@ using Aspose.Email.Storage.Mbox;
 
 #region Aspose_Components
 using Aspose.Email.Storage.Pst;
-using Aspose.Cells;
-using MsOutlookExtractTool2017;
 #endregion Aspose_Components
 namespace BelsaNor
 {

@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using Aspose.Email.Storage.Pst;
 using Aspose.Email;
 using System.Diagnostics;
-using Aspose.Cells;
-using Aspose.Email.Tools.Verifications;
 using Aspose.Email.Storage.Mbox;
 using Microsoft.Win32;
 using Aspose.Email.Mapi;

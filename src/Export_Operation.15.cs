@@ -4,17 +4,12 @@ using System.Linq;
 using System.Windows.Forms;
 using BelsaNor;
 using System.Threading;
-using ExportEmail;
 using Redemption;
 using Aspose.Email.Storage.Mbox;
-using Aspose.Email.Appointment;
 using Aspose.Email.Storage.Pst;
 using Aspose.Email.Mapi;
 using Aspose.Email.Storage.Olm;
-using Aspose.Email.Storage;
 using Aspose.Email;
-using Aspose.Email.Formats;
-using Aspose.Email.Clients.Exchange.WebService;
 using System.Runtime.Remoting.Channels;
 
 namespace BelsaNor

@@ -14,7 +14,6 @@ namespace BelsaNor
     using Aspose.Email;
     using Aspose.Email.Mapi;
     using System.Net.NetworkInformation;
-    using Aspose.Cells;
     using System.Web;
     using System.Security.Cryptography;
     using System.Linq;

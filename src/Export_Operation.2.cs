@@ -1,9 +1,5 @@
-using Aspose.Cells.Charts;
 using Aspose.Email;
 using Aspose.Email.Mapi;
-using Aspose.Email.Mime;
-using Aspose.Words.Drawing;
-using Aspose.Words.Notes;
 using Redemption;
 using System;
 using System.Diagnostics;

@@ -1,4 +1,3 @@
-using Aspose.Cells;
 using Aspose.Email;
 using Aspose.Words;
 using Redemption;

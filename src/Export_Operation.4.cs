@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using Aspose.Email.Mapi;
 
-using Aspose.Words.Drawing.Ole;
 using Aspose.Email;
 using Aspose.Words;
 

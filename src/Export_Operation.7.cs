@@ -4,17 +4,9 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Redemption;
 using Aspose.Email.Mapi;
-using Aspose.Email.Exchange;
 using Aspose.Words;
-using Aspose.Words.Drawing;
-using Aspose.Email.Outlook.Pst;
-using Aspose.Email.Tools;
-using Aspose.Email.Tools.Verifications;
-using Aspose.Cells;
 using System.Diagnostics;
-using Aspose.Words.Fields;
 using Aspose.Email;
-using imgpsh;
 
 namespace BelsaNor
 {

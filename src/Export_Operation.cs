@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Aspose.Cells;
 using Aspose.Email;
 using Aspose.Email.Mapi;
 using Aspose.Words;

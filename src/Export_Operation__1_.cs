@@ -10,8 +10,6 @@ using Aspose.Email;
 using Aspose.Email.Mapi;
 using Aspose.Email.Storage.Pst;
 using Aspose.Email.Storage.Mbox;
-using Aspose.Email.Tools.Conversion;
-using utility_35;
 
 
 namespace BelsaNor

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Aspose.Cells;
 using Aspose.Email.Storage.Pst;
 using System.Diagnostics;
 using System.Windows.Forms.VisualStyles;

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Aspose.Email;
 using Aspose.Email.Mapi;
-using Aspose.Email.Tools.Search;
 using Aspose.Email.Storage.Pst;
 using Aspose.Email.Storage.Mbox;
 using Microsoft.Win32;

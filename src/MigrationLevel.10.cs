@@ -7,13 +7,10 @@ using System.Diagnostics;
 using Redemption;
 using BelsaNor;
 using Aspose.Email;
-using Aspose.Cells;
 using System.Security.Principal;
 using System.Linq;
 using Aspose.Email.Mapi;
 using Aspose.Email.Storage.Olm;
-using Aspose.Words.Drawing.Charts;
-using Aspose.Email.Tools.Search;
 using Aspose.Email.Storage.Pst;
 using Aspose.Email.Storage.Mbox;
 

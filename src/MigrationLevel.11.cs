@@ -13,13 +13,11 @@ using Microsoft.Win32;
 using System.Diagnostics.PerformanceData;
 using System.Globalization;
 using System.Linq;
-using Aspose.Cells;
 using Aspose.Email.Storage.Olm;
 using Microsoft.VisualBasic;
 using System.Net.NetworkInformation;
 using System.Management;
 using System.Web;
-using System.Windows.Media.Media3D;
 
 namespace BelsaNor
 {

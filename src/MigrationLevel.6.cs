@@ -4,15 +4,9 @@ using Redemption;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Globalization;
-using Aspose.Cells;
 using Aspose.Email.Mapi;
-using Aspose.Email.Outlook.Pst;
 using Aspose.Email;
-using Aspose.Email.Clients.Imap;
-using Aspose.Email.Outlook;
-using Aspose.Cells.Tables;
 using System.Runtime.InteropServices.ComTypes;
-using Aspose.Words.Drawing;
 
 namespace BelsaNor
 {

@@ -13,7 +13,7 @@ namespace BelsaNor
         /// 0 or less with m_BoolEmptyFolder set, when the illegal-characters message is shown, or
         /// when every attempt fails.
         /// </summary>
-        public string strToCreateDirectory(string strDownload, int iTotal)
+        public static string strToCreateDirectory(string strDownload, int iTotal, Form objTop)
         {
             string strDownloadday = "";
             try

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.IO;
 using System.Windows.Forms;
 using Redemption;
 using Aspose.Email.Mapi;
@@ -12,9 +13,7 @@ using Microsoft.Win32;
 using Aspose.Email.Storage.Olm;
 using Aspose.Email.Storage.Mbox;
 using MapiAttachment = Aspose.Email.Mapi.MapiAttachment;
-using TalleVio;
 using Attachment = Aspose.Email.Attachment;
-using CommonLayerLibrary;
 using MailMessage = Aspose.Email.MailMessage;
 
 namespace BelsaNor

@@ -270,7 +270,7 @@ namespace BelsaNor
         /// from the part below the root, and any segment made only of dots and spaces has its dots
         /// changed to '_'. Example: "Root\..\x?" becomes "Root\__\x".
         /// </summary>
-        public string funToMakeDirAcceptable(string strPath)
+        public static string funToMakeDirAcceptable(string strPath)
         {
             // The UNC form "\\?\UNC\" has to be removed before the plain "\\?\" form; in the other
             // order the text "UNC\" would be left in the path.
