@@ -145,11 +145,12 @@ namespace BelsaNor
                                                         FolderIdGetSet folderIdGetSet1 = (FolderIdGetSet)m_ListFind[i].Tag;
                                                         if (folderIdGetSet1.Type == "Outlook")
                                                         {
+                                                            // nIndex drops once per extra removed root
+                                                            // before the current one, so the backward walk
+                                                            // stays in step with the shrinking collection.
+                                                            if (m_ListFind[i].Index < nIndex - 1)
+                                                                nIndex--;
                                                             treeView1.Nodes.Remove(m_ListFind[i]);
-                                                            // nIndex drops once per extra removed root, so the
-                                                            // backward walk stays in step with the shrinking
-                                                            // collection.
-                                                            nIndex--;
                                                         }
                                                     }
                                                 }
@@ -316,10 +317,9 @@ namespace BelsaNor
                                             }
                                             else if (folderIdGetSet.Type == "EML File")
                                             {
-                                                // A single-file source is previewed under a "Folder
-                                                // Search" view type. The check compares against that
-                                                // name rather than the node's own Type.
-                                                if (m_ViewType == "EML Folder Search" && folderIdGetSet.RootID == m_ViewRootID)
+                                                // A file-set source is previewed under its own Type
+                                                // as the view type.
+                                                if (m_ViewType == "EML File" && folderIdGetSet.RootID == m_ViewRootID)
                                                 {
                                                     if (File.Exists(m_TempDirectory + "\\Preview.html"))
                                                     {
@@ -350,7 +350,7 @@ namespace BelsaNor
                                             }
                                             else if (folderIdGetSet.Type == "EMLX File")
                                             {
-                                                if (m_ViewType == "EMLX Folder Search" && folderIdGetSet.RootID == m_ViewRootID)
+                                                if (m_ViewType == "EMLX File" && folderIdGetSet.RootID == m_ViewRootID)
                                                 {
                                                     if (File.Exists(m_TempDirectory + "\\Preview.html"))
                                                     {
@@ -381,7 +381,7 @@ namespace BelsaNor
                                             }
                                             else if (folderIdGetSet.Type == "MSG File")
                                             {
-                                                if (m_ViewType == "MSG Folder Search" && folderIdGetSet.RootID == m_ViewRootID)
+                                                if (m_ViewType == "MSG File" && folderIdGetSet.RootID == m_ViewRootID)
                                                 {
                                                     if (File.Exists(m_TempDirectory + "\\Preview.html"))
                                                     {
@@ -565,7 +565,14 @@ namespace BelsaNor
 
         private void buttonSelectAll_Click(object sender, EventArgs e)
         {
-
+            // Checks every node when select-all is not active yet, else unchecks them all.
+            bool isCheck = buttonSelectAll.ImageIndex != 2;
+            CheckUncheckTreeNode(treeView1.Nodes, isCheck);
+            foreach (TreeNode tn in treeView1.Nodes)
+            {
+                funToSetStateFromChecked(tn);
+            }
+            funToUpdateCheckButtons();
         }
 
         private void dataGridView1_CellContentClick(object sender, DataGridViewCellEventArgs e)

@@ -13,7 +13,6 @@ namespace BelsaNor
     public partial class MainFormCustom : Form
     {
         // Titles of the issues that fill the bodies still left unfinished here.
-        private const string m_IssueSources = "Sources from disk: add EML/EMLX/MSG folders, EML/EMLX/MSG file sets, MBOX files and folders; check, select all, remove";
         private const string m_IssueView = "View a folder: its items in the grid, paging, and the preview";
         private const string m_IssueFilter = "Filter the viewed folder: the four filter dialogs and the filter routines";
 
@@ -216,23 +215,6 @@ namespace BelsaNor
                 lSize += CheckedNodeSize(child);
             }
             return lSize;
-        }
-        #endregion
-
-        #region Sources
-        private List<TreeNode> funToCollectNode(string pathRoot, string path, string type)
-        {
-            throw new NotImplementedException(m_IssueSources);
-        }
-
-        private string funToEditNodeName(string name, string path)
-        {
-            throw new NotImplementedException(m_IssueSources);
-        }
-
-        private TreeNode funToCollectNodeMBOX(string pathRoot, string path)
-        {
-            throw new NotImplementedException(m_IssueSources);
         }
         #endregion
 

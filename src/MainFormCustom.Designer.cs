@@ -19,6 +19,7 @@ namespace BelsaNor
         {
             this.components = new System.ComponentModel.Container();
             this.menuStrip1 = new System.Windows.Forms.MenuStrip();
+            this.addSourceToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItemExport = new System.Windows.Forms.ToolStripMenuItem();
             this.sToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItemAttachment = new System.Windows.Forms.ToolStripMenuItem();
@@ -31,6 +32,7 @@ namespace BelsaNor
             this.buttonSelectAll = new System.Windows.Forms.Button();
             this.buttonRemoveAll = new System.Windows.Forms.Button();
             this.cmsRemove = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.removeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.panelMainBack = new System.Windows.Forms.Panel();
             this.labelStart = new System.Windows.Forms.Label();
             this.panelMainLower = new System.Windows.Forms.Panel();
@@ -70,12 +72,28 @@ namespace BelsaNor
             // menuStrip1
             // 
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.addSourceToolStripMenuItem,
             this.toolStripMenuItemExport,
             this.sToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
             this.menuStrip1.Name = "menuStrip1";
             this.menuStrip1.Size = new System.Drawing.Size(1084, 24);
             this.menuStrip1.TabIndex = 0;
+            // 
+            // addSourceToolStripMenuItem: one item a source kind; its Tag is the node Type it adds.
+            // 
+            this.addSourceToolStripMenuItem.Name = "addSourceToolStripMenuItem";
+            this.addSourceToolStripMenuItem.Text = "Add Source";
+            foreach (string[] source in new[] {
+                new[] { "EML Folder", "EML Folder" }, new[] { "EMLX Folder", "EMLX Folder" }, new[] { "MSG Folder", "MSG Folder" },
+                new[] { "MBOX File", "MBOX File" }, new[] { "MBOX Folder", "MBOX Folder" },
+                new[] { "EML Files", "EML File" }, new[] { "EMLX Files", "EMLX File" }, new[] { "MSG Files", "MSG File" } })
+            {
+                System.Windows.Forms.ToolStripMenuItem item = new System.Windows.Forms.ToolStripMenuItem(source[0]);
+                item.Tag = source[1];
+                item.Click += new System.EventHandler(this.addSourceToolStripMenuItem_Click);
+                this.addSourceToolStripMenuItem.DropDownItems.Add(item);
+            }
             // 
             // toolStripMenuItemExport
             // 
@@ -119,6 +137,7 @@ namespace BelsaNor
             this.treeView1.StateImageList = this.imageListState;
             this.treeView1.TabIndex = 0;
             this.treeView1.NodeMouseHover += new System.Windows.Forms.TreeNodeMouseHoverEventHandler(this.treeView1_NodeMouseHover);
+            this.treeView1.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.treeView1_NodeMouseClick);
             // 
             // imageList2, imageListState, imageListButtons: blank tree icons, and drawn check
             // boxes for the node states (0 unchecked, 1 checked, 2 partly) and the select/remove
@@ -170,7 +189,16 @@ namespace BelsaNor
             // 
             // cmsRemove
             // 
+            this.cmsRemove.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.removeToolStripMenuItem});
             this.cmsRemove.Name = "cmsRemove";
+            this.cmsRemove.Opening += new System.ComponentModel.CancelEventHandler(this.cmsRemove_Opening);
+            // 
+            // removeToolStripMenuItem
+            // 
+            this.removeToolStripMenuItem.Name = "removeToolStripMenuItem";
+            this.removeToolStripMenuItem.Text = "Remove";
+            this.removeToolStripMenuItem.Click += new System.EventHandler(this.removeToolStripMenuItem_Click);
             // 
             // panelMainBack
             // 
@@ -388,6 +416,7 @@ namespace BelsaNor
         #endregion
 
         private System.Windows.Forms.MenuStrip menuStrip1;
+        private System.Windows.Forms.ToolStripMenuItem addSourceToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemExport;
         private System.Windows.Forms.ToolStripMenuItem sToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemAttachment;
@@ -400,6 +429,7 @@ namespace BelsaNor
         private System.Windows.Forms.Button buttonSelectAll;
         private System.Windows.Forms.Button buttonRemoveAll;
         private System.Windows.Forms.ContextMenuStrip cmsRemove;
+        private System.Windows.Forms.ToolStripMenuItem removeToolStripMenuItem;
         private System.Windows.Forms.Panel panelMainBack;
         private System.Windows.Forms.Label labelStart;
         private System.Windows.Forms.Panel panelMainLower;
