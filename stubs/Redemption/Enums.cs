@@ -11,8 +11,11 @@ namespace Redemption
         olMHTMLWithAddresses
     }
 
+    // olByValue is an ordinary file attachment (the kind this stand-in's items carry besides
+    // attached messages); olOLE is listed because the program compares with it.
     public enum rdoAttachmentType
     {
+        olByValue,
         olEmbeddedItem,
         olOLE
     }
