@@ -25,7 +25,7 @@ namespace Aspose.Email
     public abstract class SaveOptions
     {
         public static EmlSaveOptions DefaultEml => new EmlSaveOptions(MailMessageSaveType.EmlFormat);
-        public static MhtSaveOptions DefaultMhtml => new MhtSaveOptions();
+        public static MhtSaveOptions DefaultMhtml => new MhtSaveOptions { MailMessageSaveType = MailMessageSaveType.MHtmlFormat, MhtFormatOptions = MhtFormatOptions.WriteHeader };
         public static MsgSaveOptions DefaultMsgUnicode => new MsgSaveOptions();
     }
 
