@@ -45,6 +45,7 @@ namespace Redemption
         public string MessageClass { get; private set; }
         public string Subject { get; private set; }
         public string SenderName { get; private set; }
+        /// <summary>The sender's address; null when the item names none.</summary>
         public string SenderEmailAddress { get; private set; }
 
         /// <summary>The sender as an SMTP address entry; null when the item names no sender.</summary>
@@ -72,8 +73,9 @@ namespace Redemption
             item.MessageClass = messageClass;
             item.Subject = message.Subject ?? "";
             item.SenderName = message.SenderName ?? "";
-            item.SenderEmailAddress = FirstText(message, MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W,
-                MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W, MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W);
+            item.SenderEmailAddress = !string.IsNullOrWhiteSpace(message.SenderEmailAddress) ? message.SenderEmailAddress.Trim()
+                : FirstText(message, MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W, MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W,
+                    MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W);
             if (item.SenderEmailAddress != null)
             {
                 item.Sender = new RDOAddressEntry(item.SenderEmailAddress);
