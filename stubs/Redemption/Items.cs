@@ -45,6 +45,7 @@ namespace Redemption
         public string MessageClass { get; private set; }
         public string Subject { get; private set; }
         public string SenderName { get; private set; }
+
         /// <summary>The sender's address; null when the item names none.</summary>
         public string SenderEmailAddress { get; private set; }
 
