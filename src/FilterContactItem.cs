@@ -1,16 +1,32 @@
-using System;
 using System.Windows.Forms;
 
 namespace BelsaNor
 {
     /// <summary>
-    /// The contact filter dialog, answering as FilterMailItem does.
+    /// The contact filter dialog: name and e-mail address texts.
     /// </summary>
-    public class FilterContactItem : Form
+    public class FilterContactItem : FilterDialog
     {
-        public FilterContactItem()
+        private CheckBox checkName, checkEmail;
+        private TextBox textName, textEmail;
+
+        public FilterContactItem() : base("Filter Contacts")
         {
-            throw new NotImplementedException("Filter the viewed folder: the four filter dialogs and the filter routines");
+            checkName = AddText("Name", ClassForValueStore.boolviewFilterName, ClassForValueStore.strFilterName, out textName);
+            checkEmail = AddText("E-mail", ClassForValueStore.boolviewFilterEmail, ClassForValueStore.strFilterEmail, out textEmail);
+        }
+
+        protected override void StoreCriteria()
+        {
+            ClassForValueStore.boolviewFilterName = checkName.Checked;
+            ClassForValueStore.boolviewFilterEmail = checkEmail.Checked;
+            ClassForValueStore.strFilterName = textName.Text;
+            ClassForValueStore.strFilterEmail = textEmail.Text;
+        }
+
+        protected override void ClearCriteria()
+        {
+            ClassForValueStore.boolviewFilterName = ClassForValueStore.boolviewFilterEmail = false;
         }
     }
 }

@@ -1,16 +1,13 @@
-using System;
-using System.Windows.Forms;
-
 namespace BelsaNor
 {
     /// <summary>
-    /// The task filter dialog, answering as FilterMailItem does.
+    /// The task filter dialog: start and due date ranges, kept in the calendar's start and end
+    /// criteria.
     /// </summary>
-    public class FilterTaskItem : Form
+    public class FilterTaskItem : FilterCalendarItem
     {
-        public FilterTaskItem()
+        public FilterTaskItem() : base("Filter Tasks", "Due")
         {
-            throw new NotImplementedException("Filter the viewed folder: the four filter dialogs and the filter routines");
         }
     }
 }

@@ -410,6 +410,12 @@ namespace BelsaNor
                                                 }
                                                 treeView1.Nodes.Remove(trNode);
                                             }
+                                            else if (folderIdGetSet.Type == "OLM")
+                                            {
+                                                // An OLM file blanks the view when one of its
+                                                // folders is shown, as a single removal does.
+                                                funToRemoveSource(trNode);
+                                            }
                                         }
                                     }
                                 }

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
-using Aspose.Email.Mapi;
 using Aspose.Email.Storage.Pst;
 using Redemption;
 
@@ -12,9 +11,6 @@ namespace BelsaNor
 {
     public partial class MainFormCustom : Form
     {
-        // Titles of the issues that fill the bodies still left unfinished here.
-        private const string m_IssueView = "View a folder: its items in the grid, paging, and the preview";
-        private const string m_IssueFilter = "Filter the viewed folder: the four filter dialogs and the filter routines";
 
         #region Shared state
         // Checked roots that a task walks: file-count roots first, then size roots.
@@ -215,68 +211,6 @@ namespace BelsaNor
                 lSize += CheckedNodeSize(child);
             }
             return lSize;
-        }
-        #endregion
-
-        #region View and filter
-        private void NodeDualclick()
-        {
-            throw new NotImplementedException(m_IssueView);
-        }
-
-        private void FunToFilterMailItemOutlook()
-        {
-            throw new NotImplementedException(m_IssueFilter);
-        }
-
-        private void FunToFilterContactItemOutlook()
-        {
-            throw new NotImplementedException(m_IssueFilter);
-        }
-
-        private void FunToFilterCalendarItemOutlook()
-        {
-            throw new NotImplementedException(m_IssueFilter);
-        }
-
-        private void FunToFilterTaskItemOutlook()
-        {
-            throw new NotImplementedException(m_IssueFilter);
-        }
-
-        private void FunToFilterMailItemPST(FolderInfo finfo)
-        {
-            throw new NotImplementedException(m_IssueFilter);
-        }
-
-        private void FunToFilterContactItemPST(FolderInfo finfo)
-        {
-            throw new NotImplementedException(m_IssueFilter);
-        }
-
-        private void FunToFilterCalendarItemPST(FolderInfo finfo)
-        {
-            throw new NotImplementedException(m_IssueFilter);
-        }
-
-        private void FunToFilterTaskItemPST(FolderInfo finfo)
-        {
-            throw new NotImplementedException(m_IssueFilter);
-        }
-
-        private bool FunToCheckFilterMailItemAll(MapiMessage msg)
-        {
-            throw new NotImplementedException(m_IssueFilter);
-        }
-
-        private void toAddEMLItem(Aspose.Email.MailMessage msg, int index, string s)
-        {
-            throw new NotImplementedException(m_IssueFilter);
-        }
-
-        private void toAddMSGItem(MapiMessage msg, string path)
-        {
-            throw new NotImplementedException(m_IssueFilter);
         }
         #endregion
     }

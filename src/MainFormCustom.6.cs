@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Aspose.Email.Storage.Olm;
+using Aspose.Email.Storage.Pst;
+using Redemption;
 
 namespace BelsaNor
 {
@@ -17,11 +20,16 @@ namespace BelsaNor
         {
             string type = (string)((ToolStripMenuItem)sender).Tag;
             string path = null;
-            if (type == "MBOX File")
+            if (type == "Outlook")
+            {
+                path = Microsoft.VisualBasic.Interaction.InputBox("Outlook profile name:", "EmailXport Tool", "Outlook");
+            }
+            else if (type == "MBOX File" || type == "OST/PST" || type == "OLM")
             {
                 using (OpenFileDialog dlg = new OpenFileDialog())
                 {
-                    dlg.Filter = "MBOX files (*.mbox;*.mbx)|*.mbox;*.mbx|All files (*.*)|*.*";
+                    dlg.Filter = type == "OST/PST" ? "Outlook data files (*.pst;*.ost)|*.pst;*.ost" : type == "OLM" ? "OLM files (*.olm)|*.olm"
+                        : "MBOX files (*.mbox;*.mbx)|*.mbox;*.mbx|All files (*.*)|*.*";
                     if (dlg.ShowDialog(this) == DialogResult.OK)
                         path = dlg.FileName;
                 }
@@ -52,6 +60,8 @@ namespace BelsaNor
             {
                 if (type == "MBOX File" || type == "MBOX Folder")
                     funToAddNodeFilledMBOX(path, path);
+                else if (type == "OST/PST" || type == "OLM" || type == "Outlook")
+                    funToAddNodeStore(type, path);
                 else if (type.EndsWith(" File"))
                     funToAddNodeFilledFiles(path, type);
                 else
@@ -94,6 +104,97 @@ namespace BelsaNor
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
             }
+        }
+
+        /// <summary>
+        /// Adds a mail store as roots with its folder tree: a PST/OST or OLM file (path), or each
+        /// store of an Outlook profile (path is the profile name, kept in m_ChoosedProfile).
+        /// </summary>
+        private void funToAddNodeStore(string type, string path)
+        {
+            try
+            {
+                List<TreeNode> trRoots = new List<TreeNode>();
+                if (type == "OST/PST")
+                {
+                    using (PersonalStorage pst = PersonalStorage.FromFile(path))
+                        trRoots.Add(funToPstNode(path.Split('\\').Last(), pst.RootFolder, path));
+                }
+                else if (type == "OLM")
+                {
+                    TreeNode trRoot = new TreeNode(path.Split('\\').Last());
+                    trRoot.Tag = new FolderIdGetSet { Name = trRoot.Text, Id = "", Path = path, StoreId = "", Type = "OLM", RootID = path };
+                    using (OlmStorage olm = OlmStorage.FromFile(path))
+                        foreach (OlmFolder folder in olm.GetFolders())
+                            trRoot.Nodes.Add(funToOlmNode(folder, "", path));
+                    trRoots.Add(trRoot);
+                }
+                else
+                {
+                    m_ChoosedProfile = path;
+                    if (m_NS == null)
+                        m_NS = new RDOSession();
+                    if (m_NS.LoggedOn)
+                        m_NS.Logoff();
+                    m_NS.Logon(m_ChoosedProfile);
+                    for (int i = 1; i <= m_NS.Stores.Count; i++)
+                    {
+                        RDOStore store = m_NS.Stores[i];
+                        trRoots.Add(funToOutlookNode(store.Name, store.IPMRootFolder, store.EntryID));
+                    }
+                }
+                foreach (TreeNode trRoot in trRoots)
+                {
+                    trRoot.Text = funToEditNodeName(trRoot.Text, path);
+                    trRoot.ImageIndex = trRoot.SelectedImageIndex = type == "Outlook" ? 0 : type == "OLM" ? 5 : 1;
+                    trRoot.ContextMenuStrip = cmsRemove;
+                    trRoot.ToolTipText = "(" + type + ") " + path;
+                    funToSetNewNodeState(trRoot);
+                    this.treeView1.Invoke(new Action(() => { this.treeView1.Nodes.Add(trRoot); }));
+                }
+            }
+            catch (Exception ex)
+            {
+                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                TopMostMessageBox.Show(ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        // A PST folder node: Id is the folder's entry id, Path and RootID the file.
+        private TreeNode funToPstNode(string text, FolderInfo folder, string path)
+        {
+            TreeNode trNode = new TreeNode(text);
+            trNode.ImageIndex = trNode.SelectedImageIndex = 1;
+            trNode.Tag = new FolderIdGetSet { Name = text, Id = folder.EntryIdString, Path = path, StoreId = "", Type = "OST/PST", RootID = path };
+            funToSetNewNodeState(trNode);
+            foreach (FolderInfo sub in folder.GetSubFolders())
+                trNode.Nodes.Add(funToPstNode(sub.DisplayName, sub, path));
+            return trNode;
+        }
+
+        // An OLM folder node: Id and RootID are the folder's path in the file with a trailing "\".
+        private TreeNode funToOlmNode(OlmFolder folder, string parentId, string path)
+        {
+            string id = parentId + folder.Name + "\\";
+            TreeNode trNode = new TreeNode(folder.Name);
+            trNode.ImageIndex = trNode.SelectedImageIndex = 5;
+            trNode.Tag = new FolderIdGetSet { Name = folder.Name, Id = id, Path = path, StoreId = "", Type = "OLM", RootID = id };
+            funToSetNewNodeState(trNode);
+            foreach (OlmFolder sub in folder.SubFolders)
+                trNode.Nodes.Add(funToOlmNode(sub, id, path));
+            return trNode;
+        }
+
+        // An Outlook folder node: Id is the folder's entry id; StoreId and RootID the store's.
+        private TreeNode funToOutlookNode(string text, RDOFolder folder, string storeId)
+        {
+            TreeNode trNode = new TreeNode(text);
+            trNode.ImageIndex = trNode.SelectedImageIndex = 0;
+            trNode.Tag = new FolderIdGetSet { Name = text, Id = folder.EntryID, Path = "", StoreId = storeId, Type = "Outlook", RootID = storeId };
+            funToSetNewNodeState(trNode);
+            for (int i = 1; i <= folder.Folders.Count; i++)
+                trNode.Nodes.Add(funToOutlookNode(folder.Folders[i].Name, folder.Folders[i], storeId));
+            return trNode;
         }
 
         /// <summary>

@@ -87,7 +87,8 @@ namespace BelsaNor
             foreach (string[] source in new[] {
                 new[] { "EML Folder", "EML Folder" }, new[] { "EMLX Folder", "EMLX Folder" }, new[] { "MSG Folder", "MSG Folder" },
                 new[] { "MBOX File", "MBOX File" }, new[] { "MBOX Folder", "MBOX Folder" },
-                new[] { "EML Files", "EML File" }, new[] { "EMLX Files", "EMLX File" }, new[] { "MSG Files", "MSG File" } })
+                new[] { "EML Files", "EML File" }, new[] { "EMLX Files", "EMLX File" }, new[] { "MSG Files", "MSG File" },
+                new[] { "PST/OST File", "OST/PST" }, new[] { "OLM File", "OLM" }, new[] { "Outlook Profile", "Outlook" } })
             {
                 System.Windows.Forms.ToolStripMenuItem item = new System.Windows.Forms.ToolStripMenuItem(source[0]);
                 item.Tag = source[1];
@@ -138,6 +139,7 @@ namespace BelsaNor
             this.treeView1.TabIndex = 0;
             this.treeView1.NodeMouseHover += new System.Windows.Forms.TreeNodeMouseHoverEventHandler(this.treeView1_NodeMouseHover);
             this.treeView1.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.treeView1_NodeMouseClick);
+            this.treeView1.NodeMouseDoubleClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.treeView1_NodeMouseDoubleClick);
             // 
             // imageList2, imageListState, imageListButtons: blank tree icons, and drawn check
             // boxes for the node states (0 unchecked, 1 checked, 2 partly) and the select/remove
@@ -250,6 +252,7 @@ namespace BelsaNor
             this.dataGridView1.TabIndex = 0;
             this.dataGridView1.CellContentClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dataGridView1_CellContentClick);
             this.dataGridView1.CellMouseClick += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this.dataGridView1_CellMouseClick);
+            this.dataGridView1.SelectionChanged += new System.EventHandler(this.dataGridView1_SelectionChanged);
             // 
             // cmsGrid
             // 
@@ -310,6 +313,7 @@ namespace BelsaNor
             this.buttonBack.Size = new System.Drawing.Size(60, 24);
             this.buttonBack.TabIndex = 0;
             this.buttonBack.Text = "< Back";
+            this.buttonBack.Click += new System.EventHandler(this.buttonBack_Click);
             // 
             // buttonForward
             // 
@@ -319,6 +323,7 @@ namespace BelsaNor
             this.buttonForward.Size = new System.Drawing.Size(70, 24);
             this.buttonForward.TabIndex = 1;
             this.buttonForward.Text = "Forward >";
+            this.buttonForward.Click += new System.EventHandler(this.buttonForward_Click);
             // 
             // buttonSettingView
             // 

@@ -59,6 +59,27 @@ namespace BelsaNor.Tests
             finally { timer.Dispose(); }
         }
 
+        /// <summary>
+        /// Hands the first form of type T that opens while action runs to handle, once.
+        /// </summary>
+        public void Handling<T>(Action<T> handle, Action action) where T : Form
+        {
+            bool handled = false;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form != null && !handled)
+                {
+                    handled = true;
+                    handle(form);
+                }
+            };
+            timer.Start();
+            try { action(); }
+            finally { timer.Dispose(); }
+        }
+
         public void Dispose()
         {
             Form.Close();
