@@ -12,6 +12,7 @@ namespace BelsaNor
     public abstract class FilterDialog : Form
     {
         private readonly FlowLayoutPanel panelCriteria = new FlowLayoutPanel();
+        private readonly FlowLayoutPanel panelButtons = new FlowLayoutPanel();
         protected readonly Button buttonApply = new Button();
         protected readonly Button buttonReset = new Button();
         protected readonly Button buttonCancel = new Button();
@@ -30,20 +31,26 @@ namespace BelsaNor
             buttonApply.Click += (s, e) => { StoreCriteria(); ClassForValueStore.M_FilterStatus = "Filtered"; MainFormCustom.m_BoolFilter = true; Close(); };
             buttonReset.Click += (s, e) => { ClearCriteria(); MainFormCustom.m_ResetFilter = true; Close(); };
             buttonCancel.Click += (s, e) => Close();
-            FlowLayoutPanel panelButtons = new FlowLayoutPanel { AutoSize = true, Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft };
-            panelButtons.Controls.AddRange(new Control[] { buttonCancel, buttonReset, buttonApply });
+            panelButtons.AutoSize = true;
+            panelButtons.Controls.AddRange(new Control[] { buttonApply, buttonReset, buttonCancel });
             Controls.Add(panelCriteria);
             Controls.Add(panelButtons);
             AcceptButton = buttonApply;
             CancelButton = buttonCancel;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
             Text = strTitle;
+        }
+
+        // The buttons go below the criteria, whose number the dialog decides.
+        protected override void OnLoad(EventArgs e)
+        {
+            panelButtons.Location = new Point(8, panelCriteria.Bottom + 8);
+            ClientSize = new Size(Math.Max(panelCriteria.Right, panelButtons.Right) + 8, panelButtons.Bottom + 8);
+            base.OnLoad(e);
         }
 
         protected abstract void StoreCriteria();
