@@ -1,6 +1,10 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Aspose.Email;
+using Aspose.Email.Mapi;
+using Aspose.Email.Storage.Pst;
 using Xunit;
 using static BelsaNor.Tests.MailFiles;
 
@@ -52,6 +56,53 @@ namespace BelsaNor.Tests
 
                     w.Handling<FilterMailItem>(d => Click(d, "Reset"), () => filter.PerformClick());
                     Assert.Equal("1 to 3 items of 3", w.Get<Label>("labelCountShow").Text);
+                }
+            });
+        }
+    
+        private static MapiMessage Appointment(string folder, string subject, DateTime start)
+        {
+            string path = Path.Combine(folder, subject + ".msg");
+            using (MsgKit.Appointment appointment = new MsgKit.Appointment(new MsgKit.Sender("alice@example.com", "Alice"), subject))
+            {
+                appointment.MeetingStart = start;
+                appointment.MeetingEnd = start.AddHours(1);
+                appointment.Save(path);
+            }
+            return MapiMessage.Load(path, new MsgLoadOptions());
+        }
+
+        [Fact]
+        public void CalendarItemsInAPstAreFilteredByTheirStartDate()
+        {
+            string folder = NewFolder();
+            string pst = Path.Combine(folder, "calendar.pst");
+            using (PersonalStorage storage = PersonalStorage.Create(pst, FileFormatVersion.Unicode))
+            {
+                FolderInfo calendar = storage.RootFolder.AddSubFolder("Calendar", "IPF.Appointment");
+                calendar.AddMessage(Appointment(folder, "March", new DateTime(2025, 3, 1, 10, 0, 0)));
+                calendar.AddMessage(Appointment(folder, "April", new DateTime(2025, 4, 1, 10, 0, 0)));
+            }
+
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("OST/PST", Win(pst)));
+                    w.Form.funToOpenView(w.Tree.Nodes[0].Nodes[0]);
+                    Assert.Equal("1 to 2 items of 2", w.Get<Label>("labelCountShow").Text);
+
+                    w.Handling<FilterCalendarItem>(d =>
+                    {
+                        ((CheckBox)d.Controls.Find("checkBoxStart", true)[0]).Checked = true;
+                        ((CheckBox)d.Controls.Find("checkBoxStartFrom", true)[0]).Checked = true;
+                        ((DateTimePicker)d.Controls.Find("dateStartFrom", true)[0]).Value = new DateTime(2025, 3, 15);
+                        Click(d, "Apply");
+                    }, () => w.Get<Button>("buttonSettingView").PerformClick());
+
+                    DataGridView grid = w.Get<DataGridView>("dataGridView1");
+                    Assert.Equal("1 to 1 items of 1", w.Get<Label>("labelCountShow").Text);
+                    Assert.Equal("April", grid.Rows[0].Cells[1].Value);
                 }
             });
         }
