@@ -778,8 +778,7 @@ namespace BelsaNor
 
 
         /// <summary>
-        /// Same as the EML export but for *.emlx files. These are loaded with default options, so
-        /// TNEF attachments are not preserved.
+        /// Same as the EML export but for *.emlx files, which are loaded with the EMLX options.
         /// </summary>
         public void ExportEMLXFolderToPST(string sDir, string strFCreate, FolderInfo fRoot, String strFileCreatedBackup)
         {
@@ -862,8 +861,9 @@ namespace BelsaNor
                     label1.Invoke(new Action(() => label1.Text = "Exporting item No.- " + i + " of " + iTotal));
 
 
-                    EmlLoadOptions opts = new EmlLoadOptions();
-                    // EMLX files go through the same MailMessage loader as EML.
+                    EmlxLoadOptions opts = new EmlxLoadOptions();
+                    // EMLX files carry a byte count before the message and a plist after it, so
+                    // they are loaded with the EMLX options.
                     MailMessage archived = MailMessage.Load(fileName, opts);
                     if (m_BoolFilterFrom == true || m_BoolFilterTo == true)
                     {

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Aspose.Email.Storage.Olm;
 using Aspose.Email.Storage.Pst;
@@ -8,8 +11,6 @@ namespace BelsaNor
 {
     public partial class Export_Operation : Form
     {
-        private const string m_IssueExport = "Export the checked folders: ExportFileDialogMain, Export_Operation's run, and the writers behind it";
-
         // objTop owns the message boxes that the worker raises through Invoke.
         private Form objTop;
         private System.ComponentModel.IContainer components;
@@ -31,19 +32,115 @@ namespace BelsaNor
             m_BoolFolderOpened = true;
         }
 
+        /// <summary>
+        /// Starts the run on a worker thread once the window exists, so the window keeps pumping
+        /// for the worker's Invoke calls.
+        /// </summary>
         private void MigrationLevel_Load(object sender, EventArgs e)
         {
-            throw new NotImplementedException(m_IssueExport);
+            Thread worker = new Thread(funToRunExport);
+            worker.IsBackground = true;
+            worker.Start();
+        }
+
+        /// <summary>
+        /// Runs ExportItem and then makes sure the window reaches "Done": ExportItem's outer catch
+        /// reports a failure but leaves the button at "Cancel", which could then never close.
+        /// </summary>
+        private void funToRunExport()
+        {
+            try
+            {
+                ExportItem();
+            }
+            catch (Exception ex)
+            {
+                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+            }
+            try
+            {
+                button1.Invoke(new Action(() =>
+                {
+                    if (button1.Text != "Done")
+                    {
+                        label1.Text = "Data export stopped by an error.";
+                        button1.Text = "Done";
+                        progressBar1.Maximum = Math.Max(progressBar1.Maximum, 1);
+                        progressBar1.Value = progressBar1.Maximum;
+                    }
+                }));
+            }
+            catch (Exception ex)
+            {
+                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+            }
+        }
+
+        /// <summary>
+        /// Opens the destination folder when the user asked for it, or says there is nothing to show.
+        /// </summary>
+        private void funToOpenFolder()
+        {
+            if (!m_BoolFolderOpen)
+                return;
+            if (Directory.Exists(MainFormCustom.m_MainPath))
+                Process.Start(MainFormCustom.m_MainPath);
+            else
+                MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
         private void MigrationLevel_FormClosing(object sender, FormClosingEventArgs e)
         {
-            throw new NotImplementedException(m_IssueExport);
+            try
+            {
+                // The flag is cleared once the folder has been offered, so closing after a Done
+                // click does nothing more.
+                if (m_BoolFolderOpened)
+                {
+                    if (button1.Text == "Done")
+                    {
+                        m_BoolFolderOpened = false;
+                        funToOpenFolder();
+                    }
+                    else
+                    {
+                        // A running export is not closed; Yes only asks it to stop, and the window
+                        // stays until the run reports back.
+                        e.Cancel = true;
+                        if (MessageBox.Show(objTop, "Do you want to stop the data export?", "EmailXport Tool", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                            m_bool = true;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private void button1_Click(object sender, EventArgs e)
         {
-            throw new NotImplementedException(m_IssueExport);
+            // The button reads "Done" once the run has ended; until then it asks whether to stop.
+            if (button1.Text == "Done")
+            {
+                try
+                {
+                    m_BoolFolderOpened = false;
+                    funToOpenFolder();
+                }
+                catch (Exception ex)
+                {
+                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                    MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+                this.Close();
+            }
+            else if (MessageBox.Show(objTop, "Do you want to stop the data export?", "EmailXport Tool", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+            {
+                // The export loops read the flag between items and folders.
+                m_bool = true;
+            }
         }
 
         private void progressBar1_Click(object sender, EventArgs e)

@@ -491,6 +491,26 @@ namespace BelsaNor
                         {
                             ExportMSGSearchToPST(nodes);
                         }
+                        else if (folderObj.Type.Equals("OLM"))
+                        {
+                            // As for MBOX, each fully checked OLM folder is exported with its
+                            // subfolders, here into a PST of its own; partly checked folders have
+                            // no OLM handler.
+                            List<TreeNode> olmList = new List<TreeNode>();
+                            if (nodes.StateImageIndex == 1)
+                                olmList.Add(nodes);
+                            else
+                                FindCheckedNodesOthers(olmList, nodes.Nodes);
+                            foreach (TreeNode node in olmList)
+                            {
+                                if (m_bool)
+                                {
+                                    break;
+                                }
+                                if (node.StateImageIndex == 1)
+                                    ExportRecursiveOlmToPST(node, ((FolderIdGetSet)node.Tag).Path, true);
+                            }
+                        }
                     }
                     else
                     {
@@ -634,13 +654,9 @@ namespace BelsaNor
                                 }
                                 else if (folderIdObj.Type.Equals("OLM"))
                                 {
-                                    // OLM sources are handled only for PST or MBOX targets. Any
-                                    // other output choice does nothing for an OLM node.
-                                    if (MainFormCustom.m_Choosed == "PST")
-                                    {
-                                        ExportRecursiveOlmToPST(e, folderIdObj.Path, true);
-                                    }
-                                    else if (MainFormCustom.m_Choosed == "MBOX")
+                                    // OLM sources go to PST in the PST branch above and to MBOX
+                                    // here. Any other output choice does nothing for an OLM node.
+                                    if (MainFormCustom.m_Choosed == "MBOX")
                                     {
                                         ExportRecursiveOlmToMBOX(e, folderIdObj.Id, folderIdObj.Path, true);
                                     }
@@ -1015,7 +1031,7 @@ namespace BelsaNor
                                                     if (iRemaining != 0)
                                                     {
                                                         // Worked example for 1500 items. The first batch
-                                                        // runs from MinValue 1 while ifor < 1000. The second
+                                                        // runs from MinValue 1 while ifor < 1001. The second
                                                         // starts at 1001 and stops before 1001 + 500 = 1501.
                                                         MinValue = popLoop * (1000) + 1;
                                                         MaxValue = MinValue + iRemaining;
@@ -1023,16 +1039,16 @@ namespace BelsaNor
                                                     else
                                                     {
                                                         MinValue = popLoop * (1000) + 1;
-                                                        MaxValue = MinValue + 1000 - 1;
+                                                        MaxValue = MinValue + 1000;
                                                     }
                                                 }
                                                 else
                                                 {
                                                     // Full batches begin at popLoop * 1000 + 1. MaxValue
-                                                    // is MinValue + 999, and the loop condition is
-                                                    // strict.
+                                                    // is MinValue + 1000, and the loop condition is
+                                                    // strict, so a batch takes items 1 to 1000.
                                                     MinValue = popLoop * (1000) + 1;
-                                                    MaxValue = MinValue + 1000 - 1;
+                                                    MaxValue = MinValue + 1000;
                                                 }
                                                 #endregion
                                                 for (int ifor = MinValue; ifor < MaxValue; ifor++)
@@ -1271,7 +1287,7 @@ namespace BelsaNor
                                         {
                                             if (MainFormCustom.m_Choosed == "MBOX")
                                             {
-                                                ExportRecursiveEMLFolderToMBOX(e, folderIdObj.Path, true);
+                                                ExportRecursiveEMLFolderToMBOX(e, folderIdObj.Path, false);
                                             }
                                             else
                                             {
@@ -1288,10 +1304,10 @@ namespace BelsaNor
                                                 string strCreateDest = "";
                                                 string strSearchExtension = "*.eml";
                                                 int iTotal = Directory.GetFiles(folderIdObj.Path, strSearchExtension).Length;
-                                                // The output directory comes from the root node's
-                                                // path (folderObj.Path). The files themselves are
-                                                // read from the child folder's own path.
-                                                strCreateDest = strToCreateDirectory(folderObj.Path, iTotal);
+                                                // The output directory is the folder's place under
+                                                // the destination (strTemPath). The files themselves
+                                                // are read from the folder's own path.
+                                                strCreateDest = strToCreateDirectory(funToMakeDirAcceptable(strTemPath), iTotal);
                                                 int i = 1;
                                                 long iTotalSize = 0;
                                                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = iTotal; }));
@@ -1493,7 +1509,7 @@ namespace BelsaNor
                                         {
                                             if (MainFormCustom.m_Choosed == "MBOX")
                                             {
-                                                ExportRecursiveEMLXFolderToMBOX(e, folderIdObj.Path, true);
+                                                ExportRecursiveEMLXFolderToMBOX(e, folderIdObj.Path, false);
                                             }
                                             else
                                             {
@@ -1510,7 +1526,7 @@ namespace BelsaNor
                                                 string strCreateDest = "";
                                                 string strSearchExtension = "*.emlx";
                                                 int iTotal = Directory.GetFiles(folderIdObj.Path, strSearchExtension).Length;
-                                                strCreateDest = strToCreateDirectory(folderObj.Path, iTotal);
+                                                strCreateDest = strToCreateDirectory(funToMakeDirAcceptable(strTemPath), iTotal);
                                                 int i = 1;
                                                 {
                                                     long totalFileSize = 0;
@@ -1701,14 +1717,24 @@ namespace BelsaNor
                                         {
                                             if (MainFormCustom.m_Choosed == "MBOX")
                                             {
-                                                ExportRecursiveMSGFolderToMBOX(e, folderIdObj.Path, true);
+                                                ExportRecursiveMSGFolderToMBOX(e, folderIdObj.Path, false);
                                             }
                                             else
                                             {
+                                                string strPathTemp = MainFormCustom.m_MainPath + @"\" + e.FullPath.Replace(":", "");
+                                                string[] strTotal = strPathTemp.Split('\\');
+                                                string strTemPath = "";
+                                                foreach (string subTotal in strTotal)
+                                                {
+                                                    if (strTemPath.Equals(""))
+                                                        strTemPath = subTotal.Trim();
+                                                    else
+                                                        strTemPath = strTemPath + @"\" + subTotal.Trim();
+                                                }
                                                 string strCreateDest = "";
                                                 string strSearchExtension = "*.msg";
                                                 int iTotal = Directory.GetFiles(folderIdObj.Path, strSearchExtension).Length;
-                                                strCreateDest = strToCreateDirectory(folderObj.Path, iTotal);
+                                                strCreateDest = strToCreateDirectory(funToMakeDirAcceptable(strTemPath), iTotal);
                                                 int i = 1;
                                                 long iTotalSize = 0;
                                                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = iTotal; }));
