@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Aspose.Email.Storage.Olm;
@@ -171,6 +172,39 @@ namespace BelsaNor
         private void FindCheckedNodesOthers(List<TreeNode> list, TreeNodeCollection nodes)
         {
             MainFormCustom.FindCheckedNodesOthers(list, nodes);
+        }
+
+        /// <summary>
+        /// The disk listings the export code reads. The code takes the paths apart at '\\' to
+        /// mirror the source tree; Mono joins a listed name with '/', so the listings are given
+        /// here in the program's Windows form (MONO_IOMAP lets such paths work).
+        /// </summary>
+        private static class Directory
+        {
+            private static string[] funToWinPaths(string[] paths)
+            {
+                return paths.Select(p => p.Replace('/', '\\')).ToArray();
+            }
+
+            public static bool Exists(string path)
+            {
+                return System.IO.Directory.Exists(path);
+            }
+
+            public static DirectoryInfo CreateDirectory(string path)
+            {
+                return System.IO.Directory.CreateDirectory(path);
+            }
+
+            public static string[] GetFiles(string path, string searchPattern)
+            {
+                return funToWinPaths(System.IO.Directory.GetFiles(path, searchPattern));
+            }
+
+            public static string[] GetDirectories(string path)
+            {
+                return funToWinPaths(System.IO.Directory.GetDirectories(path));
+            }
         }
 
         // The licence's IV and key; a trial has none.

@@ -21,8 +21,8 @@ namespace BelsaNor
                     toolTip1.SetToolTip(labelMigratingFolder, (sDir));
                 }));
                 string strDestinationPath = "";
-                string strmPath = "*.eml";
-                string[] strFileArr = System.IO.Directory.GetFiles(sDir, strmPath);
+                string strmPath = "*.emlx";
+                string[] strFileArr = Directory.GetFiles(sDir, strmPath);
                 int iTotal = strFileArr.Length;
                 strDestinationPath = strToCreateDirectory(dDir, iTotal);
 
@@ -103,7 +103,7 @@ namespace BelsaNor
                 }
                 if (recursive)
                 {
-                    string[] directoryNames = System.IO.Directory.GetDirectories(sDir);
+                    string[] directoryNames = Directory.GetDirectories(sDir);
                     foreach (string s1 in directoryNames)
                     {
                         if (m_bool)
@@ -138,7 +138,7 @@ namespace BelsaNor
                 }));
                 string strDestinationPath = "";
                 string strmPath = "*.eml";
-                string[] strFileArr = System.IO.Directory.GetFiles(sDir, strmPath);
+                string[] strFileArr = Directory.GetFiles(sDir, strmPath);
                 int iTotal = strFileArr.Length;
                 strDestinationPath = strToCreateDirectory(dDir,iTotal);
 
@@ -224,7 +224,7 @@ namespace BelsaNor
                 }
                 if (recursive)
                 {
-                    string[] directoryNames = System.IO.Directory.GetDirectories(sDir);
+                    string[] directoryNames = Directory.GetDirectories(sDir);
                     foreach (string s1 in directoryNames)
                     {
                         if (m_bool)
@@ -290,7 +290,7 @@ namespace BelsaNor
                 }));
                 string strDestinationPath = "";
                 string strmPath = "*.msg";
-                string[] strFileArr = System.IO.Directory.GetFiles(sDir, strmPath);
+                string[] strFileArr = Directory.GetFiles(sDir, strmPath);
                 int iTotal = strFileArr.Length;
                 strDestinationPath = strToCreateDirectory(dDir,iTotal);
 
@@ -371,7 +371,7 @@ namespace BelsaNor
                 }
                 if (recursive)
                 {
-                    string[] directoryNames = System.IO.Directory.GetDirectories(sDir);
+                    string[] directoryNames = Directory.GetDirectories(sDir);
                     foreach (string s1 in directoryNames)
                     {
                         if (m_bool)
