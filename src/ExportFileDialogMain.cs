@@ -93,7 +93,12 @@ namespace BelsaNor
             // The export code joins paths with '\', so the destination is kept in that form
             // (MONO_IOMAP lets such paths work off Windows) and without a closing separator.
             string strPath = textBoxDestination.Text.Trim().Replace('/', '\\').TrimEnd('\\');
-            if (strPath == "")
+            // The code also splits paths at '\' and joins the parts again, which drops an empty
+            // first part: off Windows a path rooted at '/' keeps that '/', or it would turn
+            // relative.
+            if (Path.DirectorySeparatorChar == '/' && strPath.StartsWith("\\"))
+                strPath = "/" + strPath.TrimStart('\\');
+            if (strPath == "" || strPath == "/")
             {
                 MessageBox.Show(this, "Please choose the destination folder.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
