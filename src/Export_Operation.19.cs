@@ -85,7 +85,19 @@ namespace BelsaNor
             if (!m_BoolFolderOpen)
                 return;
             if (Directory.Exists(MainFormCustom.m_MainPath))
-                Process.Start(MainFormCustom.m_MainPath);
+            {
+                // Another program gets the path in the system's own form; where no program opens
+                // folders, the user is told where the data is.
+                string strFolder = Path.DirectorySeparatorChar == '/' ? MainFormCustom.m_MainPath.Replace('\\', '/') : MainFormCustom.m_MainPath;
+                try
+                {
+                    Process.Start(strFolder);
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    MessageBox.Show(objTop, "The exported data is in " + strFolder + ".", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
+            }
             else
                 MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
