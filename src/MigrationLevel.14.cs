@@ -1,13 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
+using Aspose.Email.Mapi;
 
 namespace BelsaNor
 {
     public partial class MigrationLevel : Form
     {
-        private const string m_IssueExtract = "Extract attachments and e-mail addresses: the four option dialogs and MigrationLevel's run";
-
         #region Veriables
         // The addresses collected per kind, saved by save_email_addresses.
         public static List<string> EAContact = new List<string>();
@@ -38,6 +42,8 @@ namespace BelsaNor
         public static bool m_boolWithoutExtension = false;
         public static string m_SaveFormat = "";
         public volatile bool m_bool = false;
+        // The worker that runs the extraction chosen in MainFormCustom.m_Choosed.
+        internal Thread m_ThreadWorker;
         #endregion
 
         public string strToCreateDirectory(string strDownload, int iTotal)
@@ -87,74 +93,214 @@ namespace BelsaNor
             return nSep < 0 ? "" : strPath.Substring(0, nSep);
         }
 
+        /// <summary>
+        /// Starts the run chosen in MainFormCustom.m_Choosed on a worker thread, as the worker
+        /// methods expect. When the addresses were gathered across all folders (no file per
+        /// folder, or selected rows), they are saved as one file in m_MainPath at the end. The
+        /// button reads "Done" afterwards even when the run failed.
+        /// </summary>
         private void MigrationLevel_Load(object sender, EventArgs e)
         {
-            throw new NotImplementedException(m_IssueExtract);
+            m_ThreadWorker = new Thread(() =>
+            {
+                try
+                {
+                    switch (MainFormCustom.m_Choosed)
+                    {
+                        case "Attachment":
+                            Extract2();
+                            break;
+                        case "Email":
+                            ExtractEmails();
+                            if (!ExtractEmailAddresses.m_BoolOmitStructure)
+                                save_email_addresses(MainFormCustom.m_MainPath);
+                            break;
+                        case "Attachment_Selected":
+                            ExtractAttachmentSelected();
+                            break;
+                        case "Email_Selected":
+                            ExtractEmailSelected();
+                            save_email_addresses(MainFormCustom.m_MainPath);
+                            break;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                    objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+                }
+                finally
+                {
+                    // The worker methods set "Done" themselves, except when an error reached
+                    // their outer catch; the window must not stay in the running state then,
+                    // because closing it is refused while it runs.
+                    button1.Invoke(new Action(() =>
+                    {
+                        if (button1.Text != "Done")
+                        {
+                            label1.Text = m_bool ? "Data extraction aborted by the user." : "Extraction stopped by an error.";
+                            button1.Text = "Done";
+                        }
+                    }));
+                }
+            });
+            m_ThreadWorker.IsBackground = true;
+            m_ThreadWorker.Start();
         }
 
+        /// <summary>
+        /// The address list of a kind, by the names the callers pass; null for any other name.
+        /// </summary>
+        private static List<string> funToAddressList(string strCategory)
+        {
+            switch (strCategory)
+            {
+                case "To": return EATo;
+                case "CC": return EACC;
+                case "BCC": return EABCC;
+                case "From": return EAFrom;
+                case "Contact": return EAContact;
+                case "Calendar": return EACalendar;
+                case "Task": return EATask;
+                case "Journal": return EAJornal;
+                default: return null;
+            }
+        }
+
+        // The kinds in the order the address files list them.
+        private static readonly string[] m_AddressKinds = { "To", "CC", "BCC", "From", "Contact", "Calendar", "Task", "Journal" };
+
+        /// <summary>
+        /// Adds the SMTP addresses found in strText to the list of strCategory. The text may be a
+        /// single address, a display list such as "Bob; Carol &lt;carol@example.com&gt;" or an
+        /// Exchange (X.500) address: it is split on ';' and ',', a part in angle brackets is taken
+        /// from inside them, and only parts shaped like name@domain.tld are kept. An address
+        /// already in the list (in any case) is not added again.
+        /// </summary>
         private void add_address_to_list(string strText, string strCategory)
         {
-            throw new NotImplementedException(m_IssueExtract);
+            List<string> list = funToAddressList(strCategory);
+            if (list == null || string.IsNullOrEmpty(strText))
+                return;
+            foreach (string strPart in strText.Split(';', ','))
+            {
+                string strAddress = strPart.Trim();
+                int nOpen = strAddress.LastIndexOf('<');
+                int nClose = strAddress.LastIndexOf('>');
+                if (nOpen >= 0 && nClose > nOpen)
+                    strAddress = strAddress.Substring(nOpen + 1, nClose - nOpen - 1);
+                strAddress = strAddress.Trim().Trim('"', '\'', ' ');
+                if (strAddress.StartsWith("smtp:", StringComparison.OrdinalIgnoreCase) || strAddress.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase))
+                    strAddress = strAddress.Substring(strAddress.IndexOf(':') + 1);
+                if (!Regex.IsMatch(strAddress, @"^[^@\s<>()\[\]\\,;:""]+@[^@\s<>()\[\]\\,;:""]+\.[^@\s<>()\[\]\\,;:"".]+$"))
+                    continue;
+                if (!list.Any(a => a.Equals(strAddress, StringComparison.OrdinalIgnoreCase)))
+                    list.Add(strAddress);
+            }
         }
 
+        /// <summary>
+        /// Clears the address lists; a run that saves one file per folder does this per folder.
+        /// </summary>
+        private static void funToClearAddresses()
+        {
+            EABCC.Clear();
+            EACalendar.Clear();
+            EACC.Clear();
+            EATask.Clear();
+            EAContact.Clear();
+            EATo.Clear();
+            EAFrom.Clear();
+            EAMH.Clear();
+            EAMB.Clear();
+            EAJornal.Clear();
+            emailAddressesCounter.Clear();
+        }
+
+        /// <summary>
+        /// Saves the collected addresses in the folder strDir in the format chosen in the dialog:
+        /// m_SaveFormat "outlook" hands over to save_email_addressescsv; any other value writes
+        /// "Email Addresses.csv" with one "Type,Email Address" row per address and kind. Nothing
+        /// is written when strDir is "" (strToCreateDirectory gives "" for an empty folder that
+        /// is skipped, and after path errors) or when no address was found. An existing file is
+        /// overwritten, so saving one folder twice leaves one file.
+        /// </summary>
         private void save_email_addresses(string strDir)
         {
-            throw new NotImplementedException(m_IssueExtract);
+            if (m_SaveFormat == "outlook")
+            {
+                save_email_addressescsv(strDir);
+                return;
+            }
+            if (string.IsNullOrEmpty(strDir) || m_AddressKinds.All(k => funToAddressList(k).Count == 0))
+                return;
+            try
+            {
+                StringBuilder sbFile = new StringBuilder();
+                sbFile.AppendLine("Type,Email Address");
+                foreach (string strKind in m_AddressKinds)
+                {
+                    foreach (string strAddress in funToAddressList(strKind))
+                        sbFile.AppendLine(strKind + "," + funToCsvField(strAddress));
+                }
+                Directory.CreateDirectory(strDir);
+                File.WriteAllText(strDir + "\\" + "Email Addresses.csv", sbFile.ToString(), Encoding.UTF8);
+            }
+            catch (Exception ex)
+            {
+                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+            }
         }
 
+        /// <summary>
+        /// The Outlook variant: "Outlook Contacts.csv" in strDir with the columns of Outlook's
+        /// contact import ("E-mail Address", "E-mail Display Name", "Categories"), one row per
+        /// address, whatever kinds it was found as; Categories lists those kinds, separated by
+        /// ';' as Outlook separates categories. The same rules as save_email_addresses apply to
+        /// an empty strDir, to no addresses and to an existing file.
+        /// </summary>
         private void save_email_addressescsv(string strDir)
         {
-            throw new NotImplementedException(m_IssueExtract);
+            if (string.IsNullOrEmpty(strDir) || m_AddressKinds.All(k => funToAddressList(k).Count == 0))
+                return;
+            try
+            {
+                // Address -> kinds, in the order the addresses were first met.
+                List<string> lstAddresses = new List<string>();
+                Dictionary<string, List<string>> dictKinds = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+                foreach (string strKind in m_AddressKinds)
+                {
+                    foreach (string strAddress in funToAddressList(strKind))
+                    {
+                        if (!dictKinds.ContainsKey(strAddress))
+                        {
+                            dictKinds[strAddress] = new List<string>();
+                            lstAddresses.Add(strAddress);
+                        }
+                        dictKinds[strAddress].Add(strKind);
+                    }
+                }
+                StringBuilder sbFile = new StringBuilder();
+                sbFile.AppendLine("E-mail Address,E-mail Display Name,Categories");
+                foreach (string strAddress in lstAddresses)
+                    sbFile.AppendLine(funToCsvField(strAddress) + "," + funToCsvField(strAddress) + "," + funToCsvField(string.Join(";", dictKinds[strAddress])));
+                Directory.CreateDirectory(strDir);
+                File.WriteAllText(strDir + "\\" + "Outlook Contacts.csv", sbFile.ToString(), Encoding.UTF8);
+            }
+            catch (Exception ex)
+            {
+                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+            }
         }
 
-        private void ExportMBOXFolder(TreeNode tr, string id, string path)
+        // A CSV field, quoted when it holds a comma, a quote or a line break.
+        private static string funToCsvField(string strValue)
         {
-            throw new NotImplementedException(m_IssueExtract);
-        }
-
-        private void ExportMBOXFolderAdd(TreeNode tr, string id, string path)
-        {
-            throw new NotImplementedException(m_IssueExtract);
-        }
-
-        private void ExportRecursiveEMLFolderAdd(TreeNode tr, string path)
-        {
-            throw new NotImplementedException(m_IssueExtract);
-        }
-
-        private void ExportRecursiveEMLXFolderAdd(TreeNode tr, string path)
-        {
-            throw new NotImplementedException(m_IssueExtract);
-        }
-
-        private void ExportRecursiveMSGFolderAdd(TreeNode tr, string path)
-        {
-            throw new NotImplementedException(m_IssueExtract);
-        }
-
-        private void ExportRecursiveOLMAdd(TreeNode tr, string id, string path)
-        {
-            throw new NotImplementedException(m_IssueExtract);
-        }
-
-        private void ExportSearchEMLFolderAdd(TreeNode tr)
-        {
-            throw new NotImplementedException(m_IssueExtract);
-        }
-
-        private void ExportSearchEMLXFolderAdd(TreeNode tr)
-        {
-            throw new NotImplementedException(m_IssueExtract);
-        }
-
-        private void ExportSearchMSGFolderAdd(TreeNode tr)
-        {
-            throw new NotImplementedException(m_IssueExtract);
-        }
-
-        private void ExportSearchMSGFolder(TreeNode tr)
-        {
-            throw new NotImplementedException(m_IssueExtract);
+            if (strValue.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+                return strValue;
+            return "\"" + strValue.Replace("\"", "\"\"") + "\"";
         }
     }
 }
