@@ -1025,11 +1025,22 @@ namespace BelsaNor
                             progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
                             label1.Invoke(new Action(() => { label1.Text = "Extracting item No.- " + i.ToString() + " of " + MainFormCustom.m_DGV_Selected.Count.ToString(); }));
 
-                            // TNEF attachments are preserved when loading, so the MapiMessage
-                            // keeps the form the file stored.
-                            Aspose.Email.EmlLoadOptions eloEML = new Aspose.Email.EmlLoadOptions();
-                            eloEML.PreserveTnefAttachments = true;
-                            Aspose.Email.Mapi.MapiMessage Am_newMsg = Aspose.Email.Mapi.MapiMessage.Load((string)mail.Tag, eloEML);
+                            // .emlx rows are loaded with the EMLX options, .eml rows with TNEF
+                            // attachments preserved, so the MapiMessage keeps the form the file
+                            // stored.
+                            Aspose.Email.Mapi.MapiMessage Am_newMsg;
+                            if (MainFormCustom.m_ViewType == "EMLX Folder" || MainFormCustom.m_ViewType == "EMLX File")
+                            {
+                                Aspose.Email.EmlxLoadOptions eloEMLX = new Aspose.Email.EmlxLoadOptions();
+                                eloEMLX.PreserveEmbeddedMessageFormat = true;
+                                Am_newMsg = Aspose.Email.Mapi.MapiMessage.Load((string)mail.Tag, eloEMLX);
+                            }
+                            else
+                            {
+                                Aspose.Email.EmlLoadOptions eloEML = new Aspose.Email.EmlLoadOptions();
+                                eloEML.PreserveTnefAttachments = true;
+                                Am_newMsg = Aspose.Email.Mapi.MapiMessage.Load((string)mail.Tag, eloEML);
+                            }
 
                             string strMC = Am_newMsg.MessageClass;
                             if (strMC.Equals("IPM.Note") || strMC.Equals("IPM.NOTE") || strMC.Equals("IPM.Post"))

@@ -15,7 +15,7 @@ namespace BelsaNor
         /// <summary>
         /// Adds the addresses on one Outlook item to the export list through add_address_to_list,
         /// tagging each one with where it came from ("From", "To", "CC", "BCC", "Contact",
-        /// "Calendar", "Tasks" or "Task"). The item's MessageClass picks the branch, and the
+        /// "Calendar" or "Task"). The item's MessageClass picks the branch, and the
         /// m_Bool* flags pick which parts are read. An item whose class matches no branch adds
         /// nothing.
         /// </summary>
@@ -631,7 +631,7 @@ namespace BelsaNor
                                     // Unlike the other recipient loops, there is no null-entry
                                     // check outside this block. Both branches below add
                                     // SMTPAddress, so every task-request recipient with a non-null
-                                    // SMTPAddress is added as "Tasks", whatever its entry type.
+                                    // SMTPAddress is added as "Task", whatever its entry type.
                                     bool emailForm = false;
                                     bool senderAddrUser = false;
                                     bool seviceAddrEntry = false;
@@ -672,7 +672,7 @@ namespace BelsaNor
                                             string txtsmtp = senderaddr;
                                             if (null != txtsmtp && txtsmtp != null)
                                             {
-                                                add_address_to_list(txtsmtp, "Tasks");
+                                                add_address_to_list(txtsmtp, "Task");
                                             }
                                         }
                                     }
@@ -682,7 +682,7 @@ namespace BelsaNor
 
                                         if (null != senderaddr)
                                         {
-                                            add_address_to_list(senderaddr, "Tasks");
+                                            add_address_to_list(senderaddr, "Task");
                                         }
                                     }
                                 }
@@ -695,7 +695,7 @@ namespace BelsaNor
 
                                         if (null != senderaddr)
                                         {
-                                            add_address_to_list(senderaddr, "Tasks");
+                                            add_address_to_list(senderaddr, "Task");
                                         }
                                     }
                                     catch (Exception ex)

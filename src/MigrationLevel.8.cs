@@ -1350,7 +1350,7 @@ namespace BelsaNor
                                                                                 }
                                                                                 if (attachment.ContentStream != null)
                                                                                 {
-                                                                                    FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "OST/PST", attachment);
+                                                                                    FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "MAILMESSAGE", attachment);
                                                                                 }
                                                                             }
                                                                             catch (Exception exp)

@@ -2214,18 +2214,19 @@ namespace BelsaNor
                                 }
                                 else if (objGS.Type.Equals("EML File"))
                                 {
-                                    ExportSearchEMLFolder(tr);
+                                    ExportSearchEMLFolderAdd(tr);
                                 }
                                 else if (objGS.Type.Equals("EMLX File"))
                                 {
-                                    ExportSearchEMLXFolder(tr);
+                                    ExportSearchEMLXFolderAdd(tr);
                                 }
                                 else if (objGS.Type.Equals("MSG File"))
                                 {
-                                    ExportSearchMSGFolder(tr);
+                                    ExportSearchMSGFolderAdd(tr);
                                 }
                                 // This common save runs after every type in the non-recursive
-                                // branch, including the single-file types and the Outlook folder.
+                                // branch. The file-set types save their own folder, so for them
+                                // strCompleteFolPath is "" here and nothing more is written.
                                 if (ExtractEmailAddresses.m_BoolOmitStructure)
                                 {
                                     save_email_addresses(strCompleteFolPath);

@@ -705,7 +705,9 @@ namespace BelsaNor
         /// Returns path in "\\?\" long-path form after replacing invalid path characters with '_'.
         /// Paths starting with a backslash become "\\?\UNC\" with the first two characters removed.
         /// Paths with a colon get a plain prefix. Relative paths are first joined to the current
-        /// directory. Trailing dots are always trimmed.
+        /// directory. Trailing dots are always trimmed. The prefixes are Windows' own: elsewhere
+        /// (Mono on Linux, where the program's paths start with a single '\') the path is only
+        /// cleaned.
         /// </summary>
         public static string GetWin32LongPath(string path)
         {
@@ -715,6 +717,7 @@ namespace BelsaNor
                     path = path.Replace(invalidPathChar, '_');
             }
             if (path.StartsWith(@"\\?\")) return path;
+            if (Path.DirectorySeparatorChar != '\\') return path.TrimEnd(new char[] { '.' });
 
             try
             {
