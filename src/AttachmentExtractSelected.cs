@@ -4,15 +4,30 @@ using System.Windows.Forms;
 namespace BelsaNor
 {
     /// <summary>
-    /// The attachment extraction options for the selected grid rows; OK runs MigrationLevel.
+    /// The attachment extraction options for the selected grid rows; OK runs MigrationLevel. The
+    /// choices are those of ExtractAttachments, whose filter statics the run reads, except the
+    /// empty-folder one: the attachments of selected rows are saved straight into the folder.
     /// </summary>
-    public class AttachmentExtractSelected : Form
+    public class AttachmentExtractSelected : ExtractAttachments
     {
-        public static bool m_BoolFolderOpen = false;
+        public static new bool m_BoolFolderOpen = false;
 
         public AttachmentExtractSelected()
         {
-            throw new NotImplementedException("Extract attachments and e-mail addresses: the four option dialogs and MigrationLevel's run");
+            Name = "AttachmentExtractSelected";
+            Text = "Extract Attachments from Selected Items";
+            checkBoxSkipEmptyFolders.Checked = false;
+            checkBoxSkipEmptyFolders.Visible = false;
+            checkBoxOpenFolder.Location = checkBoxSkipEmptyFolders.Location;
+            funToCloseGap(this, 1, buttonOK, buttonCancel);
+        }
+
+        protected override bool funToSetOptions()
+        {
+            if (!base.funToSetOptions())
+                return false;
+            m_BoolFolderOpen = checkBoxOpenFolder.Checked;
+            return true;
         }
     }
 }

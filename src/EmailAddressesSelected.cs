@@ -1,16 +1,22 @@
-using System;
-using System.Windows.Forms;
-
 namespace BelsaNor
 {
     /// <summary>
     /// The e-mail address extraction options for the selected grid rows; OK runs MigrationLevel.
+    /// The choices are those of ExtractEmailAddresses without the folder ones: the addresses of
+    /// the selected rows go into one file in the chosen folder.
     /// </summary>
-    public class EmailAddressesSelected : Form
+    public class EmailAddressesSelected : ExtractEmailAddresses
     {
         public EmailAddressesSelected()
         {
-            throw new NotImplementedException("Extract attachments and e-mail addresses: the four option dialogs and MigrationLevel's run");
+            Name = "EmailAddressesSelected";
+            Text = "Extract E-mail Addresses from Selected Items";
+            checkBoxOneFilePerFolder.Checked = false;
+            checkBoxOneFilePerFolder.Visible = false;
+            checkBoxSkipEmptyFolders.Checked = false;
+            checkBoxSkipEmptyFolders.Visible = false;
+            checkBoxOpenFolder.Visible = false;
+            ExtractAttachments.funToCloseGap(this, 3, buttonOK, buttonCancel);
         }
     }
 }
