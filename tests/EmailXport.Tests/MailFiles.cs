@@ -21,6 +21,32 @@ namespace BelsaNor.Tests
                 "\r\nDate: Mon, 1 Dec 2025 10:00:00 +0000\r\n\r\nBody of " + subject + "\r\n";
         }
 
+        /// <summary>
+        /// A message from, to and cc (cc may be null) carrying one attachment per name, each
+        /// holding the text "Content of " and its name.
+        /// </summary>
+        public static string EmlWithAttachments(string from, string to, string cc, string subject, params string[] attachments)
+        {
+            string text = "From: " + from + "\r\nTo: " + to + "\r\n" + (cc == null ? "" : "Cc: " + cc + "\r\n") +
+                "Subject: " + subject + "\r\nDate: Mon, 1 Dec 2025 10:00:00 +0000\r\nMIME-Version: 1.0\r\n" +
+                "Content-Type: multipart/mixed; boundary=\"part\"\r\n\r\n--part\r\nContent-Type: text/plain\r\n\r\nBody of " + subject + "\r\n";
+            foreach (string name in attachments)
+            {
+                text += "--part\r\nContent-Type: application/octet-stream; name=\"" + name + "\"\r\nContent-Disposition: attachment; filename=\"" + name +
+                    "\"\r\nContent-Transfer-Encoding: base64\r\n\r\n" + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("Content of " + name)) + "\r\n";
+            }
+            return text + "--part--\r\n";
+        }
+
+        /// <summary>An mbox file of the given messages.</summary>
+        public static string MboxOf(params string[] messages)
+        {
+            string text = "";
+            foreach (string message in messages)
+                text += "From alice@example.com Mon Dec  1 10:00:00 2025\n" + message.Replace("\r\n", "\n") + "\n";
+            return text;
+        }
+
         public static string Write(string folder, string name, string text)
         {
             Directory.CreateDirectory(folder);

@@ -1,0 +1,331 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using static BelsaNor.Tests.MailFiles;
+
+namespace BelsaNor.Tests
+{
+    public class ExtractTests
+    {
+        private const string TrialAttachments = "Trial version allows to extract attachments from 25 items per folder.";
+        private const string TrialAddresses = "Trial version allows to extract email addresses from 25 items per folder.";
+
+        /// <summary>What a task showed: the message boxes it raised, whether its option dialog
+        /// opened, and MigrationLevel's status line when Done was clicked.</summary>
+        private sealed class TaskRun
+        {
+            public readonly List<string> Messages = new List<string>();
+            public bool DialogShown;
+            public string Status;
+        }
+
+        private static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        // The text of a message box: Mono draws it from a field of its message box form.
+        private static string MessageText(Form box)
+        {
+            FieldInfo field = box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+            return field != null ? (string)field.GetValue(box) : box.Text;
+        }
+
+        /// <summary>
+        /// Starts a task and plays the user until it ends: message boxes are answered Yes or OK,
+        /// the option dialog gets setOptions and OK (seen again, it refused OK and is cancelled),
+        /// the run's window gets onRun once and Done when its worker has ended. Clicks that open
+        /// a modal window are posted, so the timer keeps ticking inside it.
+        /// </summary>
+        private static TaskRun RunTask(MainWindow w, Action start, Action<Form> setOptions, Action<MigrationLevel> onRun = null)
+        {
+            TaskRun run = new TaskRun();
+            HashSet<Form> answered = new HashSet<Form>();
+            bool runSeen = false;
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f != w.Form && f.Visible && !answered.Contains(f)).ToList())
+                {
+                    if (form is MigrationLevel level)
+                    {
+                        Button button1 = Find<Button>(level, "button1");
+                        if (onRun != null && !runSeen)
+                            level.BeginInvoke(new Action(() => onRun(level)));
+                        else if (button1.Text == "Done" && !level.m_ThreadWorker.IsAlive)
+                        {
+                            run.Status = Find<Label>(level, "label1").Text;
+                            answered.Add(level);
+                            level.BeginInvoke(new Action(button1.PerformClick));
+                        }
+                        runSeen = true;
+                    }
+                    else if (form is ExtractAttachments || form is ExtractEmailAddresses)
+                    {
+                        if (!run.DialogShown)
+                            setOptions(form);
+                        Button button = Find<Button>(form, run.DialogShown ? "buttonCancel" : "buttonOK");
+                        run.DialogShown = true;
+                        form.BeginInvoke(new Action(button.PerformClick));
+                    }
+                    else
+                    {
+                        run.Messages.Add(MessageText(form));
+                        answered.Add(form);
+                        Button[] buttons = form.Controls.OfType<Button>().ToArray();
+                        (buttons.FirstOrDefault(b => b.Text.Replace("&", "") == "Yes") ?? buttons.First(b => b.Text.Replace("&", "") == "OK")).PerformClick();
+                    }
+                }
+            };
+            timer.Start();
+            try { start(); }
+            finally { timer.Dispose(); }
+            return run;
+        }
+
+        private static TaskRun RunTask(MainWindow w, string taskButton, Action<Form> setOptions, Action<MigrationLevel> onRun = null)
+        {
+            return RunTask(w, () => w.Get<Button>(taskButton).PerformClick(), setOptions, onRun);
+        }
+
+        /// <summary>Adds the sources, checks each whole, and runs the task on them.</summary>
+        private static TaskRun RunOn(string[][] sources, string taskButton, Action<Form> setOptions, Action<MigrationLevel> onRun = null)
+        {
+            TaskRun run = null;
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    foreach (string[] source in sources)
+                        w.Wait(w.Form.funToAddSource(source[0], Win(source[1])));
+                    foreach (TreeNode node in w.Tree.Nodes)
+                        w.Form.funToCheckNode(node, true);
+                    run = RunTask(w, taskButton, setOptions, onRun);
+                }
+            });
+            return run;
+        }
+
+        private static Action<Form> Options(string output, params (string name, object value)[] settings)
+        {
+            return form =>
+            {
+                Find<TextBox>(form, "textBoxPath").Text = output;
+                foreach ((string name, object value) in settings)
+                {
+                    Control control = Find<Control>(form, name);
+                    if (control is CheckBox box)
+                        box.Checked = (bool)value;
+                    else if (control is RadioButton radio)
+                        radio.Checked = (bool)value;
+                    else
+                        control.Text = (string)value;
+                }
+            };
+        }
+
+        // The files under folder, as sorted relative paths with '/'.
+        private static string[] Files(string folder)
+        {
+            if (!Directory.Exists(folder))
+                return new string[0];
+            return Directory.GetFiles(folder, "*", SearchOption.AllDirectories)
+                .Select(f => f.Substring(folder.Length + 1).Replace('\\', '/')).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+        }
+
+        private static string[] Lines(string file)
+        {
+            return File.ReadAllLines(file);
+        }
+
+        [Fact]
+        public void AttachmentsOfTheCheckedFoldersAreSavedInACopyOfTheirTree()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
+            Write(eml, "top.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Top", "a.pdf", "b.txt"));
+            Write(Path.Combine(eml, "Inbox"), "in.eml", EmlWithAttachments("carol@example.com", "bob@example.com", null, "In", "c.pdf"));
+            string mbox = Write(root, "one.mbox", MboxOf(EmlWithAttachments("dave@example.com", "bob@example.com", null, "Box", "d.pdf", "e.txt")));
+
+            TaskRun run = RunOn(new[] { new[] { "EML Folder", eml }, new[] { "MBOX File", mbox } }, "buttonAttachment", Options(output));
+
+            Assert.Equal(new[] { TrialAttachments }, run.Messages.Select(m => m.Split('\n')[0].Trim()));
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "eml/Inbox/c.pdf", "eml/a.pdf", "eml/b.txt", "one.mbox/mbox/d.pdf", "one.mbox/mbox/e.txt" }, Files(output));
+            Assert.Equal("Content of c.pdf", File.ReadAllText(Path.Combine(output, "eml", "Inbox", "c.pdf")));
+            Assert.Equal("Content of e.txt", File.ReadAllText(Path.Combine(output, "one.mbox", "mbox", "e.txt")));
+        }
+
+        [Fact]
+        public void AddressesOfTheCheckedFoldersAreSavedInOneFile()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
+            Write(eml, "top.eml", EmlWithAttachments("alice@example.com", "bob@example.com", "carol@example.com", "Top"));
+            Write(Path.Combine(eml, "Inbox"), "in.eml", EmlWithAttachments("Dave <dave@example.com>", "Bob Smith <BOB@example.com>, erin@example.com", null, "In"));
+            string mbox = Write(root, "one.mbox", MboxOf(EmlWithAttachments("frank@example.com", "bob@example.com", "gina@example.com", "Box")));
+
+            TaskRun run = RunOn(new[] { new[] { "EML Folder", eml }, new[] { "MBOX File", mbox } }, "buttonEmail",
+                Options(output, ("checkBoxBCC", false), ("checkBoxOneFilePerFolder", false)));
+
+            Assert.Equal(new[] { TrialAddresses }, run.Messages.Select(m => m.Split('\n')[0].Trim()));
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Contains("Email Addresses.csv", Files(output));
+            Assert.Equal(new[]
+            {
+                "Type,Email Address",
+                "To,bob@example.com", "To,erin@example.com",
+                "CC,carol@example.com", "CC,gina@example.com",
+                "From,alice@example.com", "From,dave@example.com", "From,frank@example.com",
+            }, Lines(Path.Combine(output, "Email Addresses.csv")));
+        }
+
+        [Fact]
+        public void ExtractionFromSelectedRowsIsRefusedByTheTrial()
+        {
+            TaskRun attachments = null, addresses = null;
+            string chosen = MainFormCustom.m_Choosed;
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    DataGridView grid = w.Get<DataGridView>("dataGridView1");
+                    ContextMenuStrip menu = grid.ContextMenuStrip;
+                    foreach (string item in new[] { "extractAttachmentsToolStripMenuItem", "extractEmailAddressesToolStripMenuItem" })
+                    {
+                        TaskRun run = RunTask(w, () =>
+                        {
+                            menu.Show(grid, new Point(10, 10));
+                            menu.Items[item].PerformClick();
+                        }, form => { });
+                        if (attachments == null) attachments = run; else addresses = run;
+                    }
+                }
+            });
+
+            foreach (TaskRun run in new[] { attachments, addresses })
+            {
+                Assert.Equal(new[] { "This feature is not available in Trial Version Tool." }, run.Messages);
+                Assert.False(run.DialogShown);
+                Assert.Null(run.Status);
+            }
+            Assert.Equal(chosen, MainFormCustom.m_Choosed);
+        }
+
+        [Fact]
+        public void TheExtensionFilterKeepsOnlyOrLeavesOutTheListedTypesInAnyCase()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml");
+            Write(eml, "top.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Top", "a.pdf", "b.txt", "C.PDF"));
+            string mbox = Write(root, "one.mbox", MboxOf(EmlWithAttachments("dave@example.com", "bob@example.com", null, "Box", "d.pdf", "e.txt")));
+            string[][] sources = { new[] { "EML Folder", eml }, new[] { "MBOX File", mbox } };
+
+            RunOn(sources, "buttonAttachment", Options(Path.Combine(root, "only"), ("checkBoxFilter", true), ("radioButtonInclude", true), ("textBoxExtensions", ".pdf")));
+            RunOn(sources, "buttonAttachment", Options(Path.Combine(root, "but"), ("checkBoxFilter", true), ("radioButtonExclude", true), ("textBoxExtensions", "PDF")));
+
+            Assert.Equal(new[] { "eml/C.PDF", "eml/a.pdf", "one.mbox/mbox/d.pdf" }, Files(Path.Combine(root, "only")));
+            Assert.Equal(new[] { "eml/b.txt", "one.mbox/mbox/e.txt" }, Files(Path.Combine(root, "but")));
+        }
+
+        [Fact]
+        public void OneFilePerFolderGivesEachFolderItsOwnAddressesInACopyOfTheTree()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml"), set = Path.Combine(root, "set"), output = Path.Combine(root, "out");
+            Write(eml, "top.eml", EmlWithAttachments("alice@example.com", "bob@example.com", "bob@example.com, carol@example.com", "Top"));
+            Write(Path.Combine(eml, "Inbox"), "in.eml", EmlWithAttachments("dave@example.com", "erin@example.com", null, "In"));
+            Write(Path.Combine(set, "a"), "x.eml", EmlWithAttachments("frank@example.com", "gina@example.com", null, "X"));
+
+            TaskRun run = RunOn(new[] { new[] { "EML Folder", eml }, new[] { "EML File", set } }, "buttonEmail",
+                Options(output, ("checkBoxOneFilePerFolder", true), ("radioButtonOutlook", true)));
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "eml/Inbox/Outlook Contacts.csv", "eml/Outlook Contacts.csv", "set/Outlook Contacts.csv" }, Files(output));
+            Assert.Equal(new[]
+            {
+                "E-mail Address,E-mail Display Name,Categories",
+                "bob@example.com,bob@example.com,To;CC",
+                "carol@example.com,carol@example.com,CC",
+                "alice@example.com,alice@example.com,From",
+            }, Lines(Path.Combine(output, "eml", "Outlook Contacts.csv")));
+            Assert.Equal(new[] { "erin@example.com", "dave@example.com" }, Lines(Path.Combine(output, "eml", "Inbox", "Outlook Contacts.csv")).Skip(1).Select(l => l.Split(',')[0]));
+            Assert.Equal(new[] { "gina@example.com", "frank@example.com" }, Lines(Path.Combine(output, "set", "Outlook Contacts.csv")).Skip(1).Select(l => l.Split(',')[0]));
+        }
+
+        [Fact]
+        public void TheTrialTakes25ItemsOfEachFolder()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml");
+            string[] messages = Enumerable.Range(1, 30).Select(i => EmlWithAttachments("sender" + i + "@example.com", "bob@example.com", null, "M" + i, "n" + i + ".txt")).ToArray();
+            for (int i = 0; i < 30; i++)
+                Write(eml, "m" + i.ToString("00") + ".eml", messages[i]);
+            string mbox = Write(root, "big.mbox", MboxOf(messages));
+            string[][] sources = { new[] { "EML Folder", eml }, new[] { "MBOX File", mbox } };
+
+            RunOn(sources, "buttonAttachment", Options(Path.Combine(root, "attachments")));
+            RunOn(sources, "buttonEmail", Options(Path.Combine(root, "addresses"), ("checkBoxTo", false), ("checkBoxOneFilePerFolder", true)));
+
+            string[] files = Files(Path.Combine(root, "attachments"));
+            Assert.Equal(25, files.Count(f => f.StartsWith("eml/")));
+            Assert.Equal(25, files.Count(f => f.StartsWith("big.mbox/mbox/")));
+            Assert.Equal(25, Lines(Path.Combine(root, "addresses", "eml", "Email Addresses.csv")).Count(l => l.StartsWith("From,")));
+            Assert.Equal(25, Lines(Path.Combine(root, "addresses", "big.mbox", "mbox", "Email Addresses.csv")).Count(l => l.StartsWith("From,")));
+        }
+
+        [Fact]
+        public void CancelStopsTheRunAtTheUsersYes()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
+            for (int f = 0; f < 20; f++)
+                for (int i = 0; i < 25; i++)
+                    Write(Path.Combine(eml, "F" + f), "m" + i + ".eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "M", "n" + i + ".txt"));
+
+            TaskRun run = RunOn(new[] { new[] { "EML Folder", eml } }, "buttonAttachment", Options(output),
+                level => Find<Button>(level, "button1").PerformClick());
+
+            Assert.Equal("Do you want to stop the data extraction?", run.Messages.Last());
+            Assert.Equal("Data extraction aborted by the user.", run.Status);
+            Assert.InRange(Files(output).Length, 0, 499);
+        }
+
+        [Fact]
+        public void TheDialogAsksAgainForWhatIsMissingAndAFailedRunStillEndsInDone()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml");
+            Write(Path.Combine(eml, "Inbox"), "in.eml", EmlWithAttachments("dave@example.com", "erin@example.com", null, "In", "c.pdf"));
+            Write(Path.Combine(eml, "Inbox", "Sub"), "s.eml", EmlWithAttachments("dave@example.com", "erin@example.com", null, "Sub"));
+            Write(Path.Combine(eml, "Inbox", "Sub2"), "t.eml", EmlWithAttachments("dave@example.com", "erin@example.com", null, "Sub2"));
+            TaskRun noFolder = null, noExtension = null, noKind = null, failed = null;
+
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("EML Folder", Win(eml)));
+                    w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes[0].Nodes[0], true);
+                    noFolder = RunTask(w, "buttonAttachment", Options(""));
+                    noExtension = RunTask(w, "buttonAttachment", Options(Path.Combine(root, "out"), ("checkBoxFilter", true), ("textBoxExtensions", " ; ")));
+                    noKind = RunTask(w, "buttonEmail", Options(Path.Combine(root, "out"), ("checkBoxTo", false), ("checkBoxCC", false), ("checkBoxBCC", false),
+                        ("checkBoxFrom", false), ("checkBoxContact", false), ("checkBoxCalendar", false), ("checkBoxTask", false), ("checkBoxJournal", false)));
+
+                    // Inbox is partly checked (Sub, not Sub2), so the run reads Inbox's own messages
+                    // first, and its folder is gone.
+                    Directory.Delete(Path.Combine(eml, "Inbox"), true);
+                    failed = RunTask(w, "buttonEmail", Options(Path.Combine(root, "out")));
+                }
+            });
+
+            Assert.Equal("Please choose the folder to save the extracted data in.", noFolder.Messages.Last());
+            Assert.StartsWith("Please enter the extensions", noExtension.Messages.Last());
+            Assert.Equal("Please select at least one kind of address to extract.", noKind.Messages.Last());
+            Assert.All(new[] { noFolder, noExtension, noKind }, run => Assert.Null(run.Status));
+            Assert.False(Directory.Exists(Path.Combine(root, "out")));
+
+            Assert.Equal(2, failed.Messages.Count);
+            Assert.Contains("Inbox", failed.Messages[1]);
+            Assert.Equal("Extraction stopped by an error.", failed.Status);
+        }
+    }
+}
