@@ -23,7 +23,9 @@ namespace BelsaNor
             try
             {
                 // The button reads "Done" once extraction has finished. Otherwise the same click
-                // asks whether to stop.
+                // asks whether to stop. Done closes the window, which the dialog that showed it
+                // disposes; disposing it here, inside its own ShowDialog, leaves the windows that
+                // ShowDialog disabled disabled under Mono.
                 if (button1.Text == "Done")
                 {
                     if (MainFormCustom.m_Choosed == "Email")
@@ -38,16 +40,16 @@ namespace BelsaNor
                                     Process.Start(MainFormCustom.m_MainPath);
                                 else
                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
-                                // The flag is cleared before disposing, so the closing handler
+                                // The flag is cleared before closing, so the closing handler
                                 // does not open the output folder a second time.
                                 m_BoolFolderOpened = false;
-                                this.Dispose();
+                                this.Close();
                             }
                             else
-                                this.Dispose();
+                                this.Close();
                         }
                         else
-                            this.Dispose();
+                            this.Close();
                     }
                     else if (MainFormCustom.m_Choosed == "Attachment")
                     {
@@ -58,10 +60,10 @@ namespace BelsaNor
                             else
                                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                             m_BoolFolderOpened = false;
-                            this.Dispose();
+                            this.Close();
                         }
                         else
-                            this.Dispose();
+                            this.Close();
                     }
                     else if (MainFormCustom.m_Choosed == "Attachment_Selected")
                     {
@@ -72,13 +74,13 @@ namespace BelsaNor
                             else
                                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                             m_BoolFolderOpened = false;
-                            this.Dispose();
+                            this.Close();
                         }
                         else
-                            this.Dispose();
+                            this.Close();
                     }
                     else
-                        this.Dispose();
+                        this.Close();
                 }
                 else
                 {

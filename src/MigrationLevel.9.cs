@@ -330,18 +330,23 @@ namespace BelsaNor
                         else
                         {
                             // Mirrors the tree path under m_MainPath as the output directory.
-                            // Drive colons are stripped and each path segment is trimmed. For
-                            // example, m_MainPath "D:\Out" and FullPath "C:\Mail\Inbox " become
-                            // "D\Out\C\Mail\Inbox" before funToMakeDirAcceptable is applied. The
-                            // first segment keeps no drive colon because Replace runs over the
-                            // whole joined string.
+                            // Colons are stripped from the tree path and each path segment is
+                            // trimmed. For example, m_MainPath "D:\Out" and FullPath
+                            // "C:\Mail\Inbox " become "D:\Out\C\Mail\Inbox" before
+                            // funToMakeDirAcceptable is applied. An empty segment (the start of a
+                            // "\\server" or Mono's "\tmp" root) resets the path to "\", as in the
+                            // other exporters, so the root is kept.
                             var parentnode = tr.Parent;
                             string[] saFSEntries = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split('\\');
                             string strPath = "";
 
                             foreach (string name in saFSEntries)
                             {
-                                if (strPath.Equals(""))
+                                if (name == "")
+                                {
+                                    strPath = @"\";
+                                }
+                                else if (strPath.Equals(""))
                                 {
                                     strPath = name.Trim();
                                 }
