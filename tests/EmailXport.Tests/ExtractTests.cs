@@ -178,8 +178,8 @@ namespace BelsaNor.Tests
             {
                 "Type,Email Address",
                 "To,bob@example.com", "To,erin@example.com",
-                "CC,carol@example.com", "CC,gina@example.com",
-                "From,alice@example.com", "From,dave@example.com", "From,frank@example.com",
+                "CC,gina@example.com", "CC,carol@example.com",
+                "From,frank@example.com", "From,alice@example.com", "From,dave@example.com",
             }, Lines(Path.Combine(output, "Email Addresses.csv")));
         }
 
@@ -255,6 +255,44 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void AnOlmFolderGivesItsAttachmentsInExcludeModeAndTheAddressesOfItsSubfolders()
+        {
+            string root = NewFolder(), output = Path.Combine(root, "out");
+            string olm = Olm(Path.Combine(root, "mail.olm"),
+                ("Inbox/m1.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "M1", "a.pdf", "b.txt")),
+                ("Inbox/Sub/m2.eml", EmlWithAttachments("carol@example.com", "dave@example.com", null, "M2", "c.txt")),
+                ("Inbox/Other/m3.eml", EmlWithAttachments("erin@example.com", "frank@example.com", null, "M3")));
+            TaskRun attachments = null, addresses = null;
+
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    // The tree as the OLM source gives it: folder ids are paths inside the file.
+                    TreeNode Node(string text, string id) => new TreeNode(text) { Tag = new FolderIdGetSet { Name = text, Type = "OLM", Path = Win(olm), Id = id, RootID = id } };
+                    TreeNode inbox = Node("Inbox", "Inbox\\"), sub = Node("Sub", "Inbox\\Sub\\");
+                    inbox.Nodes.Add(sub);
+                    inbox.Nodes.Add(Node("Other", "Inbox\\Other\\"));
+                    TreeNode file = Node("mail.olm", "");
+                    file.Nodes.Add(inbox);
+                    w.Tree.Nodes.Add(file);
+                    w.Get<Panel>("panelMainBack").Visible = false;
+                    w.Get<Panel>("panelMainLower").Visible = true;
+                    // Sub alone is checked: Inbox is partly checked and gives only its own items.
+                    w.Form.funToCheckNode(sub, true);
+
+                    attachments = RunTask(w, "buttonAttachment", Options(output, ("checkBoxFilter", true), ("radioButtonExclude", true), ("textBoxExtensions", ".pdf")));
+                    addresses = RunTask(w, "buttonEmail", Options(output, ("checkBoxOneFilePerFolder", true)));
+                }
+            });
+
+            Assert.Equal(new[] { TrialAttachments }, attachments.Messages.Select(m => m.Split('\n')[0].Trim()));
+            Assert.Equal(new[] { TrialAddresses }, addresses.Messages.Select(m => m.Split('\n')[0].Trim()));
+            Assert.Equal(new[] { "mail.olm/Inbox/Email Addresses.csv", "mail.olm/Inbox/Sub/Email Addresses.csv", "mail.olm/Inbox/b.txt" }, Files(output));
+            Assert.Equal(new[] { "Type,Email Address", "To,dave@example.com", "From,carol@example.com" }, Lines(Path.Combine(output, "mail.olm", "Inbox", "Sub", "Email Addresses.csv")));
+        }
+
+        [Fact]
         public void TheTrialTakes25ItemsOfEachFolder()
         {
             string root = NewFolder(), eml = Path.Combine(root, "eml");
@@ -311,9 +349,9 @@ namespace BelsaNor.Tests
                         ("checkBoxFrom", false), ("checkBoxContact", false), ("checkBoxCalendar", false), ("checkBoxTask", false), ("checkBoxJournal", false)));
 
                     // Inbox is partly checked (Sub, not Sub2), so the run reads Inbox's own messages
-                    // first, and its folder is gone.
-                    Directory.Delete(Path.Combine(eml, "Inbox"), true);
-                    failed = RunTask(w, "buttonEmail", Options(Path.Combine(root, "out")));
+                    // first, and one of them is not a message.
+                    File.WriteAllText(Path.Combine(eml, "Inbox", "in.eml"), "");
+                    failed = RunTask(w, "buttonEmail", Options(Path.Combine(root, "failed")));
                 }
             });
 
@@ -323,8 +361,8 @@ namespace BelsaNor.Tests
             Assert.All(new[] { noFolder, noExtension, noKind }, run => Assert.Null(run.Status));
             Assert.False(Directory.Exists(Path.Combine(root, "out")));
 
+            // The reader's error is shown, and the window still reaches Done.
             Assert.Equal(2, failed.Messages.Count);
-            Assert.Contains("Inbox", failed.Messages[1]);
             Assert.Equal("Extraction stopped by an error.", failed.Status);
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 
 namespace BelsaNor.Tests
 {
@@ -45,6 +46,23 @@ namespace BelsaNor.Tests
             foreach (string message in messages)
                 text += "From alice@example.com Mon Dec  1 10:00:00 2025\n" + message.Replace("\r\n", "\n") + "\n";
             return text;
+        }
+
+        /// <summary>
+        /// An .olm file as the stand-in reads it: a ZIP archive whose entries ("Inbox/m1.eml")
+        /// are the messages of its folders.
+        /// </summary>
+        public static string Olm(string path, params (string entry, string text)[] messages)
+        {
+            using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
+            {
+                foreach ((string entry, string text) in messages)
+                {
+                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry(entry).Open()))
+                        writer.Write(text);
+                }
+            }
+            return path;
         }
 
         public static string Write(string folder, string name, string text)
