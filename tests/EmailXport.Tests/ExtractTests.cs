@@ -293,6 +293,48 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void TheRecipientsOfAnOutlookTaskRequestAreTaskAddresses()
+        {
+            string root = NewFolder(), profiles = Path.Combine(root, "Profiles"), tasks = Path.Combine(profiles, "P", "Store", "Tasks"), output = Path.Combine(root, "out");
+            Directory.CreateDirectory(tasks);
+            string eml = Write(root, "t.eml", EmlWithAttachments("alice@example.com", "bob@example.com", "carol@example.com", "Task"));
+            Aspose.Email.Mapi.MapiMessage request = Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eml, new Aspose.Email.EmlLoadOptions()));
+            request.MessageClass = "IPM.TaskRequest";
+            request.Save(Path.Combine(tasks, "t.msg"), Aspose.Email.SaveOptions.DefaultMsgUnicode);
+            string profilesBefore = Environment.GetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES");
+            TaskRun run = null;
+
+            try
+            {
+                // The Outlook source as the tree gives it: profile P, store "Store", its folder Tasks.
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profiles);
+                MainFormCustom.m_NS = new Redemption.RDOSession();
+                MainFormCustom.m_ChoosedProfile = "P";
+                Ui.Run(() =>
+                {
+                    using (MainWindow w = new MainWindow())
+                    {
+                        TreeNode folder = new TreeNode("Tasks") { Tag = new FolderIdGetSet { Name = "Tasks", Type = "Outlook", Id = "Store\\Tasks", StoreId = "Store", RootID = "P" } };
+                        w.Tree.Nodes.Add(folder);
+                        w.Get<Panel>("panelMainBack").Visible = false;
+                        w.Get<Panel>("panelMainLower").Visible = true;
+                        w.Form.funToCheckNode(folder, true);
+                        run = RunTask(w, "buttonEmail", Options(output, ("checkBoxTo", false), ("checkBoxCC", false), ("checkBoxBCC", false), ("checkBoxFrom", false)));
+                    }
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profilesBefore);
+                MainFormCustom.m_NS = null;
+                MainFormCustom.m_ChoosedProfile = "";
+            }
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "Type,Email Address", "Task,bob@example.com", "Task,carol@example.com" }, Lines(Path.Combine(output, "Email Addresses.csv")));
+        }
+
+        [Fact]
         public void TheTrialTakes25ItemsOfEachFolder()
         {
             string root = NewFolder(), eml = Path.Combine(root, "eml");
