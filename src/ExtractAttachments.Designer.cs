@@ -184,7 +184,7 @@ namespace BelsaNor
             this.MinimizeBox = false;
             this.Name = "ExtractAttachments";
             this.ShowInTaskbar = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Extract Attachments";
             this.groupBoxFilter.ResumeLayout(false);
             this.groupBoxFilter.PerformLayout();

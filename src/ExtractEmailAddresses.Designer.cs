@@ -286,7 +286,7 @@ namespace BelsaNor
             this.MinimizeBox = false;
             this.Name = "ExtractEmailAddresses";
             this.ShowInTaskbar = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Extract E-mail Addresses";
             this.groupBoxKinds.ResumeLayout(false);
             this.groupBoxKinds.PerformLayout();

@@ -37,7 +37,7 @@ namespace BelsaNor
                                 // The output folder is opened only if something created it.
                                 // Otherwise the user is told there is nothing to show.
                                 if (Directory.Exists(MainFormCustom.m_MainPath))
-                                    Process.Start(MainFormCustom.m_MainPath);
+                                    funToOpenFolder(MainFormCustom.m_MainPath);
                                 else
                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                                 // The flag is cleared before closing, so the closing handler
@@ -56,7 +56,7 @@ namespace BelsaNor
                         if (ExtractAttachments.m_BoolFolderOpen)
                         {
                             if (Directory.Exists(MainFormCustom.m_MainPath))
-                                Process.Start(MainFormCustom.m_MainPath);
+                                funToOpenFolder(MainFormCustom.m_MainPath);
                             else
                                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                             m_BoolFolderOpened = false;
@@ -70,7 +70,7 @@ namespace BelsaNor
                         if (AttachmentExtractSelected.m_BoolFolderOpen)
                         {
                             if (Directory.Exists(MainFormCustom.m_MainPath))
-                                Process.Start(MainFormCustom.m_MainPath);
+                                funToOpenFolder(MainFormCustom.m_MainPath);
                             else
                                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                             m_BoolFolderOpened = false;
@@ -115,7 +115,7 @@ namespace BelsaNor
                             if (ExtractEmailAddresses.m_BoolOmitStructure && ExtractEmailAddresses.m_BoolFolderOpen)
                             {
                                 if (Directory.Exists(MainFormCustom.m_MainPath))
-                                    Process.Start(MainFormCustom.m_MainPath);
+                                    funToOpenFolder(MainFormCustom.m_MainPath);
                                 else
                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                             }
@@ -125,7 +125,7 @@ namespace BelsaNor
                             if (ExtractAttachments.m_BoolFolderOpen)
                             {
                                 if (Directory.Exists(MainFormCustom.m_MainPath))
-                                    Process.Start(MainFormCustom.m_MainPath);
+                                    funToOpenFolder(MainFormCustom.m_MainPath);
                                 else
                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                             }
@@ -135,7 +135,7 @@ namespace BelsaNor
                             if (AttachmentExtractSelected.m_BoolFolderOpen)
                             {
                                 if (Directory.Exists(MainFormCustom.m_MainPath))
-                                    Process.Start(MainFormCustom.m_MainPath);
+                                    funToOpenFolder(MainFormCustom.m_MainPath);
                                 else
                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                             }

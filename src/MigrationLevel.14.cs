@@ -149,6 +149,25 @@ namespace BelsaNor
         }
 
         /// <summary>
+        /// Opens the output folder for the user. Where the system cannot open a folder (Mono
+        /// without a file manager), the user is told where the data is instead, so Done still
+        /// closes the window.
+        /// </summary>
+        private void funToOpenFolder(string strFolder)
+        {
+            strFolder = strFolder.Replace('\\', Path.DirectorySeparatorChar);
+            try
+            {
+                System.Diagnostics.Process.Start(strFolder);
+            }
+            catch (Exception ex)
+            {
+                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                MessageBox.Show(objTop, "The extracted data is in " + strFolder + ".", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+        }
+
+        /// <summary>
         /// The address list of a kind, by the names the callers pass; null for any other name.
         /// </summary>
         private static List<string> funToAddressList(string strCategory)
