@@ -138,11 +138,6 @@ namespace BelsaNor.Tests
                 .Select(f => f.Substring(folder.Length + 1).Replace('\\', '/')).OrderBy(f => f, StringComparer.Ordinal).ToArray();
         }
 
-        private static string[] Lines(string file)
-        {
-            return File.ReadAllLines(file);
-        }
-
         [Fact]
         public void AttachmentsOfTheCheckedFoldersAreSavedInACopyOfTheirTree()
         {
@@ -180,7 +175,7 @@ namespace BelsaNor.Tests
                 "To,bob@example.com", "To,erin@example.com",
                 "CC,gina@example.com", "CC,carol@example.com",
                 "From,frank@example.com", "From,alice@example.com", "From,dave@example.com",
-            }, Lines(Path.Combine(output, "Email Addresses.csv")));
+            }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
         }
 
         [Fact]
@@ -249,9 +244,9 @@ namespace BelsaNor.Tests
                 "bob@example.com,bob@example.com,To;CC",
                 "carol@example.com,carol@example.com,CC",
                 "alice@example.com,alice@example.com,From",
-            }, Lines(Path.Combine(output, "eml", "Outlook Contacts.csv")));
-            Assert.Equal(new[] { "erin@example.com", "dave@example.com" }, Lines(Path.Combine(output, "eml", "Inbox", "Outlook Contacts.csv")).Skip(1).Select(l => l.Split(',')[0]));
-            Assert.Equal(new[] { "gina@example.com", "frank@example.com" }, Lines(Path.Combine(output, "set", "Outlook Contacts.csv")).Skip(1).Select(l => l.Split(',')[0]));
+            }, File.ReadAllLines(Path.Combine(output, "eml", "Outlook Contacts.csv")));
+            Assert.Equal(new[] { "erin@example.com", "dave@example.com" }, File.ReadAllLines(Path.Combine(output, "eml", "Inbox", "Outlook Contacts.csv")).Skip(1).Select(l => l.Split(',')[0]));
+            Assert.Equal(new[] { "gina@example.com", "frank@example.com" }, File.ReadAllLines(Path.Combine(output, "set", "Outlook Contacts.csv")).Skip(1).Select(l => l.Split(',')[0]));
         }
 
         [Fact]
@@ -289,7 +284,7 @@ namespace BelsaNor.Tests
             Assert.Equal(new[] { TrialAttachments }, attachments.Messages.Select(m => m.Split('\n')[0].Trim()));
             Assert.Equal(new[] { TrialAddresses }, addresses.Messages.Select(m => m.Split('\n')[0].Trim()));
             Assert.Equal(new[] { "mail.olm/Inbox/Email Addresses.csv", "mail.olm/Inbox/Sub/Email Addresses.csv", "mail.olm/Inbox/b.txt" }, Files(output));
-            Assert.Equal(new[] { "Type,Email Address", "To,dave@example.com", "From,carol@example.com" }, Lines(Path.Combine(output, "mail.olm", "Inbox", "Sub", "Email Addresses.csv")));
+            Assert.Equal(new[] { "Type,Email Address", "To,dave@example.com", "From,carol@example.com" }, File.ReadAllLines(Path.Combine(output, "mail.olm", "Inbox", "Sub", "Email Addresses.csv")));
         }
 
         [Fact]
@@ -331,7 +326,7 @@ namespace BelsaNor.Tests
             }
 
             Assert.Equal("Extraction Completed.", run.Status);
-            Assert.Equal(new[] { "Type,Email Address", "Task,bob@example.com", "Task,carol@example.com" }, Lines(Path.Combine(output, "Email Addresses.csv")));
+            Assert.Equal(new[] { "Type,Email Address", "Task,bob@example.com", "Task,carol@example.com" }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
         }
 
         [Fact]
@@ -350,8 +345,8 @@ namespace BelsaNor.Tests
             string[] files = Files(Path.Combine(root, "attachments"));
             Assert.Equal(25, files.Count(f => f.StartsWith("eml/")));
             Assert.Equal(25, files.Count(f => f.StartsWith("big.mbox/mbox/")));
-            Assert.Equal(25, Lines(Path.Combine(root, "addresses", "eml", "Email Addresses.csv")).Count(l => l.StartsWith("From,")));
-            Assert.Equal(25, Lines(Path.Combine(root, "addresses", "big.mbox", "mbox", "Email Addresses.csv")).Count(l => l.StartsWith("From,")));
+            Assert.Equal(25, File.ReadAllLines(Path.Combine(root, "addresses", "eml", "Email Addresses.csv")).Count(l => l.StartsWith("From,")));
+            Assert.Equal(25, File.ReadAllLines(Path.Combine(root, "addresses", "big.mbox", "mbox", "Email Addresses.csv")).Count(l => l.StartsWith("From,")));
         }
 
         [Fact]
