@@ -23,7 +23,9 @@ namespace BelsaNor
             try
             {
                 // The button reads "Done" once extraction has finished. Otherwise the same click
-                // asks whether to stop.
+                // asks whether to stop. Done closes the window, which the dialog that showed it
+                // disposes; disposing it here, inside its own ShowDialog, leaves the windows that
+                // ShowDialog disabled disabled under Mono.
                 if (button1.Text == "Done")
                 {
                     if (MainFormCustom.m_Choosed == "Email")
@@ -35,50 +37,50 @@ namespace BelsaNor
                                 // The output folder is opened only if something created it.
                                 // Otherwise the user is told there is nothing to show.
                                 if (Directory.Exists(MainFormCustom.m_MainPath))
-                                    Process.Start(MainFormCustom.m_MainPath);
+                                    funToOpenFolder(MainFormCustom.m_MainPath);
                                 else
                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
-                                // The flag is cleared before disposing, so the closing handler
+                                // The flag is cleared before closing, so the closing handler
                                 // does not open the output folder a second time.
                                 m_BoolFolderOpened = false;
-                                this.Dispose();
+                                this.Close();
                             }
                             else
-                                this.Dispose();
+                                this.Close();
                         }
                         else
-                            this.Dispose();
+                            this.Close();
                     }
                     else if (MainFormCustom.m_Choosed == "Attachment")
                     {
                         if (ExtractAttachments.m_BoolFolderOpen)
                         {
                             if (Directory.Exists(MainFormCustom.m_MainPath))
-                                Process.Start(MainFormCustom.m_MainPath);
+                                funToOpenFolder(MainFormCustom.m_MainPath);
                             else
                                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                             m_BoolFolderOpened = false;
-                            this.Dispose();
+                            this.Close();
                         }
                         else
-                            this.Dispose();
+                            this.Close();
                     }
                     else if (MainFormCustom.m_Choosed == "Attachment_Selected")
                     {
                         if (AttachmentExtractSelected.m_BoolFolderOpen)
                         {
                             if (Directory.Exists(MainFormCustom.m_MainPath))
-                                Process.Start(MainFormCustom.m_MainPath);
+                                funToOpenFolder(MainFormCustom.m_MainPath);
                             else
                                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                             m_BoolFolderOpened = false;
-                            this.Dispose();
+                            this.Close();
                         }
                         else
-                            this.Dispose();
+                            this.Close();
                     }
                     else
-                        this.Dispose();
+                        this.Close();
                 }
                 else
                 {
@@ -113,7 +115,7 @@ namespace BelsaNor
                             if (ExtractEmailAddresses.m_BoolOmitStructure && ExtractEmailAddresses.m_BoolFolderOpen)
                             {
                                 if (Directory.Exists(MainFormCustom.m_MainPath))
-                                    Process.Start(MainFormCustom.m_MainPath);
+                                    funToOpenFolder(MainFormCustom.m_MainPath);
                                 else
                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                             }
@@ -123,7 +125,7 @@ namespace BelsaNor
                             if (ExtractAttachments.m_BoolFolderOpen)
                             {
                                 if (Directory.Exists(MainFormCustom.m_MainPath))
-                                    Process.Start(MainFormCustom.m_MainPath);
+                                    funToOpenFolder(MainFormCustom.m_MainPath);
                                 else
                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                             }
@@ -133,7 +135,7 @@ namespace BelsaNor
                             if (AttachmentExtractSelected.m_BoolFolderOpen)
                             {
                                 if (Directory.Exists(MainFormCustom.m_MainPath))
-                                    Process.Start(MainFormCustom.m_MainPath);
+                                    funToOpenFolder(MainFormCustom.m_MainPath);
                                 else
                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information); }));
                             }
@@ -323,11 +325,11 @@ namespace BelsaNor
                     // at the next file or folder boundary.
                     if (m_bool)
                         break;
-                    // In the free or expired edition each folder stops after 24 messages. i starts
-                    // at 1 and breaks once it reaches 25, and every recursive call starts its own
-                    // count, so each subfolder gets its own 24.
+                    // In the free or expired edition each folder stops after 25 messages. i starts
+                    // at 1 and breaks once it passes 25, and every recursive call starts its own
+                    // count, so each subfolder gets its own 25.
                     if (CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion)
-                        if (i >= 25)
+                        if (i > 25)
                             break;
                     // add file in folder
                     FileInfo finfo = new FileInfo(sFile);
@@ -493,7 +495,7 @@ namespace BelsaNor
                     // instead of recursing into them.
                     if (m_bool)
                         break;
-                    string[] splits = subDir.Split('\\');
+                    string[] splits = subDir.Split('\\', '/');
                     string sSubfolderName = splits[splits.Length - 1];
                     // The subfolder's last path segment is added to the destination, so the output
                     // mirrors the source tree one level per call.
@@ -553,10 +555,10 @@ namespace BelsaNor
                 {
                     if (m_bool)
                         break;
-                    // The limit is the same as for .emlx: at most 24 messages per folder in the
+                    // The limit is the same as for .emlx: at most 25 messages per folder in the
                     // free or expired edition, counted again for each subfolder.
                     if (CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion)
-                        if (i >= 25)
+                        if (i > 25)
                             break;
                     // add file in folder
                     FileInfo finfo = new FileInfo(sFile);
@@ -695,7 +697,7 @@ namespace BelsaNor
                     // message.
                     if (m_bool)
                         break;
-                    string[] splits = subDir.Split('\\');
+                    string[] splits = subDir.Split('\\', '/');
                     string sSubfolderName = splits[splits.Length - 1];
                     ExportRecurseEMLFolder(dDir + "\\" + sSubfolderName, subDir);
                 }
