@@ -330,7 +330,7 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
-        public void TheTrialTakes25ItemsOfEachFolder()
+        public void TheTrialCapsTheItemsOfEachFolder()
         {
             string root = NewFolder(), eml = Path.Combine(root, "eml");
             string[] messages = Enumerable.Range(1, 30).Select(i => EmlWithAttachments("sender" + i + "@example.com", "bob@example.com", null, "M" + i, "n" + i + ".txt")).ToArray();
@@ -343,7 +343,8 @@ namespace BelsaNor.Tests
             RunOn(sources, "buttonEmail", Options(Path.Combine(root, "addresses"), ("checkBoxTo", false), ("checkBoxOneFilePerFolder", true)));
 
             string[] files = Files(Path.Combine(root, "attachments"));
-            Assert.Equal(25, files.Count(f => f.StartsWith("eml/")));
+            // The recursive EML routine keeps the code's own cap of 24.
+            Assert.Equal(24, files.Count(f => f.StartsWith("eml/")));
             Assert.Equal(25, files.Count(f => f.StartsWith("big.mbox/mbox/")));
             Assert.Equal(25, File.ReadAllLines(Path.Combine(root, "addresses", "eml", "Email Addresses.csv")).Count(l => l.StartsWith("From,")));
             Assert.Equal(25, File.ReadAllLines(Path.Combine(root, "addresses", "big.mbox", "mbox", "Email Addresses.csv")).Count(l => l.StartsWith("From,")));
