@@ -152,6 +152,30 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void APstExportCanBeAddedBackAsASourceAndViewed()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "mail"), dest = Path.Combine(root, "out");
+            Write(eml, "a.eml", Eml("Ann <ann@example.com>", "First", new DateTime(2025, 3, 1)));
+            Write(Path.Combine(eml, "Inbox"), "b.eml", Eml("Ben <ben@example.com>", "Second", new DateTime(2025, 3, 2)));
+
+            ExportRun run = Export("EML Folder", eml, new[] { "mail" }, "PST", dest);
+
+            Assert.Equal("Export Completed.", run.Status);
+            string pst = Directory.GetFiles(dest, "*.pst", SearchOption.AllDirectories).Single();
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("OST/PST", Win(pst)));
+                    TreeNode inbox = w.Tree.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Inbox");
+                    w.Form.funToOpenView(inbox);
+                    DataGridView grid = w.Get<DataGridView>("dataGridView1");
+                    Assert.Equal("Second", grid.Rows.Cast<DataGridViewRow>().Single().Cells[1].Value);
+                }
+            });
+        }
+
+        [Fact]
         public void CancelStopsARunningExport()
         {
             string root = NewFolder(), eml = Path.Combine(root, "mail"), dest = Path.Combine(root, "out");
