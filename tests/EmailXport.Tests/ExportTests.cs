@@ -308,12 +308,19 @@ namespace BelsaNor.Tests
                     using (StreamWriter writer = new StreamWriter(zip.CreateEntry(entry).Open()))
                         writer.Write(ExportTests.Eml("ann@example.com", entry, new DateTime(2025, 3, 1)));
             }
-            TreeNode node = new TreeNode("box") { Tag = new FolderIdGetSet { Type = "OLM", Path = Win(olm), RootID = "box", Id = "" } };
-
-            ExportRun run = ExportNode(root, node, "PST", dest);
+            ExportRun run = new ExportRun();
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("OLM", Win(olm)));
+                    w.Form.funToCheckNode(w.Tree.Nodes[0], true);
+                    run.Run(w, "PST", Win(dest));
+                }
+            });
 
             Assert.Equal("Export Completed.", run.Status);
-            using (PersonalStorage pst = PersonalStorage.FromFile(Path.Combine(dest, "box", "box.pst")))
+            using (PersonalStorage pst = PersonalStorage.FromFile(Directory.GetFiles(dest, "*.pst", SearchOption.AllDirectories).Single()))
             {
                 FolderInfo inbox = pst.RootFolder.GetSubFolders().Single();
                 Assert.Equal(new[] { "Inbox", "Work" }, new[] { inbox.DisplayName, inbox.GetSubFolders().Single().DisplayName });
