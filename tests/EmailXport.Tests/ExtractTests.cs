@@ -263,16 +263,8 @@ namespace BelsaNor.Tests
             {
                 using (MainWindow w = new MainWindow())
                 {
-                    // The tree as the OLM source gives it: folder ids are paths inside the file.
-                    TreeNode Node(string text, string id) => new TreeNode(text) { Tag = new FolderIdGetSet { Name = text, Type = "OLM", Path = Win(olm), Id = id, RootID = id } };
-                    TreeNode inbox = Node("Inbox", "Inbox\\"), sub = Node("Sub", "Inbox\\Sub\\");
-                    inbox.Nodes.Add(sub);
-                    inbox.Nodes.Add(Node("Other", "Inbox\\Other\\"));
-                    TreeNode file = Node("mail.olm", "");
-                    file.Nodes.Add(inbox);
-                    w.Tree.Nodes.Add(file);
-                    w.Get<Panel>("panelMainBack").Visible = false;
-                    w.Get<Panel>("panelMainLower").Visible = true;
+                    w.Wait(w.Form.funToAddSource("OLM", Win(olm)));
+                    TreeNode sub = w.Tree.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Sub");
                     // Sub alone is checked: Inbox is partly checked and gives only its own items.
                     w.Form.funToCheckNode(sub, true);
 
@@ -301,18 +293,14 @@ namespace BelsaNor.Tests
 
             try
             {
-                // The Outlook source as the tree gives it: profile P, store "Store", its folder Tasks.
+                // The Outlook profile P with the store "Store" and its folder Tasks.
                 Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profiles);
-                MainFormCustom.m_NS = new Redemption.RDOSession();
-                MainFormCustom.m_ChoosedProfile = "P";
                 Ui.Run(() =>
                 {
                     using (MainWindow w = new MainWindow())
                     {
-                        TreeNode folder = new TreeNode("Tasks") { Tag = new FolderIdGetSet { Name = "Tasks", Type = "Outlook", Id = "Store\\Tasks", StoreId = "Store", RootID = "P" } };
-                        w.Tree.Nodes.Add(folder);
-                        w.Get<Panel>("panelMainBack").Visible = false;
-                        w.Get<Panel>("panelMainLower").Visible = true;
+                        w.Wait(w.Form.funToAddSource("Outlook", "P"));
+                        TreeNode folder = w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Tasks");
                         w.Form.funToCheckNode(folder, true);
                         run = RunTask(w, "buttonEmail", Options(output, ("checkBoxTo", false), ("checkBoxCC", false), ("checkBoxBCC", false), ("checkBoxFrom", false)));
                     }
