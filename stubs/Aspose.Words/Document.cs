@@ -1,5 +1,5 @@
 // Part of a stand-in for Aspose.Words written for this project from its callers (a renderer
-// stand-in, see DESIGN.md "Outside code and its stand-ins"). It is not the maker's code.
+// stand-in, see README.md). It is not the maker's code.
 // It reads HTML or MHTML and writes it as HTML, MHTML (MimeKit), DOCX (DocumentFormat.OpenXml),
 // PDF (PDFsharp) or, for Doc, RTF: the document formats get the text, one paragraph per block.
 using System;

@@ -1,5 +1,5 @@
 // Part of a stand-in for Aspose.Words written for this project from its callers (a renderer
-// stand-in, see DESIGN.md "Outside code and its stand-ins"). It is not the maker's code.
+// stand-in, see README.md). It is not the maker's code.
 // PDFsharp finds no fonts by itself under Mono; this resolver hands it DejaVu Sans.
 using System;
 using System.IO;

@@ -1,5 +1,5 @@
 // Part of a stand-in for Redemption written for this project from its callers (Redemption over
-// Outlook: profiles will be folders on disk, see DESIGN.md). It is not the maker's code.
+// Outlook: profiles are folders on disk, see README.md). It is not the maker's code.
 
 namespace Redemption
 {

@@ -1,5 +1,5 @@
 // Part of a stand-in for Redemption written for this project from its callers (Redemption over
-// Outlook: profiles are folders on disk, see DESIGN.md). It is not the maker's code.
+// Outlook: profiles are folders on disk, see README.md). It is not the maker's code.
 using System;
 using System.Collections;
 using System.Collections.Generic;
