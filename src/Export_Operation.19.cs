@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -85,19 +84,7 @@ namespace BelsaNor
             if (!m_BoolFolderOpen)
                 return;
             if (Directory.Exists(MainFormCustom.m_MainPath))
-            {
-                // Another program gets the path in the system's own form; where no program opens
-                // folders, the user is told where the data is.
-                string strFolder = Path.DirectorySeparatorChar == '/' ? MainFormCustom.m_MainPath.Replace('\\', '/') : MainFormCustom.m_MainPath;
-                try
-                {
-                    Process.Start(strFolder);
-                }
-                catch (System.ComponentModel.Win32Exception)
-                {
-                    MessageBox.Show(objTop, "The exported data is in " + strFolder + ".", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                }
-            }
+                MigrationLevel.funToOpenFolder(MainFormCustom.m_MainPath, objTop);
             else
                 MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }

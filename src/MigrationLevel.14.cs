@@ -148,12 +148,17 @@ namespace BelsaNor
             m_ThreadWorker.Start();
         }
 
-        /// <summary>
-        /// Opens the output folder for the user. Where the system cannot open a folder (Mono
-        /// without a file manager), the user is told where the data is instead, so Done still
-        /// closes the window.
-        /// </summary>
         private void funToOpenFolder(string strFolder)
+        {
+            funToOpenFolder(strFolder, objTop);
+        }
+
+        /// <summary>
+        /// Opens the output folder for the user; the export's window uses it too. Where the system
+        /// cannot open a folder (Mono without a file manager), the user is told where the data is
+        /// instead, so Done still closes the window.
+        /// </summary>
+        public static void funToOpenFolder(string strFolder, Form objTop)
         {
             strFolder = strFolder.Replace('\\', Path.DirectorySeparatorChar);
             try
@@ -163,7 +168,7 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
-                MessageBox.Show(objTop, "The extracted data is in " + strFolder + ".", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(objTop, "The data is in " + strFolder + ".", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }
 
