@@ -193,7 +193,7 @@ namespace BelsaNor
                                             {
                                                 // Folder sources match on RootID, so only the
                                                 // previewed folder tree clears the preview.
-                                                if (m_ViewType == "MBOX Folder" && folderIdGetSet.RootID == m_ViewRootID)
+                                                if ((m_ViewType == "MBOX Folder" || m_ViewType == "MBOX File") && folderIdGetSet.RootID == m_ViewRootID)
                                                 {
                                                     if (File.Exists(m_TempDirectory + "\\Preview.html"))
                                                     {
@@ -522,6 +522,7 @@ namespace BelsaNor
                             toolStripMenuItemExport.Enabled = false;
                             buttonRemoveAll.ImageIndex = 0;
                             buttonSelectAll.ImageIndex = 0;
+                            buttonRemoveAll.Text = "Select to Remove";
                         }
                     }
                     catch (Exception ex)

@@ -332,9 +332,9 @@ namespace BelsaNor
         }
 
         /// <summary>
-        /// Checks or unchecks node and its whole subtree (state 1 or 0), then sets each ancestor
-        /// to 1 when all its children are 1, 0 when all are 0, else 2 (partly), with Checked true
-        /// for 1 and 2.
+        /// Checks or unchecks node and its whole subtree (state 1 or 0). Checked stays each node's
+        /// own tick: an ancestor keeps it and only its state follows, 1 when it and every node
+        /// below it are ticked, 2 when it is ticked with some node below unticked, else 0.
         /// </summary>
         internal void funToCheckNode(TreeNode node, bool bCheck)
         {
@@ -342,13 +342,7 @@ namespace BelsaNor
             CheckUncheckTreeNode(node.Nodes, bCheck);
             funToSetStateFromChecked(node);
             for (TreeNode parent = node.Parent; parent != null; parent = parent.Parent)
-            {
-                int nFull = parent.Nodes.Cast<TreeNode>().Count(tn => tn.StateImageIndex == 1);
-                int nNone = parent.Nodes.Cast<TreeNode>().Count(tn => tn.StateImageIndex == 0);
-                int nState = nFull == parent.Nodes.Count ? 1 : nNone == parent.Nodes.Count ? 0 : 2;
-                parent.Checked = nState != 0;
-                parent.StateImageIndex = nState;
-            }
+                parent.StateImageIndex = !parent.Checked ? 0 : parent.Nodes.Cast<TreeNode>().All(tn => tn.StateImageIndex == 1) ? 1 : 2;
             funToUpdateCheckButtons();
         }
 

@@ -205,12 +205,13 @@ namespace BelsaNor.Tests
                 using (MainWindow w = new MainWindow())
                 {
                     w.Wait(w.Form.funToAddSource("EML Folder", Win(source)));
+                    // A path written "-mail/Inbox" unticks that node.
                     foreach (string path in check)
                     {
                         TreeNode node = w.Tree.Nodes[0];
-                        foreach (string part in path.Split('/').Skip(1))
+                        foreach (string part in path.TrimStart('-').Split('/').Skip(1))
                             node = node.Nodes.Cast<TreeNode>().Single(n => n.Text == part);
-                        w.Form.funToCheckNode(node, true);
+                        w.Form.funToCheckNode(node, !path.StartsWith("-"));
                     }
                     run.Run(w, format, Win(destination), options);
                 }
@@ -228,11 +229,11 @@ namespace BelsaNor.Tests
             Write(Path.Combine(eml, "Inbox", "Sub"), "sub.eml", ExportTests.Eml("ann@example.com", "Deep", new DateTime(2025, 3, 1)));
             Write(Path.Combine(eml, "Inbox", "Other"), "other.eml", ExportTests.Eml("ann@example.com", "Left", new DateTime(2025, 3, 1)));
 
-            ExportRun run = Export(eml, new[] { "mail/Inbox/Sub" }, format, dest);
+            ExportRun run = Export(eml, new[] { "mail/Inbox", "-mail/Inbox/Other" }, format, dest);
 
             Assert.Equal("Export Completed.", run.Status);
             Assert.Equal(new[] { "own.eml" }, Directory.GetFiles(Path.Combine(eml, "Inbox")).Select(Path.GetFileName));
-            string[] written = Directory.GetFiles(dest, "*", SearchOption.AllDirectories).Select(f => f.Substring(dest.Length + 1).Replace('\\', '/')).OrderBy(f => f).ToArray();
+            string[] written = Written(dest);
             if (format == "EML")
                 Assert.Equal(new[] { "mail/Inbox/Own.eml", "mail/Inbox/Sub/Deep.eml" }, written);
             else
@@ -241,6 +242,36 @@ namespace BelsaNor.Tests
                 Assert.Single(File.ReadAllLines(Path.Combine(dest, "mail", "Inbox", "Inbox.mbox")), l => l.StartsWith("Subject:"));
                 Assert.Single(File.ReadAllLines(Path.Combine(dest, "mail", "Inbox", "Sub", "Sub.mbox")), l => l.StartsWith("Subject:"));
             }
+        }
+
+        private static string[] Written(string dest)
+        {
+            return Directory.GetFiles(dest, "*", SearchOption.AllDirectories).Select(f => f.Substring(dest.Length + 1).Replace('\\', '/')).OrderBy(f => f).ToArray();
+        }
+
+        [Fact]
+        public void ATickedSubfolderLeavesItsParentsUntickedAndIsExportedAlone()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "mail"), dest = Path.Combine(root, "out");
+            Write(Path.Combine(eml, "Inbox"), "own.eml", ExportTests.Eml("ann@example.com", "Own", new DateTime(2025, 3, 1)));
+            Write(Path.Combine(eml, "Inbox", "Sub"), "sub.eml", ExportTests.Eml("ann@example.com", "Deep", new DateTime(2025, 3, 1)));
+            ExportRun run = new ExportRun();
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("EML Folder", Win(eml)));
+                    TreeNode mail = w.Tree.Nodes[0], inbox = mail.Nodes[0];
+                    w.Form.funToCheckNode(inbox.Nodes[0], true);
+                    Assert.Equal(new[] { 1, 0, 0 }, new[] { inbox.Nodes[0].StateImageIndex, inbox.StateImageIndex, mail.StateImageIndex });
+                    Assert.False(inbox.Checked || mail.Checked);
+                    Assert.Equal("Select to Remove", w.Get<Button>("buttonRemoveAll").Text);
+                    run.Run(w, "EML", Win(dest));
+                }
+            });
+
+            Assert.Equal("Export Completed.", run.Status);
+            Assert.Equal(new[] { "mail/Inbox/Sub/Deep.eml" }, Written(dest));
         }
 
         [Fact]

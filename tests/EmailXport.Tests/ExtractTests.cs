@@ -264,9 +264,10 @@ namespace BelsaNor.Tests
                 using (MainWindow w = new MainWindow())
                 {
                     w.Wait(w.Form.funToAddSource("OLM", Win(olm)));
-                    TreeNode sub = w.Tree.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Sub");
-                    // Sub alone is checked: Inbox is partly checked and gives only its own items.
-                    w.Form.funToCheckNode(sub, true);
+                    TreeNode other = w.Tree.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Other");
+                    // Inbox is ticked without Other: it is partly checked and gives only its own items.
+                    w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes[0], true);
+                    w.Form.funToCheckNode(other, false);
 
                     attachments = RunTask(w, "buttonAttachment", Options(output, ("checkBoxFilter", true), ("radioButtonExclude", true), ("textBoxExtensions", ".pdf")));
                     addresses = RunTask(w, "buttonEmail", Options(output, ("checkBoxOneFilePerFolder", true)));
@@ -368,14 +369,15 @@ namespace BelsaNor.Tests
                 using (MainWindow w = new MainWindow())
                 {
                     w.Wait(w.Form.funToAddSource("EML Folder", Win(eml)));
-                    w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes[0].Nodes[0], true);
+                    w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes[0], true);
+                    w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes[0].Nodes[0], false);
                     noFolder = RunTask(w, "buttonAttachment", Options(""));
                     noExtension = RunTask(w, "buttonAttachment", Options(Path.Combine(root, "out"), ("checkBoxFilter", true), ("textBoxExtensions", " ; ")));
                     noKind = RunTask(w, "buttonEmail", Options(Path.Combine(root, "out"), ("checkBoxTo", false), ("checkBoxCC", false), ("checkBoxBCC", false),
                         ("checkBoxFrom", false), ("checkBoxContact", false), ("checkBoxCalendar", false), ("checkBoxTask", false), ("checkBoxJournal", false)));
 
-                    // Inbox is partly checked (Sub, not Sub2), so the run reads Inbox's own messages
-                    // first, and one of them is not a message.
+                    // Inbox is partly checked (one subfolder unticked), so the run reads Inbox's own
+                    // messages first, and one of them is not a message.
                     File.WriteAllText(Path.Combine(eml, "Inbox", "in.eml"), "");
                     failed = RunTask(w, "buttonEmail", Options(Path.Combine(root, "failed")));
                 }

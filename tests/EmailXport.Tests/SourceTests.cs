@@ -63,7 +63,7 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
-        public void CheckingMarksTheAncestorsAndRemovalTakesTheCheckedSources()
+        public void ATickCoversTheSubtreeWithoutTickingTheAncestorsAndRemovalTakesTheTickedSources()
         {
             string root = NewFolder();
             string eml = Path.Combine(root, "eml"), set = Path.Combine(root, "set");
@@ -83,10 +83,17 @@ namespace BelsaNor.Tests
                     TreeNode emlRoot = w.Tree.Nodes[1], inbox = emlRoot.Nodes[0], sub = inbox.Nodes[0];
                     Button selectAll = w.Get<Button>("buttonSelectAll"), remove = w.Get<Button>("buttonRemoveAll");
 
-                    w.Form.funToCheckNode(sub, true);
-                    Assert.Equal(new[] { 1, 1, 2 }, new[] { sub.StateImageIndex, inbox.StateImageIndex, emlRoot.StateImageIndex });
-                    Assert.True(emlRoot.Checked);
-                    Assert.Equal(1, remove.ImageIndex);
+                    // A ticked folder with an unticked node below it is state 2; its ancestors
+                    // keep their own tick.
+                    w.Form.funToCheckNode(inbox, true);
+                    w.Form.funToCheckNode(sub, false);
+                    Assert.Equal(new[] { 0, 2, 0 }, new[] { sub.StateImageIndex, inbox.StateImageIndex, emlRoot.StateImageIndex });
+                    Assert.False(emlRoot.Checked);
+                    Assert.Equal(0, remove.ImageIndex);
+                    w.Form.funToCheckNode(emlRoot, true);
+                    w.Form.funToCheckNode(sub, false);
+                    Assert.Equal(new[] { 2, 2 }, new[] { inbox.StateImageIndex, emlRoot.StateImageIndex });
+                    Assert.Equal("Remove Checked", remove.Text);
 
                     selectAll.PerformClick();
                     Assert.All(w.Tree.Nodes.Cast<TreeNode>(), n => Assert.Equal(1, n.StateImageIndex));
@@ -95,11 +102,12 @@ namespace BelsaNor.Tests
                     Assert.All(w.Tree.Nodes.Cast<TreeNode>(), n => Assert.False(n.Checked));
                     Assert.Equal(0, selectAll.ImageIndex);
 
+                    w.Form.funToRemoveSource(w.Tree.Nodes[3]);
                     // The viewed file set is among the checked sources, so its view is blanked.
                     MainFormCustom.m_ViewType = "EML File";
                     MainFormCustom.m_ViewRootID = Tag(w.Tree.Nodes[2]).RootID;
                     w.Get<Label>("labelCountShow").Text = "1 to 1 items of 1";
-                    foreach (int i in new[] { 1, 2, 3 })
+                    foreach (int i in new[] { 1, 2 })
                         w.Form.funToCheckNode(w.Tree.Nodes[i], true);
                     w.Answering("Yes", () => remove.PerformClick());
                     MainFormCustom.m_ViewType = "";
@@ -107,9 +115,39 @@ namespace BelsaNor.Tests
                     Assert.Equal(new[] { "one.mbox" }, Texts(w.Tree.Nodes));
                     Assert.Equal("0 to 0 items of 0", w.Get<Label>("labelCountShow").Text);
 
-                    w.Form.funToRemoveSource(w.Tree.Nodes[0]);
+                    selectAll.PerformClick();
+                    Assert.Equal("Remove All", remove.Text);
+                    w.Answering("Yes", () => remove.PerformClick());
                     Assert.Empty(w.Tree.Nodes);
+                    Assert.Equal("Select to Remove", remove.Text);
                     Assert.True(w.Get<Panel>("panelMainBack").Visible);
+                }
+            });
+        }
+
+        [Fact]
+        public void RemovingAnMboxFolderBlanksTheViewOfAMailboxInIt()
+        {
+            string root = NewFolder(), mboxDir = Path.Combine(root, "mboxdir");
+            Write(mboxDir, "a.mbox", Mbox("one"));
+            Write(mboxDir, "b.mbx", Mbox("two", "three"));
+            string mboxFile = Write(root, "one.mbox", Mbox("four"));
+
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("MBOX Folder", Win(mboxDir)));
+                    w.Wait(w.Form.funToAddSource("MBOX File", Win(mboxFile)));
+                    w.Form.funToOpenView(w.Tree.Nodes[0].Nodes[1]);
+                    Assert.Equal(2, w.Get<DataGridView>("dataGridView1").Rows.Count);
+
+                    w.Form.funToCheckNode(w.Tree.Nodes[0], true);
+                    w.Answering("Yes", () => w.Get<Button>("buttonRemoveAll").PerformClick());
+
+                    Assert.Equal(new[] { "one.mbox" }, Texts(w.Tree.Nodes));
+                    Assert.Equal(0, w.Get<DataGridView>("dataGridView1").Rows.Count);
+                    Assert.Equal("Viewed Folder :", w.Get<Label>("labelViewedFolder").Text);
                 }
             });
         }
