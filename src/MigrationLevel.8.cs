@@ -104,8 +104,12 @@ namespace BelsaNor
                     // means the node itself is processed. StateImageIndex 2 means the node is
                     // processed and its child nodes are also searched for checked folders. Any
                     // other state adds only what FindCheckedNodesOthers finds among the children.
+                    // An OLM file has no recursive routine below, so each of its checked folders,
+                    // at any depth, is collected and read on its own by the per-folder OLM block.
                     List<TreeNode> list = new List<TreeNode>();
-                    if (trProcessingNode.StateImageIndex == 1 || trProcessingNode.StateImageIndex == 2)
+                    if (fgSet.Type.Equals("OLM"))
+                        MainFormCustom.FindCheckedNodes(list, trProcessingNode.Nodes);
+                    else if (trProcessingNode.StateImageIndex == 1 || trProcessingNode.StateImageIndex == 2)
                     {
                         if (trProcessingNode.StateImageIndex == 1)
                         {
@@ -163,8 +167,9 @@ namespace BelsaNor
                             FolderIdGetSet objGS = (FolderIdGetSet)tr.Tag;
 
                             // State 1 means the whole subtree is exported. Each type is handed to
-                            // its own recursive or search routine.
-                            if (tr.StateImageIndex == 1)
+                            // its own recursive or search routine. OLM has none: its folders go
+                            // to the per-folder path below.
+                            if (tr.StateImageIndex == 1 && !objGS.Type.Equals("OLM"))
                             {
 
                                 if (objGS.Type.Equals("OST/PST"))

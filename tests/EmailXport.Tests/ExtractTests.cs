@@ -275,7 +275,7 @@ namespace BelsaNor.Tests
 
             Assert.Equal(new[] { TrialAttachments }, attachments.Messages.Select(m => m.Split('\n')[0].Trim()));
             Assert.Equal(new[] { TrialAddresses }, addresses.Messages.Select(m => m.Split('\n')[0].Trim()));
-            Assert.Equal(new[] { "mail.olm/Inbox/Email Addresses.csv", "mail.olm/Inbox/Sub/Email Addresses.csv", "mail.olm/Inbox/b.txt" }, Files(output));
+            Assert.Equal(new[] { "mail.olm/Inbox/Email Addresses.csv", "mail.olm/Inbox/Sub/Email Addresses.csv", "mail.olm/Inbox/Sub/c.txt", "mail.olm/Inbox/b.txt" }, Files(output));
             Assert.Equal(new[] { "Type,Email Address", "To,dave@example.com", "From,carol@example.com" }, File.ReadAllLines(Path.Combine(output, "mail.olm", "Inbox", "Sub", "Email Addresses.csv")));
         }
 
