@@ -280,6 +280,26 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void ACheckedOlmFileGivesTheAttachmentsOfEachOfItsFolders()
+        {
+            string root = NewFolder(), output = Path.Combine(root, "out");
+            string olm = Olm(Path.Combine(root, "arch.olm"), new[]
+            {
+                ("Inbox/m1.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "M1", "a.pdf", "b.txt")),
+                ("Inbox/Sub/m2.eml", EmlWithAttachments("carol@example.com", "bob@example.com", null, "M2", "c.txt")),
+            }.Concat(Enumerable.Range(1, 12).Select(i => ("Archive/m" + i + ".eml", EmlWithAttachments("dave@example.com", "bob@example.com", null, "A" + i, "n" + i + ".txt")))).ToArray());
+
+            TaskRun run = RunOn(new[] { new[] { "OLM", olm } }, "buttonAttachment", Options(output));
+
+            string[] files = Files(output);
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "arch.olm/Inbox/Sub/c.txt", "arch.olm/Inbox/a.pdf", "arch.olm/Inbox/b.txt" }, files.Where(f => f.StartsWith("arch.olm/Inbox/")));
+            // The trial reads 10 items of each OLM folder.
+            Assert.Equal(10, files.Count(f => f.StartsWith("arch.olm/Archive/")));
+            Assert.All(files, f => Assert.Equal(System.Text.Encoding.ASCII.GetBytes("Content of " + Path.GetFileName(f)), File.ReadAllBytes(Path.Combine(output, f))));
+        }
+
+        [Fact]
         public void TheRecipientsOfAnOutlookTaskRequestAreTaskAddresses()
         {
             string root = NewFolder(), profiles = Path.Combine(root, "Profiles"), tasks = Path.Combine(profiles, "P", "Store", "Tasks"), output = Path.Combine(root, "out");
