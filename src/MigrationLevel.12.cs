@@ -325,11 +325,11 @@ namespace BelsaNor
                     // at the next file or folder boundary.
                     if (m_bool)
                         break;
-                    // In the free or expired edition each folder stops after 24 messages. i starts
-                    // at 1 and breaks once it reaches 25, and every recursive call starts its own
-                    // count, so each subfolder gets its own 24.
+                    // In the free or expired edition each folder stops after 25 messages. i starts
+                    // at 1 and breaks once it passes 25, and every recursive call starts its own
+                    // count, so each subfolder gets its own 25.
                     if (CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion)
-                        if (i >= 25)
+                        if (i > 25)
                             break;
                     // add file in folder
                     FileInfo finfo = new FileInfo(sFile);
@@ -555,10 +555,10 @@ namespace BelsaNor
                 {
                     if (m_bool)
                         break;
-                    // The limit is the same as for .emlx: at most 24 messages per folder in the
+                    // The limit is the same as for .emlx: at most 25 messages per folder in the
                     // free or expired edition, counted again for each subfolder.
                     if (CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion)
-                        if (i >= 25)
+                        if (i > 25)
                             break;
                     // add file in folder
                     FileInfo finfo = new FileInfo(sFile);

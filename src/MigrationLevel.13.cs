@@ -102,10 +102,10 @@ namespace BelsaNor
                         if (CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true)
                         {
                             // Because the counter starts at 1 and the check runs before any work,
-                            // free and expired runs handle at most 24 messages per folder. The
+                            // free and expired runs handle at most 25 messages per folder. The
                             // counter resets on each call, so the cap applies to each folder, not
                             // to the whole run.
-                            if (i >= 25)
+                            if (i > 25)
                                 break;
                         }
                         else
@@ -403,7 +403,7 @@ namespace BelsaNor
                         progressBar1.Maximum = iTotal;
                     }));
 
-                    // Same loop as the EML export: it can be stopped by m_bool, it is capped at 24
+                    // Same loop as the EML export: it can be stopped by m_bool, it is capped at 25
                     // messages per folder for free and expired runs, and it counts file sizes for
                     // licensed runs.
                     foreach (string a in folder_GetSet.files)
@@ -413,7 +413,7 @@ namespace BelsaNor
                         //Trial limitation
                         if (CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true)
                         {
-                            if (i >= 25)
+                            if (i > 25)
                                 break;
                         }
                         else
@@ -712,9 +712,9 @@ namespace BelsaNor
                     //Trial limitation
                     if (CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true)
                     {
-                        // The 24-message cap resets for each folder, so free and expired runs
+                        // The 25-message cap resets for each folder, so free and expired runs
                         // still walk every subfolder.
-                        if (i >= 25)
+                        if (i > 25)
                             break;
                     }
                     else

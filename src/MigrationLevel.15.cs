@@ -344,7 +344,7 @@ namespace BelsaNor
 
         /// <summary>
         /// The MSG twin of ExportSearchEMLFolder: saves the attachments of the .msg files of a
-        /// file-set node (24 in the trial, as the twin takes) into the node's output folder.
+        /// file-set node (25 in the trial, as the twin takes) into the node's output folder.
         /// </summary>
         private void ExportSearchMSGFolder(TreeNode tr)
         {
@@ -360,7 +360,7 @@ namespace BelsaNor
                 {
                     if (m_bool)
                         break;
-                    if ((CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion) && i >= 25)
+                    if ((CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion) && i > 25)
                         break;
                     funToShowItem(i, iTotal);
                     foreach (MapiAttachment attachment in MapiMessage.Load(file, new MsgLoadOptions { PreserveTnefAttachments = true }).Attachments)

@@ -351,8 +351,7 @@ namespace BelsaNor.Tests
             RunOn(sources, "buttonEmail", Options(Path.Combine(root, "addresses"), ("checkBoxTo", false), ("checkBoxOneFilePerFolder", true)));
 
             string[] files = Files(Path.Combine(root, "attachments"));
-            // The recursive EML routine keeps the code's own cap of 24.
-            Assert.Equal(24, files.Count(f => f.StartsWith("eml/")));
+            Assert.Equal(25, files.Count(f => f.StartsWith("eml/")));
             Assert.Equal(25, files.Count(f => f.StartsWith("big.mbox/mbox/")));
             Assert.Equal(25, File.ReadAllLines(Path.Combine(root, "addresses", "eml", "Email Addresses.csv")).Count(l => l.StartsWith("From,")));
             Assert.Equal(25, File.ReadAllLines(Path.Combine(root, "addresses", "big.mbox", "mbox", "Email Addresses.csv")).Count(l => l.StartsWith("From,")));
