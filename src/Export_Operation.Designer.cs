@@ -473,7 +473,7 @@ namespace BelsaNor
                             if (m_bool)
                                 break;
 
-                            if ((CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion) && i >= 25)
+                            if ((CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion) && i > 25)
                                 break;
                             progressBar1.Invoke(new Action(() =>
                             {
