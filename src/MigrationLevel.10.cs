@@ -495,12 +495,11 @@ namespace BelsaNor
                     int iFor = 1;
                     foreach (DataGridViewRow drow in MainFormCustom.m_DGV_Selected)
                     {
-                        // Trial limit for EML is checked with iFor >= 25, so items 1 to 24 are
-                        // extracted and the 25th stops the loop. That is one fewer than the
-                        // Outlook branch allows.
+                        // Trial limit for EML is checked with iFor > 25, so items 1 to 25 are
+                        // extracted and the 26th stops the loop, as in the Outlook branch.
                         if (CForLaunchUp.m_bFreeVersion || (CForLaunchUp.m_bExpiredVersion))
                         {
-                            if (iFor >= 25)
+                            if (iFor > 25)
                             {
                                 break;
                             }
@@ -652,7 +651,7 @@ namespace BelsaNor
                 }
                 else if (System.Convert.ToString(MainFormCustom.m_ViewType) == "EMLX Folder" ||  System.Convert.ToString(MainFormCustom.m_ViewType) == "EMLX File")
                 {
-                    // EMLX branch: the same structure and the same 24-item trial limit as EML,
+                    // EMLX branch: the same structure and the same 25-item trial limit as EML,
                     // with the size counted from each file in Tag.
                     long iFileSize = 0;
                     int iFor = 1;
@@ -660,7 +659,7 @@ namespace BelsaNor
                     {
                         if (CForLaunchUp.m_bFreeVersion || (CForLaunchUp.m_bExpiredVersion))
                         {
-                            if (iFor >= 25)
+                            if (iFor > 25)
                             {
                                 break;
                             }
@@ -801,7 +800,7 @@ namespace BelsaNor
                 }
                 else if (System.Convert.ToString(MainFormCustom.m_ViewType) == "MSG File" || System.Convert.ToString(MainFormCustom.m_ViewType) == "MSG Folder")
                 {
-                    // MSG branch: the same structure and the same 24-item trial limit as EML, with
+                    // MSG branch: the same structure and the same 25-item trial limit as EML, with
                     // the size counted from each file in Tag.
                     long iFileSize = 0;
                     int iFor = 1;
@@ -809,7 +808,7 @@ namespace BelsaNor
                     {
                         if (CForLaunchUp.m_bFreeVersion || (CForLaunchUp.m_bExpiredVersion))
                         {
-                            if (iFor >= 25)
+                            if (iFor > 25)
                             {
                                 break;
                             }

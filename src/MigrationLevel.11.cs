@@ -1008,9 +1008,9 @@ namespace BelsaNor
                     // then skipped.
                     foreach (DataGridViewRow mail in MainFormCustom.m_DGV_Selected)
                     {
-                        // A free or expired copy stops after 24 files here: the pass with i = 25
+                        // A free or expired copy stops after 25 files here: the pass with i = 26
                         // breaks. The other sources stop after 25 or 10.
-                        if ((CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true) && i >= 25) break;
+                        if ((CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true) && i > 25) break;
 
                         // The size is added before the file is loaded, so a file that later fails
                         // to load is still included in the total.
@@ -1416,7 +1416,7 @@ namespace BelsaNor
                     #region stepThr6
 
                     // The MSG branch follows the same pattern as the EML branch: size counting for
-                    // licensed copies, a 24-file cap for free and expired copies, and no per-item
+                    // licensed copies, a 25-file cap for free and expired copies, and no per-item
                     // try or cancel check.
                     long uploaded = 0;
 
@@ -1424,7 +1424,7 @@ namespace BelsaNor
 
                     foreach (DataGridViewRow mail in MainFormCustom.m_DGV_Selected)
                     {
-                        if ((CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true) && i >= 25) break;
+                        if ((CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true) && i > 25) break;
 
                         if (!(CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true))
                         {
