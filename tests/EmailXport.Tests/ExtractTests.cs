@@ -276,8 +276,28 @@ namespace BelsaNor.Tests
 
             Assert.Equal(new[] { TrialAttachments }, attachments.Messages.Select(m => m.Split('\n')[0].Trim()));
             Assert.Equal(new[] { TrialAddresses }, addresses.Messages.Select(m => m.Split('\n')[0].Trim()));
-            Assert.Equal(new[] { "mail.olm/Inbox/Email Addresses.csv", "mail.olm/Inbox/Sub/Email Addresses.csv", "mail.olm/Inbox/b.txt" }, Files(output));
+            Assert.Equal(new[] { "mail.olm/Inbox/Email Addresses.csv", "mail.olm/Inbox/Sub/Email Addresses.csv", "mail.olm/Inbox/Sub/c.txt", "mail.olm/Inbox/b.txt" }, Files(output));
             Assert.Equal(new[] { "Type,Email Address", "To,dave@example.com", "From,carol@example.com" }, File.ReadAllLines(Path.Combine(output, "mail.olm", "Inbox", "Sub", "Email Addresses.csv")));
+        }
+
+        [Fact]
+        public void ACheckedOlmFileGivesTheAttachmentsOfEachOfItsFolders()
+        {
+            string root = NewFolder(), output = Path.Combine(root, "out");
+            string olm = Olm(Path.Combine(root, "arch.olm"), new[]
+            {
+                ("Inbox/m1.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "M1", "a.pdf", "b.txt")),
+                ("Inbox/Sub/m2.eml", EmlWithAttachments("carol@example.com", "bob@example.com", null, "M2", "c.txt")),
+            }.Concat(Enumerable.Range(1, 12).Select(i => ("Archive/m" + i + ".eml", EmlWithAttachments("dave@example.com", "bob@example.com", null, "A" + i, "n" + i + ".txt")))).ToArray());
+
+            TaskRun run = RunOn(new[] { new[] { "OLM", olm } }, "buttonAttachment", Options(output));
+
+            string[] files = Files(output);
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "arch.olm/Inbox/Sub/c.txt", "arch.olm/Inbox/a.pdf", "arch.olm/Inbox/b.txt" }, files.Where(f => f.StartsWith("arch.olm/Inbox/")));
+            // The trial reads 10 items of each OLM folder.
+            Assert.Equal(10, files.Count(f => f.StartsWith("arch.olm/Archive/")));
+            Assert.All(files, f => Assert.Equal(System.Text.Encoding.ASCII.GetBytes("Content of " + Path.GetFileName(f)), File.ReadAllBytes(Path.Combine(output, f))));
         }
 
         [Fact]
@@ -332,8 +352,7 @@ namespace BelsaNor.Tests
             RunOn(sources, "buttonEmail", Options(Path.Combine(root, "addresses"), ("checkBoxTo", false), ("checkBoxOneFilePerFolder", true)));
 
             string[] files = Files(Path.Combine(root, "attachments"));
-            // The recursive EML routine keeps the code's own cap of 24.
-            Assert.Equal(24, files.Count(f => f.StartsWith("eml/")));
+            Assert.Equal(25, files.Count(f => f.StartsWith("eml/")));
             Assert.Equal(25, files.Count(f => f.StartsWith("big.mbox/mbox/")));
             Assert.Equal(25, File.ReadAllLines(Path.Combine(root, "addresses", "eml", "Email Addresses.csv")).Count(l => l.StartsWith("From,")));
             Assert.Equal(25, File.ReadAllLines(Path.Combine(root, "addresses", "big.mbox", "mbox", "Email Addresses.csv")).Count(l => l.StartsWith("From,")));
