@@ -54,6 +54,8 @@ namespace BelsaNor
                 ClassForValueStore.boolviewFilterEDate = false;
                 ClassForValueStore.boolviewFilterEDateTo = false;
                 ClassForValueStore.boolviewFilterEDateFrom = false;
+                ClassForValueStore.boolviewFilterName = false;
+                ClassForValueStore.boolviewFilterEmail = false;
             }
 
             // Both flags are cleared before any dialog opens. Each branch below acts only when one

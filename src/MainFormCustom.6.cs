@@ -131,12 +131,12 @@ namespace BelsaNor
                 }
                 else
                 {
-                    m_ChoosedProfile = path;
                     if (m_NS == null)
                         m_NS = new RDOSession();
                     if (m_NS.LoggedOn)
                         m_NS.Logoff();
-                    m_NS.Logon(m_ChoosedProfile);
+                    m_NS.Logon(path);
+                    m_ChoosedProfile = path;
                     for (int i = 1; i <= m_NS.Stores.Count; i++)
                     {
                         RDOStore store = m_NS.Stores[i];

@@ -235,6 +235,8 @@ namespace BelsaNor
             options.HtmlFormatOptions = HtmlFormatOptions.WriteHeader;
             if (m_ViewType == "Outlook")
             {
+                if (!m_NS.LoggedOn)
+                    m_NS.Logon(m_ChoosedProfile);
                 m_NS.GetStoreFromID(m_ViewStoreID).GetMessageFromID((string)tag).SaveAs(strPreview, rdoSaveAsType.olHTMLEmbeddedImages);
             }
             else if (m_ViewType == "OST/PST")

@@ -23,7 +23,7 @@ namespace BelsaNor.Tests
             }
         }
 
-        private static void Apply(FilterMailItem dialog, string check, string text)
+        private static void Apply(Form dialog, string check, string text)
         {
             ((CheckBox)dialog.Controls.Find("checkBox" + check, true)[0]).Checked = true;
             dialog.Controls.Find("textBox" + check, true)[0].Text = text;
@@ -105,6 +105,55 @@ namespace BelsaNor.Tests
                     Assert.Equal("April", grid.Rows[0].Cells[1].Value);
                 }
             });
+        }
+
+        private static MapiMessage Contact(string folder, string name, string email)
+        {
+            string path = Path.Combine(folder, name + ".msg");
+            using (MsgKit.Contact contact = new MsgKit.Contact(new MsgKit.Sender("alice@example.com", "Alice"), name))
+            {
+                contact.Email1 = new MsgKit.Address(email, name, MsgKit.Enums.AddressType.Smtp);
+                contact.Save(path);
+            }
+            return MapiMessage.Load(path, new MsgLoadOptions());
+        }
+
+        [Fact]
+        public void ANewlyOpenedContactFolderStartsWithAnUntickedFilter()
+        {
+            string folder = NewFolder();
+            string pst = Path.Combine(folder, "contacts.pst");
+            using (PersonalStorage storage = PersonalStorage.Create(pst, FileFormatVersion.Unicode))
+            {
+                foreach (string name in new[] { "Contacts", "Friends" })
+                {
+                    FolderInfo contacts = storage.RootFolder.AddSubFolder(name, "IPF.Contact");
+                    contacts.AddMessage(Contact(folder, name + " A", "a@contacts.test"));
+                    contacts.AddMessage(Contact(folder, name + " B", "b@example.com"));
+                }
+            }
+            bool[] ticks = null;
+
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("OST/PST", Win(pst)));
+                    Button filter = w.Get<Button>("buttonSettingView");
+                    w.Form.funToOpenView(w.Tree.Nodes[0].Nodes[0]);
+                    w.Handling<FilterContactItem>(d => Apply(d, "E-mail", "contacts.test"), () => filter.PerformClick());
+                    Assert.Equal("1 to 1 items of 1", w.Get<Label>("labelCountShow").Text);
+
+                    w.Form.funToOpenView(w.Tree.Nodes[0].Nodes[1]);
+                    w.Handling<FilterContactItem>(d =>
+                    {
+                        ticks = new[] { "Name", "E-mail" }.Select(c => ((CheckBox)d.Controls.Find("checkBox" + c, true)[0]).Checked).ToArray();
+                        Click(d, "Cancel");
+                    }, () => filter.PerformClick());
+                }
+            });
+
+            Assert.Equal(new[] { false, false }, ticks);
         }
     }
 }

@@ -81,5 +81,41 @@ namespace BelsaNor.Tests
                 }
             });
         }
+
+        [Fact]
+        public void AMistypedOutlookProfileLeavesTheOutlookSourceAlreadyAddedWorking()
+        {
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("Outlook", "Outlook"));
+                    w.Answering("OK", () => w.Wait(w.Form.funToAddSource("Outlook", "NoSuchProfile")));
+                    Assert.Single(w.Tree.Nodes);
+
+                    TreeNode inbox = w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Inbox");
+                    w.Answering("OK", () => w.Form.funToOpenView(inbox));
+                    Assert.Equal("1 to 3 items of 3", w.Get<Label>("labelCountShow").Text);
+                }
+            });
+        }
+
+        [Fact]
+        public void TheOutlookPreviewStillShowsTheSelectedItemAfterTheFilterDialog()
+        {
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("Outlook", "Outlook"));
+                    w.Form.funToOpenView(w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Inbox"));
+                    w.Handling<FilterMailItem>(d => d.CancelButton.PerformClick(), () => w.Get<Button>("buttonSettingView").PerformClick());
+
+                    DataGridView grid = w.Get<DataGridView>("dataGridView1");
+                    grid.CurrentCell = grid.Rows[1].Cells[0];
+                    Assert.Contains((string)grid.Rows[1].Cells[1].Value, File.ReadAllText(Path.Combine(MainFormCustom.m_TempDirectory, "Preview.html")));
+                }
+            });
+        }
     }
 }
