@@ -551,8 +551,9 @@ namespace BelsaNor
                             progressBar1.Invoke(new Action(() => { progressBar1.Value = 0; }));
                             iProcessing = 0;
                             progressBar1.Invoke(new Action(() => { progressBar1.Maximum = 0; }));
-                            // State 1 nodes use the recursive exporters. Other non-root nodes are
-                            // exported flat from their own contents below.
+                            // State 1 nodes use the recursive exporters. Other nodes are exported
+                            // flat from their own contents below; a root only when it is a disk
+                            // folder, as the roots of stores hold no items of their own.
                             if (e.StateImageIndex == 1)
                             {
                                 if (folderIdObj.Type.Equals("OST/PST"))
@@ -662,7 +663,7 @@ namespace BelsaNor
                                     }
                                 }
                             }
-                            else if (e.Parent != null)
+                            else if (e.Parent != null || folderIdObj.Type.EndsWith(" Folder"))
                             {
                                 if (folderIdObj.Type.Equals("OST/PST"))
                                 {

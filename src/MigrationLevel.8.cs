@@ -132,7 +132,7 @@ namespace BelsaNor
                     }
                     // Each collected node is handled in one of two ways. State 1 goes to the
                     // recursive exporters. Any other state exports only that folder's own items,
-                    // and only when the node has a parent.
+                    // for a root only when it is a disk folder.
                     foreach (TreeNode tr in list)
                     {
                         {
@@ -250,10 +250,10 @@ namespace BelsaNor
                             }
                             else
                             {
-                                // Root nodes without a parent are skipped in this
-                                // partial-selection path. Only their children, which were
-                                // collected into the list, are exported one folder at a time.
-                                if (tr.Parent != null)
+                                // A root is read here for its own items only when it is a
+                                // disk folder, as the roots of stores hold none. Its checked
+                                // children, collected into the list, follow one at a time.
+                                if (tr.Parent != null || objGS.Type.EndsWith(" Folder"))
                                 {
                                     if (objGS.Type.Equals("OST/PST"))
                                     {

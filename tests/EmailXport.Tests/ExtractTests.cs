@@ -156,6 +156,35 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void ARootTickedWithASubfolderUntickedGivesItsOwnItemsAndTheTickedSubfolders()
+        {
+            string root = NewFolder(), mail = Path.Combine(root, "mail"), dest = Path.Combine(root, "out"), output = Path.Combine(root, "att");
+            Write(mail, "own.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Own", "r.txt"));
+            Write(Path.Combine(mail, "Sub"), "sub.eml", EmlWithAttachments("carol@example.com", "bob@example.com", null, "Deep", "s.txt"));
+            Write(Path.Combine(mail, "Other"), "o.eml", EmlWithAttachments("dave@example.com", "bob@example.com", null, "Left", "o.txt"));
+            ExportRun export = new ExportRun();
+            TaskRun run = null;
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("EML Folder", Win(mail)));
+                    TreeNode node = w.Tree.Nodes[0];
+                    w.Form.funToCheckNode(node, true);
+                    w.Form.funToCheckNode(node.Nodes.Cast<TreeNode>().Single(n => n.Text == "Other"), false);
+                    Assert.Equal(2, node.StateImageIndex);
+                    export.Run(w, "EML", Win(dest));
+                    run = RunTask(w, "buttonAttachment", Options(output));
+                }
+            });
+
+            Assert.Equal("Export Completed.", export.Status);
+            Assert.Equal(new[] { "mail/Own.eml", "mail/Sub/Deep.eml" }, Files(dest));
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "mail/Sub/s.txt", "mail/r.txt" }, Files(output));
+        }
+
+        [Fact]
         public void AddressesOfTheCheckedFoldersAreSavedInOneFile()
         {
             string root = NewFolder(), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
