@@ -559,7 +559,17 @@ namespace BelsaNor
 
                             try
                             {
-                                writer.WriteMessage(mail);
+                                if (m_BoolFilterFrom || m_BoolFilterTo)
+                                {
+                                    if (funToFilterDate(mail, "mail"))
+                                    {
+                                        writer.WriteMessage(mail);
+                                    }
+                                }
+                                else
+                                {
+                                    writer.WriteMessage(mail);
+                                }
                             }
                             catch (Exception ex)
                             {

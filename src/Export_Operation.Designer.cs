@@ -706,7 +706,15 @@ namespace BelsaNor
                             Aspose.Email.Mapi.MapiMessage mapiMessage = m_OLM.ExtractMapiMessage(mI);
                             try
                             {
-                                strTemp.AddMessage(mapiMessage);
+                                if (m_BoolFilterFrom || m_BoolFilterTo)
+                                {
+                                    if (funToFilterDate(mapiMessage, "mapi"))
+                                        strTemp.AddMessage(mapiMessage);
+                                }
+                                else
+                                {
+                                    strTemp.AddMessage(mapiMessage);
+                                }
                             }
                             catch (Exception ex)
                             {

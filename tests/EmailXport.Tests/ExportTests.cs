@@ -308,6 +308,40 @@ namespace BelsaNor.Tests
             Assert.Equal(new[] { "2025-02-10_Ben_Inside.html" }, Directory.GetFiles(Path.Combine(dest, "mail"), "*.html").Select(Path.GetFileName));
         }
 
+        [Theory]
+        [InlineData("MBOX")]
+        [InlineData("PST")]
+        public void TheDateFilterAppliesToAnOlmSource(string format)
+        {
+            string root = NewFolder(), dest = Path.Combine(root, "out");
+            string olm = Olm(Path.Combine(root, "box.olm"), ("Inbox/a.eml", ExportTests.Eml("ann@example.com", "Early", new DateTime(2025, 1, 10))),
+                ("Inbox/b.eml", ExportTests.Eml("ann@example.com", "Inside", new DateTime(2025, 2, 10))), ("Inbox/c.eml", ExportTests.Eml("ann@example.com", "Late", new DateTime(2025, 3, 10))));
+            ExportRun run = new ExportRun();
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("OLM", Win(olm)));
+                    w.Form.funToCheckNode(w.Tree.Nodes[0], true);
+                    run.Run(w, format, Win(dest), d =>
+                    {
+                        d.checkBoxDateFrom.Checked = true;
+                        d.dateTimePickerFrom.Value = new DateTime(2025, 2, 1);
+                        d.checkBoxDateTo.Checked = true;
+                        d.dateTimePickerTo.Value = new DateTime(2025, 2, 28);
+                    });
+                }
+            });
+
+            Assert.Equal("Export Completed.", run.Status);
+            string written = Directory.GetFiles(dest, "*." + format.ToLower(), SearchOption.AllDirectories).Single();
+            if (format == "MBOX")
+                Assert.Equal(new[] { "Subject: Inside" }, File.ReadAllLines(written).Where(l => l.StartsWith("Subject:")));
+            else
+                using (PersonalStorage pst = PersonalStorage.FromFile(written))
+                    Assert.Equal("Inside", pst.ExtractMessage(pst.RootFolder.GetSubFolders().Single().GetContents().Single()).Subject);
+        }
+
         /// <summary>
         /// Exports a source node made by hand (its kind cannot be added from disk yet) beside an
         /// EML folder, which brings up the task buttons.
