@@ -75,6 +75,7 @@ namespace BelsaNor
                         options.MhtFormatOptions = MhtFormatOptions.WriteHeader | MhtFormatOptions.RenderTaskFields;
 
                         objOutlookMsg.Save(msTemp, options);
+                        msTemp.Position = 0;
                         //Load mht file into Aspose.Words.Document object
                         Aspose.Words.Document document = new Aspose.Words.Document(msTemp);
                         document.Save(myFile, Aspose.Words.SaveFormat.Html);

@@ -52,6 +52,7 @@ namespace BelsaNor
                         htmlSaveOption.HtmlFormatOptions = HtmlFormatOptions.WriteHeader | HtmlFormatOptions.RenderVCardInfo;
                         htmlSaveOption.ResourceRenderingMode = ResourceRenderingMode.SaveToFile;
                         mMsg.Save(ms, htmlSaveOption);
+                        ms.Position = 0;
                         Aspose.Words.Document d = new Aspose.Words.Document(ms);
                         d.Save(myFile, Aspose.Words.SaveFormat.Mhtml);
                     }
@@ -60,6 +61,7 @@ namespace BelsaNor
                         htmlSaveOption.HtmlFormatOptions = HtmlFormatOptions.WriteHeader | HtmlFormatOptions.RenderCalendarEvent;
                         htmlSaveOption.ResourceRenderingMode = ResourceRenderingMode.SaveToFile;
                         mMsg.Save(ms, htmlSaveOption);
+                        ms.Position = 0;
                         Aspose.Words.Document d = new Aspose.Words.Document(ms);
                         d.Save(myFile, Aspose.Words.SaveFormat.Mhtml);
                     }
@@ -74,6 +76,7 @@ namespace BelsaNor
                         htmlSaveOption.HtmlFormatOptions = HtmlFormatOptions.WriteHeader | HtmlFormatOptions.WriteCompleteBccEmailAddress;
                         htmlSaveOption.ResourceRenderingMode = ResourceRenderingMode.SaveToFile;
                         mMsg.Save(ms, htmlSaveOption);
+                        ms.Position = 0;
                         Aspose.Words.Document d = new Aspose.Words.Document(ms);
                         d.Save(myFile, Aspose.Words.SaveFormat.Mhtml);
                     }
