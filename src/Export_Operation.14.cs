@@ -618,7 +618,7 @@ namespace BelsaNor
                 string pDir = strToCreateDirectory(strPath, iTotal);
 
 
-                string path_filee = pDir + "\\" + fI.DisplayName + ".mbox";
+                string path_filee = fI.DisplayName;
                 if (path_filee.Contains(":") || path_filee.Contains("/") || path_filee.Contains("?") || path_filee.Contains("*") || path_filee.Contains("<") || path_filee.Contains(">") || path_filee.Contains("|"))
                 {
                     // These characters are removed rather than replaced, so a folder named "A?B"
@@ -631,7 +631,7 @@ namespace BelsaNor
                     path_filee = path_filee.Replace("|", "");
                     path_filee = path_filee.Replace(":", "");
                 }
-                MboxrdStorageWriter smtpWriter = new MboxrdStorageWriter(path_filee, false);
+                MboxrdStorageWriter smtpWriter = new MboxrdStorageWriter(pDir + "\\" + path_filee + ".mbox", false);
 
 
                 progressBar1.Invoke(new System.Action(() =>
