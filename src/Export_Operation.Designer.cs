@@ -535,7 +535,7 @@ namespace BelsaNor
                 {
                     strDirTarget1 =@"\\?\" + strDirTarget1;
                 } 
-                Aspose.Email.Storage.Pst.PersonalStorage m_OPST = Aspose.Email.Storage.Pst.PersonalStorage.Create(strDirTarget + "\\" + tr.Text + ".pst", Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
+                Aspose.Email.Storage.Pst.PersonalStorage m_OPST = Aspose.Email.Storage.Pst.PersonalStorage.Create(strDirTarget1, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
 
                 Aspose.Email.Storage.Pst.FolderInfo created_f = m_OPST.RootFolder;
 
