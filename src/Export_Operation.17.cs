@@ -156,7 +156,7 @@ namespace BelsaNor
                     if (iTotal > 0 || Directory.GetDirectories(sDir).Length != 0)
                     {
                         iFolderInfo = fRoot.AddSubFolder(strFCreate, true);
-                        fRoot.ChangeContainerClass("IPF.Note");
+                        iFolderInfo.ChangeContainerClass("IPF.Note");
                     }
                     else
                     {
@@ -166,7 +166,7 @@ namespace BelsaNor
                 else
                 {
                     iFolderInfo = fRoot.AddSubFolder(strFCreate, true);
-                    fRoot.ChangeContainerClass("IPF.Note");
+                    iFolderInfo.ChangeContainerClass("IPF.Note");
                 }
                 string l_PSDesgFileNamBackup = strFileCreatedBackup;
 
