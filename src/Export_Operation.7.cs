@@ -38,7 +38,7 @@ namespace BelsaNor
                     emlSaveOptions.PreserveEmbeddedMessageFormat = true;
                     emlSaveOptions.PreserveSignedContent = true;
                     emlSaveOptions.FileCompatibilityMode = FileCompatibilityMode.PreserveTnefAttachments;
-                    mailMessage.Save(myFile, Aspose.Email.SaveOptions.DefaultEml);
+                    mailMessage.Save(myFile, emlSaveOptions);
                 }
                 else if (Type == "MSG")
                 {
