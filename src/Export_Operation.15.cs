@@ -464,6 +464,7 @@ namespace BelsaNor
                 // The directory is created, or resolved, even when the folder has no messages, so
                 // the output tree still mirrors the source.
                 string strToGenerateFile = strToCreateDirectory(strPath, iTotal) + "\\" + fI.Name + ".mbox";
+                strToGenerateFile = funToMakeDirAcceptable(strToGenerateFile);
 
                 if (strToGenerateFile.Length > 260 && !strToGenerateFile.Contains("\\\\?\\"))
                 {
