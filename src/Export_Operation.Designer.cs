@@ -430,7 +430,7 @@ namespace BelsaNor
                 }
 
                 string mboxFileName = tr.Text; ;
-                if (mboxFileName.Contains(":") || mboxFileName.Contains("/") || mboxFileName.Contains("?") || mboxFileName.Contains("*") || mboxFileName.Contains("<") || mboxFileName.Contains(">"))
+                if (mboxFileName.Contains(":") || mboxFileName.Contains("/") || mboxFileName.Contains("?") || mboxFileName.Contains("*") || mboxFileName.Contains("<") || mboxFileName.Contains(">") || mboxFileName.Contains("|"))
                 {
                     mboxFileName = mboxFileName.Replace("?", "");
                     mboxFileName = mboxFileName.Replace("/", "");
