@@ -712,12 +712,13 @@ namespace BelsaNor
                     m_PS.Dispose();
                 }
                 ExportFileDialogMain exportFile = new ExportFileDialogMain();
-                // The dialog is modal, so this handler waits until it closes. Because of the empty
-                // catch, any failure in this method ends it without a message.
+                // The dialog is modal, so this handler waits until it closes. Any failure in this
+                // method is shown in a message box.
                 exportFile.ShowDialog();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
             }
         }
     }

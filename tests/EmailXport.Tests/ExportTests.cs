@@ -152,6 +152,28 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void AFolderGoneFromDiskIsReportedWhenTheExportStarts()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "mail");
+            Write(eml, "a.eml", Eml("Ann <ann@example.com>", "First", new DateTime(2025, 3, 1)));
+            ExportRun run = new ExportRun();
+
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("EML Folder", Win(eml)));
+                    w.Form.funToCheckNode(w.Tree.Nodes[0], true);
+                    Directory.Delete(eml, true);
+                    run.Run(w, "EML", Win(Path.Combine(root, "out")));
+                }
+            });
+
+            Assert.Equal(2, run.Boxes.Count);
+            Assert.Contains(eml, run.Boxes[1]);
+        }
+
+        [Fact]
         public void APstExportCanBeAddedBackAsASourceAndViewed()
         {
             string root = NewFolder(), eml = Path.Combine(root, "mail"), dest = Path.Combine(root, "out");
