@@ -21,8 +21,8 @@ namespace BelsaNor
         /// <summary>
         /// Checks the ticked folders against the licence's file and size limits, then opens the
         /// attachment extraction dialog. Trial users are only warned about the per-folder item cap,
-        /// and expired users pass with no limit check here. Any exception is swallowed, so a
-        /// failure just leaves the form as it was.
+        /// and expired users pass with no limit check here. Any exception is shown in a message
+        /// box.
         /// </summary>
         private void toolStripMenuItemAttachment_Click(object sender, EventArgs e)
         {
@@ -82,8 +82,8 @@ namespace BelsaNor
                             FolderIdGetSet folderIds = m.Tag as FolderIdGetSet;
 
                             // Assumes every checked root node carries a FolderIdGetSet tag. Any
-                            // other tag makes this throw, and the catch below then ends the
-                            // handler silently.
+                            // other tag makes this throw, and the catch below then shows the
+                            // error.
                             if (CForLaunchUp.m_UsedFiles.Contains(folderIds.RootID))
                                 m_SelectedFiles--;
                         }
@@ -137,9 +137,9 @@ namespace BelsaNor
                 ExtractAttachments form2 = new ExtractAttachments();
                 form2.ShowDialog();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                System.Windows.Forms.MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
             }
         }
 

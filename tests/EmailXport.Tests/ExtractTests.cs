@@ -207,6 +207,30 @@ namespace BelsaNor.Tests
             }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
         }
 
+        [Theory]
+        [InlineData("buttonAttachment")]
+        public void AFolderGoneFromDiskIsReportedWhenTheTaskStarts(string taskButton)
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml");
+            Write(eml, "a.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "A", "c.pdf"));
+            TaskRun run = null;
+
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("EML Folder", Win(eml)));
+                    w.Form.funToCheckNode(w.Tree.Nodes[0], true);
+                    Directory.Delete(eml, true);
+                    run = RunTask(w, taskButton, Options(Path.Combine(root, "out")));
+                }
+            });
+
+            Assert.Equal(2, run.Messages.Count);
+            Assert.Contains(eml, run.Messages[1]);
+            Assert.False(run.DialogShown);
+        }
+
         [Fact]
         public void ExtractionFromSelectedRowsIsRefusedByTheTrial()
         {
