@@ -350,7 +350,7 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
             }
         }
         #endregion

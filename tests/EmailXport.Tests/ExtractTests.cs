@@ -209,6 +209,7 @@ namespace BelsaNor.Tests
 
         [Theory]
         [InlineData("buttonAttachment")]
+        [InlineData("buttonEmail")]
         public void AFolderGoneFromDiskIsReportedWhenTheTaskStarts(string taskButton)
         {
             string root = NewFolder(), eml = Path.Combine(root, "eml");
