@@ -355,7 +355,7 @@ namespace BelsaNor
             FileStream logFileStream = null;
             DirectoryInfo logDirInfo = null;
 
-            FileInfo logFileInfo = new FileInfo("");
+            FileInfo logFileInfo = new FileInfo(m_logFilePath);
 
             logDirInfo = new DirectoryInfo(logFileInfo.DirectoryName);
             if (!logDirInfo.Exists)
@@ -368,7 +368,7 @@ namespace BelsaNor
             }
             else
             {
-                logFileStream = new FileStream("", FileMode.Append);
+                logFileStream = new FileStream(m_logFilePath, FileMode.Append);
             }
 
             StreamWriter log = new StreamWriter(logFileStream);
