@@ -199,7 +199,7 @@ namespace BelsaNor
                         long lTotal = 0;
                         // For other views, each row's Tag holds a file path, and the combined file
                         // length is checked against the remaining size quota. A missing file
-                        // throws, and the outer catch swallows it.
+                        // throws, and the outer catch shows the error.
                         foreach (DataGridViewRow drItem in dataGridView1.SelectedRows)
                         {
                             FileInfo fileInfo = new FileInfo(drItem.Tag.ToString());
@@ -240,8 +240,10 @@ namespace BelsaNor
                     System.Windows.Forms.MessageBox.Show(this, "This feature is not available in Trial Version Tool.", "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
+            }
         }        
 
         /// <summary>
@@ -306,8 +308,10 @@ namespace BelsaNor
                     System.Windows.Forms.MessageBox.Show(this, "This feature is not available in Trial Version Tool.", "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
+            }
         }
 
         /// <summary>
