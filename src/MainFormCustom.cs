@@ -88,7 +88,7 @@ namespace BelsaNor
                         // The search is non-recursive. Only files directly in this folder count,
                         // since subfolders were already covered by funToCollectNode. GetFiles
                         // throws for a missing or inaccessible folder, and that lands in the catch
-                        // below, so nothing is added and no notice is shown.
+                        // below, so nothing is added and the error is shown.
                         DirectoryInfo dir = new DirectoryInfo(path);
                         int emlfleslen = dir.GetFiles("*.eml").Length;
                         if (emlfleslen > 0)
@@ -334,9 +334,10 @@ namespace BelsaNor
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                TopMostMessageBox.Show(ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
