@@ -381,9 +381,10 @@ namespace BelsaNor
                       MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                TopMostMessageBox.Show(ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
