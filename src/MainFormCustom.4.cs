@@ -1120,8 +1120,8 @@ namespace BelsaNor
             }
             catch (System.Exception exp)
             {
-                // If any branch throws, the Redemption session is logged off here as well, so a
-                // failure does not leave the profile logged on.
+                // If any branch throws, the Redemption session is logged off and the PST/OST file
+                // closed here as well, so a failure leaves neither open.
                 if (m_NS != null)
                 {
                     if (m_NS.LoggedOn)
@@ -1129,6 +1129,7 @@ namespace BelsaNor
                         m_NS.Logoff();
                     }
                 }
+                if (m_PS != null) { m_PS.Dispose(); m_PS = null; }
                 // Failures here, including a failed Outlook logon or a bad folder ID, are logged
                 // and then shown with the main form as owner.
                 WriteLog(DateTime.Now.ToString() + "___" + exp.Message + "\n" + exp.StackTrace + "\n______________________________________\n\n\n");
