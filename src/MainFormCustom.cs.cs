@@ -124,6 +124,7 @@ namespace BelsaNor
                 ExportFileDialogMain m_formDlgClass = new ExportFileDialogMain();
                 // The dialog is modal, so this handler returns only after it closes.
                 m_formDlgClass.ShowDialog();
+                m_formDlgClass.Dispose();
 
             }
             catch (Exception ex)
