@@ -715,6 +715,7 @@ namespace BelsaNor
                 // The dialog is modal, so this handler waits until it closes. Any failure in this
                 // method is shown in a message box.
                 exportFile.ShowDialog();
+                exportFile.Dispose();
             }
             catch (Exception ex)
             {
