@@ -239,6 +239,7 @@ namespace BelsaNor
 
                 ExtractAttachments m_formDlgClass = new ExtractAttachments();
                 m_formDlgClass.ShowDialog();
+                m_formDlgClass.Dispose();
             }
             catch (Exception ex)
             {
