@@ -349,6 +349,7 @@ namespace BelsaNor
 
                 ExtractEmailAddresses m_formDlgClass = new ExtractEmailAddresses();
                 m_formDlgClass.ShowDialog();
+                m_formDlgClass.Dispose();
             }
             catch (Exception ex)
             {
