@@ -136,6 +136,7 @@ namespace BelsaNor
 
                 ExtractAttachments form2 = new ExtractAttachments();
                 form2.ShowDialog();
+                form2.Dispose();
             }
             catch (Exception ex)
             {
