@@ -559,8 +559,8 @@ namespace BelsaNor
                                     DirectoryInfo folderInfo = new DirectoryInfo(m_ViewFolder);
                                     // Only the top folder is searched, not subfolders. A pattern
                                     // with a three-letter extension also matches longer extensions
-                                    // that start with it, so "*.eml" also returns ".emlx" files.
-                                    FileInfo[] files = folderInfo.GetFiles("*.eml"); //or some other filter
+                                    // that start with it, so ".emlx" files are left out by name.
+                                    FileInfo[] files = folderInfo.GetFiles("*.eml").Where(f => f.Extension.Equals(".eml", StringComparison.OrdinalIgnoreCase)).ToArray(); //or some other filter
                                     int totalCount = files.Length;
                                     // If the folder holds no matching files, the grid and the
                                     // counter are left unchanged.

@@ -145,6 +145,7 @@ namespace BelsaNor
                 {
                     string strKind = t.Type.Split(' ')[0];
                     string[] files = t.files ?? new DirectoryInfo(t.Path).GetFiles("*." + strKind.ToLower())
+                        .Where(f => f.Extension.Equals("." + strKind, StringComparison.OrdinalIgnoreCase))
                         .Select(f => t.Path.TrimEnd('\\') + "\\" + f.Name).OrderBy(f => f).ToArray();
                     nTotal = files.Length;
                     foreach (string file in files.Skip(nStart).Take(m_nPageSize))
