@@ -21,8 +21,8 @@ namespace BelsaNor
         /// <summary>
         /// Checks the ticked folders against the licence's file and size limits, then opens the
         /// attachment extraction dialog. Trial users are only warned about the per-folder item cap,
-        /// and expired users pass with no limit check here. Any exception is swallowed, so a
-        /// failure just leaves the form as it was.
+        /// and expired users pass with no limit check here. Any exception is shown in a message
+        /// box.
         /// </summary>
         private void toolStripMenuItemAttachment_Click(object sender, EventArgs e)
         {
@@ -82,8 +82,8 @@ namespace BelsaNor
                             FolderIdGetSet folderIds = m.Tag as FolderIdGetSet;
 
                             // Assumes every checked root node carries a FolderIdGetSet tag. Any
-                            // other tag makes this throw, and the catch below then ends the
-                            // handler silently.
+                            // other tag makes this throw, and the catch below then shows the
+                            // error.
                             if (CForLaunchUp.m_UsedFiles.Contains(folderIds.RootID))
                                 m_SelectedFiles--;
                         }
@@ -136,10 +136,11 @@ namespace BelsaNor
 
                 ExtractAttachments form2 = new ExtractAttachments();
                 form2.ShowDialog();
+                form2.Dispose();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                System.Windows.Forms.MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
             }
         }
 
@@ -199,7 +200,7 @@ namespace BelsaNor
                         long lTotal = 0;
                         // For other views, each row's Tag holds a file path, and the combined file
                         // length is checked against the remaining size quota. A missing file
-                        // throws, and the outer catch swallows it.
+                        // throws, and the outer catch shows the error.
                         foreach (DataGridViewRow drItem in dataGridView1.SelectedRows)
                         {
                             FileInfo fileInfo = new FileInfo(drItem.Tag.ToString());
@@ -240,8 +241,10 @@ namespace BelsaNor
                     System.Windows.Forms.MessageBox.Show(this, "This feature is not available in Trial Version Tool.", "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
+            }
         }        
 
         /// <summary>
@@ -306,8 +309,10 @@ namespace BelsaNor
                     System.Windows.Forms.MessageBox.Show(this, "This feature is not available in Trial Version Tool.", "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
+            }
         }
 
         /// <summary>
@@ -355,7 +360,7 @@ namespace BelsaNor
             FileStream logFileStream = null;
             DirectoryInfo logDirInfo = null;
 
-            FileInfo logFileInfo = new FileInfo("");
+            FileInfo logFileInfo = new FileInfo(m_logFilePath);
 
             logDirInfo = new DirectoryInfo(logFileInfo.DirectoryName);
             if (!logDirInfo.Exists)
@@ -368,7 +373,7 @@ namespace BelsaNor
             }
             else
             {
-                logFileStream = new FileStream("", FileMode.Append);
+                logFileStream = new FileStream(m_logFilePath, FileMode.Append);
             }
 
             StreamWriter log = new StreamWriter(logFileStream);

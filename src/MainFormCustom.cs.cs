@@ -124,11 +124,12 @@ namespace BelsaNor
                 ExportFileDialogMain m_formDlgClass = new ExportFileDialogMain();
                 // The dialog is modal, so this handler returns only after it closes.
                 m_formDlgClass.ShowDialog();
+                m_formDlgClass.Dispose();
 
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
             }
         }
         #endregion
@@ -238,10 +239,11 @@ namespace BelsaNor
 
                 ExtractAttachments m_formDlgClass = new ExtractAttachments();
                 m_formDlgClass.ShowDialog();
+                m_formDlgClass.Dispose();
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
             }
         }
         #endregion
@@ -347,10 +349,11 @@ namespace BelsaNor
 
                 ExtractEmailAddresses m_formDlgClass = new ExtractEmailAddresses();
                 m_formDlgClass.ShowDialog();
+                m_formDlgClass.Dispose();
             }
             catch (Exception ex)
             {
-
+                MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
             }
         }
         #endregion
