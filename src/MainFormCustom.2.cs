@@ -140,7 +140,7 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
+                System.Windows.Forms.MessageBox.Show(this, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
             }
         }
 
@@ -243,7 +243,7 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
+                System.Windows.Forms.MessageBox.Show(this, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
             }
         }        
 
@@ -311,7 +311,7 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
+                System.Windows.Forms.MessageBox.Show(this, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
             }
         }
 

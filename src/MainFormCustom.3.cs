@@ -719,7 +719,7 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
-                MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                MessageBox.Show(this, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
             }
         }
     }

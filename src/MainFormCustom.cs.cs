@@ -129,7 +129,7 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
-                MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                MessageBox.Show(this, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
             }
         }
         #endregion
@@ -243,7 +243,7 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
-                MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                MessageBox.Show(this, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
             }
         }
         #endregion
@@ -353,7 +353,7 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
-                MessageBox.Show(this, ex.Message, "JalraTia Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                MessageBox.Show(this, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Stop);
             }
         }
         #endregion
