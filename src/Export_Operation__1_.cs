@@ -209,7 +209,6 @@ namespace BelsaNor
 				}
 				if (num > 0)
 				{
-					MboxStorageWriter mboxStorageWriter = null;
 					while (num5 > num4)
 					{
 						if(Export_Operation.m_bool)
@@ -236,6 +235,7 @@ namespace BelsaNor
 							num6 = num4 * 1000;
 							num7 = num6 + 1000;
 						}
+						MboxStorageWriter mboxStorageWriter = null;
 						for (int num8 = num6; num8 < num7; num8++)
 						{
 							if(Export_Operation.m_bool)
@@ -421,11 +421,11 @@ namespace BelsaNor
 								}
 							}
 						}
+						if (mboxStorageWriter!=null)
+						{
+							mboxStorageWriter.Dispose();
+						}
 						num4++;
-					}
-					if (mboxStorageWriter!=null)
-					{
-						mboxStorageWriter.Dispose();
 					}
 				}
 			}
