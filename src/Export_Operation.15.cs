@@ -398,6 +398,7 @@ namespace BelsaNor
         {
             string[] splittedarray = strfull.Split('\\');
             string strPath = String.Empty;
+            MboxrdStorageWriter writer = null;
             try
             {
 
@@ -471,7 +472,7 @@ namespace BelsaNor
                 }
                 // The mbox file is created here even when iTotal is 0, so empty folders produce an
                 // empty .mbox.
-                MboxrdStorageWriter writer = new MboxrdStorageWriter(strToGenerateFile, false);
+                writer = new MboxrdStorageWriter(strToGenerateFile, false);
 
 
                 progressBar1.Invoke(new System.Action(() =>
@@ -584,6 +585,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (writer != null)
+                {
+                    writer.Dispose();
+                }
                 // After an end-of-stream error the method falls through to recursion. Any other
                 // error shows a dialog and returns, so that folder's subfolders are skipped.
                 if (ex.Message != "Unable to read beyond the end of the stream.")

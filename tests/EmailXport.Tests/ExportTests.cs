@@ -189,6 +189,23 @@ namespace BelsaNor.Tests
             Assert.Contains("Do you want to stop the data export?", run.Boxes);
             Assert.True(Directory.GetFiles(dest, "*.eml", SearchOption.AllDirectories).Length < 500);
         }
+
+        [Theory]
+        [InlineData("OLM")]
+        public void AMessageThatCannotBeReadLeavesItsFoldersMboxClosed(string type)
+        {
+            string root = NewFolder(), dest = Path.Combine(root, "out");
+            string source = type == "OLM" ? StoreSourceTests.MakeOlm(root) : StoreSourceTests.MakePst(root, 2);
+            using (ZipArchive zip = ZipFile.Open(source, ZipArchiveMode.Update))
+                zip.CreateEntry(type == "OLM" ? "Inbox/zz.eml" : "Inbox/zz.msg");
+
+            ExportRun run = Export(type, source, new[] { "mail" }, "MBOX", dest);
+
+            Assert.Equal("Export Completed.", run.Status);
+            string mbox = Directory.GetFiles(dest, "Inbox.mbox", SearchOption.AllDirectories).Single();
+            using (FileStream file = File.Open(mbox, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.Equal(2, new StreamReader(file).ReadToEnd().Split('\n').Count(l => l.StartsWith("Subject:")));
+        }
     }
 
     /// <summary>
