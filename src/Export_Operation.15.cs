@@ -705,6 +705,7 @@ namespace BelsaNor
         {
             string[] splittedarray = strfull.Split('\\');
             string strPath = String.Empty;
+            MboxrdStorageWriter writer = null;
             try
             {
 
@@ -791,7 +792,7 @@ namespace BelsaNor
                     {
                         strToGenerateIndivFile = "\\\\?\\" + strToGenerateIndivFile;
                     }
-                    MboxrdStorageWriter writer = new MboxrdStorageWriter(strToGenerateIndivFile, false);
+                    writer = new MboxrdStorageWriter(strToGenerateIndivFile, false);
                     progressBar1.Invoke(new System.Action(() => {
                         progressBar1.Maximum = iTotal;
                     }));
@@ -911,6 +912,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (writer != null)
+                {
+                    writer.Dispose();
+                }
                 if (ex.Message != "Unable to read beyond the end of the stream.")
                 {
                     objTop.Invoke(new Action(() =>

@@ -192,6 +192,7 @@ namespace BelsaNor.Tests
 
         [Theory]
         [InlineData("OLM")]
+        [InlineData("OST/PST")]
         public void AMessageThatCannotBeReadLeavesItsFoldersMboxClosed(string type)
         {
             string root = NewFolder(), dest = Path.Combine(root, "out");
