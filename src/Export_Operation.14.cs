@@ -531,6 +531,7 @@ namespace BelsaNor
         {
             string[] SubPath = strfull.Split('\\');
             string strPath = "";
+            MboxrdStorageWriter smtpWriter = null;
             try
             {
                 // Each segment is trimmed and rejoined with backslashes, so spaces around folder
@@ -631,7 +632,7 @@ namespace BelsaNor
                     path_filee = path_filee.Replace("|", "");
                     path_filee = path_filee.Replace(":", "");
                 }
-                MboxrdStorageWriter smtpWriter = new MboxrdStorageWriter(path_filee, false);
+                smtpWriter = new MboxrdStorageWriter(path_filee, false);
 
 
                 progressBar1.Invoke(new System.Action(() =>
@@ -768,6 +769,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (smtpWriter != null)
+                {
+                    smtpWriter.Dispose();
+                }
                 // For the end-of-stream message the method falls through and still walks the
                 // subfolders. Any other error shows a dialog and returns, which skips the
                 // subfolders of this folder.
