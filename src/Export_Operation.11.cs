@@ -34,6 +34,7 @@ namespace BelsaNor
                     }
                 }
                 d = funToMakeDirAcceptable(d);
+                Aspose.Email.Storage.Mbox.MboxrdStorageWriter mboxrdStorageWriter = null;
                 // The inner handler reports failures in this folder. The outer one covers the
                 // setup steps above it. Both log the error, then show it on objTop through Invoke,
                 // because this method runs off the UI thread.
@@ -55,7 +56,6 @@ namespace BelsaNor
                     // A single MBOX file is opened lazily on the first message that passes the
                     // filter. All later messages in this folder append to it, and it is closed
                     // after the loop. If nothing passes the filter, no MBOX file is created.
-                    Aspose.Email.Storage.Mbox.MboxrdStorageWriter mboxrdStorageWriter = null;
                     foreach (string fileName in s.files)
                     {
                         // m_bool is the cancel request. Checking it before each file means the
@@ -331,6 +331,10 @@ namespace BelsaNor
                 catch (Exception ex)
                 {
                     WriteLog(System.DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                    if (mboxrdStorageWriter != null)
+                    {
+                        mboxrdStorageWriter.Dispose();
+                    }
                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                 }
             }
