@@ -352,6 +352,7 @@ namespace BelsaNor
         /// </summary>
         public void ExportRecurseEMLFolder(string dDir, string sDir)
         {
+            Aspose.Email.Storage.Mbox.MboxrdStorageWriter mboxrdStorageWriter = null;
             try
             {
                 labelMigratingFolder.Invoke(new Action(() => { labelMigratingFolder.Text = sDir; }));
@@ -365,7 +366,6 @@ namespace BelsaNor
                 f = strToCreateDirectory(dDir, iTotal);
                 int i = 1;
                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = iTotal; }));
-                Aspose.Email.Storage.Mbox.MboxrdStorageWriter mboxrdStorageWriter = null;
                 long db = 0;
 
                 foreach (string fileName in Directory.GetFiles(sDir, emlFile))
@@ -631,6 +631,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(System.DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (mboxrdStorageWriter != null)
+                {
+                    mboxrdStorageWriter.Dispose();
+                }
                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
             }
         }
