@@ -22,6 +22,7 @@ namespace BelsaNor
         /// <param name="sDir"></param>
         public void ExportRecurseEMLXFolder(string dDir, string sDir)
         {
+            MboxrdStorageWriter writer = null;
             try
             {
 
@@ -53,7 +54,6 @@ namespace BelsaNor
                         // stops the loop early, so the bar then ends partly filled.
                         progressBar1.Maximum = ifileAll;
                     }));
-                    MboxrdStorageWriter writer = null;
                 Int64 iTotalSize = 0;
                     foreach (string sfile in Directory.GetFiles(sDir, extension))
                     {
@@ -324,9 +324,9 @@ namespace BelsaNor
                         key2.SetValue("v12", sValue);
                     }
                 }
-                    // The writer is disposed only after the loop has finished and the volume has
-                    // been recorded, and before the recursion into subfolders, so each folder's
-                    // mbox file is closed before the next folder opens its own.
+                    // The writer is disposed after the loop has finished and the volume has been
+                    // recorded, and before the recursion into subfolders, so each folder's mbox
+                    // file is closed before the next folder opens its own.
                     if (writer != null)
                     {
                         writer.Dispose();
@@ -354,6 +354,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (writer != null)
+                {
+                    writer.Dispose();
+                }
                 objTop.Invoke(new Action(() =>
                 {
                     MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
