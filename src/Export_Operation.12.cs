@@ -433,6 +433,7 @@ namespace BelsaNor
                     }
                 }
                 sPath = funToMakeDirAcceptable(sPath);
+                MboxrdStorageWriter writer = null;
 
                 #region try --catch
                 // The inner catch covers the export itself, while the outer one covers building
@@ -465,7 +466,6 @@ namespace BelsaNor
                             {
                                 progressBar1.Maximum = iTotal;
                             }));
-                            MboxrdStorageWriter writer = null;
                             foreach (string sfile in obj.files)
                             {
                                 if (m_bool)
@@ -730,8 +730,8 @@ namespace BelsaNor
                             key2.SetValue("v12", sValue);
                         }
                     }
-                    // The writer is disposed only once all matched files are written, which closes
-                    // the single mbox file.
+                    // The writer is disposed once all matched files are written, which closes the
+                    // single mbox file.
                     if (writer != null)
                             {
                                 writer.Dispose();
@@ -743,6 +743,10 @@ namespace BelsaNor
                 catch (Exception ex)
                 {
                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                    if (writer != null)
+                    {
+                        writer.Dispose();
+                    }
                     objTop.Invoke(new Action(() =>
                     {
                         MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
