@@ -21,6 +21,7 @@ namespace BelsaNor
         /// </summary>
         public void ExportRecurseMSGFolder(String dDir, String sDir)
         {
+            MboxrdStorageWriter mbxOut = null;
             try
             {
                 labelMigratingFolder.Invoke(new Action(() =>
@@ -44,7 +45,6 @@ namespace BelsaNor
                 {
                     progressBar1.Maximum = iTotal;
                 }));
-                MboxrdStorageWriter mbxOut = null;
                 foreach (string strPath in allPath)
                 {
                     // m_bool is the stop flag. It is checked before every item and before every
@@ -300,6 +300,8 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (mbxOut != null)
+                    mbxOut.Dispose();
                 objTop.Invoke(new Action(() =>
                 {
                     System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
