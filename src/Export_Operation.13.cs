@@ -316,6 +316,7 @@ namespace BelsaNor
         /// </summary>
         public void ExportMBOXFolder(TreeNode tr, string path)
         {
+            MboxrdStorageWriter mbxOut = null;
             try
             {
                 FolderIdGetSet folder = (FolderIdGetSet)tr.Tag;
@@ -367,7 +368,6 @@ namespace BelsaNor
                         {
                             progressBar1.Maximum = iCount;
                         }));
-                        MboxrdStorageWriter mbxOut = null;
                         foreach (var msg in mapimsg)
                         {
                             // Each message is converted to MapiMessage before the stop check,
@@ -593,6 +593,8 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (mbxOut != null)
+                    mbxOut.Dispose();
                 objTop.Invoke(new Action(() =>
                 {
                     System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
