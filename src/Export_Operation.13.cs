@@ -674,12 +674,13 @@ namespace BelsaNor
                 string extension = Path.GetExtension(strPath);
                 if (strPath.Length > 260 && dir.Length < 260)
                 {
-                    // The base name keeps 260 minus the folder length, less 4 more characters. For
-                    // example, a 200-character folder leaves 60, so the name keeps 56 characters.
+                    // The base name keeps 260 minus the folder length, less 4 more characters and
+                    // the extension. For example, a 200-character folder leaves 60, so with ".pdf"
+                    // the name keeps 52 characters.
                     int lengthLeft__ = 260 - dir.Length;
                     if (lengthLeft__ > 12)
                     {
-                        fileName = fileName.Substring(0, lengthLeft__ - 4);
+                        fileName = fileName.Substring(0, lengthLeft__ - 4 - extension.Length);
                         // -4 for 3 (1)
                     }
                     else
