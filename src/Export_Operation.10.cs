@@ -40,16 +40,15 @@ namespace BelsaNor
                         MainFormCustom.m_NS.Logoff();
                     }
                     // The session is closed and reopened before the folder is resolved. If m_NS is
-                    // null, Logon throws and this inner catch swallows the error. objinbox then
-                    // stays null, objinbox.Items fails in the outer try, and that failure is
-                    // logged and shown. The subfolder walk below is skipped because it needs
-                    // objinbox.
+                    // null, or the logon or the lookup fails, this inner catch passes the error on
+                    // to the outer one, which logs and shows it. objinbox then stays null, so the
+                    // subfolder walk below is skipped.
                     MainFormCustom.m_NS.Logon(MainFormCustom.m_ChoosedProfile, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                     objinbox = MainFormCustom.m_NS.GetStoreFromID(strStoreID, Type.Missing).GetFolderFromID(id, Type.Missing);
                 }
                 catch (Exception ex)
                 {
-
+                    throw;
                 }
                 #endregion
 
