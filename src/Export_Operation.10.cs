@@ -596,6 +596,7 @@ namespace BelsaNor
                     }
                 }
                 strPath = funToMakeDirAcceptable(strPath);
+                Aspose.Email.Storage.Mbox.MboxrdStorageWriter stream = null;
                 try
                 {
 
@@ -609,8 +610,6 @@ namespace BelsaNor
                     int iCount = 1;
                     long dataSize = 0;
                     progressBar1.Invoke(new Action(() => progressBar1.Maximum = iTotal));
-
-                    Aspose.Email.Storage.Mbox.MboxrdStorageWriter stream = null;
 
                     foreach (string fileNameFull in folder.files)
                     {
@@ -880,8 +879,8 @@ namespace BelsaNor
 
                     #endregion
 
-                    // The MBOX writer is disposed only here, after the loop, so the file stays
-                    // open for the whole folder.
+                    // The MBOX writer is disposed here, after the loop, so the file stays open for
+                    // the whole folder.
                     if (stream != null)
                     {
                         stream.Dispose();
@@ -892,6 +891,10 @@ namespace BelsaNor
                 catch (Exception ex)
                 {
                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________" + "\n\n\n");
+                    if (stream != null)
+                    {
+                        stream.Dispose();
+                    }
                     objTop.Invoke(new Action(() => MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error)));
                 }
                 #endregion
