@@ -25,6 +25,7 @@ namespace BelsaNor
         {
             string strPath = String.Empty;
             RDOFolder fs = null;
+            MboxrdStorageWriter writer = null;
             try
             {
                 // The session is logged off and logged on again before every folder, so each
@@ -142,10 +143,10 @@ namespace BelsaNor
                             destMboxPath = "\\\\?\\" + destMboxPath;
                         }
                     }
-                    // The writer is passed false for its second argument, and it is disposed only
-                    // after the batch loops end. An exception before that point leaves it to the
-                    // outer catch.
-                    MboxrdStorageWriter writer = new MboxrdStorageWriter(destMboxPath, false);
+                    // The writer is passed false for its second argument, and it is disposed after
+                    // the batch loops end. An exception before that point leaves it to the outer
+                    // catch, which disposes it.
+                    writer = new MboxrdStorageWriter(destMboxPath, false);
                     
                     if (pItems.Count > 0)
                     {
@@ -241,6 +242,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (writer != null)
+                {
+                    writer.Dispose();
+                }
                 objTop.Invoke(new System.Action(() =>
                 {
                     System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
