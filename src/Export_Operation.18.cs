@@ -134,6 +134,7 @@ namespace BelsaNor
         /// </summary>
         public void ExportMSGSearchToPST(TreeNode tr)
         {
+            PersonalStorage pst = null;
             try
             {
                 FolderIdGetSet objFgs = (FolderIdGetSet)tr.Tag;
@@ -160,7 +161,6 @@ namespace BelsaNor
 
                 string strGPropPath = strPropPath;
 
-                PersonalStorage pst;
                 pst = PersonalStorage.Create(strPropPath, FileFormatVersion.Unicode);
                 FileInfo f = null;
 
@@ -302,6 +302,8 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(System.DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (pst != null)
+                    pst.Dispose();
                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
             }
         }
