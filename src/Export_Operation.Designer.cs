@@ -284,6 +284,7 @@ namespace BelsaNor
         
         public void ExportRecurseMSGFolderToMBOX(string dDir, string sDir, bool recursive)
         {
+            Aspose.Email.Storage.Mbox.MboxrdStorageWriter mbWriter = null;
             try
             {
                 labelMigratingFolder.Invoke(new Action(() =>
@@ -308,7 +309,7 @@ namespace BelsaNor
                         progressBar1.Maximum = iTotal;
                     }));
                     
-                    Aspose.Email.Storage.Mbox.MboxrdStorageWriter mbWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(FunToReturnAcceptedPath(strDestinationPath + "\\" + System.IO.Path.GetFileNameWithoutExtension(sDir) + ".mbox"), false);
+                    mbWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(FunToReturnAcceptedPath(strDestinationPath + "\\" + System.IO.Path.GetFileNameWithoutExtension(sDir) + ".mbox"), false);
                     foreach (string strFile in strFileArr)
                     {
                         if (m_bool)
@@ -393,6 +394,8 @@ namespace BelsaNor
             catch (Exception e)
             {
                 WriteLog(System.DateTime.Now.ToString() + "___" + e.Message + "\n" + e.StackTrace + "\n______________________________________\n\n\n");
+                if (mbWriter != null)
+                    mbWriter.Dispose();
                 objTop.Invoke(new Action(() => {
                     MessageBox.Show(objTop, e.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }));
