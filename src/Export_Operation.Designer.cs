@@ -404,6 +404,7 @@ namespace BelsaNor
 
         public void ExportMboxToMBOX(TreeNode tr)
         {
+            Aspose.Email.Storage.Mbox.MboxrdStorageWriter mbWriter = null;
             try
             {
                 FolderIdGetSet objGS = (FolderIdGetSet)tr.Tag;
@@ -450,7 +451,7 @@ namespace BelsaNor
                     mboxFileName = mboxFileName.Replace(":", "");
                 }
 
-                Aspose.Email.Storage.Mbox.MboxrdStorageWriter mbWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(strDirTarget + "\\" + mboxFileName + ".mbox", false);
+                mbWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(strDirTarget + "\\" + mboxFileName + ".mbox", false);
 
                 Aspose.Email.Storage.Mbox.MboxLoadOptions mb = new Aspose.Email.Storage.Mbox.MboxLoadOptions
                 {
@@ -511,6 +512,8 @@ namespace BelsaNor
             catch (Exception e)
             {
                 WriteLog(System.DateTime.Now.ToString() + "___" + e.Message + "\n" + e.StackTrace + "\n______________________________________\n\n\n");
+                if (mbWriter != null)
+                    mbWriter.Dispose();
                 objTop.Invoke(new Action(() => {
                     MessageBox.Show(objTop, e.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }));
