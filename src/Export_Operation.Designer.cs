@@ -521,6 +521,7 @@ namespace BelsaNor
         }
         public void ExportRecursiveOlmToPST(TreeNode tr, string path, bool recursive)
         {
+            Aspose.Email.Storage.Pst.PersonalStorage m_OPST = null;
             try
             {
                 string[] arr = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split('\\');
@@ -547,7 +548,7 @@ namespace BelsaNor
                 {
                     strDirTarget1 =@"\\?\" + strDirTarget1;
                 } 
-                Aspose.Email.Storage.Pst.PersonalStorage m_OPST = Aspose.Email.Storage.Pst.PersonalStorage.Create(strDirTarget + "\\" + tr.Text + ".pst", Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
+                m_OPST = Aspose.Email.Storage.Pst.PersonalStorage.Create(strDirTarget + "\\" + tr.Text + ".pst", Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
 
                 Aspose.Email.Storage.Pst.FolderInfo created_f = m_OPST.RootFolder;
 
@@ -580,6 +581,10 @@ namespace BelsaNor
             catch (Exception e)
             {
                 WriteLog(System.DateTime.Now.ToString() + "___" + e.Message + "\n" + e.StackTrace + "\n______________________________________\n\n\n");
+                if (m_OPST != null)
+                {
+                    m_OPST.Dispose();
+                }
                 if (m_OLM != null)
                 {
                     m_OLM.Dispose();
