@@ -284,6 +284,7 @@ namespace BelsaNor
         /// </summary>
         public void ExportMboxToPST(TreeNode tr, string path)
         {
+            PersonalStorage l_PSD = null;
             try
             {
                 // The node path is appended to the main output path with colons removed, and each
@@ -321,7 +322,7 @@ namespace BelsaNor
                 string l_PSDesgFileNamBackup = l_PSDesgFileName;
                 // The .pst is created before the mbox is read, so an empty mbox still leaves an
                 // empty output file.
-                PersonalStorage l_PSD = PersonalStorage.Create(l_PSDesgFileName, FileFormatVersion.Unicode);
+                l_PSD = PersonalStorage.Create(l_PSDesgFileName, FileFormatVersion.Unicode);
                 FileInfo iFinfo = null;
                 l_PSD.Store.ChangeDisplayName(tr.Text);
 
@@ -397,6 +398,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (l_PSD != null)
+                {
+                    l_PSD.Dispose();
+                }
                 objTop.Invoke((MethodInvoker)(() => { System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
             }
         }
