@@ -380,10 +380,9 @@ namespace BelsaNor
                                         m_LastCreatedPST = l_PSDesgFileNamBackup;
                                         l_PSD.Store.ChangeDisplayName(tr.Text);
                                         l_RootFolder = l_PSD.RootFolder;
-                                        // After a split, the folder is named from the base .pst
-                                        // name, not from the mbox file name used for the first
-                                        // file.
-                                        l_FolderInfoNew = l_RootFolder.AddSubFolder(Path.GetFileNameWithoutExtension(l_PSDesgFileName), "IPF.Note");
+                                        // After a split, the folder again takes the mbox file's
+                                        // name, as in the first file.
+                                        l_FolderInfoNew = l_RootFolder.AddSubFolder(Path.GetFileNameWithoutExtension(path), "IPF.Note");
                                     }
                                     l_iCountInc = 0;
                                 }
