@@ -572,6 +572,7 @@ namespace BelsaNor
         /// </summary>
         public void ExportEMLXSearchToPST(TreeNode tr)
         {
+            PersonalStorage l_PSD = null;
             try
             {
                 FolderIdGetSet fd = (FolderIdGetSet)tr.Tag;
@@ -601,7 +602,7 @@ namespace BelsaNor
                 }
 
                 string l_PSDesgFileNamBackup = l_PSDesgFileName;
-                PersonalStorage l_PSD = PersonalStorage.Create(l_PSDesgFileName, FileFormatVersion.Unicode);
+                l_PSD = PersonalStorage.Create(l_PSDesgFileName, FileFormatVersion.Unicode);
                 FileInfo iFinfo = null;
                 l_PSD.Store.ChangeDisplayName(tr.Text);
 
@@ -709,6 +710,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (l_PSD != null)
+                {
+                    l_PSD.Dispose();
+                }
                 objTop.Invoke((MethodInvoker)(() => { System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
             }
         }
