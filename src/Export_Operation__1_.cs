@@ -140,6 +140,7 @@ namespace BelsaNor
 				'\\'
 			});
 			string text = "";
+			MboxStorageWriter mboxStorageWriter = null;
 
 			try
 			{
@@ -235,7 +236,7 @@ namespace BelsaNor
 							num6 = num4 * 1000;
 							num7 = num6 + 1000;
 						}
-						MboxStorageWriter mboxStorageWriter = null;
+						mboxStorageWriter = null;
 						for (int num8 = num6; num8 < num7; num8++)
 						{
 							if(Export_Operation.m_bool)
@@ -432,6 +433,10 @@ namespace BelsaNor
 			catch (Exception ex)
 			{
 				WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+				if (mboxStorageWriter != null)
+				{
+					mboxStorageWriter.Dispose();
+				}
 				if (ex.Message!= "Unable to read beyond the end of the stream.")
                 {
 					this.objTop.Invoke(new System.Action(() => MessageBox.Show(this.objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Hand)));
