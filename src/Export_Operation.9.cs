@@ -2006,6 +2006,12 @@ namespace BelsaNor
                 // Any failure not caught by a branch ends the whole export. It is logged and shown
                 // on the owner window, and the final status text is not updated.
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (m_PSDes != null)
+                    m_PSDes.Dispose();
+                if (m_PS != null)
+                {
+                    m_PS.Dispose();
+                }
                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Hand); }));
             }
         }
