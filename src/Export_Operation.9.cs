@@ -942,9 +942,9 @@ namespace BelsaNor
 
                                                     popLoop++;
                                                 }
-                                                m_PS.Dispose();
-                                                m_PS = null;
                                             }
+                                            m_PS.Dispose();
+                                            m_PS = null;
                                         }
                                     }
                                     catch (Exception ex)
