@@ -477,7 +477,7 @@ namespace BelsaNor
                         
                         // A name without an extension gets the MIME subtype appended, so "report"
                         // with "application/pdf" becomes "report.pdf". A name without '.' and
-                        // without a MimeTag is skipped.
+                        // without a MimeTag, or with a MimeTag that has no subtype, is skipped.
                         if (nameString != "" && !nameString.Contains(".") && att.MimeTag != null )
                         {
                             string[] extention_splits = att.MimeTag.Split('/');
@@ -485,6 +485,10 @@ namespace BelsaNor
                             if (extention_splits != null && extention_splits.Length == 2 && !(extention_splits[1].Equals("")))
                             {
                                 ex_type = nameString + "." + extention_splits[1];
+                            }
+                            else
+                            {
+                                continue;
                             }
 
                             string path_filee = System.IO.Path.Combine(fildeeeefolder, System.IO.Path.GetFileName(ex_type));
