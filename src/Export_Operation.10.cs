@@ -40,16 +40,15 @@ namespace BelsaNor
                         MainFormCustom.m_NS.Logoff();
                     }
                     // The session is closed and reopened before the folder is resolved. If m_NS is
-                    // null, Logon throws and this inner catch swallows the error. objinbox then
-                    // stays null, objinbox.Items fails in the outer try, and that failure is
-                    // logged and shown. The subfolder walk below is skipped because it needs
-                    // objinbox.
+                    // null, or the logon or the lookup fails, this inner catch passes the error on
+                    // to the outer one, which logs and shows it. objinbox then stays null, so the
+                    // subfolder walk below is skipped.
                     MainFormCustom.m_NS.Logon(MainFormCustom.m_ChoosedProfile, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                     objinbox = MainFormCustom.m_NS.GetStoreFromID(strStoreID, Type.Missing).GetFolderFromID(id, Type.Missing);
                 }
                 catch (Exception ex)
                 {
-
+                    throw;
                 }
                 #endregion
 
@@ -597,6 +596,7 @@ namespace BelsaNor
                     }
                 }
                 strPath = funToMakeDirAcceptable(strPath);
+                Aspose.Email.Storage.Mbox.MboxrdStorageWriter stream = null;
                 try
                 {
 
@@ -610,8 +610,6 @@ namespace BelsaNor
                     int iCount = 1;
                     long dataSize = 0;
                     progressBar1.Invoke(new Action(() => progressBar1.Maximum = iTotal));
-
-                    Aspose.Email.Storage.Mbox.MboxrdStorageWriter stream = null;
 
                     foreach (string fileNameFull in folder.files)
                     {
@@ -881,8 +879,8 @@ namespace BelsaNor
 
                     #endregion
 
-                    // The MBOX writer is disposed only here, after the loop, so the file stays
-                    // open for the whole folder.
+                    // The MBOX writer is disposed here, after the loop, so the file stays open for
+                    // the whole folder.
                     if (stream != null)
                     {
                         stream.Dispose();
@@ -893,6 +891,10 @@ namespace BelsaNor
                 catch (Exception ex)
                 {
                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________" + "\n\n\n");
+                    if (stream != null)
+                    {
+                        stream.Dispose();
+                    }
                     objTop.Invoke(new Action(() => MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error)));
                 }
                 #endregion

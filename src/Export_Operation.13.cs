@@ -21,6 +21,7 @@ namespace BelsaNor
         /// </summary>
         public void ExportRecurseMSGFolder(String dDir, String sDir)
         {
+            MboxrdStorageWriter mbxOut = null;
             try
             {
                 labelMigratingFolder.Invoke(new Action(() =>
@@ -44,7 +45,6 @@ namespace BelsaNor
                 {
                     progressBar1.Maximum = iTotal;
                 }));
-                MboxrdStorageWriter mbxOut = null;
                 foreach (string strPath in allPath)
                 {
                     // m_bool is the stop flag. It is checked before every item and before every
@@ -300,6 +300,8 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (mbxOut != null)
+                    mbxOut.Dispose();
                 objTop.Invoke(new Action(() =>
                 {
                     System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
@@ -314,6 +316,7 @@ namespace BelsaNor
         /// </summary>
         public void ExportMBOXFolder(TreeNode tr, string path)
         {
+            MboxrdStorageWriter mbxOut = null;
             try
             {
                 FolderIdGetSet folder = (FolderIdGetSet)tr.Tag;
@@ -365,7 +368,6 @@ namespace BelsaNor
                         {
                             progressBar1.Maximum = iCount;
                         }));
-                        MboxrdStorageWriter mbxOut = null;
                         foreach (var msg in mapimsg)
                         {
                             // Each message is converted to MapiMessage before the stop check,
@@ -591,6 +593,8 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (mbxOut != null)
+                    mbxOut.Dispose();
                 objTop.Invoke(new Action(() =>
                 {
                     System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
@@ -670,12 +674,13 @@ namespace BelsaNor
                 string extension = Path.GetExtension(strPath);
                 if (strPath.Length > 260 && dir.Length < 260)
                 {
-                    // The base name keeps 260 minus the folder length, less 4 more characters. For
-                    // example, a 200-character folder leaves 60, so the name keeps 56 characters.
+                    // The base name keeps 260 minus the folder length, less 4 more characters and
+                    // the extension. For example, a 200-character folder leaves 60, so with ".pdf"
+                    // the name keeps 52 characters.
                     int lengthLeft__ = 260 - dir.Length;
                     if (lengthLeft__ > 12)
                     {
-                        fileName = fileName.Substring(0, lengthLeft__ - 4);
+                        fileName = fileName.Substring(0, lengthLeft__ - 4 - extension.Length);
                         // -4 for 3 (1)
                     }
                     else

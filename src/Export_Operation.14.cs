@@ -477,7 +477,7 @@ namespace BelsaNor
                         
                         // A name without an extension gets the MIME subtype appended, so "report"
                         // with "application/pdf" becomes "report.pdf". A name without '.' and
-                        // without a MimeTag is skipped.
+                        // without a MimeTag, or with a MimeTag that has no subtype, is skipped.
                         if (nameString != "" && !nameString.Contains(".") && att.MimeTag != null )
                         {
                             string[] extention_splits = att.MimeTag.Split('/');
@@ -485,6 +485,10 @@ namespace BelsaNor
                             if (extention_splits != null && extention_splits.Length == 2 && !(extention_splits[1].Equals("")))
                             {
                                 ex_type = nameString + "." + extention_splits[1];
+                            }
+                            else
+                            {
+                                continue;
                             }
 
                             string path_filee = System.IO.Path.Combine(fildeeeefolder, System.IO.Path.GetFileName(ex_type));
@@ -531,6 +535,7 @@ namespace BelsaNor
         {
             string[] SubPath = strfull.Split('\\');
             string strPath = "";
+            MboxrdStorageWriter smtpWriter = null;
             try
             {
                 // Each segment is trimmed and rejoined with backslashes, so spaces around folder
@@ -631,7 +636,7 @@ namespace BelsaNor
                     path_filee = path_filee.Replace("|", "");
                     path_filee = path_filee.Replace(":", "");
                 }
-                MboxrdStorageWriter smtpWriter = new MboxrdStorageWriter(pDir + "\\" + path_filee + ".mbox", false);
+                smtpWriter = new MboxrdStorageWriter(pDir + "\\" + path_filee + ".mbox", false);
 
 
                 progressBar1.Invoke(new System.Action(() =>
@@ -768,6 +773,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (smtpWriter != null)
+                {
+                    smtpWriter.Dispose();
+                }
                 // For the end-of-stream message the method falls through and still walks the
                 // subfolders. Any other error shows a dialog and returns, which skips the
                 // subfolders of this folder.

@@ -25,6 +25,7 @@ namespace BelsaNor
         {
             string strPath = String.Empty;
             RDOFolder fs = null;
+            MboxrdStorageWriter writer = null;
             try
             {
                 // The session is logged off and logged on again before every folder, so each
@@ -142,10 +143,10 @@ namespace BelsaNor
                             destMboxPath = "\\\\?\\" + destMboxPath;
                         }
                     }
-                    // The writer is passed false for its second argument, and it is disposed only
-                    // after the batch loops end. An exception before that point leaves it to the
-                    // outer catch.
-                    MboxrdStorageWriter writer = new MboxrdStorageWriter(destMboxPath, false);
+                    // The writer is passed false for its second argument, and it is disposed after
+                    // the batch loops end. An exception before that point leaves it to the outer
+                    // catch, which disposes it.
+                    writer = new MboxrdStorageWriter(destMboxPath, false);
                     
                     if (pItems.Count > 0)
                     {
@@ -241,6 +242,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (writer != null)
+                {
+                    writer.Dispose();
+                }
                 objTop.Invoke(new System.Action(() =>
                 {
                     System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -398,6 +403,7 @@ namespace BelsaNor
         {
             string[] splittedarray = strfull.Split('\\');
             string strPath = String.Empty;
+            MboxrdStorageWriter writer = null;
             try
             {
 
@@ -472,7 +478,7 @@ namespace BelsaNor
                 }
                 // The mbox file is created here even when iTotal is 0, so empty folders produce an
                 // empty .mbox.
-                MboxrdStorageWriter writer = new MboxrdStorageWriter(strToGenerateFile, false);
+                writer = new MboxrdStorageWriter(strToGenerateFile, false);
 
 
                 progressBar1.Invoke(new System.Action(() =>
@@ -595,6 +601,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (writer != null)
+                {
+                    writer.Dispose();
+                }
                 // After an end-of-stream error the method falls through to recursion. Any other
                 // error shows a dialog and returns, so that folder's subfolders are skipped.
                 if (ex.Message != "Unable to read beyond the end of the stream.")
@@ -711,6 +721,7 @@ namespace BelsaNor
         {
             string[] splittedarray = strfull.Split('\\');
             string strPath = String.Empty;
+            MboxrdStorageWriter writer = null;
             try
             {
 
@@ -797,7 +808,7 @@ namespace BelsaNor
                     {
                         strToGenerateIndivFile = "\\\\?\\" + strToGenerateIndivFile;
                     }
-                    MboxrdStorageWriter writer = new MboxrdStorageWriter(strToGenerateIndivFile, false);
+                    writer = new MboxrdStorageWriter(strToGenerateIndivFile, false);
                     progressBar1.Invoke(new System.Action(() => {
                         progressBar1.Maximum = iTotal;
                     }));
@@ -917,6 +928,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (writer != null)
+                {
+                    writer.Dispose();
+                }
                 if (ex.Message != "Unable to read beyond the end of the stream.")
                 {
                     objTop.Invoke(new Action(() =>

@@ -284,6 +284,7 @@ namespace BelsaNor
         /// </summary>
         public void ExportMboxToPST(TreeNode tr, string path)
         {
+            PersonalStorage l_PSD = null;
             try
             {
                 // The node path is appended to the main output path with colons removed, and each
@@ -321,7 +322,7 @@ namespace BelsaNor
                 string l_PSDesgFileNamBackup = l_PSDesgFileName;
                 // The .pst is created before the mbox is read, so an empty mbox still leaves an
                 // empty output file.
-                PersonalStorage l_PSD = PersonalStorage.Create(l_PSDesgFileName, FileFormatVersion.Unicode);
+                l_PSD = PersonalStorage.Create(l_PSDesgFileName, FileFormatVersion.Unicode);
                 FileInfo iFinfo = null;
                 l_PSD.Store.ChangeDisplayName(tr.Text);
 
@@ -379,10 +380,9 @@ namespace BelsaNor
                                         m_LastCreatedPST = l_PSDesgFileNamBackup;
                                         l_PSD.Store.ChangeDisplayName(tr.Text);
                                         l_RootFolder = l_PSD.RootFolder;
-                                        // After a split, the folder is named from the base .pst
-                                        // name, not from the mbox file name used for the first
-                                        // file.
-                                        l_FolderInfoNew = l_RootFolder.AddSubFolder(Path.GetFileNameWithoutExtension(l_PSDesgFileName), "IPF.Note");
+                                        // After a split, the folder again takes the mbox file's
+                                        // name, as in the first file.
+                                        l_FolderInfoNew = l_RootFolder.AddSubFolder(Path.GetFileNameWithoutExtension(path), "IPF.Note");
                                     }
                                     l_iCountInc = 0;
                                 }
@@ -397,6 +397,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (l_PSD != null)
+                {
+                    l_PSD.Dispose();
+                }
                 objTop.Invoke((MethodInvoker)(() => { System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
             }
         }
@@ -408,6 +412,7 @@ namespace BelsaNor
         /// </summary>
         public void ExportEMLSearchToPST(TreeNode tr)
         {
+            PersonalStorage l_PSD = null;
             try
             {
                 FolderIdGetSet fd = (FolderIdGetSet)tr.Tag;
@@ -437,7 +442,7 @@ namespace BelsaNor
                 }
 
                 string l_PSDesgFileNamBackup = l_PSDesgFileName;
-                PersonalStorage l_PSD = PersonalStorage.Create(l_PSDesgFileName, FileFormatVersion.Unicode);
+                l_PSD = PersonalStorage.Create(l_PSDesgFileName, FileFormatVersion.Unicode);
                 FileInfo iFinfo = null;
                 l_PSD.Store.ChangeDisplayName(tr.Text);
 
@@ -553,6 +558,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (l_PSD != null)
+                {
+                    l_PSD.Dispose();
+                }
                 objTop.Invoke((MethodInvoker)(() => { System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
             }
         }
@@ -563,6 +572,7 @@ namespace BelsaNor
         /// </summary>
         public void ExportEMLXSearchToPST(TreeNode tr)
         {
+            PersonalStorage l_PSD = null;
             try
             {
                 FolderIdGetSet fd = (FolderIdGetSet)tr.Tag;
@@ -592,7 +602,7 @@ namespace BelsaNor
                 }
 
                 string l_PSDesgFileNamBackup = l_PSDesgFileName;
-                PersonalStorage l_PSD = PersonalStorage.Create(l_PSDesgFileName, FileFormatVersion.Unicode);
+                l_PSD = PersonalStorage.Create(l_PSDesgFileName, FileFormatVersion.Unicode);
                 FileInfo iFinfo = null;
                 l_PSD.Store.ChangeDisplayName(tr.Text);
 
@@ -700,6 +710,10 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                if (l_PSD != null)
+                {
+                    l_PSD.Dispose();
+                }
                 objTop.Invoke((MethodInvoker)(() => { System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
             }
         }

@@ -10,6 +10,7 @@ namespace BelsaNor
     {
         public void ExportRecurseEMLXFolderToMBOX(string dDir, string sDir, bool recursive)
         {
+            Aspose.Email.Storage.Mbox.MboxrdStorageWriter mbWriter = null;
             try
             {
                 labelMigratingFolder.Invoke(new Action(() =>
@@ -34,7 +35,7 @@ namespace BelsaNor
                         progressBar1.Maximum = iTotal;
                     }));
                 
-                    Aspose.Email.Storage.Mbox.MboxrdStorageWriter mbWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(FunToReturnAcceptedPath(strDestinationPath + "\\" + System.IO.Path.GetFileNameWithoutExtension(sDir) + ".mbox"), false);
+                    mbWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(FunToReturnAcceptedPath(strDestinationPath + "\\" + System.IO.Path.GetFileNameWithoutExtension(sDir) + ".mbox"), false);
 
                     foreach (string strFile in strFileArr)
                     {
@@ -118,6 +119,8 @@ namespace BelsaNor
             catch (Exception e)
             {
                 WriteLog(System.DateTime.Now.ToString() + "___" + e.Message + "\n" + e.StackTrace + "\n______________________________________\n\n\n");
+                if (mbWriter != null)
+                    mbWriter.Dispose();
                 objTop.Invoke(new Action(() => {
                     MessageBox.Show(objTop, e.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }));
@@ -126,6 +129,7 @@ namespace BelsaNor
 
         public void ExportRecurseEMLFolderToMBOX(string dDir, string sDir, bool recursive)
         {
+            Aspose.Email.Storage.Mbox.MboxrdStorageWriter mbWriter = null;
             try
             {
                 labelMigratingFolder.Invoke(new Action(() =>
@@ -150,7 +154,7 @@ namespace BelsaNor
                         progressBar1.Maximum = iTotal;
                     }));
                     
-                    Aspose.Email.Storage.Mbox.MboxrdStorageWriter mbWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(FunToReturnAcceptedPath(strDestinationPath + "\\" + System.IO.Path.GetFileNameWithoutExtension(sDir) + ".mbox"), false);
+                    mbWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(FunToReturnAcceptedPath(strDestinationPath + "\\" + System.IO.Path.GetFileNameWithoutExtension(sDir) + ".mbox"), false);
                     long fileLength = 0;
 
                     foreach (string strFile in strFileArr)
@@ -239,6 +243,8 @@ namespace BelsaNor
             catch (Exception e)
             {
                 WriteLog(System.DateTime.Now.ToString() + "___" + e.Message + "\n" + e.StackTrace + "\n______________________________________\n\n\n");
+                if (mbWriter != null)
+                    mbWriter.Dispose();
                 objTop.Invoke(new Action(() => {
                     MessageBox.Show(objTop, e.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }));
@@ -278,6 +284,7 @@ namespace BelsaNor
         
         public void ExportRecurseMSGFolderToMBOX(string dDir, string sDir, bool recursive)
         {
+            Aspose.Email.Storage.Mbox.MboxrdStorageWriter mbWriter = null;
             try
             {
                 labelMigratingFolder.Invoke(new Action(() =>
@@ -302,7 +309,7 @@ namespace BelsaNor
                         progressBar1.Maximum = iTotal;
                     }));
                     
-                    Aspose.Email.Storage.Mbox.MboxrdStorageWriter mbWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(FunToReturnAcceptedPath(strDestinationPath + "\\" + System.IO.Path.GetFileNameWithoutExtension(sDir) + ".mbox"), false);
+                    mbWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(FunToReturnAcceptedPath(strDestinationPath + "\\" + System.IO.Path.GetFileNameWithoutExtension(sDir) + ".mbox"), false);
                     foreach (string strFile in strFileArr)
                     {
                         if (m_bool)
@@ -387,6 +394,8 @@ namespace BelsaNor
             catch (Exception e)
             {
                 WriteLog(System.DateTime.Now.ToString() + "___" + e.Message + "\n" + e.StackTrace + "\n______________________________________\n\n\n");
+                if (mbWriter != null)
+                    mbWriter.Dispose();
                 objTop.Invoke(new Action(() => {
                     MessageBox.Show(objTop, e.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }));
@@ -395,6 +404,7 @@ namespace BelsaNor
 
         public void ExportMboxToMBOX(TreeNode tr)
         {
+            Aspose.Email.Storage.Mbox.MboxrdStorageWriter mbWriter = null;
             try
             {
                 FolderIdGetSet objGS = (FolderIdGetSet)tr.Tag;
@@ -441,7 +451,7 @@ namespace BelsaNor
                     mboxFileName = mboxFileName.Replace(":", "");
                 }
 
-                Aspose.Email.Storage.Mbox.MboxrdStorageWriter mbWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(strDirTarget + "\\" + mboxFileName + ".mbox", false);
+                mbWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(strDirTarget + "\\" + mboxFileName + ".mbox", false);
 
                 Aspose.Email.Storage.Mbox.MboxLoadOptions mb = new Aspose.Email.Storage.Mbox.MboxLoadOptions
                 {
@@ -502,6 +512,8 @@ namespace BelsaNor
             catch (Exception e)
             {
                 WriteLog(System.DateTime.Now.ToString() + "___" + e.Message + "\n" + e.StackTrace + "\n______________________________________\n\n\n");
+                if (mbWriter != null)
+                    mbWriter.Dispose();
                 objTop.Invoke(new Action(() => {
                     MessageBox.Show(objTop, e.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }));
@@ -509,6 +521,7 @@ namespace BelsaNor
         }
         public void ExportRecursiveOlmToPST(TreeNode tr, string path, bool recursive)
         {
+            Aspose.Email.Storage.Pst.PersonalStorage m_OPST = null;
             try
             {
                 string[] arr = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split('\\');
@@ -535,7 +548,7 @@ namespace BelsaNor
                 {
                     strDirTarget1 =@"\\?\" + strDirTarget1;
                 } 
-                Aspose.Email.Storage.Pst.PersonalStorage m_OPST = Aspose.Email.Storage.Pst.PersonalStorage.Create(strDirTarget1, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
+                m_OPST = Aspose.Email.Storage.Pst.PersonalStorage.Create(strDirTarget1, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
 
                 Aspose.Email.Storage.Pst.FolderInfo created_f = m_OPST.RootFolder;
 
@@ -568,6 +581,10 @@ namespace BelsaNor
             catch (Exception e)
             {
                 WriteLog(System.DateTime.Now.ToString() + "___" + e.Message + "\n" + e.StackTrace + "\n______________________________________\n\n\n");
+                if (m_OPST != null)
+                {
+                    m_OPST.Dispose();
+                }
                 if (m_OLM != null)
                 {
                     m_OLM.Dispose();
