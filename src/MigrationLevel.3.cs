@@ -99,6 +99,15 @@ namespace BelsaNor
                         }
                         strPath = Path.Combine(DirOnly, nametotake);
                     }
+                    // The folder or the name may have changed above, so the name is made unique
+                    // again where the file now goes.
+                    string strLongPath = strPath;
+                    count = 1;
+                    while (File.Exists(strPath))
+                    {
+                        strPath = Path.Combine(this.GetDirectoryName(strLongPath), this.GetFileNameWithoutExtension(strLongPath) + "(" + count.ToString() + ")" + this.GetExtension(strLongPath));
+                        count++;
+                    }
                 }
                 //Check if file name does not have extension then file open the same file in image format that will
                 // leads it to memory stream and will check some of the known starting and ending byte of the png file format

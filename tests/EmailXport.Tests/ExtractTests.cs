@@ -156,6 +156,21 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void AttachmentsWhoseSavedNamesMeetAreAllKept()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
+            // Names too long for the folder are cut to their first 10 characters.
+            string first = "Quarterly_" + new string('x', 200) + "1.pdf", second = "Quarterly_" + new string('y', 200) + "2.pdf";
+            Write(eml, "long.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Long", first, second));
+
+            TaskRun run = RunOn(new[] { new[] { "EML Folder", eml } }, "buttonAttachment", Options(output));
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "eml/Quarterly_(Sorted)(1).temp", "eml/Quarterly_(Sorted).temp" }, Files(output));
+            Assert.Equal("Content of " + second, File.ReadAllText(Path.Combine(output, "eml", "Quarterly_(Sorted)(1).temp")));
+        }
+
+        [Fact]
         public void ARootTickedWithASubfolderUntickedGivesItsOwnItemsAndTheTickedSubfolders()
         {
             string root = NewFolder(), mail = Path.Combine(root, "mail"), dest = Path.Combine(root, "out"), output = Path.Combine(root, "att");
