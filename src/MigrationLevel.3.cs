@@ -29,8 +29,9 @@ namespace BelsaNor
                 int count = 1;
                 // Appends (1), (2) and so on until the name is free, so an existing file is never
                 // overwritten. For example, a.txt becomes a(1).txt, then a(2).txt. The parts are
-                // taken from the original name, so the counters do not stack.
-                while (File.Exists(strPath))
+                // taken from the original name, so the counters do not stack. A name without an
+                // extension is saved with ".png" added below, so that name must be free too.
+                while (File.Exists(strPath) || (ExtentionAtt.Equals("") && File.Exists(strPath + ".png")))
                 {
                     strPath = Path.Combine(WithPath, OnlyName + "(" + count.ToString() + ")" + ExtentionAtt);
                     count++;
@@ -103,7 +104,7 @@ namespace BelsaNor
                     // again where the file now goes.
                     string strLongPath = strPath;
                     count = 1;
-                    while (File.Exists(strPath))
+                    while (File.Exists(strPath) || (ExtentionAtt.Equals("") && File.Exists(strPath + ".png")))
                     {
                         strPath = Path.Combine(this.GetDirectoryName(strLongPath), this.GetFileNameWithoutExtension(strLongPath) + "(" + count.ToString() + ")" + this.GetExtension(strLongPath));
                         count++;

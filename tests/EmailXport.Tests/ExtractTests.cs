@@ -171,6 +171,23 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void APngWithoutExtensionIsKeptBesideAPngOfTheSameName()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
+            // Two PNG images: the signature, a different byte, and the IEND chunk.
+            Func<byte, string> png = b => Convert.ToBase64String(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, b, 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82 });
+            Func<string, string> text = name => Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("Content of " + name));
+            Write(eml, "pic.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Pictures", "pic.png", "pic")
+                .Replace(text("pic.png"), png(1)).Replace(text("pic"), png(2)));
+
+            TaskRun run = RunOn(new[] { new[] { "EML Folder", eml } }, "buttonAttachment", Options(output, ("checkBoxWithoutExtension", true)));
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "eml/pic(1).png", "eml/pic.png" }, Files(output));
+            Assert.Equal(1, File.ReadAllBytes(Path.Combine(output, "eml", "pic.png"))[11]);
+        }
+
+        [Fact]
         public void ARootTickedWithASubfolderUntickedGivesItsOwnItemsAndTheTickedSubfolders()
         {
             string root = NewFolder(), mail = Path.Combine(root, "mail"), dest = Path.Combine(root, "out"), output = Path.Combine(root, "att");
