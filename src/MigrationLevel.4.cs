@@ -18,7 +18,7 @@ namespace BelsaNor
         public void funToSaveAttachmentOut(string strTempDownload, dynamic item)
         {
             // This outer try catches failures that happen outside the per-attachment saves. These
-            // are the cast, reading Attachments, a null MessageClass, and the bitmap SaveAsFile.
+            // are the cast, reading Attachments and a null MessageClass.
             // Any of them abandons the rest of this item's attachments.
             try
             {
@@ -193,11 +193,10 @@ namespace BelsaNor
                             // Any other OLE attachment is skipped without a trace.
                             if (itemSource.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                             {
-                                // The file name is fixed. Every such bitmap, in this item and in
-                                // any other item saved to the same folder, targets the same path.
-                                // This call sits outside the per-attachment try, so a failure here
-                                // ends the whole item through the outer catch.
-                                itemSource.Attachments[i].SaveAsFile(strTempDownload + "\\Picture (Device Independent Bitmap).dib");
+                                // The file name is fixed, so a bitmap already saved in the folder
+                                // makes the next one a (1), (2) and so on; a failure is shown and
+                                // logged there, and the next attachment is tried.
+                                FunToSaveAttachmentUnique(strTempDownload + "\\Picture (Device Independent Bitmap).dib", "Outlook", itemSource.Attachments[i]);
                             }
                         }
                     }
@@ -319,9 +318,8 @@ namespace BelsaNor
 
                             if (itemSource.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                             {
-                                // Same shared bitmap path as in the mail branch, and it is also
-                                // outside the inner try.
-                                itemSource.Attachments[i].SaveAsFile(strTempDownload + "\\Picture (Device Independent Bitmap).dib");
+                                // Same fixed bitmap name, made unique, as in the mail branch.
+                                FunToSaveAttachmentUnique(strTempDownload + "\\Picture (Device Independent Bitmap).dib", "Outlook", itemSource.Attachments[i]);
                             }
                         }
                     }
@@ -447,8 +445,8 @@ namespace BelsaNor
 
                             if (itemSource.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                             {
-                                // A failure here abandons the rest of this contact's attachments.
-                                itemSource.Attachments[i].SaveAsFile(strTempDownload + "\\Picture (Device Independent Bitmap).dib");
+                                // Same fixed bitmap name, made unique, as in the mail branch.
+                                FunToSaveAttachmentUnique(strTempDownload + "\\Picture (Device Independent Bitmap).dib", "Outlook", itemSource.Attachments[i]);
                             }
                         }
                     }
@@ -570,9 +568,8 @@ namespace BelsaNor
 
                             if (itemSource.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                             {
-                                // All bitmaps share one file name. This save runs outside the
-                                // per-attachment try.
-                                itemSource.Attachments[i].SaveAsFile(strTempDownload + "\\Picture (Device Independent Bitmap).dib");
+                                // Same fixed bitmap name, made unique, as in the mail branch.
+                                FunToSaveAttachmentUnique(strTempDownload + "\\Picture (Device Independent Bitmap).dib", "Outlook", itemSource.Attachments[i]);
                             }
                         }
                     }
@@ -697,9 +694,8 @@ namespace BelsaNor
 
                             if (itemSource.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                             {
-                                // Fixed output name, shared with every other bitmap saved into
-                                // this folder.
-                                itemSource.Attachments[i].SaveAsFile(strTempDownload + "\\Picture (Device Independent Bitmap).dib");
+                                // Same fixed bitmap name, made unique, as in the mail branch.
+                                FunToSaveAttachmentUnique(strTempDownload + "\\Picture (Device Independent Bitmap).dib", "Outlook", itemSource.Attachments[i]);
                             }
                         }
                     }
@@ -820,9 +816,8 @@ namespace BelsaNor
 
                             if (itemSource.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                             {
-                                // Written outside the inner try. An error here ends this
-                                // appointment's loop.
-                                itemSource.Attachments[i].SaveAsFile(strTempDownload + "\\Picture (Device Independent Bitmap).dib");
+                                // Same fixed bitmap name, made unique, as in the mail branch.
+                                FunToSaveAttachmentUnique(strTempDownload + "\\Picture (Device Independent Bitmap).dib", "Outlook", itemSource.Attachments[i]);
                             }
                         }
                     }
@@ -941,8 +936,8 @@ namespace BelsaNor
 
                             if (itemSource.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                             {
-                                // Shares the single bitmap path and sits outside the inner try.
-                                itemSource.Attachments[i].SaveAsFile(strTempDownload + "\\Picture (Device Independent Bitmap).dib");
+                                // Same fixed bitmap name, made unique, as in the mail branch.
+                                FunToSaveAttachmentUnique(strTempDownload + "\\Picture (Device Independent Bitmap).dib", "Outlook", itemSource.Attachments[i]);
                             }
                         }
                     }
@@ -1061,9 +1056,8 @@ namespace BelsaNor
 
                             if (itemSource.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                             {
-                                // A failure writing the bitmap skips the remaining attachments of
-                                // this request.
-                                itemSource.Attachments[i].SaveAsFile(strTempDownload + "\\Picture (Device Independent Bitmap).dib");
+                                // Same fixed bitmap name, made unique, as in the mail branch.
+                                FunToSaveAttachmentUnique(strTempDownload + "\\Picture (Device Independent Bitmap).dib", "Outlook", itemSource.Attachments[i]);
                             }
                         }
                     }
@@ -1181,8 +1175,8 @@ namespace BelsaNor
 
                             if (itemSource.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                             {
-                                // Same fixed bitmap name, outside the inner try.
-                                itemSource.Attachments[i].SaveAsFile(strTempDownload + "\\Picture (Device Independent Bitmap).dib");
+                                // Same fixed bitmap name, made unique, as in the mail branch.
+                                FunToSaveAttachmentUnique(strTempDownload + "\\Picture (Device Independent Bitmap).dib", "Outlook", itemSource.Attachments[i]);
                             }
                         }
                     }
@@ -1302,9 +1296,8 @@ namespace BelsaNor
 
                             if (itemSource.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                             {
-                                // Bitmap saved to the shared fixed path. An error here ends this
-                                // report's loop.
-                                itemSource.Attachments[i].SaveAsFile(strTempDownload + "\\Picture (Device Independent Bitmap).dib");
+                                // Same fixed bitmap name, made unique, as in the mail branch.
+                                FunToSaveAttachmentUnique(strTempDownload + "\\Picture (Device Independent Bitmap).dib", "Outlook", itemSource.Attachments[i]);
                             }
                         }
                     }
@@ -1421,9 +1414,8 @@ namespace BelsaNor
 
                             if (itemSource.Attachments[i].DisplayName == "Picture (Device Independent Bitmap)")
                             {
-                                // Shared bitmap path. A failure ends the journal item's loop
-                                // through the outer catch.
-                                itemSource.Attachments[i].SaveAsFile(strTempDownload + "\\Picture (Device Independent Bitmap).dib");
+                                // Same fixed bitmap name, made unique, as in the mail branch.
+                                FunToSaveAttachmentUnique(strTempDownload + "\\Picture (Device Independent Bitmap).dib", "Outlook", itemSource.Attachments[i]);
                             }
                         }
                     }
