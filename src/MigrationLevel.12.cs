@@ -255,9 +255,12 @@ namespace BelsaNor
                             if (attachmentName.Contains(c))
                                 attachmentName = attachmentName.Replace(c, '_');
                         }
-                        // A failed save ends the loop for this message's remaining attachments and
-                        // returns false.
-                        item.Save(Path.Combine(strDestPath, attachmentName));
+                        // A name already taken in the folder gets (1), (2) and so on. A failed save
+                        // ends the loop for this message's remaining attachments and returns false.
+                        string strSavePath = Path.Combine(strDestPath, attachmentName);
+                        for (int n = 1; File.Exists(strSavePath); n++)
+                            strSavePath = Path.Combine(strDestPath, GetFileNameWithoutExtension(attachmentName) + "(" + n + ")" + GetExtension(attachmentName));
+                        item.Save(strSavePath);
                     }
                 }
                 return true;
