@@ -523,7 +523,7 @@ namespace BelsaNor
                 foreach (var split in sSplit1)
                 {
                     if (split == "")
-                        finalname = @"\";
+                        finalname = finalname == "" ? @"\" : finalname;
                     else if (finalname == "")
                         finalname = split.Trim();
                     else

@@ -216,6 +216,28 @@ namespace BelsaNor.Tests
             Assert.Equal(new[] { "mail/Sub/s.txt", "mail/r.txt" }, Files(output));
         }
 
+        [Theory]
+        [InlineData("EML Folder")]
+        public void AFolderNamedOnlyWithColonsKeepsThePathAboveIt(string type)
+        {
+            string root = NewFolder(), mail = Path.Combine(root, "mail"), output = Path.Combine(root, "out");
+            // ':' is left out of output folder names, so this folder's name is empty there.
+            Write(Path.Combine(mail, ":", "Sub"), "s.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Sub", "s.txt"));
+            TaskRun run = null;
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource(type, Win(mail)));
+                    w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes[0].Nodes[0], true);
+                    run = RunTask(w, "buttonAttachment", Options(output));
+                }
+            });
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "mail/Sub/s.txt" }, Files(output));
+        }
+
         [Fact]
         public void AddressesOfTheCheckedFoldersAreSavedInOneFile()
         {
