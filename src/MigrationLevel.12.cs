@@ -283,10 +283,11 @@ namespace BelsaNor
                 string finalname = "";
                 foreach (var split in sSplit1)
                 {
-                    // An empty segment, from a leading or doubled backslash, resets the result to
-                    // "\". A path starting with "\\server" therefore rebuilds as "\\server".
+                    // An empty segment, from a leading or doubled backslash, keeps the result built
+                    // so far; a leading one gives "\". A path starting with "\\server" therefore
+                    // rebuilds as "\\server".
                     if (split == "")
-                        finalname = @"\";
+                        finalname = finalname == "" ? @"\" : finalname;
                     else if (finalname == "")
                         finalname = split.Trim();
                     else

@@ -218,11 +218,16 @@ namespace BelsaNor.Tests
 
         [Theory]
         [InlineData("EML Folder")]
+        [InlineData("EMLX Folder")]
         public void AFolderNamedOnlyWithColonsKeepsThePathAboveIt(string type)
         {
             string root = NewFolder(), mail = Path.Combine(root, "mail"), output = Path.Combine(root, "out");
             // ':' is left out of output folder names, so this folder's name is empty there.
-            Write(Path.Combine(mail, ":", "Sub"), "s.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Sub", "s.txt"));
+            string sub = Path.Combine(mail, ":", "Sub"), message = EmlWithAttachments("alice@example.com", "bob@example.com", null, "Sub", "s.txt");
+            if (type == "EMLX Folder")
+                Write(sub, "s.emlx", message.Length + "\n" + message);
+            else
+                Write(sub, "s.eml", message);
             TaskRun run = null;
             Ui.Run(() =>
             {
