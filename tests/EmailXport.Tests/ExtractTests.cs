@@ -219,6 +219,7 @@ namespace BelsaNor.Tests
         [Theory]
         [InlineData("EML Folder")]
         [InlineData("EMLX Folder")]
+        [InlineData("MSG Folder")]
         public void AFolderNamedOnlyWithColonsKeepsThePathAboveIt(string type)
         {
             string root = NewFolder(), mail = Path.Combine(root, "mail"), output = Path.Combine(root, "out");
@@ -226,6 +227,9 @@ namespace BelsaNor.Tests
             string sub = Path.Combine(mail, ":", "Sub"), message = EmlWithAttachments("alice@example.com", "bob@example.com", null, "Sub", "s.txt");
             if (type == "EMLX Folder")
                 Write(sub, "s.emlx", message.Length + "\n" + message);
+            else if (type == "MSG Folder")
+                Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(Write(root, "s.eml", message), new Aspose.Email.EmlLoadOptions()))
+                    .Save(Path.Combine(Directory.CreateDirectory(sub).FullName, "s.msg"), Aspose.Email.SaveOptions.DefaultMsgUnicode);
             else
                 Write(sub, "s.eml", message);
             TaskRun run = null;
