@@ -35,11 +35,11 @@ namespace BelsaNor
                 string strNewDir = "";
                 foreach (string str in strFinalFolderName)
                 {
-                    // An empty segment comes from a leading or doubled backslash. It resets the
-                    // built path to a single "\", so every segment before it is dropped.
+                    // An empty segment comes from a leading or doubled backslash. A leading one
+                    // starts the path with a single "\"; any other keeps the path built so far.
                     if (str == "")// For Root folder name without slashes
                     {
-                        strNewDir = "\\";
+                        strNewDir = strNewDir == "" ? "\\" : strNewDir;
                     }
                     else
                     {
