@@ -358,7 +358,7 @@ namespace BelsaNor
                 {
                     if (str == "")// For Root folder name without slashes
                     {
-                        strNewDir = "\\";
+                        strNewDir = strNewDir == "" ? "\\" : strNewDir;
                     }
                     else
                     {
