@@ -312,11 +312,12 @@ namespace BelsaNor
                 string path = "";
                 foreach (string strFine in strArr)
                 {
-                    // An empty part, such as from a leading "\\" in a UNC path, resets the path to
-                    // a single backslash. The next part is then added after it.
+                    // An empty part at the start, such as from a leading "\\" in a UNC path, gives
+                    // a single backslash and the next part is added after it. An empty part further
+                    // on keeps the path built so far.
                     if (strFine == "")
                     {
-                        path = @"\"; //This was added because actual path to save should not have \ at the end before the subsequent folder name since it leads to error of directory name invalid "\\myfolder"
+                        path = path == "" ? @"\" : path; //This was added because actual path to save should not have \ at the end before the subsequent folder name since it leads to error of directory name invalid "\\myfolder"
                     }
                     else if (path == "")
                     {
@@ -359,7 +360,7 @@ namespace BelsaNor
                 {
                     if (strFine == "")
                     {
-                        path = @"\"; //This was added because actual path to save should not have \ at the end before the subsequent folder name since it leads to error of directory name invalid "\\myfolder"
+                        path = path == "" ? @"\" : path; //This was added because actual path to save should not have \ at the end before the subsequent folder name since it leads to error of directory name invalid "\\myfolder"
                     }
                     else if (path == "")
                     {

@@ -220,9 +220,12 @@ namespace BelsaNor.Tests
         [InlineData("EML Folder")]
         [InlineData("EMLX Folder")]
         [InlineData("MSG Folder")]
+        [InlineData("Outlook")]
         public void AFolderNamedOnlyWithColonsKeepsThePathAboveIt(string type)
         {
-            string root = NewFolder(), mail = Path.Combine(root, "mail"), output = Path.Combine(root, "out");
+            string root = NewFolder(), profiles = Path.Combine(root, "Profiles"), output = Path.Combine(root, "out");
+            // The Outlook profile P holds the store "mail"; any other source is the folder "mail".
+            string mail = Path.Combine(type == "Outlook" ? Path.Combine(profiles, "P") : root, "mail");
             // ':' is left out of output folder names, so this folder's name is empty there.
             string sub = Path.Combine(mail, ":", "Sub"), message = EmlWithAttachments("alice@example.com", "bob@example.com", null, "Sub", "s.txt");
             if (type == "EMLX Folder")
@@ -233,15 +236,26 @@ namespace BelsaNor.Tests
             else
                 Write(sub, "s.eml", message);
             TaskRun run = null;
-            Ui.Run(() =>
+            string profilesBefore = Environment.GetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES");
+            try
             {
-                using (MainWindow w = new MainWindow())
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profiles);
+                Ui.Run(() =>
                 {
-                    w.Wait(w.Form.funToAddSource(type, Win(mail)));
-                    w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes[0].Nodes[0], true);
-                    run = RunTask(w, "buttonAttachment", Options(output));
-                }
-            });
+                    using (MainWindow w = new MainWindow())
+                    {
+                        w.Wait(w.Form.funToAddSource(type, type == "Outlook" ? "P" : Win(mail)));
+                        w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes[0].Nodes[0], true);
+                        run = RunTask(w, "buttonAttachment", Options(output));
+                    }
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profilesBefore);
+                MainFormCustom.m_NS = null;
+                MainFormCustom.m_ChoosedProfile = "";
+            }
 
             Assert.Equal("Extraction Completed.", run.Status);
             Assert.Equal(new[] { "mail/Sub/s.txt" }, Files(output));
