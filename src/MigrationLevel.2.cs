@@ -20,7 +20,7 @@ namespace BelsaNor
         {
             // Segments are trimmed and rejoined with single backslashes, so "C:\Out \ Inbox"
             // becomes "C:\Out\Inbox". Empty segments leave a leading "\" in place, so
-            // "\\server\share" comes out unchanged.
+            // "\\server\share" comes out unchanged; further on they are skipped.
             string[] strsplit = strfull.Split('\\');
             string strPath = "";
             try
@@ -48,7 +48,7 @@ namespace BelsaNor
                 {
                     if (ss == "")
                     {
-                        strPath = @"\";
+                        strPath = strPath == "" ? @"\" : strPath;
                     }
                     else
                     {

@@ -285,6 +285,23 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void AddressesBelowAPstFolderNamedOnlyWithColonsKeepThePathAboveThem()
+        {
+            string root = NewFolder(), output = Path.Combine(root, "out"), pst = Path.Combine(root, "mail.pst");
+            using (Aspose.Email.Storage.Pst.PersonalStorage store = Aspose.Email.Storage.Pst.PersonalStorage.Create(pst, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode))
+            {
+                // ':' is left out of output folder names, so this folder's name is empty there.
+                Aspose.Email.Storage.Pst.FolderInfo sub = store.RootFolder.AddSubFolder(":", true).AddSubFolder("Sub", true);
+                sub.AddMessage(Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(Write(root, "s.eml", Eml("alice@example.com", "Sub")), new Aspose.Email.EmlLoadOptions())));
+            }
+
+            TaskRun run = RunOn(new[] { new[] { "OST/PST", pst } }, "buttonEmail", Options(output, ("checkBoxOneFilePerFolder", true)));
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "mail.pst/Sub/Email Addresses.csv" }, Files(output));
+        }
+
+        [Fact]
         public void ExtractionFromSelectedRowsIsRefusedByTheTrial()
         {
             TaskRun attachments = null, addresses = null;
