@@ -134,14 +134,14 @@ namespace BelsaNor
             try
             {
                 // The disk path is the output root plus the tree path with ':' removed. An empty
-                // segment, such as the start of a "\\server" root, resets the result to a single
-                // backslash.
+                // segment at the start, such as that of a "\\server" root, gives a single
+                // backslash; one further on keeps the path built so far.
                 var pathArray = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split(new[] { '\\' });
                 var strPath = "";
                 foreach (var pa in pathArray)
                 {
                     if (pa == "")
-                        strPath = @"\";
+                        strPath = strPath == "" ? @"\" : strPath;
                     else
                     {
                         if (strPath == "")
@@ -214,7 +214,7 @@ namespace BelsaNor
                 foreach (var pa in pathArray)
                 {
                     if (pa == "")
-                        strPath = @"\";
+                        strPath = strPath == "" ? @"\" : strPath;
                     else
                     {
                         if (strPath == "")
@@ -319,7 +319,7 @@ namespace BelsaNor
                 foreach (var pa in pathArray)
                 {
                     if (pa == "")
-                        strPath = @"\";
+                        strPath = strPath == "" ? @"\" : strPath;
                     else
                     {
 

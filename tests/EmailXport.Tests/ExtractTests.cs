@@ -216,15 +216,21 @@ namespace BelsaNor.Tests
             Assert.Equal(new[] { "mail/Sub/s.txt", "mail/r.txt" }, Files(output));
         }
 
+        /// <summary>The mail source "mail" holds the folder ":" and below it "Sub" with one
+        /// message; whole ticks the source, else Sub alone is ticked.</summary>
         [Theory]
-        [InlineData("EML Folder")]
-        [InlineData("EMLX Folder")]
-        [InlineData("MSG Folder")]
-        [InlineData("Outlook")]
-        public void AFolderNamedOnlyWithColonsKeepsThePathAboveIt(string type)
+        [InlineData("EML Folder", "buttonAttachment", false)]
+        [InlineData("EMLX Folder", "buttonAttachment", false)]
+        [InlineData("MSG Folder", "buttonAttachment", false)]
+        [InlineData("Outlook", "buttonAttachment", false)]
+        [InlineData("OST/PST", "buttonEmail", true)]
+        [InlineData("OST/PST", "buttonEmail", false)]
+        [InlineData("OST/PST", "buttonAttachment", true)]
+        [InlineData("OST/PST", "buttonAttachment", false)]
+        public void AFolderNamedOnlyWithColonsKeepsThePathAboveIt(string type, string job, bool whole)
         {
             string root = NewFolder(), profiles = Path.Combine(root, "Profiles"), output = Path.Combine(root, "out");
-            // The Outlook profile P holds the store "mail"; any other source is the folder "mail".
+            // The Outlook profile P holds the store "mail"; any other source is the folder or file "mail".
             string mail = Path.Combine(type == "Outlook" ? Path.Combine(profiles, "P") : root, "mail");
             // ':' is left out of output folder names, so this folder's name is empty there.
             string sub = Path.Combine(mail, ":", "Sub"), message = EmlWithAttachments("alice@example.com", "bob@example.com", null, "Sub", "s.txt");
@@ -233,6 +239,12 @@ namespace BelsaNor.Tests
             else if (type == "MSG Folder")
                 Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(Write(root, "s.eml", message), new Aspose.Email.EmlLoadOptions()))
                     .Save(Path.Combine(Directory.CreateDirectory(sub).FullName, "s.msg"), Aspose.Email.SaveOptions.DefaultMsgUnicode);
+            else if (type == "OST/PST")
+            {
+                using (Aspose.Email.Storage.Pst.PersonalStorage pst = Aspose.Email.Storage.Pst.PersonalStorage.Create(mail, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode))
+                    pst.RootFolder.AddSubFolder(":", true).AddSubFolder("Sub", true).AddMessage(
+                        Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(Write(root, "s.eml", message), new Aspose.Email.EmlLoadOptions())));
+            }
             else
                 Write(sub, "s.eml", message);
             TaskRun run = null;
@@ -245,8 +257,8 @@ namespace BelsaNor.Tests
                     using (MainWindow w = new MainWindow())
                     {
                         w.Wait(w.Form.funToAddSource(type, type == "Outlook" ? "P" : Win(mail)));
-                        w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes[0].Nodes[0], true);
-                        run = RunTask(w, "buttonAttachment", Options(output));
+                        w.Form.funToCheckNode(whole ? w.Tree.Nodes[0] : w.Tree.Nodes[0].Nodes[0].Nodes[0], true);
+                        run = RunTask(w, job, job == "buttonEmail" ? Options(output, ("checkBoxOneFilePerFolder", true)) : Options(output));
                     }
                 });
             }
@@ -258,7 +270,7 @@ namespace BelsaNor.Tests
             }
 
             Assert.Equal("Extraction Completed.", run.Status);
-            Assert.Equal(new[] { "mail/Sub/s.txt" }, Files(output));
+            Assert.Equal(new[] { job == "buttonEmail" ? "mail/Sub/Email Addresses.csv" : "mail/Sub/s.txt" }, Files(output));
         }
 
         [Fact]
@@ -282,23 +294,6 @@ namespace BelsaNor.Tests
                 "CC,gina@example.com", "CC,carol@example.com",
                 "From,frank@example.com", "From,alice@example.com", "From,dave@example.com",
             }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
-        }
-
-        [Fact]
-        public void AddressesBelowAPstFolderNamedOnlyWithColonsKeepThePathAboveThem()
-        {
-            string root = NewFolder(), output = Path.Combine(root, "out"), pst = Path.Combine(root, "mail.pst");
-            using (Aspose.Email.Storage.Pst.PersonalStorage store = Aspose.Email.Storage.Pst.PersonalStorage.Create(pst, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode))
-            {
-                // ':' is left out of output folder names, so this folder's name is empty there.
-                Aspose.Email.Storage.Pst.FolderInfo sub = store.RootFolder.AddSubFolder(":", true).AddSubFolder("Sub", true);
-                sub.AddMessage(Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(Write(root, "s.eml", Eml("alice@example.com", "Sub")), new Aspose.Email.EmlLoadOptions())));
-            }
-
-            TaskRun run = RunOn(new[] { new[] { "OST/PST", pst } }, "buttonEmail", Options(output, ("checkBoxOneFilePerFolder", true)));
-
-            Assert.Equal("Extraction Completed.", run.Status);
-            Assert.Equal(new[] { "mail.pst/Sub/Email Addresses.csv" }, Files(output));
         }
 
         [Fact]
