@@ -51,16 +51,16 @@ namespace BelsaNor
 
                 string strSplit = @"\";
                 // Rebuilds the path one segment at a time, trimming spaces around each name. An
-                // empty segment, from a leading or doubled backslash, replaces everything built so
-                // far with a single backslash. Example: "\\server\share\x" splits into "", "",
-                // "server", "share", "x"; the two empties leave "\", "server" then gives
-                // "\\server", and the result is "\\server\share\x", so a UNC root survives.
+                // empty segment, from a leading or doubled backslash, gives a single backslash at
+                // the start and keeps what is built further on. Example: "\\server\share\x" splits
+                // into "", "", "server", "share", "x"; the two empties leave "\", "server" then
+                // gives "\\server", and the result is "\\server\share\x", so a UNC root survives.
                 string[] sArray = strfull.Split(strSplit.ToCharArray());
                 foreach (string k in sArray)
                 {
                     if (k == "")
                     {
-                        strPath = "\\";
+                        strPath = strPath == "" ? "\\" : strPath;
                     }
                     else
                     {
@@ -546,7 +546,7 @@ namespace BelsaNor
                 {
                     if (k == "")
                     {
-                        strPath = "\\";
+                        strPath = strPath == "" ? "\\" : strPath;
                     }
                     else
                     {

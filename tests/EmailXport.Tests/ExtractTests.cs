@@ -223,6 +223,8 @@ namespace BelsaNor.Tests
         [InlineData("EMLX Folder", "buttonAttachment", false)]
         [InlineData("MSG Folder", "buttonAttachment", false)]
         [InlineData("Outlook", "buttonAttachment", false)]
+        [InlineData("Outlook", "buttonAttachment", true)]
+        [InlineData("Outlook", "buttonEmail", true)]
         [InlineData("OST/PST", "buttonEmail", true)]
         [InlineData("OST/PST", "buttonEmail", false)]
         [InlineData("OST/PST", "buttonAttachment", true)]
