@@ -24,7 +24,7 @@ namespace BelsaNor
             foreach (string strSegment in strSegments)
             {
                 if (strSegment == "")
-                    strPath = @"\";
+                    strPath = strPath == "" ? @"\" : strPath;
                 else if (strPath == "")
                     strPath = strSegment.Trim();
                 else

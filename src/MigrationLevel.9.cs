@@ -333,9 +333,9 @@ namespace BelsaNor
                             // Colons are stripped from the tree path and each path segment is
                             // trimmed. For example, m_MainPath "D:\Out" and FullPath
                             // "C:\Mail\Inbox " become "D:\Out\C\Mail\Inbox" before
-                            // funToMakeDirAcceptable is applied. An empty segment (the start of a
-                            // "\\server" or Mono's "\tmp" root) resets the path to "\", as in the
-                            // other exporters, so the root is kept.
+                            // funToMakeDirAcceptable is applied. An empty segment at the start (of
+                            // a "\\server" or Mono's "\tmp" root) gives "\", as in the other
+                            // exporters, so the root is kept; one further on is skipped.
                             var parentnode = tr.Parent;
                             string[] saFSEntries = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split('\\');
                             string strPath = "";
@@ -344,7 +344,7 @@ namespace BelsaNor
                             {
                                 if (name == "")
                                 {
-                                    strPath = @"\";
+                                    strPath = strPath == "" ? @"\" : strPath;
                                 }
                                 else if (strPath.Equals(""))
                                 {

@@ -220,6 +220,7 @@ namespace BelsaNor.Tests
         /// message; whole ticks the source, else Sub alone is ticked.</summary>
         [Theory]
         [InlineData("EML Folder", "buttonAttachment", false)]
+        [InlineData("EML Folder", "buttonEmail", false)]
         [InlineData("EMLX Folder", "buttonAttachment", false)]
         [InlineData("MSG Folder", "buttonAttachment", false)]
         [InlineData("Outlook", "buttonAttachment", false)]
