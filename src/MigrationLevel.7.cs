@@ -152,14 +152,13 @@ namespace BelsaNor
                                             // here without the share's leading backslashes. It is
                                             // only valid when strDownload names a server share, so
                                             // a local path fails here too.
-                                            path3 = "\\\\?\\UNC\\" + strDownload;
+                                            path3 = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
                                         }
                                         else
                                         {
-                                            // strDownload is used as it stands; only the "\\?\"
-                                            // prefix is stripped, and any leading "\\" of a share
-                                            // is kept.
-                                            path3 = "\\\\?\\UNC\\" + strDownload;
+                                            // The same form for a path without the "\\?\" prefix:
+                                            // the share's leading "\\" is left out.
+                                            path3 = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
                                         }
                                         char[] invalidPathChars3 = Path.GetInvalidPathChars();
                                         foreach (char item3 in invalidPathChars3)
