@@ -292,15 +292,16 @@ namespace BelsaNor
                                     WriteLog(DateTime.Now.ToString() + "___" + exc2.Message + "\n" + exc2.StackTrace + "\n______________________________________\n\n\n");
                                     string path8 = "";
                                     // This has the same UNC fallback as above; a "\\?\" left in
-                                    // strDownload is removed before "\\?\UNC\" is added.
+                                    // strDownload is removed, and the share's leading "\\" is left
+                                    // out, before "\\?\UNC\" is added.
                                     if (strDownload.Contains("\\\\?\\"))
                                     {
                                         strDownload = strDownload.Replace("\\\\?\\", "");
-                                        path8 = "\\\\?\\UNC\\" + strDownload;
+                                        path8 = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
                                     }
                                     else
                                     {
-                                        path8 = "\\\\?\\UNC\\" + strDownload;
+                                        path8 = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
                                     }
                                     char[] invalidPathChars6 = Path.GetInvalidPathChars();
                                     foreach (char item6 in invalidPathChars6)
