@@ -52,7 +52,7 @@ namespace BelsaNor
                         }
                         else
                         {
-                            strPath = @"\\?\UNC\" + strPath;
+                            strPath = @"\\?\UNC\" + GetNetworkPathForLongPath(strPath);
                         }
                     }
                     //to add specific folder name if the path is length is bigger than 230
