@@ -65,7 +65,7 @@ namespace BelsaNor
                         }
                         else
                         {
-                            strTemp = @"\\?\UNC\" + DirOnly + @"\" + "FolderToSaveLongLengthAttachmentName";
+                            strTemp = @"\\?\UNC\" + GetNetworkPathForLongPath(DirOnly) + @"\" + "FolderToSaveLongLengthAttachmentName";
                         }
                         if (!Directory.Exists(strTemp))
                         {
