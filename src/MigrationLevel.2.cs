@@ -205,7 +205,8 @@ namespace BelsaNor
                                     {
                                         // This last attempt uses the "\\?\UNC\" form. Any "\\?\"
                                         // already present is removed first, so the prefix appears
-                                        // once. If this CreateDirectory also throws, the exception
+                                        // once, and a share's leading "\\" is left out after it.
+                                        // If this CreateDirectory also throws, the exception
                                         // leaves this catch and the outer handler ends the whole
                                         // folder.
                                         WriteLog(DateTime.Now.ToString() + "___" + exLo.Message + "\n" + exLo.StackTrace + "\n" + "______________________________________" + "\n\n\n");
@@ -214,11 +215,11 @@ namespace BelsaNor
                                         if (pathDirFolder.Contains(@"\\?\"))
                                         {
                                             pathDirFolder = pathDirFolder.Replace(@"\\?\", "");
-                                            strPathToSave = @"\\?\UNC\" + pathDirFolder;
+                                            strPathToSave = @"\\?\UNC\" + GetNetworkPathForLongPath(pathDirFolder);
                                         }
                                         else
                                         {
-                                            strPathToSave = @"\\?\UNC\" + pathDirFolder;
+                                            strPathToSave = @"\\?\UNC\" + GetNetworkPathForLongPath(pathDirFolder);
                                         }
                                         foreach (char c in System.IO.Path.GetInvalidPathChars())
                                         {
@@ -308,11 +309,11 @@ namespace BelsaNor
                                             if (pathDirFolder.Contains(@"\\?\"))
                                             {
                                                 pathDirFolder = pathDirFolder.Replace(@"\\?\", "");
-                                                strPathToSave = @"\\?\UNC\" + pathDirFolder;
+                                                strPathToSave = @"\\?\UNC\" + GetNetworkPathForLongPath(pathDirFolder);
                                             }
                                             else
                                             {
-                                                strPathToSave = @"\\?\UNC\" + pathDirFolder;
+                                                strPathToSave = @"\\?\UNC\" + GetNetworkPathForLongPath(pathDirFolder);
                                             }
                                             foreach (char c in System.IO.Path.GetInvalidPathChars())
                                             {
