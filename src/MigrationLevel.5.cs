@@ -228,16 +228,17 @@ namespace BelsaNor
                                         string path1 = ex.Message;
                                         // Third attempt: the \\?\UNC\ form. Any \\?\ already in
                                         // the location is removed first so the two prefixes don't
-                                        // stack. A failure here is caught by the outer handler,
+                                        // stack, and a share's leading \\ is left out after the
+                                        // prefix. A failure here is caught by the outer handler,
                                         // which abandons this folder's items.
                                         if (saveLocation.Contains(@"\\?\"))
                                         {
                                             saveLocation = saveLocation.Replace(@"\\?\", "");
-                                            path1 = @"\\?\UNC\" + saveLocation;
+                                            path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                         }
                                         else
                                         {
-                                            path1 = @"\\?\UNC\" + saveLocation;
+                                            path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                         }
 
                                         foreach (char chr in Path.GetInvalidPathChars())
@@ -330,11 +331,11 @@ namespace BelsaNor
                                     if (saveLocation.Contains(@"\\?\"))
                                     {
                                         saveLocation = saveLocation.Replace(@"\\?\", "");
-                                        path1 = @"\\?\UNC\" + saveLocation;
+                                        path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                     }
                                     else
                                     {
-                                        path1 = @"\\?\UNC\" + saveLocation;
+                                        path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                     }
 
                                     foreach (char chr in Path.GetInvalidPathChars())
@@ -664,11 +665,11 @@ namespace BelsaNor
                                             if (saveLocation.Contains(@"\\?\"))
                                             {
                                                 saveLocation = saveLocation.Replace(@"\\?\", "");
-                                                path1 = @"\\?\UNC\" + saveLocation;
+                                                path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                             }
                                             else
                                             {
-                                                path1 = @"\\?\UNC\" + saveLocation;
+                                                path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                             }
 
                                             foreach (char chr in Path.GetInvalidPathChars())
@@ -758,11 +759,11 @@ namespace BelsaNor
                                         if (saveLocation.Contains(@"\\?\"))
                                         {
                                             saveLocation = saveLocation.Replace(@"\\?\", "");
-                                            path1 = @"\\?\UNC\" + saveLocation;
+                                            path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                         }
                                         else
                                         {
-                                            path1 = @"\\?\UNC\" + saveLocation;
+                                            path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                         }
 
                                         foreach (char chr in Path.GetInvalidPathChars())
