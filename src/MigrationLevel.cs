@@ -412,7 +412,8 @@ namespace BelsaNor
                                 {
                                     // The first fallback retries with the "\\?\" long-path prefix
                                     // for paths longer than the normal limit. A second failure
-                                    // tries the "\\?\UNC\" form. If that also throws, the whole
+                                    // tries the "\\?\UNC\" form, with a share's leading "\\"
+                                    // left out after the prefix. If that also throws, the whole
                                     // folder is abandoned through the outer catch.
                                     try
                                     {
@@ -443,11 +444,11 @@ namespace BelsaNor
                                         if (folderpath.Contains(@"\\?\"))
                                         {
                                             folderpath = folderpath.Replace(@"\\?\", "");
-                                            s = @"\\?\UNC\" + folderpath;
+                                            s = @"\\?\UNC\" + GetNetworkPathForLongPath(folderpath);
                                         }
                                         else
                                         {
-                                            s = @"\\?\UNC\" + folderpath;
+                                            s = @"\\?\UNC\" + GetNetworkPathForLongPath(folderpath);
                                         }
                                         foreach (char invalidPathChar in Path.GetInvalidPathChars())
                                         {
@@ -523,11 +524,11 @@ namespace BelsaNor
                                     if (folderpath.Contains(@"\\?\"))
                                     {
                                         folderpath = folderpath.Replace(@"\\?\", "");
-                                        s = @"\\?\UNC\" + folderpath;
+                                        s = @"\\?\UNC\" + GetNetworkPathForLongPath(folderpath);
                                     }
                                     else
                                     {
-                                        s = @"\\?\UNC\" + folderpath;
+                                        s = @"\\?\UNC\" + GetNetworkPathForLongPath(folderpath);
                                     }
                                     foreach (char invalidPathChar in Path.GetInvalidPathChars())
                                     {
