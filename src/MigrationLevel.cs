@@ -278,7 +278,10 @@ namespace BelsaNor
             strPath = strPath.Replace(@"\\?\", "");
             // Only the part below the output root is cleaned, so the drive colon in m_MainPath is
             // kept. When the input is not under the root, the whole path is cleaned and the root
-            // is added in front again.
+            // is added in front again. The root itself is returned as the root; rebuilt from its
+            // segments it may start with one more backslash (Mono's "\tmp" gives "\\tmp").
+            if (strPath.TrimStart('\\') == MainFormCustom.m_MainPath.TrimStart('\\'))
+                return MainFormCustom.m_MainPath;
             var strfull = strPath.Replace(MainFormCustom.m_MainPath + "\\", "");
             if (strfull.Contains(':') || strfull.Contains('/') || strfull.Contains('?') || strfull.Contains('*') || strfull.Contains('<') || strfull.Contains('>') || strfull.Contains('|'))
             {

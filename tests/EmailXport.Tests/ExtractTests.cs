@@ -277,6 +277,19 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void ASourceNamedOnlyWithColonsIsSavedInTheOutputFolderItself()
+        {
+            string root = NewFolder(), mail = Path.Combine(root, ":"), output = Path.Combine(root, "out");
+            Write(mail, "t.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Top", "t.txt"));
+            Write(Path.Combine(mail, "Sub"), "s.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Sub", "s.txt"));
+
+            TaskRun run = RunOn(new[] { new[] { "EML Folder", mail } }, "buttonAttachment", Options(output));
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "Sub/s.txt", "t.txt" }, Files(output));
+        }
+
+        [Fact]
         public void AddressesOfTheCheckedFoldersAreSavedInOneFile()
         {
             string root = NewFolder(), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
