@@ -255,9 +255,12 @@ namespace BelsaNor
                             if (attachmentName.Contains(c))
                                 attachmentName = attachmentName.Replace(c, '_');
                         }
-                        // A failed save ends the loop for this message's remaining attachments and
-                        // returns false.
-                        item.Save(Path.Combine(strDestPath, attachmentName));
+                        // A name already taken in the folder gets (1), (2) and so on. A failed save
+                        // ends the loop for this message's remaining attachments and returns false.
+                        string strSavePath = Path.Combine(strDestPath, attachmentName);
+                        for (int n = 1; File.Exists(strSavePath); n++)
+                            strSavePath = Path.Combine(strDestPath, GetFileNameWithoutExtension(attachmentName) + "(" + n + ")" + GetExtension(attachmentName));
+                        item.Save(strSavePath);
                     }
                 }
                 return true;
@@ -280,10 +283,11 @@ namespace BelsaNor
                 string finalname = "";
                 foreach (var split in sSplit1)
                 {
-                    // An empty segment, from a leading or doubled backslash, resets the result to
-                    // "\". A path starting with "\\server" therefore rebuilds as "\\server".
+                    // An empty segment, from a leading or doubled backslash, keeps the result built
+                    // so far; a leading one gives "\". A path starting with "\\server" therefore
+                    // rebuilds as "\\server".
                     if (split == "")
-                        finalname = @"\";
+                        finalname = finalname == "" ? @"\" : finalname;
                     else if (finalname == "")
                         finalname = split.Trim();
                     else
@@ -520,7 +524,7 @@ namespace BelsaNor
                 foreach (var split in sSplit1)
                 {
                     if (split == "")
-                        finalname = @"\";
+                        finalname = finalname == "" ? @"\" : finalname;
                     else if (finalname == "")
                         finalname = split.Trim();
                     else

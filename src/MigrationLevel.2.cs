@@ -20,7 +20,7 @@ namespace BelsaNor
         {
             // Segments are trimmed and rejoined with single backslashes, so "C:\Out \ Inbox"
             // becomes "C:\Out\Inbox". Empty segments leave a leading "\" in place, so
-            // "\\server\share" comes out unchanged.
+            // "\\server\share" comes out unchanged; further on they are skipped.
             string[] strsplit = strfull.Split('\\');
             string strPath = "";
             try
@@ -48,7 +48,7 @@ namespace BelsaNor
                 {
                     if (ss == "")
                     {
-                        strPath = @"\";
+                        strPath = strPath == "" ? @"\" : strPath;
                     }
                     else
                     {
@@ -205,7 +205,8 @@ namespace BelsaNor
                                     {
                                         // This last attempt uses the "\\?\UNC\" form. Any "\\?\"
                                         // already present is removed first, so the prefix appears
-                                        // once. If this CreateDirectory also throws, the exception
+                                        // once, and a share's leading "\\" is left out after it.
+                                        // If this CreateDirectory also throws, the exception
                                         // leaves this catch and the outer handler ends the whole
                                         // folder.
                                         WriteLog(DateTime.Now.ToString() + "___" + exLo.Message + "\n" + exLo.StackTrace + "\n" + "______________________________________" + "\n\n\n");
@@ -214,11 +215,11 @@ namespace BelsaNor
                                         if (pathDirFolder.Contains(@"\\?\"))
                                         {
                                             pathDirFolder = pathDirFolder.Replace(@"\\?\", "");
-                                            strPathToSave = @"\\?\UNC\" + pathDirFolder;
+                                            strPathToSave = @"\\?\UNC\" + GetNetworkPathForLongPath(pathDirFolder);
                                         }
                                         else
                                         {
-                                            strPathToSave = @"\\?\UNC\" + pathDirFolder;
+                                            strPathToSave = @"\\?\UNC\" + GetNetworkPathForLongPath(pathDirFolder);
                                         }
                                         foreach (char c in System.IO.Path.GetInvalidPathChars())
                                         {
@@ -308,11 +309,11 @@ namespace BelsaNor
                                             if (pathDirFolder.Contains(@"\\?\"))
                                             {
                                                 pathDirFolder = pathDirFolder.Replace(@"\\?\", "");
-                                                strPathToSave = @"\\?\UNC\" + pathDirFolder;
+                                                strPathToSave = @"\\?\UNC\" + GetNetworkPathForLongPath(pathDirFolder);
                                             }
                                             else
                                             {
-                                                strPathToSave = @"\\?\UNC\" + pathDirFolder;
+                                                strPathToSave = @"\\?\UNC\" + GetNetworkPathForLongPath(pathDirFolder);
                                             }
                                             foreach (char c in System.IO.Path.GetInvalidPathChars())
                                             {

@@ -29,8 +29,9 @@ namespace BelsaNor
                 int count = 1;
                 // Appends (1), (2) and so on until the name is free, so an existing file is never
                 // overwritten. For example, a.txt becomes a(1).txt, then a(2).txt. The parts are
-                // taken from the original name, so the counters do not stack.
-                while (File.Exists(strPath))
+                // taken from the original name, so the counters do not stack. A name without an
+                // extension is saved with ".png" added below, so that name must be free too.
+                while (File.Exists(strPath) || (ExtentionAtt.Equals("") && File.Exists(strPath + ".png")))
                 {
                     strPath = Path.Combine(WithPath, OnlyName + "(" + count.ToString() + ")" + ExtentionAtt);
                     count++;
@@ -51,7 +52,7 @@ namespace BelsaNor
                         }
                         else
                         {
-                            strPath = @"\\?\UNC\" + strPath;
+                            strPath = @"\\?\UNC\" + GetNetworkPathForLongPath(strPath);
                         }
                     }
                     //to add specific folder name if the path is length is bigger than 230
@@ -64,7 +65,7 @@ namespace BelsaNor
                         }
                         else
                         {
-                            strTemp = @"\\?\UNC\" + DirOnly + @"\" + "FolderToSaveLongLengthAttachmentName";
+                            strTemp = @"\\?\UNC\" + GetNetworkPathForLongPath(DirOnly) + @"\" + "FolderToSaveLongLengthAttachmentName";
                         }
                         if (!Directory.Exists(strTemp))
                         {
@@ -98,6 +99,15 @@ namespace BelsaNor
                             nametotake = (FileOnlywithoutExtension.Substring(0, 10)) + "(Sorted).temp";
                         }
                         strPath = Path.Combine(DirOnly, nametotake);
+                    }
+                    // The folder or the name may have changed above, so the name is made unique
+                    // again where the file now goes.
+                    string strLongPath = strPath;
+                    count = 1;
+                    while (File.Exists(strPath) || (ExtentionAtt.Equals("") && File.Exists(strPath + ".png")))
+                    {
+                        strPath = Path.Combine(this.GetDirectoryName(strLongPath), this.GetFileNameWithoutExtension(strLongPath) + "(" + count.ToString() + ")" + this.GetExtension(strLongPath));
+                        count++;
                     }
                 }
                 //Check if file name does not have extension then file open the same file in image format that will
@@ -302,11 +312,12 @@ namespace BelsaNor
                 string path = "";
                 foreach (string strFine in strArr)
                 {
-                    // An empty part, such as from a leading "\\" in a UNC path, resets the path to
-                    // a single backslash. The next part is then added after it.
+                    // An empty part at the start, such as from a leading "\\" in a UNC path, gives
+                    // a single backslash and the next part is added after it. An empty part further
+                    // on keeps the path built so far.
                     if (strFine == "")
                     {
-                        path = @"\"; //This was added because actual path to save should not have \ at the end before the subsequent folder name since it leads to error of directory name invalid "\\myfolder"
+                        path = path == "" ? @"\" : path; //This was added because actual path to save should not have \ at the end before the subsequent folder name since it leads to error of directory name invalid "\\myfolder"
                     }
                     else if (path == "")
                     {
@@ -349,7 +360,7 @@ namespace BelsaNor
                 {
                     if (strFine == "")
                     {
-                        path = @"\"; //This was added because actual path to save should not have \ at the end before the subsequent folder name since it leads to error of directory name invalid "\\myfolder"
+                        path = path == "" ? @"\" : path; //This was added because actual path to save should not have \ at the end before the subsequent folder name since it leads to error of directory name invalid "\\myfolder"
                     }
                     else if (path == "")
                     {

@@ -51,16 +51,16 @@ namespace BelsaNor
 
                 string strSplit = @"\";
                 // Rebuilds the path one segment at a time, trimming spaces around each name. An
-                // empty segment, from a leading or doubled backslash, replaces everything built so
-                // far with a single backslash. Example: "\\server\share\x" splits into "", "",
-                // "server", "share", "x"; the two empties leave "\", "server" then gives
-                // "\\server", and the result is "\\server\share\x", so a UNC root survives.
+                // empty segment, from a leading or doubled backslash, gives a single backslash at
+                // the start and keeps what is built further on. Example: "\\server\share\x" splits
+                // into "", "", "server", "share", "x"; the two empties leave "\", "server" then
+                // gives "\\server", and the result is "\\server\share\x", so a UNC root survives.
                 string[] sArray = strfull.Split(strSplit.ToCharArray());
                 foreach (string k in sArray)
                 {
                     if (k == "")
                     {
-                        strPath = "\\";
+                        strPath = strPath == "" ? "\\" : strPath;
                     }
                     else
                     {
@@ -228,16 +228,17 @@ namespace BelsaNor
                                         string path1 = ex.Message;
                                         // Third attempt: the \\?\UNC\ form. Any \\?\ already in
                                         // the location is removed first so the two prefixes don't
-                                        // stack. A failure here is caught by the outer handler,
+                                        // stack, and a share's leading \\ is left out after the
+                                        // prefix. A failure here is caught by the outer handler,
                                         // which abandons this folder's items.
                                         if (saveLocation.Contains(@"\\?\"))
                                         {
                                             saveLocation = saveLocation.Replace(@"\\?\", "");
-                                            path1 = @"\\?\UNC\" + saveLocation;
+                                            path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                         }
                                         else
                                         {
-                                            path1 = @"\\?\UNC\" + saveLocation;
+                                            path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                         }
 
                                         foreach (char chr in Path.GetInvalidPathChars())
@@ -330,11 +331,11 @@ namespace BelsaNor
                                     if (saveLocation.Contains(@"\\?\"))
                                     {
                                         saveLocation = saveLocation.Replace(@"\\?\", "");
-                                        path1 = @"\\?\UNC\" + saveLocation;
+                                        path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                     }
                                     else
                                     {
-                                        path1 = @"\\?\UNC\" + saveLocation;
+                                        path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                     }
 
                                     foreach (char chr in Path.GetInvalidPathChars())
@@ -546,7 +547,7 @@ namespace BelsaNor
                 {
                     if (k == "")
                     {
-                        strPath = "\\";
+                        strPath = strPath == "" ? "\\" : strPath;
                     }
                     else
                     {
@@ -664,11 +665,11 @@ namespace BelsaNor
                                             if (saveLocation.Contains(@"\\?\"))
                                             {
                                                 saveLocation = saveLocation.Replace(@"\\?\", "");
-                                                path1 = @"\\?\UNC\" + saveLocation;
+                                                path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                             }
                                             else
                                             {
-                                                path1 = @"\\?\UNC\" + saveLocation;
+                                                path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                             }
 
                                             foreach (char chr in Path.GetInvalidPathChars())
@@ -758,11 +759,11 @@ namespace BelsaNor
                                         if (saveLocation.Contains(@"\\?\"))
                                         {
                                             saveLocation = saveLocation.Replace(@"\\?\", "");
-                                            path1 = @"\\?\UNC\" + saveLocation;
+                                            path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                         }
                                         else
                                         {
-                                            path1 = @"\\?\UNC\" + saveLocation;
+                                            path1 = @"\\?\UNC\" + GetNetworkPathForLongPath(saveLocation);
                                         }
 
                                         foreach (char chr in Path.GetInvalidPathChars())

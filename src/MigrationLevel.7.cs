@@ -152,14 +152,13 @@ namespace BelsaNor
                                             // here without the share's leading backslashes. It is
                                             // only valid when strDownload names a server share, so
                                             // a local path fails here too.
-                                            path3 = "\\\\?\\UNC\\" + strDownload;
+                                            path3 = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
                                         }
                                         else
                                         {
-                                            // strDownload is used as it stands; only the "\\?\"
-                                            // prefix is stripped, and any leading "\\" of a share
-                                            // is kept.
-                                            path3 = "\\\\?\\UNC\\" + strDownload;
+                                            // The same form for a path without the "\\?\" prefix:
+                                            // the share's leading "\\" is left out.
+                                            path3 = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
                                         }
                                         char[] invalidPathChars3 = Path.GetInvalidPathChars();
                                         foreach (char item3 in invalidPathChars3)
@@ -293,15 +292,16 @@ namespace BelsaNor
                                     WriteLog(DateTime.Now.ToString() + "___" + exc2.Message + "\n" + exc2.StackTrace + "\n______________________________________\n\n\n");
                                     string path8 = "";
                                     // This has the same UNC fallback as above; a "\\?\" left in
-                                    // strDownload is removed before "\\?\UNC\" is added.
+                                    // strDownload is removed, and the share's leading "\\" is left
+                                    // out, before "\\?\UNC\" is added.
                                     if (strDownload.Contains("\\\\?\\"))
                                     {
                                         strDownload = strDownload.Replace("\\\\?\\", "");
-                                        path8 = "\\\\?\\UNC\\" + strDownload;
+                                        path8 = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
                                     }
                                     else
                                     {
-                                        path8 = "\\\\?\\UNC\\" + strDownload;
+                                        path8 = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
                                     }
                                     char[] invalidPathChars6 = Path.GetInvalidPathChars();
                                     foreach (char item6 in invalidPathChars6)

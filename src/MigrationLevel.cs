@@ -134,14 +134,14 @@ namespace BelsaNor
             try
             {
                 // The disk path is the output root plus the tree path with ':' removed. An empty
-                // segment, such as the start of a "\\server" root, resets the result to a single
-                // backslash.
+                // segment at the start, such as that of a "\\server" root, gives a single
+                // backslash; one further on keeps the path built so far.
                 var pathArray = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split(new[] { '\\' });
                 var strPath = "";
                 foreach (var pa in pathArray)
                 {
                     if (pa == "")
-                        strPath = @"\";
+                        strPath = strPath == "" ? @"\" : strPath;
                     else
                     {
                         if (strPath == "")
@@ -214,7 +214,7 @@ namespace BelsaNor
                 foreach (var pa in pathArray)
                 {
                     if (pa == "")
-                        strPath = @"\";
+                        strPath = strPath == "" ? @"\" : strPath;
                     else
                     {
                         if (strPath == "")
@@ -278,7 +278,10 @@ namespace BelsaNor
             strPath = strPath.Replace(@"\\?\", "");
             // Only the part below the output root is cleaned, so the drive colon in m_MainPath is
             // kept. When the input is not under the root, the whole path is cleaned and the root
-            // is added in front again.
+            // is added in front again. The root itself is returned as the root; rebuilt from its
+            // segments it may start with one more backslash (Mono's "\tmp" gives "\\tmp").
+            if (strPath.TrimStart('\\') == MainFormCustom.m_MainPath.TrimStart('\\'))
+                return MainFormCustom.m_MainPath;
             var strfull = strPath.Replace(MainFormCustom.m_MainPath + "\\", "");
             if (strfull.Contains(':') || strfull.Contains('/') || strfull.Contains('?') || strfull.Contains('*') || strfull.Contains('<') || strfull.Contains('>') || strfull.Contains('|'))
             {
@@ -319,7 +322,7 @@ namespace BelsaNor
                 foreach (var pa in pathArray)
                 {
                     if (pa == "")
-                        strPath = @"\";
+                        strPath = strPath == "" ? @"\" : strPath;
                     else
                     {
 
@@ -412,7 +415,8 @@ namespace BelsaNor
                                 {
                                     // The first fallback retries with the "\\?\" long-path prefix
                                     // for paths longer than the normal limit. A second failure
-                                    // tries the "\\?\UNC\" form. If that also throws, the whole
+                                    // tries the "\\?\UNC\" form, with a share's leading "\\"
+                                    // left out after the prefix. If that also throws, the whole
                                     // folder is abandoned through the outer catch.
                                     try
                                     {
@@ -443,11 +447,11 @@ namespace BelsaNor
                                         if (folderpath.Contains(@"\\?\"))
                                         {
                                             folderpath = folderpath.Replace(@"\\?\", "");
-                                            s = @"\\?\UNC\" + folderpath;
+                                            s = @"\\?\UNC\" + GetNetworkPathForLongPath(folderpath);
                                         }
                                         else
                                         {
-                                            s = @"\\?\UNC\" + folderpath;
+                                            s = @"\\?\UNC\" + GetNetworkPathForLongPath(folderpath);
                                         }
                                         foreach (char invalidPathChar in Path.GetInvalidPathChars())
                                         {
@@ -523,11 +527,11 @@ namespace BelsaNor
                                     if (folderpath.Contains(@"\\?\"))
                                     {
                                         folderpath = folderpath.Replace(@"\\?\", "");
-                                        s = @"\\?\UNC\" + folderpath;
+                                        s = @"\\?\UNC\" + GetNetworkPathForLongPath(folderpath);
                                     }
                                     else
                                     {
-                                        s = @"\\?\UNC\" + folderpath;
+                                        s = @"\\?\UNC\" + GetNetworkPathForLongPath(folderpath);
                                     }
                                     foreach (char invalidPathChar in Path.GetInvalidPathChars())
                                     {

@@ -156,6 +156,38 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void AttachmentsWhoseSavedNamesMeetAreAllKept()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
+            // Names too long for the folder are cut to their first 10 characters.
+            string first = "Quarterly_" + new string('x', 200) + "1.pdf", second = "Quarterly_" + new string('y', 200) + "2.pdf";
+            Write(eml, "long.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Long", first, second));
+
+            TaskRun run = RunOn(new[] { new[] { "EML Folder", eml } }, "buttonAttachment", Options(output));
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "eml/Quarterly_(Sorted)(1).temp", "eml/Quarterly_(Sorted).temp" }, Files(output));
+            Assert.Equal("Content of " + second, File.ReadAllText(Path.Combine(output, "eml", "Quarterly_(Sorted)(1).temp")));
+        }
+
+        [Fact]
+        public void APngWithoutExtensionIsKeptBesideAPngOfTheSameName()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
+            // Two PNG images: the signature, a different byte, and the IEND chunk.
+            Func<byte, string> png = b => Convert.ToBase64String(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, b, 0x49, 0x45, 0x4E, 0x44, 0xAE, 0x42, 0x60, 0x82 });
+            Func<string, string> text = name => Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("Content of " + name));
+            Write(eml, "pic.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Pictures", "pic.png", "pic")
+                .Replace(text("pic.png"), png(1)).Replace(text("pic"), png(2)));
+
+            TaskRun run = RunOn(new[] { new[] { "EML Folder", eml } }, "buttonAttachment", Options(output, ("checkBoxWithoutExtension", true)));
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "eml/pic(1).png", "eml/pic.png" }, Files(output));
+            Assert.Equal(1, File.ReadAllBytes(Path.Combine(output, "eml", "pic.png"))[11]);
+        }
+
+        [Fact]
         public void ARootTickedWithASubfolderUntickedGivesItsOwnItemsAndTheTickedSubfolders()
         {
             string root = NewFolder(), mail = Path.Combine(root, "mail"), dest = Path.Combine(root, "out"), output = Path.Combine(root, "att");
@@ -182,6 +214,79 @@ namespace BelsaNor.Tests
             Assert.Equal(new[] { "mail/Own.eml", "mail/Sub/Deep.eml" }, Files(dest));
             Assert.Equal("Extraction Completed.", run.Status);
             Assert.Equal(new[] { "mail/Sub/s.txt", "mail/r.txt" }, Files(output));
+        }
+
+        /// <summary>The mail source "mail" holds the folder ":" and below it "Sub" with one
+        /// message; whole ticks the source, else Sub alone is ticked.</summary>
+        [Theory]
+        [InlineData("EML Folder", "buttonAttachment", false)]
+        [InlineData("EML Folder", "buttonEmail", false)]
+        [InlineData("EMLX Folder", "buttonAttachment", false)]
+        [InlineData("MSG Folder", "buttonAttachment", false)]
+        [InlineData("Outlook", "buttonAttachment", false)]
+        [InlineData("Outlook", "buttonAttachment", true)]
+        [InlineData("Outlook", "buttonEmail", true)]
+        [InlineData("OST/PST", "buttonEmail", true)]
+        [InlineData("OST/PST", "buttonEmail", false)]
+        [InlineData("OST/PST", "buttonAttachment", true)]
+        [InlineData("OST/PST", "buttonAttachment", false)]
+        public void AFolderNamedOnlyWithColonsKeepsThePathAboveIt(string type, string job, bool whole)
+        {
+            string root = NewFolder(), profiles = Path.Combine(root, "Profiles"), output = Path.Combine(root, "out");
+            // The Outlook profile P holds the store "mail"; any other source is the folder or file "mail".
+            string mail = Path.Combine(type == "Outlook" ? Path.Combine(profiles, "P") : root, "mail");
+            // ':' is left out of output folder names, so this folder's name is empty there.
+            string sub = Path.Combine(mail, ":", "Sub"), message = EmlWithAttachments("alice@example.com", "bob@example.com", null, "Sub", "s.txt");
+            if (type == "EMLX Folder")
+                Write(sub, "s.emlx", message.Length + "\n" + message);
+            else if (type == "MSG Folder")
+                Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(Write(root, "s.eml", message), new Aspose.Email.EmlLoadOptions()))
+                    .Save(Path.Combine(Directory.CreateDirectory(sub).FullName, "s.msg"), Aspose.Email.SaveOptions.DefaultMsgUnicode);
+            else if (type == "OST/PST")
+            {
+                using (Aspose.Email.Storage.Pst.PersonalStorage pst = Aspose.Email.Storage.Pst.PersonalStorage.Create(mail, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode))
+                    pst.RootFolder.AddSubFolder(":", true).AddSubFolder("Sub", true).AddMessage(
+                        Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(Write(root, "s.eml", message), new Aspose.Email.EmlLoadOptions())));
+            }
+            else
+                Write(sub, "s.eml", message);
+            TaskRun run = null;
+            string profilesBefore = Environment.GetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES");
+            try
+            {
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profiles);
+                Ui.Run(() =>
+                {
+                    using (MainWindow w = new MainWindow())
+                    {
+                        w.Wait(w.Form.funToAddSource(type, type == "Outlook" ? "P" : Win(mail)));
+                        w.Form.funToCheckNode(whole ? w.Tree.Nodes[0] : w.Tree.Nodes[0].Nodes[0].Nodes[0], true);
+                        run = RunTask(w, job, job == "buttonEmail" ? Options(output, ("checkBoxOneFilePerFolder", true)) : Options(output));
+                    }
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profilesBefore);
+                MainFormCustom.m_NS = null;
+                MainFormCustom.m_ChoosedProfile = "";
+            }
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { job == "buttonEmail" ? "mail/Sub/Email Addresses.csv" : "mail/Sub/s.txt" }, Files(output));
+        }
+
+        [Fact]
+        public void ASourceNamedOnlyWithColonsIsSavedInTheOutputFolderItself()
+        {
+            string root = NewFolder(), mail = Path.Combine(root, ":"), output = Path.Combine(root, "out");
+            Write(mail, "t.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Top", "t.txt"));
+            Write(Path.Combine(mail, "Sub"), "s.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Sub", "s.txt"));
+
+            TaskRun run = RunOn(new[] { new[] { "EML Folder", mail } }, "buttonAttachment", Options(output));
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "Sub/s.txt", "t.txt" }, Files(output));
         }
 
         [Fact]
