@@ -135,6 +135,7 @@ namespace BelsaNor
                     // for a root only when it is a disk folder.
                     foreach (TreeNode tr in list)
                     {
+                        try
                         {
                             if (m_bool)
                             {
@@ -776,8 +777,8 @@ namespace BelsaNor
                                     else if (objGS.Type.Equals("EML Folder"))
                                     {
                                         // This EML branch has no try of its own. A failure while
-                                        // loading a file outside the per-attachment try ends the
-                                        // whole run through the outer catch.
+                                        // loading a file outside the per-attachment try ends this
+                                        // folder through the catch of the list loop.
                                         string strPath = MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "");
                                         strPath = funToMakeDirAcceptable(strPath);
                                         labelMigratingFolder.Invoke(new Action(delegate
@@ -1784,6 +1785,17 @@ namespace BelsaNor
                                     }
                                 }
                             }
+                        }
+                        catch (Exception exp)
+                        {
+                            // A failure in one folder ends that folder only, as in the EMLX
+                            // branch. The list loop goes on to the next node.
+                            Exception ex = exp;
+                            WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                            objTop.Invoke(new Action(delegate
+                            {
+                                System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            }));
                         }
                     }
                 }

@@ -441,5 +441,36 @@ namespace BelsaNor.Tests
             Assert.Equal(2, failed.Messages.Count);
             Assert.Equal("Extraction stopped by an error.", failed.Status);
         }
-    }
+    
+
+        [Fact]
+        public void ADamagedMessageEndsOnlyItsFolderAndTheRunGoesOn()
+        {
+            string root = NewFolder(), msg = Path.Combine(root, "msg"), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
+            string bad = Msg(msg, "bad.msg", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Bad", "x.txt"));
+            File.WriteAllBytes(bad, Damaged(File.ReadAllBytes(bad)));
+            Msg(Path.Combine(msg, "Sub"), "s.msg", EmlWithAttachments("carol@example.com", "bob@example.com", null, "Sub", "s.txt"));
+            Msg(Path.Combine(msg, "Other"), "o.msg", EmlWithAttachments("dave@example.com", "bob@example.com", null, "Other", "o.txt"));
+            Write(eml, "top.eml", EmlWithAttachments("erin@example.com", "bob@example.com", null, "Top", "a.txt"));
+            TaskRun run = null;
+
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("MSG Folder", Win(msg)));
+                    w.Wait(w.Form.funToAddSource("EML Folder", Win(eml)));
+                    foreach (TreeNode node in w.Tree.Nodes)
+                        w.Form.funToCheckNode(node, true);
+                    // msg is partly checked, so its own messages are read first, and one is damaged.
+                    w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Other"), false);
+                    run = RunTask(w, "buttonAttachment", Options(output));
+                }
+            });
+
+            Assert.Contains("Invalid storage type: 9.", run.Messages);
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "eml/a.txt", "msg/Sub/s.txt" }, Files(output));
+        }
+}
 }

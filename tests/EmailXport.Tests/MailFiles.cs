@@ -65,6 +65,27 @@ namespace BelsaNor.Tests
             return path;
         }
 
+        /// <summary>Writes the message of the EML text as a .msg file called name in folder.</summary>
+        public static string Msg(string folder, string name, string eml)
+        {
+            string path = Path.Combine(folder, name);
+            Directory.CreateDirectory(folder);
+            Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(Write(NewFolder(), "m.eml", eml), new Aspose.Email.EmlLoadOptions()))
+                .Save(path, Aspose.Email.SaveOptions.DefaultMsgUnicode);
+            return path;
+        }
+
+        /// <summary>
+        /// The bytes of a .msg file with one directory entry damaged (a storage type that does not
+        /// exist), so reading it fails with "Invalid storage type: 9.".
+        /// </summary>
+        public static byte[] Damaged(byte[] msg)
+        {
+            byte[] bytes = (byte[])msg.Clone();
+            bytes[512 + BitConverter.ToInt32(bytes, 0x30) * 512 + 128 + 0x42] = 9;
+            return bytes;
+        }
+
         public static string Write(string folder, string name, string text)
         {
             Directory.CreateDirectory(folder);
