@@ -736,11 +736,24 @@ namespace BelsaNor
 
                     var loadOptions = new Aspose.Email.MsgLoadOptions();
                     loadOptions.PreserveTnefAttachments = true;
-                    // A load failure jumps to the catch at the end of this method. That also skips
-                    // the size update and every subfolder of sDir.
-                    var attachments = Aspose.Email.Mapi.MapiMessage.Load(a, loadOptions).Attachments;
+                    // A message that fails to load is logged and shown, and the loop moves on to
+                    // the next one, so the size update and the subfolders of sDir still follow.
+                    MapiAttachmentCollection attachments = null;
+                    try
+                    {
+                        attachments = Aspose.Email.Mapi.MapiMessage.Load(a, loadOptions).Attachments;
+                    }
+                    catch (Exception e)
+                    {
+                        Exception ex = e;
+                        WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                        objTop.Invoke(new Action(delegate ()
+                        {
+                            MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        }));
+                    }
                     // iterate through all attachments in the message
-                    if (attachments.Count != 0)
+                    if (attachments != null && attachments.Count != 0)
                     {
                         foreach (Aspose.Email.Mapi.MapiAttachment attachment in attachments)
                         {

@@ -991,8 +991,23 @@ namespace BelsaNor
                                             Aspose.Email.MsgLoadOptions options = new Aspose.Email.MsgLoadOptions();
                                             options.PreserveTnefAttachments = true;
 
-                                            MapiAttachmentCollection attachments1 = MapiMessage.Load(file, options).Attachments;
-                                            if (attachments1.Count != 0)
+                                            // A message that fails to load is logged and shown, and
+                                            // the loop moves on to the next file.
+                                            MapiAttachmentCollection attachments1 = null;
+                                            try
+                                            {
+                                                attachments1 = MapiMessage.Load(file, options).Attachments;
+                                            }
+                                            catch (Exception exp)
+                                            {
+                                                Exception ex = exp;
+                                                WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                objTop.Invoke(new Action(delegate
+                                                {
+                                                    System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                }));
+                                            }
+                                            if (attachments1 != null && attachments1.Count != 0)
                                             {
 
                                                 foreach (MapiAttachment attachment in attachments1)

@@ -472,5 +472,20 @@ namespace BelsaNor.Tests
             Assert.Equal("Extraction Completed.", run.Status);
             Assert.Equal(new[] { "eml/a.txt", "msg/Sub/s.txt" }, Files(output));
         }
+
+        [Fact]
+        public void ADamagedMessageOfACheckedMsgFolderLeavesItsOtherMessagesAndSubfolders()
+        {
+            string root = NewFolder(), msg = Path.Combine(root, "msg"), output = Path.Combine(root, "out");
+            string bad = Msg(msg, "bad.msg", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Bad", "x.txt"));
+            File.WriteAllBytes(bad, Damaged(File.ReadAllBytes(bad)));
+            Msg(msg, "good.msg", EmlWithAttachments("carol@example.com", "bob@example.com", null, "Good", "g.txt"));
+            Msg(Path.Combine(msg, "Sub"), "s.msg", EmlWithAttachments("dave@example.com", "bob@example.com", null, "Sub", "s.txt"));
+
+            TaskRun run = RunOn(new[] { new[] { "MSG Folder", msg } }, "buttonAttachment", Options(output));
+
+            Assert.Contains("Invalid storage type: 9.", run.Messages);
+            Assert.Equal(new[] { "msg/Sub/s.txt", "msg/g.txt" }, Files(output));
+        }
 }
 }
