@@ -569,6 +569,7 @@ namespace BelsaNor
 
                     progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
                     label1.Invoke(new Action(() => { label1.Text = "Exporting item No.- " + i.ToString() + " of " + iTotal.ToString(); }));
+                    try
                     {
                         EmlLoadOptions emlLoadOptions = new EmlLoadOptions();
                         // TNEF attachments are kept as they are when the .eml is loaded.
@@ -663,6 +664,13 @@ namespace BelsaNor
                                 }
                             }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        // A message that fails to load is logged and shown, and the loop moves on to the
+                        // next one, so the folder's size and its subfolders still follow.
+                        WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                        objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                     }
                     i++;
                 }

@@ -134,12 +134,24 @@ namespace BelsaNor
                         // loaded message.
                         var loadOptions = new Aspose.Email.EmlLoadOptions();
                         loadOptions.PreserveTnefAttachments = true;
-                        // A message that fails to load throws past the per-attachment handlers to
-                        // the catch below. That ends this folder, so the remaining messages are
-                        // skipped and no size is recorded for the messages already read.
-                        var attachments = Aspose.Email.Mapi.MapiMessage.Load(a, loadOptions).Attachments;
+                        // A message that fails to load is logged and shown, and the loop moves on
+                        // to the next one, so the size of the messages read is still recorded.
+                        MapiAttachmentCollection attachments = null;
+                        try
+                        {
+                            attachments = Aspose.Email.Mapi.MapiMessage.Load(a, loadOptions).Attachments;
+                        }
+                        catch (Exception e)
+                        {
+                            Exception ex = e;
+                            WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                            objTop.Invoke(new Action(delegate ()
+                            {
+                                MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            }));
+                        }
                         // iterate through all attachments in the message
-                        if (attachments.Count != 0)
+                        if (attachments != null && attachments.Count != 0)
                         {
                             foreach (MapiAttachment attachment in attachments)
                             {

@@ -776,9 +776,9 @@ namespace BelsaNor
                                     }
                                     else if (objGS.Type.Equals("EML Folder"))
                                     {
-                                        // This EML branch has no try of its own. A failure while
-                                        // loading a file outside the per-attachment try ends this
-                                        // folder through the catch of the list loop.
+                                        // This EML branch has no try of its own. A failure outside
+                                        // the per-file and per-attachment tries ends this folder
+                                        // through the catch of the list loop.
                                         string strPath = MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "");
                                         strPath = funToMakeDirAcceptable(strPath);
                                         labelMigratingFolder.Invoke(new Action(delegate
@@ -823,8 +823,23 @@ namespace BelsaNor
                                             // decoded, so they appear in the attachment
                                             // collection.
                                             options.PreserveTnefAttachments = true;
-                                            MapiAttachmentCollection attachments1 = MapiMessage.Load(file, options).Attachments;
-                                            if (attachments1.Count != 0)
+                                            // A message that fails to load is logged and shown, and
+                                            // the loop moves on to the next file.
+                                            MapiAttachmentCollection attachments1 = null;
+                                            try
+                                            {
+                                                attachments1 = MapiMessage.Load(file, options).Attachments;
+                                            }
+                                            catch (Exception exp)
+                                            {
+                                                Exception ex = exp;
+                                                WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                objTop.Invoke(new Action(delegate
+                                                {
+                                                    System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                }));
+                                            }
+                                            if (attachments1 != null && attachments1.Count != 0)
                                             {
 
                                                 foreach (MapiAttachment attachment in attachments1)

@@ -487,5 +487,19 @@ namespace BelsaNor.Tests
             Assert.Contains("Invalid storage type: 9.", run.Messages);
             Assert.Equal(new[] { "msg/Sub/s.txt", "msg/g.txt" }, Files(output));
         }
+
+        [Fact]
+        public void EachUnreadableFileOfAnEmlFileSetIsShownAndTheOthersAreRead()
+        {
+            string root = NewFolder(), set = Path.Combine(root, "set"), output = Path.Combine(root, "out");
+            Write(set, "a.eml", "");
+            Write(set, "b.eml", "");
+            Write(set, "c.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "C", "c.txt"));
+
+            TaskRun run = RunOn(new[] { new[] { "EML File", set } }, "buttonAttachment", Options(output));
+
+            Assert.Equal(2, run.Messages.Count(m => m == "End of stream."));
+            Assert.Equal(new[] { "set/c.txt" }, Files(output));
+        }
 }
 }
