@@ -1003,9 +1003,8 @@ namespace BelsaNor
                     // for free and expired copies.
                     long uploaded = 0;
                     int i = 1;
-                    // This loop has no per-item try and no cancel check. A file that fails to load
-                    // ends the whole method through the outer catch, and the size update below is
-                    // then skipped.
+                    // This loop has no cancel check. A file that fails to load is logged and shown,
+                    // and the loop goes on with the next one.
                     foreach (DataGridViewRow mail in MainFormCustom.m_DGV_Selected)
                     {
                         // A free or expired copy stops after 25 files here: the pass with i = 26
@@ -1021,6 +1020,7 @@ namespace BelsaNor
                             uploaded += (int)theFile.Length;
                         }
 
+                        try
                         {
                             progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
                             label1.Invoke(new Action(() => { label1.Text = "Extracting item No.- " + i.ToString() + " of " + MainFormCustom.m_DGV_Selected.Count.ToString(); }));
@@ -1373,6 +1373,14 @@ namespace BelsaNor
                             }
 
                         }
+                        catch (Exception exc)
+                        {
+                            Exception MEEE = exc;
+
+                            WriteLog(DateTime.Now.ToString() + "___" + MEEE.Message + "\n" + MEEE.StackTrace + "\n______________________________________\n\n\n");
+
+                            objTop.Invoke(new Action(() => { MessageBox.Show(objTop, MEEE.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+                        }
                         i++;
                     }
 
@@ -1416,8 +1424,8 @@ namespace BelsaNor
                     #region stepThr6
 
                     // The MSG branch follows the same pattern as the EML branch: size counting for
-                    // licensed copies, a 25-file cap for free and expired copies, and no per-item
-                    // try or cancel check.
+                    // licensed copies, a 25-file cap for free and expired copies, a per-item try
+                    // and no cancel check.
                     long uploaded = 0;
 
                     int i = 1;
@@ -1432,6 +1440,7 @@ namespace BelsaNor
                             uploaded += (int)theFile.Length;
                         }
 
+                        try
                         {
                             progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
                             label1.Invoke(new Action(() => { label1.Text = "Extracting item No.- " + i.ToString() + " of " + MainFormCustom.m_DGV_Selected.Count.ToString(); }));
@@ -1771,6 +1780,14 @@ namespace BelsaNor
                                 }
                                 #endregion
                             }
+                        }
+                        catch (Exception exc)
+                        {
+                            Exception MEEE = exc;
+
+                            WriteLog(DateTime.Now.ToString() + "___" + MEEE.Message + "\n" + MEEE.StackTrace + "\n______________________________________\n\n\n");
+
+                            objTop.Invoke(new Action(() => { MessageBox.Show(objTop, MEEE.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                         }
                         i++;
                     }
