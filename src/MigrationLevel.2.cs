@@ -419,328 +419,350 @@ namespace BelsaNor
                                 label1.Text = "Extracting item No.- " + counter.ToString() + " of " + iTotal.ToString();
                             }));
 
-                            MessageInfo minfo = messageCollection[counter];
-                            string strmsgclass = minfo.MessageClass;
-                            // The comparison is exact and case-sensitive. Only these three
-                            // spellings count as mail, and classes such as "IPM.Note.SMIME" match
-                            // no branch and are skipped.
-                            if (strmsgclass.Equals("IPM.Note") || strmsgclass.Equals("IPM.NOTE") || strmsgclass.Equals("IPM.Post"))
+                            try
                             {
+                                MessageInfo minfo = messageCollection[counter];
+                                string strmsgclass = minfo.MessageClass;
+                                // The comparison is exact and case-sensitive. Only these three
+                                // spellings count as mail, and classes such as "IPM.Note.SMIME" match
+                                // no branch and are skipped.
+                                if (strmsgclass.Equals("IPM.Note") || strmsgclass.Equals("IPM.NOTE") || strmsgclass.Equals("IPM.Post"))
+                                {
 
 
-                                MapiMessage mainMsg = (MapiMessage)m_PS.ExtractMessage(minfo).ToMapiMessageItem();
-                                // BCC comes from two sources, the recipient table and the
-                                // display-BCC property. Both are passed on, and any merging of
-                                // repeats is left to add_address_to_list.
-                                if (m_BoolBCC == true)
-                                {
-                                    if (mainMsg.Recipients.Count() > 0)
+                                    MapiMessage mainMsg = (MapiMessage)m_PS.ExtractMessage(minfo).ToMapiMessageItem();
+                                    // BCC comes from two sources, the recipient table and the
+                                    // display-BCC property. Both are passed on, and any merging of
+                                    // repeats is left to add_address_to_list.
+                                    if (m_BoolBCC == true)
                                     {
-                                        foreach (MapiRecipient mrRecipt in mainMsg.Recipients)
+                                        if (mainMsg.Recipients.Count() > 0)
                                         {
-                                            if (mrRecipt.RecipientType.Equals(MapiRecipientType.MAPI_BCC))
+                                            foreach (MapiRecipient mrRecipt in mainMsg.Recipients)
                                             {
-                                                string strtemp = mrRecipt.EmailAddress;
-                                                if (strtemp != null)
-                                                {
-                                                    add_address_to_list(strtemp, "BCC");
-                                                }
-                                            }
-                                        }
-                                    }
-                                    MapiProperty mph = mainMsg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
-                                    if (mph != null)
-                                    {
-                                        // NUL characters in the raw property bytes are stripped.
-                                        // The property text goes on as one string even when it
-                                        // names several recipients.
-                                        string strtemp = System.Text.Encoding.Default.GetString(mph.Data, 0, mph.Data.Length).Replace("\0", "");
-                                        add_address_to_list(strtemp, "BCC");
-                                    }
-                                }
-                                if (m_BoolCC == true)
-                                {
-                                    if (mainMsg.Recipients.Count() > 0)
-                                    {
-                                        foreach (MapiRecipient mrRecipt in mainMsg.Recipients)
-                                        {
-                                            if (mrRecipt.RecipientType.Equals(MapiRecipientType.MAPI_CC))
-                                            {
-                                                string strtemp = mrRecipt.EmailAddress;
-                                                if (strtemp != null)
-                                                {
-                                                    add_address_to_list(strtemp, "CC");
-                                                }
-                                            }
-                                        }
-                                    }
-                                    MapiProperty mph = mainMsg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
-                                    if (mph != null)
-                                    {
-                                        string strtemp = System.Text.Encoding.Default.GetString(mph.Data, 0, mph.Data.Length).Replace("\0", "");
-                                        add_address_to_list(strtemp, "CC");
-                                    }
-                                }
-                                if (m_BoolTo == true)
-                                {
-                                    if (mainMsg.Recipients.Count() > 0)
-                                    {
-                                        foreach (MapiRecipient mrRecipt in mainMsg.Recipients)
-                                        {
-                                            if (mrRecipt.RecipientType.Equals(MapiRecipientType.MAPI_TO))
-                                            {
-                                                string strtemp = mrRecipt.EmailAddress;
-                                                if (strtemp != null)
-                                                {
-                                                    add_address_to_list(strtemp, "To");
-                                                }
-                                            }
-                                        }
-                                    }
-                                    MapiProperty mpTo = mainMsg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
-                                    if (mpTo != null)
-                                    {
-                                        string strtemp = System.Text.Encoding.Default.GetString(mpTo.Data, 0, mpTo.Data.Length).Replace("\0", "");
-                                        add_address_to_list(strtemp, "To");
-                                    }
-                                    // Addresses the message was received by, or received on behalf
-                                    // of, are also counted as To.
-                                    MapiProperty mpTo2 = mainMsg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
-                                    if (mpTo2 != null)
-                                    {
-                                        string strtemp = System.Text.Encoding.Default.GetString(mpTo2.Data, 0, mpTo2.Data.Length).Replace("\0", "");
-                                        add_address_to_list(strtemp, "To");
-                                    }
-                                    MapiProperty mpTo3 = mainMsg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
-                                    if (mpTo3 != null)
-                                    {
-                                        string strtemp = System.Text.Encoding.Default.GetString(mpTo3.Data, 0, mpTo3.Data.Length).Replace("\0", "");
-                                        add_address_to_list(strtemp, "To");
-                                    }
-                                }
-                                if (m_BoolFrom == true)
-                                {
-                                    // The sender is read from three properties, and each one found
-                                    // is passed on, so one message can add the same sender up to
-                                    // three times.
-                                    MapiProperty mpFrom = mainMsg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
-                                    if (mpFrom != null)
-                                    {
-                                        string strtemp = System.Text.Encoding.Default.GetString(mpFrom.Data, 0, mpFrom.Data.Length).Replace("\0", "");
-                                        add_address_to_list(strtemp, "From");
-                                    }
-
-                                    MapiProperty mpFrom1 = mainMsg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
-                                    if (mpFrom1 != null)
-                                    {
-                                        string strtemp = System.Text.Encoding.Default.GetString(mpFrom1.Data, 0, mpFrom1.Data.Length).Replace("\0", "");
-                                        add_address_to_list(strtemp, "From");
-                                    }
-                                    MapiProperty mpFrom2 = mainMsg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
-                                    if (mpFrom2 != null)
-                                    {
-                                        string strtemp = System.Text.Encoding.Default.GetString(mpFrom2.Data, 0, mpFrom2.Data.Length).Replace("\0", "");
-                                        add_address_to_list(strtemp, "From");
-                                    }
-                                }
-                            }
-                            else if (strmsgclass.Equals("IPM.Contact"))
-                            {
-                                if (m_BoolContact == true)
-                                {
-                                    // Each of Email1 to Email3 has its own try, so a failure on
-                                    // one slot still lets the others be read. Failures are only
-                                    // logged.
-                                    MapiContact mpContact = (MapiContact)m_PS.ExtractMessage(minfo).ToMapiMessageItem();
-                                    try
-                                    {
-                                        string strtemp = mpContact.ElectronicAddresses.Email1.EmailAddress;
-                                        if (strtemp != null)
-                                        {
-                                            add_address_to_list(strtemp, "Contact");
-                                        }
-                                    }
-                                    catch (Exception exm)
-                                    {
-                                        WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
-                                        var exmsg = exm.Message;
-                                    }
-                                    try
-                                    {
-                                        string strtemp = mpContact.ElectronicAddresses.Email2.EmailAddress;
-                                        if (strtemp != null)
-                                        {
-                                            add_address_to_list(strtemp, "Contact");
-                                        }
-                                    }
-                                    catch (Exception exm)
-                                    {
-                                        WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
-                                        var exmsg = exm.Message;
-                                    }
-                                    try
-                                    {
-                                        string strtemp = mpContact.ElectronicAddresses.Email3.EmailAddress;
-                                        if (strtemp != null)
-                                        {
-                                            add_address_to_list(strtemp, "Contact");
-                                        }
-                                    }
-                                    catch (Exception exm)
-                                    {
-                                        WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
-                                        var exmsg = exm.Message;
-                                    }
-                                }
-                            }
-                            else if (strmsgclass.Equals("IPM.DistList"))
-                            {
-                                // Distribution list members are controlled by the contact option
-                                // and stored under "Contact".
-                                if (m_BoolContact == true)
-                                {
-                                    MapiDistributionList mlContact = (MapiDistributionList)m_PS.ExtractMessage(minfo).ToMapiMessageItem();
-                                    try
-                                    {
-                                        if (mlContact.Members.Count > 0)
-                                        {
-                                            foreach (MapiDistributionListMember memMap in mlContact.Members)
-                                            {
-                                                if (memMap.EmailAddress != null)
-                                                {
-                                                    add_address_to_list(memMap.EmailAddress, "Contact");
-                                                }
-                                            }
-                                        }
-                                    }
-                                    catch (Exception exm)
-                                    {
-                                        WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
-                                        var exmsg = exm.Message;
-                                    }
-                                }
-                            }
-                            else if (strmsgclass.Equals("IPM.Task"))
-                            {
-                                if (m_BoolTask == true)
-                                {
-                                    // Task attendees and task recipients are read in separate
-                                    // tries, so a failure in one does not skip the other.
-                                    MapiTask mpContact = (MapiTask)m_PS.ExtractMessage(minfo).ToMapiMessageItem();
-                                    try
-                                    {
-                                        foreach (MapiRecipient memMap in mpContact.Users.Attendees)
-                                        {
-                                            if (memMap.EmailAddress != null)
-                                            {
-                                                add_address_to_list(memMap.EmailAddress, "Task");
-                                            }
-                                        }
-                                    }
-                                    catch (Exception exm)
-                                    {
-                                        WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
-                                        var exmsg = exm.Message;
-                                    }
-                                    try
-                                    {
-                                        foreach (MapiRecipient memMap in mpContact.Recipients)
-                                        {
-                                            if (memMap.EmailAddress != null)
-                                            {
-                                                add_address_to_list(memMap.EmailAddress, "Task");
-                                            }
-                                        }
-                                    }
-                                    catch (Exception exm)
-                                    {
-                                        WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
-                                        var exmsg = exm.Message;
-                                    }
-                                }
-                            }
-                            else if (strmsgclass.Equals("IPM.Appointment"))
-                            {
-                                if (m_BoolCalendar == true)
-                                {
-                                    // The organizer, recipients and attendees are read in separate
-                                    // tries. An address that appears in more than one of them is
-                                    // passed on each time.
-                                    MapiCalendar mpContact = (MapiCalendar)m_PS.ExtractMessage(minfo).ToMapiMessageItem();
-                                    try
-                                    {
-                                        string strtemp = mpContact.Organizer.EmailAddress;
-                                        if (strtemp != null)
-                                        {
-                                            add_address_to_list(strtemp, "Calendar");
-                                        }
-                                    }
-                                    catch (Exception exm)
-                                    {
-                                        WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
-                                        var exmsg = exm.Message;
-                                    }
-                                    try
-                                    {
-                                        foreach (MapiRecipient memMap in mpContact.Recipients)
-                                        {
-                                            if (memMap.EmailAddress != null)
-                                            {
-                                                add_address_to_list(memMap.EmailAddress, "Calendar");
-                                            }
-                                        }
-                                    }
-                                    catch (Exception exm)
-                                    {
-                                        WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
-                                        var exmsg = exm.Message;
-                                    }
-                                    try
-                                    {
-                                        foreach (MapiRecipient memMap in mpContact.Attendees.AppointmentRecipients)
-                                        {
-                                            if (memMap.EmailAddress != null)
-                                            {
-                                                add_address_to_list(memMap.EmailAddress, "Calendar");
-                                            }
-                                        }
-                                    }
-                                    catch (Exception exm)
-                                    {
-                                        WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
-                                        var exmsg = exm.Message;
-                                    }
-                                }
-                            }
-                            else if (strmsgclass.Equals("IPM.Activity"))
-                            {
-                                if (m_BoolJournal == true)
-                                {
-                                    MapiJournal mpJournal = (MapiJournal)m_PS.ExtractMessage(minfo).ToMapiMessageItem();
-                                    try
-                                    {
-                                        if (mpJournal.Recipients.Count() > 0)
-                                        {
-                                            foreach (MapiRecipient mrRecipt in mpJournal.Recipients)
-                                            {
-                                                // Only recipients typed as BCC are taken from
-                                                // journal entries.
                                                 if (mrRecipt.RecipientType.Equals(MapiRecipientType.MAPI_BCC))
                                                 {
                                                     string strtemp = mrRecipt.EmailAddress;
                                                     if (strtemp != null)
                                                     {
-                                                        add_address_to_list(strtemp, "Journal");
+                                                        add_address_to_list(strtemp, "BCC");
                                                     }
                                                 }
                                             }
                                         }
+                                        MapiProperty mph = mainMsg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
+                                        if (mph != null)
+                                        {
+                                            // NUL characters in the raw property bytes are stripped.
+                                            // The property text goes on as one string even when it
+                                            // names several recipients.
+                                            string strtemp = System.Text.Encoding.Default.GetString(mph.Data, 0, mph.Data.Length).Replace("\0", "");
+                                            add_address_to_list(strtemp, "BCC");
+                                        }
                                     }
-                                    catch (Exception exm)
+                                    if (m_BoolCC == true)
                                     {
-                                        WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
-                                        var exmsg = exm.Message;
+                                        if (mainMsg.Recipients.Count() > 0)
+                                        {
+                                            foreach (MapiRecipient mrRecipt in mainMsg.Recipients)
+                                            {
+                                                if (mrRecipt.RecipientType.Equals(MapiRecipientType.MAPI_CC))
+                                                {
+                                                    string strtemp = mrRecipt.EmailAddress;
+                                                    if (strtemp != null)
+                                                    {
+                                                        add_address_to_list(strtemp, "CC");
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        MapiProperty mph = mainMsg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
+                                        if (mph != null)
+                                        {
+                                            string strtemp = System.Text.Encoding.Default.GetString(mph.Data, 0, mph.Data.Length).Replace("\0", "");
+                                            add_address_to_list(strtemp, "CC");
+                                        }
                                     }
+                                    if (m_BoolTo == true)
+                                    {
+                                        if (mainMsg.Recipients.Count() > 0)
+                                        {
+                                            foreach (MapiRecipient mrRecipt in mainMsg.Recipients)
+                                            {
+                                                if (mrRecipt.RecipientType.Equals(MapiRecipientType.MAPI_TO))
+                                                {
+                                                    string strtemp = mrRecipt.EmailAddress;
+                                                    if (strtemp != null)
+                                                    {
+                                                        add_address_to_list(strtemp, "To");
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        MapiProperty mpTo = mainMsg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
+                                        if (mpTo != null)
+                                        {
+                                            string strtemp = System.Text.Encoding.Default.GetString(mpTo.Data, 0, mpTo.Data.Length).Replace("\0", "");
+                                            add_address_to_list(strtemp, "To");
+                                        }
+                                        // Addresses the message was received by, or received on behalf
+                                        // of, are also counted as To.
+                                        MapiProperty mpTo2 = mainMsg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
+                                        if (mpTo2 != null)
+                                        {
+                                            string strtemp = System.Text.Encoding.Default.GetString(mpTo2.Data, 0, mpTo2.Data.Length).Replace("\0", "");
+                                            add_address_to_list(strtemp, "To");
+                                        }
+                                        MapiProperty mpTo3 = mainMsg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
+                                        if (mpTo3 != null)
+                                        {
+                                            string strtemp = System.Text.Encoding.Default.GetString(mpTo3.Data, 0, mpTo3.Data.Length).Replace("\0", "");
+                                            add_address_to_list(strtemp, "To");
+                                        }
+                                    }
+                                    if (m_BoolFrom == true)
+                                    {
+                                        // The sender is read from three properties, and each one found
+                                        // is passed on, so one message can add the same sender up to
+                                        // three times.
+                                        MapiProperty mpFrom = mainMsg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
+                                        if (mpFrom != null)
+                                        {
+                                            string strtemp = System.Text.Encoding.Default.GetString(mpFrom.Data, 0, mpFrom.Data.Length).Replace("\0", "");
+                                            add_address_to_list(strtemp, "From");
+                                        }
+
+                                        MapiProperty mpFrom1 = mainMsg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
+                                        if (mpFrom1 != null)
+                                        {
+                                            string strtemp = System.Text.Encoding.Default.GetString(mpFrom1.Data, 0, mpFrom1.Data.Length).Replace("\0", "");
+                                            add_address_to_list(strtemp, "From");
+                                        }
+                                        MapiProperty mpFrom2 = mainMsg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
+                                        if (mpFrom2 != null)
+                                        {
+                                            string strtemp = System.Text.Encoding.Default.GetString(mpFrom2.Data, 0, mpFrom2.Data.Length).Replace("\0", "");
+                                            add_address_to_list(strtemp, "From");
+                                        }
+                                    }
+                                }
+                                else if (strmsgclass.Equals("IPM.Contact"))
+                                {
+                                    if (m_BoolContact == true)
+                                    {
+                                        // Each of Email1 to Email3 has its own try, so a failure on
+                                        // one slot still lets the others be read. Failures are only
+                                        // logged.
+                                        MapiContact mpContact = (MapiContact)m_PS.ExtractMessage(minfo).ToMapiMessageItem();
+                                        try
+                                        {
+                                            string strtemp = mpContact.ElectronicAddresses.Email1.EmailAddress;
+                                            if (strtemp != null)
+                                            {
+                                                add_address_to_list(strtemp, "Contact");
+                                            }
+                                        }
+                                        catch (Exception exm)
+                                        {
+                                            WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
+                                            var exmsg = exm.Message;
+                                        }
+                                        try
+                                        {
+                                            string strtemp = mpContact.ElectronicAddresses.Email2.EmailAddress;
+                                            if (strtemp != null)
+                                            {
+                                                add_address_to_list(strtemp, "Contact");
+                                            }
+                                        }
+                                        catch (Exception exm)
+                                        {
+                                            WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
+                                            var exmsg = exm.Message;
+                                        }
+                                        try
+                                        {
+                                            string strtemp = mpContact.ElectronicAddresses.Email3.EmailAddress;
+                                            if (strtemp != null)
+                                            {
+                                                add_address_to_list(strtemp, "Contact");
+                                            }
+                                        }
+                                        catch (Exception exm)
+                                        {
+                                            WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
+                                            var exmsg = exm.Message;
+                                        }
+                                    }
+                                }
+                                else if (strmsgclass.Equals("IPM.DistList"))
+                                {
+                                    // Distribution list members are controlled by the contact option
+                                    // and stored under "Contact".
+                                    if (m_BoolContact == true)
+                                    {
+                                        MapiDistributionList mlContact = (MapiDistributionList)m_PS.ExtractMessage(minfo).ToMapiMessageItem();
+                                        try
+                                        {
+                                            if (mlContact.Members.Count > 0)
+                                            {
+                                                foreach (MapiDistributionListMember memMap in mlContact.Members)
+                                                {
+                                                    if (memMap.EmailAddress != null)
+                                                    {
+                                                        add_address_to_list(memMap.EmailAddress, "Contact");
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        catch (Exception exm)
+                                        {
+                                            WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
+                                            var exmsg = exm.Message;
+                                        }
+                                    }
+                                }
+                                else if (strmsgclass.Equals("IPM.Task"))
+                                {
+                                    if (m_BoolTask == true)
+                                    {
+                                        // Task attendees and task recipients are read in separate
+                                        // tries, so a failure in one does not skip the other.
+                                        MapiTask mpContact = (MapiTask)m_PS.ExtractMessage(minfo).ToMapiMessageItem();
+                                        try
+                                        {
+                                            foreach (MapiRecipient memMap in mpContact.Users.Attendees)
+                                            {
+                                                if (memMap.EmailAddress != null)
+                                                {
+                                                    add_address_to_list(memMap.EmailAddress, "Task");
+                                                }
+                                            }
+                                        }
+                                        catch (Exception exm)
+                                        {
+                                            WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
+                                            var exmsg = exm.Message;
+                                        }
+                                        try
+                                        {
+                                            foreach (MapiRecipient memMap in mpContact.Recipients)
+                                            {
+                                                if (memMap.EmailAddress != null)
+                                                {
+                                                    add_address_to_list(memMap.EmailAddress, "Task");
+                                                }
+                                            }
+                                        }
+                                        catch (Exception exm)
+                                        {
+                                            WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
+                                            var exmsg = exm.Message;
+                                        }
+                                    }
+                                }
+                                else if (strmsgclass.Equals("IPM.Appointment"))
+                                {
+                                    if (m_BoolCalendar == true)
+                                    {
+                                        // The organizer, recipients and attendees are read in separate
+                                        // tries. An address that appears in more than one of them is
+                                        // passed on each time.
+                                        MapiCalendar mpContact = (MapiCalendar)m_PS.ExtractMessage(minfo).ToMapiMessageItem();
+                                        try
+                                        {
+                                            string strtemp = mpContact.Organizer.EmailAddress;
+                                            if (strtemp != null)
+                                            {
+                                                add_address_to_list(strtemp, "Calendar");
+                                            }
+                                        }
+                                        catch (Exception exm)
+                                        {
+                                            WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
+                                            var exmsg = exm.Message;
+                                        }
+                                        try
+                                        {
+                                            foreach (MapiRecipient memMap in mpContact.Recipients)
+                                            {
+                                                if (memMap.EmailAddress != null)
+                                                {
+                                                    add_address_to_list(memMap.EmailAddress, "Calendar");
+                                                }
+                                            }
+                                        }
+                                        catch (Exception exm)
+                                        {
+                                            WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
+                                            var exmsg = exm.Message;
+                                        }
+                                        try
+                                        {
+                                            foreach (MapiRecipient memMap in mpContact.Attendees.AppointmentRecipients)
+                                            {
+                                                if (memMap.EmailAddress != null)
+                                                {
+                                                    add_address_to_list(memMap.EmailAddress, "Calendar");
+                                                }
+                                            }
+                                        }
+                                        catch (Exception exm)
+                                        {
+                                            WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
+                                            var exmsg = exm.Message;
+                                        }
+                                    }
+                                }
+                                else if (strmsgclass.Equals("IPM.Activity"))
+                                {
+                                    if (m_BoolJournal == true)
+                                    {
+                                        MapiJournal mpJournal = (MapiJournal)m_PS.ExtractMessage(minfo).ToMapiMessageItem();
+                                        try
+                                        {
+                                            if (mpJournal.Recipients.Count() > 0)
+                                            {
+                                                foreach (MapiRecipient mrRecipt in mpJournal.Recipients)
+                                                {
+                                                    // Only recipients typed as BCC are taken from
+                                                    // journal entries.
+                                                    if (mrRecipt.RecipientType.Equals(MapiRecipientType.MAPI_BCC))
+                                                    {
+                                                        string strtemp = mrRecipt.EmailAddress;
+                                                        if (strtemp != null)
+                                                        {
+                                                            add_address_to_list(strtemp, "Journal");
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        catch (Exception exm)
+                                        {
+                                            WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
+                                            var exmsg = exm.Message;
+                                        }
+                                    }
+                                }
+                            }
+                            catch (Exception exm)
+                            {
+                                // An item that cannot be read is reported as the catch below
+                                // reports it, but the loop goes on, so the folder's other items,
+                                // its save and its subfolders still follow.
+                                if (exm.Message.Contains("is not supported by now") || exm.Message == "Unable to read beyond the end of the stream." || exm.Message.Contains("Invalid"))
+                                {
+                                    WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
+                                }
+                                else
+                                {
+                                    WriteLog(DateTime.Now.ToString() + "___" + exm.Message + "\n" + exm.StackTrace + "\n" + "______________________________________" + "\n\n\n");
+                                    objTop.Invoke(new Action(() =>
+                                    {
+                                        System.Windows.Forms.MessageBox.Show(objTop, exm.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                    })
+                                    );
                                 }
                             }
                         }

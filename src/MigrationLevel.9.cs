@@ -503,350 +503,370 @@ namespace BelsaNor
                                                         label1.Text = "Extracting item No.- " + i.ToString() + " of " + iTotal.ToString();
                                                     }));
 
-                                                    Aspose.Email.Storage.Pst.MessageInfo mi = OutlookEmails2[i];
-                                                    string strClass = mi.MessageClass;
-
-                                                    // Both casings of the note class are compared,
-                                                    // because Equals here is ordinal and case-sensitive.
-                                                    // Other classes are routed to the branches below,
-                                                    // and unknown classes are skipped.
-                                                    if (strClass.Equals("IPM.Note") || strClass.Equals("IPM.NOTE") || strClass.Equals("IPM.Post"))
+                                                    try
                                                     {
-                                                        // The message is extracted only for classes that are
-                                                        // handled, so skipped classes cost no read.
-                                                        MapiMessage msg = (MapiMessage)pst.ExtractMessage(mi).ToMapiMessageItem();
-                                                        // For each kind of address, two sources are added:
-                                                        // the typed recipient table and the display string
-                                                        // property. The same address can arrive from both,
-                                                        // and add_address_to_list receives both.
-                                                        if (m_BoolBCC)
-                                                        {
-                                                            if (msg.Recipients.Count > 0)
-                                                            {
-                                                                foreach (MapiRecipient objRec in msg.Recipients)
-                                                                {
-                                                                    MapiRecipientType recipientType = objRec.RecipientType;
+                                                        Aspose.Email.Storage.Pst.MessageInfo mi = OutlookEmails2[i];
+                                                        string strClass = mi.MessageClass;
 
-                                                                    if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
-                                                                    {
-                                                                        string strTemp = objRec.EmailAddress;
-
-                                                                        if (strTemp != null)
-                                                                        {
-                                                                            add_address_to_list(strTemp, "BCC");
-                                                                        }
-                                                                    }
-                                                                }
-                                                            }
-                                                            // The indexer can return null when the property is
-                                                            // absent, which the check below relies on.
-                                                            MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
-                                                            if (prBcc != null)
-                                                            {
-                                                                // The property bytes are decoded with the system
-                                                                // default code page and every NUL character is
-                                                                // removed. Wide-string data would otherwise carry a
-                                                                // zero between letters and a terminating zero.
-                                                                string strTemp = System.Text.Encoding.Default.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
-                                                                add_address_to_list(strTemp, "BCC");
-                                                            }
-                                                        }
-                                                        if (m_BoolCC)
+                                                        // Both casings of the note class are compared,
+                                                        // because Equals here is ordinal and case-sensitive.
+                                                        // Other classes are routed to the branches below,
+                                                        // and unknown classes are skipped.
+                                                        if (strClass.Equals("IPM.Note") || strClass.Equals("IPM.NOTE") || strClass.Equals("IPM.Post"))
                                                         {
-                                                            if (msg.Recipients.Count > 0)
-                                                            {
-                                                                foreach (MapiRecipient objRec in msg.Recipients)
-                                                                {
-                                                                    MapiRecipientType recipientType = objRec.RecipientType;
-                                                                    if (recipientType.Equals(MapiRecipientType.MAPI_CC))
-                                                                    {
-                                                                        string strTemp = objRec.EmailAddress;
-                                                                        if (strTemp != null)
-                                                                        {
-                                                                            add_address_to_list(strTemp, "CC");
-                                                                        }
-                                                                    }
-                                                                }
-                                                            }
-
-                                                            MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
-                                                            if (prCC != null)
-                                                            {
-                                                                string strTemp = System.Text.Encoding.Default.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
-                                                                add_address_to_list(strTemp, "CC");
-                                                            }
-                                                        }
-                                                        if (m_BoolTo)
-                                                        {
-                                                            if (msg.Recipients.Count > 0)
-                                                            {
-                                                                foreach (MapiRecipient objRec in msg.Recipients)
-                                                                {
-                                                                    MapiRecipientType recipientType = objRec.RecipientType;
-                                                                    if (recipientType.Equals(MapiRecipientType.MAPI_TO))
-                                                                    {
-                                                                        string strTemp = objRec.EmailAddress;
-                                                                        if (strTemp != null)
-                                                                        {
-                                                                            add_address_to_list(strTemp, "To");
-                                                                        }
-                                                                    }
-                                                                }
-                                                            }
-
-                                                            MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
-                                                            if (prTo != null)
-                                                            {
-                                                                string strTemp = System.Text.Encoding.Default.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
-                                                                add_address_to_list(strTemp, "To");
-                                                            }
-
-                                                            // For To, the received-representing and received-by
-                                                            // addresses are also collected. This one uses the
-                                                            // tag without the _W suffix, while the EML, EMLX,
-                                                            // MSG, OLM and MBOX branches use the _W tag.
-                                                            MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
-                                                            if (prRec != null)
-                                                            {
-                                                                string strTemp = System.Text.Encoding.Default.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
-                                                                add_address_to_list(strTemp, "To");
-                                                            }
-
-                                                            MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
-                                                            if (prRecBy != null)
-                                                            {
-                                                                string strTemp = System.Text.Encoding.Default.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
-                                                                add_address_to_list(strTemp, "To");
-                                                            }
-                                                        }
-                                                        // Sender addresses come from three properties:
-                                                        // sender, sent-representing, and sent-representing
-                                                        // SMTP. Each is added when present, so one sender
-                                                        // can be added up to three times.
-                                                        if (m_BoolFrom)
-                                                        {
-                                                            MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
-                                                            if (msgFrom != null)
-                                                            {
-                                                                string strTemp = System.Text.Encoding.Default.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
-                                                                add_address_to_list(strTemp, "From");
-                                                            }
-
-                                                            MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
-                                                            if (msgFromRep != null)
-                                                            {
-                                                                string strTemp = System.Text.Encoding.Default.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
-                                                                add_address_to_list(strTemp, "From");
-                                                            }
-
-                                                            MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
-                                                            if (msgFromRepSmtp != null)
-                                                            {
-                                                                string strTemp = System.Text.Encoding.Default.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
-                                                                add_address_to_list(strTemp, "From");
-                                                            }
-                                                        }
-                                                    }
-                                                    else if (strClass.Equals("IPM.Contact"))
-                                                    {
-                                                        if (m_BoolContact)
-                                                        {
-                                                            // Each of the three e-mail slots is read in its own
-                                                            // try. An exception on one slot is logged, and the
-                                                            // other slots are still read.
-                                                            MapiContact msg = (MapiContact)pst.ExtractMessage(mi).ToMapiMessageItem();
-                                                            try
-                                                            {
-                                                                string strTemp = msg.ElectronicAddresses.Email1.EmailAddress;
-                                                                if (strTemp != null)
-                                                                {
-                                                                    add_address_to_list(strTemp, "Contact");
-                                                                }
-                                                            }
-                                                            catch (Exception excp)
-                                                            {
-                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                                var strError = excp.Message;
-                                                            }
-                                                            try
-                                                            {
-                                                                string strTemp = msg.ElectronicAddresses.Email2.EmailAddress;
-                                                                if (strTemp != null)
-                                                                {
-                                                                    add_address_to_list(strTemp, "Contact");
-                                                                }
-                                                            }
-                                                            catch (Exception excp)
-                                                            {
-                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                                var strError = excp.Message;
-                                                            }
-                                                            try
-                                                            {
-                                                                string strTemp = msg.ElectronicAddresses.Email3.EmailAddress;
-                                                                if (strTemp != null)
-                                                                {
-                                                                    add_address_to_list(strTemp, "Contact");
-                                                                }
-                                                            }
-                                                            catch (Exception excp)
-                                                            {
-                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                                var strError = excp.Message;
-                                                            }
-                                                        }
-                                                    }
-                                                    else if (strClass.Equals("IPM.DistList"))
-                                                    {
-                                                        if (m_BoolContact)
-                                                        {
-                                                            // A distribution list contributes each member
-                                                            // address under "Contact", and only when
-                                                            // m_BoolContact is set.
-                                                            MapiDistributionList msg = (MapiDistributionList)pst.ExtractMessage(mi).ToMapiMessageItem();
-                                                            try
-                                                            {
-                                                                if (msg.Members.Count > 0)
-                                                                {
-                                                                    foreach (MapiDistributionListMember objRec in msg.Members)
-                                                                    {
-                                                                        if (objRec.EmailAddress != null)
-                                                                        {
-                                                                            add_address_to_list(objRec.EmailAddress, "Contact");
-                                                                        }
-                                                                    }
-                                                                }
-                                                            }
-                                                            catch (Exception excp)
-                                                            {
-                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                                var strError = excp.Message;
-                                                            }
-                                                        }
-                                                    }
-                                                    else if (strClass.Equals("IPM.Task"))
-                                                    {
-                                                        if (m_BoolTask)
-                                                        {
-                                                            // Task addresses come from both the attendee list
-                                                            // and the recipient table, each in its own try so
-                                                            // that one failing does not skip the other.
-                                                            MapiTask msg = (MapiTask)pst.ExtractMessage(mi).ToMapiMessageItem();
-                                                            try
-                                                            {
-                                                                foreach (MapiRecipient objRec in msg.Users.Attendees)
-                                                                {
-                                                                    if (objRec.EmailAddress != null)
-                                                                    {
-                                                                        add_address_to_list(objRec.EmailAddress, "Task");
-                                                                    }
-                                                                }
-                                                            }
-                                                            catch (Exception excp)
-                                                            {
-                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                                var strError = excp.Message;
-                                                            }
-                                                            try
-                                                            {
-                                                                foreach (MapiRecipient objRec in msg.Recipients)
-                                                                {
-                                                                    if (objRec.EmailAddress != null)
-                                                                    {
-                                                                        add_address_to_list(objRec.EmailAddress, "Task");
-                                                                    }
-                                                                }
-                                                            }
-                                                            catch (Exception excp)
-                                                            {
-                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                                var strError = excp.Message;
-                                                            }
-                                                        }
-                                                    }
-                                                    else if (strClass.Equals("IPM.Appointment"))
-                                                    {
-                                                        if (m_BoolCalendar)
-                                                        {
-                                                            // Calendar addresses come from the organizer, the
-                                                            // recipient table and the appointment recipients.
-                                                            // Each source is read in its own try.
-                                                            MapiCalendar msg = (MapiCalendar)pst.ExtractMessage(mi).ToMapiMessageItem();
-                                                            try
-                                                            {
-                                                                string strTemp = msg.Organizer.EmailAddress;
-                                                                if (strTemp != null)
-                                                                {
-                                                                    add_address_to_list(strTemp, "Calendar");
-                                                                }
-                                                            }
-                                                            catch (Exception excp)
-                                                            {
-                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                                var strError = excp.Message;
-                                                            }
-                                                            try
-                                                            {
-                                                                foreach (MapiRecipient objRec in msg.Recipients)
-                                                                {
-                                                                    if (objRec.EmailAddress != null)
-                                                                    {
-                                                                        add_address_to_list(objRec.EmailAddress, "Calendar");
-                                                                    }
-                                                                }
-                                                            }
-                                                            catch (Exception excp)
-                                                            {
-                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                                var strError = excp.Message;
-                                                            }
-                                                            try
-                                                            {
-                                                                foreach (MapiRecipient objRec in msg.Attendees.AppointmentRecipients)
-                                                                {
-                                                                    if (objRec.EmailAddress != null)
-                                                                    {
-                                                                        add_address_to_list(objRec.EmailAddress, "Calendar");
-                                                                    }
-                                                                }
-                                                            }
-                                                            catch (Exception excp)
-                                                            {
-                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                                var strError = excp.Message;
-                                                            }
-                                                        }
-                                                    }
-                                                    else if (strClass.Equals("IPM.Activity"))
-                                                    {
-                                                        if (m_BoolJournal)
-                                                        {
-                                                            // Only BCC-typed recipients of a journal item are
-                                                            // collected, and they are added under "Journal".
-                                                            MapiJournal msg = (MapiJournal)pst.ExtractMessage(mi).ToMapiMessageItem();
-                                                            try
+                                                            // The message is extracted only for classes that are
+                                                            // handled, so skipped classes cost no read.
+                                                            MapiMessage msg = (MapiMessage)pst.ExtractMessage(mi).ToMapiMessageItem();
+                                                            // For each kind of address, two sources are added:
+                                                            // the typed recipient table and the display string
+                                                            // property. The same address can arrive from both,
+                                                            // and add_address_to_list receives both.
+                                                            if (m_BoolBCC)
                                                             {
                                                                 if (msg.Recipients.Count > 0)
                                                                 {
                                                                     foreach (MapiRecipient objRec in msg.Recipients)
                                                                     {
                                                                         MapiRecipientType recipientType = objRec.RecipientType;
+
                                                                         if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
                                                                         {
                                                                             string strTemp = objRec.EmailAddress;
+
                                                                             if (strTemp != null)
                                                                             {
-                                                                                add_address_to_list(strTemp, "Journal");
+                                                                                add_address_to_list(strTemp, "BCC");
                                                                             }
                                                                         }
                                                                     }
                                                                 }
+                                                                // The indexer can return null when the property is
+                                                                // absent, which the check below relies on.
+                                                                MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
+                                                                if (prBcc != null)
+                                                                {
+                                                                    // The property bytes are decoded with the system
+                                                                    // default code page and every NUL character is
+                                                                    // removed. Wide-string data would otherwise carry a
+                                                                    // zero between letters and a terminating zero.
+                                                                    string strTemp = System.Text.Encoding.Default.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
+                                                                    add_address_to_list(strTemp, "BCC");
+                                                                }
                                                             }
-                                                            catch (Exception excp)
+                                                            if (m_BoolCC)
                                                             {
-                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                                var strError = excp.Message;
+                                                                if (msg.Recipients.Count > 0)
+                                                                {
+                                                                    foreach (MapiRecipient objRec in msg.Recipients)
+                                                                    {
+                                                                        MapiRecipientType recipientType = objRec.RecipientType;
+                                                                        if (recipientType.Equals(MapiRecipientType.MAPI_CC))
+                                                                        {
+                                                                            string strTemp = objRec.EmailAddress;
+                                                                            if (strTemp != null)
+                                                                            {
+                                                                                add_address_to_list(strTemp, "CC");
+                                                                            }
+                                                                        }
+                                                                    }
+                                                                }
+
+                                                                MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
+                                                                if (prCC != null)
+                                                                {
+                                                                    string strTemp = System.Text.Encoding.Default.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
+                                                                    add_address_to_list(strTemp, "CC");
+                                                                }
                                                             }
+                                                            if (m_BoolTo)
+                                                            {
+                                                                if (msg.Recipients.Count > 0)
+                                                                {
+                                                                    foreach (MapiRecipient objRec in msg.Recipients)
+                                                                    {
+                                                                        MapiRecipientType recipientType = objRec.RecipientType;
+                                                                        if (recipientType.Equals(MapiRecipientType.MAPI_TO))
+                                                                        {
+                                                                            string strTemp = objRec.EmailAddress;
+                                                                            if (strTemp != null)
+                                                                            {
+                                                                                add_address_to_list(strTemp, "To");
+                                                                            }
+                                                                        }
+                                                                    }
+                                                                }
+
+                                                                MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
+                                                                if (prTo != null)
+                                                                {
+                                                                    string strTemp = System.Text.Encoding.Default.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
+                                                                    add_address_to_list(strTemp, "To");
+                                                                }
+
+                                                                // For To, the received-representing and received-by
+                                                                // addresses are also collected. This one uses the
+                                                                // tag without the _W suffix, while the EML, EMLX,
+                                                                // MSG, OLM and MBOX branches use the _W tag.
+                                                                MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
+                                                                if (prRec != null)
+                                                                {
+                                                                    string strTemp = System.Text.Encoding.Default.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
+                                                                    add_address_to_list(strTemp, "To");
+                                                                }
+
+                                                                MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
+                                                                if (prRecBy != null)
+                                                                {
+                                                                    string strTemp = System.Text.Encoding.Default.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
+                                                                    add_address_to_list(strTemp, "To");
+                                                                }
+                                                            }
+                                                            // Sender addresses come from three properties:
+                                                            // sender, sent-representing, and sent-representing
+                                                            // SMTP. Each is added when present, so one sender
+                                                            // can be added up to three times.
+                                                            if (m_BoolFrom)
+                                                            {
+                                                                MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
+                                                                if (msgFrom != null)
+                                                                {
+                                                                    string strTemp = System.Text.Encoding.Default.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
+                                                                    add_address_to_list(strTemp, "From");
+                                                                }
+
+                                                                MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
+                                                                if (msgFromRep != null)
+                                                                {
+                                                                    string strTemp = System.Text.Encoding.Default.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
+                                                                    add_address_to_list(strTemp, "From");
+                                                                }
+
+                                                                MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
+                                                                if (msgFromRepSmtp != null)
+                                                                {
+                                                                    string strTemp = System.Text.Encoding.Default.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
+                                                                    add_address_to_list(strTemp, "From");
+                                                                }
+                                                            }
+                                                        }
+                                                        else if (strClass.Equals("IPM.Contact"))
+                                                        {
+                                                            if (m_BoolContact)
+                                                            {
+                                                                // Each of the three e-mail slots is read in its own
+                                                                // try. An exception on one slot is logged, and the
+                                                                // other slots are still read.
+                                                                MapiContact msg = (MapiContact)pst.ExtractMessage(mi).ToMapiMessageItem();
+                                                                try
+                                                                {
+                                                                    string strTemp = msg.ElectronicAddresses.Email1.EmailAddress;
+                                                                    if (strTemp != null)
+                                                                    {
+                                                                        add_address_to_list(strTemp, "Contact");
+                                                                    }
+                                                                }
+                                                                catch (Exception excp)
+                                                                {
+                                                                    WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                    var strError = excp.Message;
+                                                                }
+                                                                try
+                                                                {
+                                                                    string strTemp = msg.ElectronicAddresses.Email2.EmailAddress;
+                                                                    if (strTemp != null)
+                                                                    {
+                                                                        add_address_to_list(strTemp, "Contact");
+                                                                    }
+                                                                }
+                                                                catch (Exception excp)
+                                                                {
+                                                                    WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                    var strError = excp.Message;
+                                                                }
+                                                                try
+                                                                {
+                                                                    string strTemp = msg.ElectronicAddresses.Email3.EmailAddress;
+                                                                    if (strTemp != null)
+                                                                    {
+                                                                        add_address_to_list(strTemp, "Contact");
+                                                                    }
+                                                                }
+                                                                catch (Exception excp)
+                                                                {
+                                                                    WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                    var strError = excp.Message;
+                                                                }
+                                                            }
+                                                        }
+                                                        else if (strClass.Equals("IPM.DistList"))
+                                                        {
+                                                            if (m_BoolContact)
+                                                            {
+                                                                // A distribution list contributes each member
+                                                                // address under "Contact", and only when
+                                                                // m_BoolContact is set.
+                                                                MapiDistributionList msg = (MapiDistributionList)pst.ExtractMessage(mi).ToMapiMessageItem();
+                                                                try
+                                                                {
+                                                                    if (msg.Members.Count > 0)
+                                                                    {
+                                                                        foreach (MapiDistributionListMember objRec in msg.Members)
+                                                                        {
+                                                                            if (objRec.EmailAddress != null)
+                                                                            {
+                                                                                add_address_to_list(objRec.EmailAddress, "Contact");
+                                                                            }
+                                                                        }
+                                                                    }
+                                                                }
+                                                                catch (Exception excp)
+                                                                {
+                                                                    WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                    var strError = excp.Message;
+                                                                }
+                                                            }
+                                                        }
+                                                        else if (strClass.Equals("IPM.Task"))
+                                                        {
+                                                            if (m_BoolTask)
+                                                            {
+                                                                // Task addresses come from both the attendee list
+                                                                // and the recipient table, each in its own try so
+                                                                // that one failing does not skip the other.
+                                                                MapiTask msg = (MapiTask)pst.ExtractMessage(mi).ToMapiMessageItem();
+                                                                try
+                                                                {
+                                                                    foreach (MapiRecipient objRec in msg.Users.Attendees)
+                                                                    {
+                                                                        if (objRec.EmailAddress != null)
+                                                                        {
+                                                                            add_address_to_list(objRec.EmailAddress, "Task");
+                                                                        }
+                                                                    }
+                                                                }
+                                                                catch (Exception excp)
+                                                                {
+                                                                    WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                    var strError = excp.Message;
+                                                                }
+                                                                try
+                                                                {
+                                                                    foreach (MapiRecipient objRec in msg.Recipients)
+                                                                    {
+                                                                        if (objRec.EmailAddress != null)
+                                                                        {
+                                                                            add_address_to_list(objRec.EmailAddress, "Task");
+                                                                        }
+                                                                    }
+                                                                }
+                                                                catch (Exception excp)
+                                                                {
+                                                                    WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                    var strError = excp.Message;
+                                                                }
+                                                            }
+                                                        }
+                                                        else if (strClass.Equals("IPM.Appointment"))
+                                                        {
+                                                            if (m_BoolCalendar)
+                                                            {
+                                                                // Calendar addresses come from the organizer, the
+                                                                // recipient table and the appointment recipients.
+                                                                // Each source is read in its own try.
+                                                                MapiCalendar msg = (MapiCalendar)pst.ExtractMessage(mi).ToMapiMessageItem();
+                                                                try
+                                                                {
+                                                                    string strTemp = msg.Organizer.EmailAddress;
+                                                                    if (strTemp != null)
+                                                                    {
+                                                                        add_address_to_list(strTemp, "Calendar");
+                                                                    }
+                                                                }
+                                                                catch (Exception excp)
+                                                                {
+                                                                    WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                    var strError = excp.Message;
+                                                                }
+                                                                try
+                                                                {
+                                                                    foreach (MapiRecipient objRec in msg.Recipients)
+                                                                    {
+                                                                        if (objRec.EmailAddress != null)
+                                                                        {
+                                                                            add_address_to_list(objRec.EmailAddress, "Calendar");
+                                                                        }
+                                                                    }
+                                                                }
+                                                                catch (Exception excp)
+                                                                {
+                                                                    WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                    var strError = excp.Message;
+                                                                }
+                                                                try
+                                                                {
+                                                                    foreach (MapiRecipient objRec in msg.Attendees.AppointmentRecipients)
+                                                                    {
+                                                                        if (objRec.EmailAddress != null)
+                                                                        {
+                                                                            add_address_to_list(objRec.EmailAddress, "Calendar");
+                                                                        }
+                                                                    }
+                                                                }
+                                                                catch (Exception excp)
+                                                                {
+                                                                    WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                    var strError = excp.Message;
+                                                                }
+                                                            }
+                                                        }
+                                                        else if (strClass.Equals("IPM.Activity"))
+                                                        {
+                                                            if (m_BoolJournal)
+                                                            {
+                                                                // Only BCC-typed recipients of a journal item are
+                                                                // collected, and they are added under "Journal".
+                                                                MapiJournal msg = (MapiJournal)pst.ExtractMessage(mi).ToMapiMessageItem();
+                                                                try
+                                                                {
+                                                                    if (msg.Recipients.Count > 0)
+                                                                    {
+                                                                        foreach (MapiRecipient objRec in msg.Recipients)
+                                                                        {
+                                                                            MapiRecipientType recipientType = objRec.RecipientType;
+                                                                            if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
+                                                                            {
+                                                                                string strTemp = objRec.EmailAddress;
+                                                                                if (strTemp != null)
+                                                                                {
+                                                                                    add_address_to_list(strTemp, "Journal");
+                                                                                }
+                                                                            }
+                                                                        }
+                                                                    }
+                                                                }
+                                                                catch (Exception excp)
+                                                                {
+                                                                    WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                    var strError = excp.Message;
+                                                                }
+                                                            }
+                                                        }
+                                                    }
+                                                    catch (Exception ex)
+                                                    {
+                                                        // An item that cannot be read is reported as the catch of this
+                                                        // folder reports it, but the loop goes on with the next item.
+                                                        if (ex.Message.Contains("is not supported by now") || ex.Message == "Unable to read beyond the end of the stream." || ex.Message.Contains("Invalid"))
+                                                        {
+                                                            WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                        }
+                                                        else
+                                                        {
+                                                            WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                            objTop.Invoke(new Action(delegate
+                                                            {
+                                                                MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                            }));
                                                         }
                                                     }
                                                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -500,6 +501,29 @@ namespace BelsaNor.Tests
 
             Assert.Equal(2, run.Messages.Count(m => m == "End of stream."));
             Assert.Equal(new[] { "set/c.txt" }, Files(output));
+        }
+
+        [Fact]
+        public void AnUnreadableItemOfAPstFolderLeavesItsOtherItemsAndSubfolders()
+        {
+            string root = NewFolder(), output = Path.Combine(root, "out");
+            string pst = StoreSourceTests.MakePst(root, 2);
+            // The first item of Inbox (from alice) is damaged.
+            using (ZipArchive zip = ZipFile.Open(pst, ZipArchiveMode.Update))
+            {
+                ZipArchiveEntry entry = zip.GetEntry("Inbox/000001.msg");
+                MemoryStream bytes = new MemoryStream();
+                using (Stream stream = entry.Open())
+                    stream.CopyTo(bytes);
+                using (Stream stream = entry.Open())
+                    stream.Write(Damaged(bytes.ToArray()), 0, (int)bytes.Length);
+            }
+
+            TaskRun run = RunOn(new[] { new[] { "OST/PST", pst } }, "buttonEmail", Options(output));
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "Type,Email Address", "To,bob@example.com", "From,bob@example.com", "From,carol@example.com" },
+                File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
         }
 }
 }
