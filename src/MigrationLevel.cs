@@ -306,8 +306,8 @@ namespace BelsaNor
         }
         /// <summary>
         /// Saves the attachments of every message in fI into its own folder, then recurses into the
-        /// subfolders. strfull is the folder's disk path before it is cleaned. A failure in this
-        /// folder ends it and all its subfolders.
+        /// subfolders. strfull is the folder's disk path before it is cleaned. An item that cannot
+        /// be read is skipped; any other failure in this folder ends it and all its subfolders.
         /// </summary>
         public void RecursePST(Aspose.Email.Storage.Pst.FolderInfo fI, string strfull)
         {
@@ -605,61 +605,83 @@ namespace BelsaNor
                             // "iTotal-1 of iTotal".
                             progressBar1.Invoke(new Action(() => { progressBar1.Value = p; }));
                             label1.Invoke(new Action(() => { label1.Text = "Extracting item No.- " + (p).ToString() + " of " + iTotal.ToString(); }));
-                            Aspose.Email.Storage.Pst.MessageInfo contentInfo = Cont[p];
-                            mi = contentInfo;
-                            m_PS.ExtractMessage(mi);
-
-                            Aspose.Email.Mapi.MapiAttachmentCollection lstAttachments = m_PS.ExtractAttachments(contentInfo);
-
-                            if (lstAttachments.Count != 0)
+                            try
                             {
-                                foreach (Aspose.Email.Mapi.MapiAttachment attachment in lstAttachments)
+                                Aspose.Email.Storage.Pst.MessageInfo contentInfo = Cont[p];
+                                mi = contentInfo;
+                                m_PS.ExtractMessage(mi);
+
+                                Aspose.Email.Mapi.MapiAttachmentCollection lstAttachments = m_PS.ExtractAttachments(contentInfo);
+
+                                if (lstAttachments.Count != 0)
                                 {
-                                    // Attachments with no long file name, for example embedded
-                                    // messages, are skipped.
-                                    if (string.IsNullOrEmpty(attachment.LongFileName))
-                                        continue;
-
-                                    bool save = true;
-                                    if (ExtractAttachments.m_BoolFilter)
+                                    foreach (Aspose.Email.Mapi.MapiAttachment attachment in lstAttachments)
                                     {
-                                        bool matched = false;
-                                        foreach (string ext in ExtractAttachments.m_ExtFilter)
-                                        {
-                                            if (GetExtension(attachment.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
-                                                matched = true;
-                                        }
-                                        // With include mode, only matching extensions are saved;
-                                        // with exclude mode, matching extensions are skipped.
-                                        // Matching ignores case.
-                                        save = ExtractAttachments.m_BoolInclude ? matched : !matched;
-                                    }
+                                        // Attachments with no long file name, for example embedded
+                                        // messages, are skipped.
+                                        if (string.IsNullOrEmpty(attachment.LongFileName))
+                                            continue;
 
-                                    if (save)
-                                    {
-                                        try
+                                        bool save = true;
+                                        if (ExtractAttachments.m_BoolFilter)
                                         {
-                                            string fileName = attachment.LongFileName;
-                                            // The attachment name is made safe separately from the
-                                            // folder path; any invalid name character becomes '_'.
-                                            foreach (char invalidFileNameChar in Path.GetInvalidFileNameChars())
+                                            bool matched = false;
+                                            foreach (string ext in ExtractAttachments.m_ExtFilter)
                                             {
-                                                if (fileName.Contains(invalidFileNameChar))
-                                                    fileName = fileName.Replace(invalidFileNameChar, '_');
+                                                if (GetExtension(attachment.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
+                                                    matched = true;
                                             }
-                                            if (attachment.BinaryData != null)
-                                            {
-                                                FunToSaveAttachmentUnique(strFolderPath + "\\" + fileName, "OST/PST", attachment);
-                                            }
+                                            // With include mode, only matching extensions are saved;
+                                            // with exclude mode, matching extensions are skipped.
+                                            // Matching ignores case.
+                                            save = ExtractAttachments.m_BoolInclude ? matched : !matched;
                                         }
-                                        catch (Exception ex3)
+
+                                        if (save)
                                         {
-                                            WriteLog(DateTime.Now.ToString() + "___" + ex3.Message + "\n" + ex3.StackTrace + "\n" + "______________________________________" +
-                                                "\n\n\n");
-                                            objTop.Invoke(new Action(() =>
-                                                MessageBox.Show(objTop, ex3.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error)));
+                                            try
+                                            {
+                                                string fileName = attachment.LongFileName;
+                                                // The attachment name is made safe separately from the
+                                                // folder path; any invalid name character becomes '_'.
+                                                foreach (char invalidFileNameChar in Path.GetInvalidFileNameChars())
+                                                {
+                                                    if (fileName.Contains(invalidFileNameChar))
+                                                        fileName = fileName.Replace(invalidFileNameChar, '_');
+                                                }
+                                                if (attachment.BinaryData != null)
+                                                {
+                                                    FunToSaveAttachmentUnique(strFolderPath + "\\" + fileName, "OST/PST", attachment);
+                                                }
+                                            }
+                                            catch (Exception ex3)
+                                            {
+                                                WriteLog(DateTime.Now.ToString() + "___" + ex3.Message + "\n" + ex3.StackTrace + "\n" + "______________________________________" +
+                                                    "\n\n\n");
+                                                objTop.Invoke(new Action(() =>
+                                                    MessageBox.Show(objTop, ex3.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error)));
+                                            }
                                         }
                                     }
+                                }
+                            }
+                            catch (Exception message1)
+                            {
+                                // An item that cannot be read is reported as the catch below
+                                // reports it, but the loop goes on, so the folder's other items
+                                // and its subfolders still follow.
+                                var ex = message1;
+                                if (ex.Message.Contains("is not supported by now") || ex.Message == "Unable to read beyond the end of the stream." || ex.Message.Contains("Invalid"))
+                                {
+                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n" + "______________________________________" +
+                                        "\n\n\n");
+                                }
+                                else
+                                {
+                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n" + "______________________________________" +
+                                        "\n\n\n");
+                                    objTop.Invoke(new Action(() =>
+                                        MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error)));
                                 }
                             }
                         }
