@@ -476,8 +476,9 @@ namespace BelsaNor
                                 subFolders = objSubFolder.Folders;
                                 subFolder = subFolders[i];
                             }
-                            // Each recursive call logs off and on again before it returns, so the
-                            // loop goes on with the next index in this collection.
+                            // Each recursive call logs off and on again, which closes the objects
+                            // of this session, so the folder and its subfolders are fetched again
+                            // from the new session before the loop goes on with the next index.
                             RecurseOutlook(subFolder.EntryID, path, strStoreID);
                         }
                     }
