@@ -480,6 +480,8 @@ namespace BelsaNor
                             // of this session, so the folder and its subfolders are fetched again
                             // from the new session before the loop goes on with the next index.
                             RecurseOutlook(subFolder.EntryID, path, strStoreID);
+                            objSubFolder = MainFormCustom.m_NS.GetStoreFromID(strStoreID, Type.Missing).GetFolderFromID(id, Type.Missing);
+                            subFolders = objSubFolder.Folders;
                         }
                     }
                 }
@@ -933,7 +935,11 @@ namespace BelsaNor
                                 subFolders = objSubFolder.Folders;
                                 subFolder = subFolders[i];
                             }
+                            // The call logs off and on again, as in RecurseOutlook, so the folder
+                            // and its subfolders are fetched again from the new session.
                             RecurseOutlookAdd(subFolder.EntryID, path, strStoreID);
+                            objSubFolder = MainFormCustom.m_NS.GetStoreFromID(strStoreID, Type.Missing).GetFolderFromID(id, Type.Missing);
+                            subFolders = objSubFolder.Folders;
                         }
                     }
                 }
