@@ -828,10 +828,10 @@ namespace BelsaNor
                     }
 
                 }
-                else if (item.MessageClass.ToUpper().Contains("IPM.meeting".ToUpper()))
+                else if (item.MessageClass.ToUpper().Contains("IPM.Schedule.Meeting".ToUpper()))
                 {
-                    // Meeting branch: the test needs the literal text IPM.MEETING somewhere in the
-                    // upper-cased class.
+                    // Meeting branch: requests, responses and cancellations, whose classes start
+                    // with IPM.Schedule.Meeting.
                     Redemption.RDOMeetingItem itemSource = item as Redemption.RDOMeetingItem;
                     // Same 1..Count walk over the attachments.
                     for (int i = 1; i <= itemSource.Attachments.Count; i++)

@@ -369,6 +369,42 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void TheAttachmentsOfAnOutlookMeetingRequestAreSaved()
+        {
+            string root = NewFolder(), profiles = Path.Combine(root, "Profiles"), inbox = Path.Combine(profiles, "P", "Store", "Inbox"), output = Path.Combine(root, "out");
+            string eml = Write(root, "m.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Meeting", "agenda.txt"));
+            Aspose.Email.Mapi.MapiMessage request = Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eml, new Aspose.Email.EmlLoadOptions()));
+            request.MessageClass = "IPM.Schedule.Meeting.Request";
+            Directory.CreateDirectory(inbox);
+            request.Save(Path.Combine(inbox, "m.msg"), Aspose.Email.SaveOptions.DefaultMsgUnicode);
+            string profilesBefore = Environment.GetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES");
+            TaskRun run = null;
+
+            try
+            {
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profiles);
+                Ui.Run(() =>
+                {
+                    using (MainWindow w = new MainWindow())
+                    {
+                        w.Wait(w.Form.funToAddSource("Outlook", "P"));
+                        w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Inbox"), true);
+                        run = RunTask(w, "buttonAttachment", Options(output));
+                    }
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profilesBefore);
+                MainFormCustom.m_NS = null;
+                MainFormCustom.m_ChoosedProfile = "";
+            }
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "Store/Inbox/agenda.txt" }, Files(output));
+        }
+
+        [Fact]
         public void TheTrialCapsTheItemsOfEachFolder()
         {
             string root = NewFolder(), eml = Path.Combine(root, "eml");
