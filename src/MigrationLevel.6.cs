@@ -539,7 +539,7 @@ namespace BelsaNor
                             }
                         }
                     }
-                    else if (((dynamic)item).MessageClass.ToString().ToUpper().Contains("IPM.meeting".ToUpper()))
+                    else if (((dynamic)item).MessageClass.ToString().ToUpper().Contains("IPM.Schedule.Meeting".ToUpper()))
                     {
                         if (m_BoolCalendar)
                         {
