@@ -556,9 +556,9 @@ namespace BelsaNor
                                     #region
                                     if (m_BoolJournal)
                                     {
-                                        // For journal items, only recipients typed as BCC are
-                                        // taken. Other recipient types on a journal entry are
-                                        // ignored.
+                                        // For journal items, the recipients typed as To are
+                                        // taken: they are the entry's contacts. Other recipient
+                                        // types on a journal entry are ignored.
                                         Aspose.Email.Mapi.MapiJournal journal = (Aspose.Email.Mapi.MapiJournal)Am_newMsg.ToMapiMessageItem();
                                         try
                                         {
@@ -566,7 +566,7 @@ namespace BelsaNor
                                             {
                                                 foreach (Aspose.Email.Mapi.MapiRecipient recipient in journal.Recipients)
                                                 {
-                                                    if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_BCC))
+                                                    if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_TO))
                                                     {
                                                         string strJournal = recipient.EmailAddress;
                                                         if (strJournal != null)
@@ -958,7 +958,7 @@ namespace BelsaNor
                                                     {
                                                         foreach (Aspose.Email.Mapi.MapiRecipient recipient in journal.Recipients)
                                                         {
-                                                            if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_BCC))
+                                                            if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_TO))
                                                             {
                                                                 string strJournal = recipient.EmailAddress;
                                                                 if (strJournal != null)
@@ -1352,7 +1352,7 @@ namespace BelsaNor
                                         {
                                             foreach (Aspose.Email.Mapi.MapiRecipient recipient in journal.Recipients)
                                             {
-                                                if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_BCC))
+                                                if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_TO))
                                                 {
                                                     string strJournal = recipient.EmailAddress;
                                                     if (strJournal != null)
@@ -1761,7 +1761,7 @@ namespace BelsaNor
                                         {
                                             foreach (Aspose.Email.Mapi.MapiRecipient recipient in journal.Recipients)
                                             {
-                                                if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_BCC))
+                                                if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_TO))
                                                 {
                                                     string strJournal = recipient.EmailAddress;
                                                     if (strJournal != null)
@@ -2158,7 +2158,7 @@ namespace BelsaNor
                                             {
                                                 foreach (Aspose.Email.Mapi.MapiRecipient recipient in journal.Recipients)
                                                 {
-                                                    if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_BCC))
+                                                    if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_TO))
                                                     {
                                                         string strJournal = recipient.EmailAddress;
                                                         if (strJournal != null)

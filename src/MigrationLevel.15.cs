@@ -99,7 +99,7 @@ namespace BelsaNor
         /// Adds the addresses of one item, chosen by the m_Bool* switches. The message class picks
         /// what is read, as in the OLM branch of ExtractEmails: contacts and distribution lists
         /// give "Contact", tasks "Task", appointments "Calendar", journal entries "Journal" (their
-        /// BCC recipients, as everywhere in this form); any other class is read as mail: the
+        /// contacts, the recipients typed as To); any other class is read as mail: the
         /// recipient table and the display and address properties give "To", "CC", "BCC" and
         /// "From".
         /// </summary>
@@ -152,7 +152,7 @@ namespace BelsaNor
                     {
                         foreach (MapiRecipient objRec in ((MapiJournal)msg.ToMapiMessageItem()).Recipients)
                         {
-                            if (objRec.RecipientType.Equals(MapiRecipientType.MAPI_BCC))
+                            if (objRec.RecipientType.Equals(MapiRecipientType.MAPI_TO))
                                 add_address_to_list(objRec.EmailAddress, "Journal");
                         }
                     }

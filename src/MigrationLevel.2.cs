@@ -725,9 +725,9 @@ namespace BelsaNor
                                             {
                                                 foreach (MapiRecipient mrRecipt in mpJournal.Recipients)
                                                 {
-                                                    // Only recipients typed as BCC are taken from
-                                                    // journal entries.
-                                                    if (mrRecipt.RecipientType.Equals(MapiRecipientType.MAPI_BCC))
+                                                    // A journal entry's contacts are its recipients,
+                                                    // all typed as To.
+                                                    if (mrRecipt.RecipientType.Equals(MapiRecipientType.MAPI_TO))
                                                     {
                                                         string strtemp = mrRecipt.EmailAddress;
                                                         if (strtemp != null)

@@ -823,8 +823,8 @@ namespace BelsaNor
                                                         {
                                                             if (m_BoolJournal)
                                                             {
-                                                                // Only BCC-typed recipients of a journal item are
-                                                                // collected, and they are added under "Journal".
+                                                                // The recipients of a journal item are its contacts,
+                                                                // typed as To, and they are added under "Journal".
                                                                 MapiJournal msg = (MapiJournal)pst.ExtractMessage(mi).ToMapiMessageItem();
                                                                 try
                                                                 {
@@ -833,7 +833,7 @@ namespace BelsaNor
                                                                         foreach (MapiRecipient objRec in msg.Recipients)
                                                                         {
                                                                             MapiRecipientType recipientType = objRec.RecipientType;
-                                                                            if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
+                                                                            if (recipientType.Equals(MapiRecipientType.MAPI_TO))
                                                                             {
                                                                                 string strTemp = objRec.EmailAddress;
                                                                                 if (strTemp != null)
@@ -1854,7 +1854,7 @@ namespace BelsaNor
                                                                 foreach (MapiRecipient objRec in msg.Recipients)
                                                                 {
                                                                     MapiRecipientType recipientType = objRec.RecipientType;
-                                                                    if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
+                                                                    if (recipientType.Equals(MapiRecipientType.MAPI_TO))
                                                                     {
                                                                         string strTemp = objRec.EmailAddress;
                                                                         if (strTemp != null)

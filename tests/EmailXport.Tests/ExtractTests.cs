@@ -561,5 +561,22 @@ namespace BelsaNor.Tests
             Assert.Equal(new[] { "Type,Email Address", "To,bob@example.com", "From,bob@example.com", "From,carol@example.com" },
                 File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
         }
+
+        [Fact]
+        public void TheContactsOfAJournalEntryAreJournalAddresses()
+        {
+            string root = NewFolder(), pst = Path.Combine(root, "journal.pst"), output = Path.Combine(root, "out");
+            string eml = Write(root, "j.eml", EmlWithAttachments("alice@example.com", "bob@example.com, carol@example.com", null, "Call"));
+            Aspose.Email.Mapi.MapiMessage entry = Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eml, new Aspose.Email.EmlLoadOptions()));
+            entry.MessageClass = "IPM.Activity";
+            using (Aspose.Email.Storage.Pst.PersonalStorage storage = Aspose.Email.Storage.Pst.PersonalStorage.Create(pst, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode))
+                storage.RootFolder.AddSubFolder("Journal", "IPF.Journal").AddMessage(entry);
+
+            TaskRun run = RunOn(new[] { new[] { "OST/PST", pst } }, "buttonEmail",
+                Options(output, ("checkBoxTo", false), ("checkBoxCC", false), ("checkBoxBCC", false), ("checkBoxFrom", false)));
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "Type,Email Address", "Journal,bob@example.com", "Journal,carol@example.com" }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
+        }
 }
 }
