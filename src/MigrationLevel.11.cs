@@ -247,13 +247,12 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propBCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_BCC_W];
                                         if (propBCC != null)
                                         {
-                                            // The raw property bytes are decoded with the system
-                                            // ANSI code page and then every NUL is removed. For
-                                            // ASCII text stored as UTF-16, the bytes 61 00 62 00
-                                            // become "a\0b\0" and then "ab". Display strings can
+                                            // The property holds UTF-16 text, so its bytes are
+                                            // decoded as Unicode and any NUL, such as the
+                                            // terminating one, is removed. Display strings can
                                             // hold several names, and they are passed on as one
                                             // string.
-                                            string strBCC = System.Text.Encoding.Default.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
+                                            string strBCC = System.Text.Encoding.Unicode.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
                                             add_address_to_list(strBCC, "BCC");
                                         }
 
@@ -284,7 +283,7 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_CC_W];
                                         if (propCC != null)
                                         {
-                                            string strCC = System.Text.Encoding.Default.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
+                                            string strCC = System.Text.Encoding.Unicode.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
                                             add_address_to_list(strCC, "CC");
                                         }
                                         #endregion
@@ -315,11 +314,11 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propTO = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_TO_W];
                                         if (propTO != null)
                                         {
-                                            string strTo = System.Text.Encoding.Default.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
+                                            string strTo = System.Text.Encoding.Unicode.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
                                             add_address_to_list(strTo, "To");
                                         }
-                                        // Unlike its neighbours, this tag has no _W suffix, but it
-                                        // is decoded the same way as the Unicode properties.
+                                        // Unlike its neighbours, this tag has no _W suffix, so its
+                                        // 8-bit text is decoded with the ANSI code page.
                                         Aspose.Email.Mapi.MapiProperty propRcvdRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
                                         if (propRcvdRepEmail != null)
                                         {
@@ -329,7 +328,7 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propRecEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                         if (propRecEmail != null)
                                         {
-                                            string strRecEmail = System.Text.Encoding.Default.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
+                                            string strRecEmail = System.Text.Encoding.Unicode.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
                                             add_address_to_list(strRecEmail, "To");
                                         }
                                         #endregion
@@ -346,19 +345,19 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propSendEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                         if (propSendEmail != null)
                                         {
-                                            string strSendEmail = System.Text.Encoding.Default.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
+                                            string strSendEmail = System.Text.Encoding.Unicode.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
                                             add_address_to_list(strSendEmail, "From");
                                         }
                                         Aspose.Email.Mapi.MapiProperty propSendRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                         if (propSendRepEmail != null)
                                         {
-                                            string strSendRepEmail = System.Text.Encoding.Default.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
+                                            string strSendRepEmail = System.Text.Encoding.Unicode.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
                                             add_address_to_list(strSendRepEmail, "From");
                                         }
                                         Aspose.Email.Mapi.MapiProperty propSendRepSmtp = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                         if (propSendRepSmtp != null)
                                         {
-                                            string strSendRepSmtp = System.Text.Encoding.Default.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
+                                            string strSendRepSmtp = System.Text.Encoding.Unicode.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
                                             add_address_to_list(strSendRepSmtp, "From");
                                         }
                                         #endregion
@@ -675,7 +674,7 @@ namespace BelsaNor
                                                 Aspose.Email.Mapi.MapiProperty propBCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_BCC_W];
                                                 if (propBCC != null)
                                                 {
-                                                    string strBCC = System.Text.Encoding.Default.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
+                                                    string strBCC = System.Text.Encoding.Unicode.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strBCC, "BCC");
                                                 }
 
@@ -704,7 +703,7 @@ namespace BelsaNor
                                                 Aspose.Email.Mapi.MapiProperty propCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_CC_W];
                                                 if (propCC != null)
                                                 {
-                                                    string strCC = System.Text.Encoding.Default.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
+                                                    string strCC = System.Text.Encoding.Unicode.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strCC, "CC");
                                                 }
                                                 #endregion
@@ -732,7 +731,7 @@ namespace BelsaNor
                                                 Aspose.Email.Mapi.MapiProperty propTO = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_TO_W];
                                                 if (propTO != null)
                                                 {
-                                                    string strTo = System.Text.Encoding.Default.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
+                                                    string strTo = System.Text.Encoding.Unicode.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strTo, "To");
                                                 }
                                                 Aspose.Email.Mapi.MapiProperty propRcvdRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
@@ -744,7 +743,7 @@ namespace BelsaNor
                                                 Aspose.Email.Mapi.MapiProperty propRecEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                                 if (propRecEmail != null)
                                                 {
-                                                    string strRecEmail = System.Text.Encoding.Default.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
+                                                    string strRecEmail = System.Text.Encoding.Unicode.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strRecEmail, "To");
                                                 }
                                                 #endregion
@@ -757,19 +756,19 @@ namespace BelsaNor
                                                 Aspose.Email.Mapi.MapiProperty propSendEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                                 if (propSendEmail != null)
                                                 {
-                                                    string strSendEmail = System.Text.Encoding.Default.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
+                                                    string strSendEmail = System.Text.Encoding.Unicode.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strSendEmail, "From");
                                                 }
                                                 Aspose.Email.Mapi.MapiProperty propSendRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                                 if (propSendRepEmail != null)
                                                 {
-                                                    string strSendRepEmail = System.Text.Encoding.Default.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
+                                                    string strSendRepEmail = System.Text.Encoding.Unicode.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strSendRepEmail, "From");
                                                 }
                                                 Aspose.Email.Mapi.MapiProperty propSendRepSmtp = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                                 if (propSendRepSmtp != null)
                                                 {
-                                                    string strSendRepSmtp = System.Text.Encoding.Default.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
+                                                    string strSendRepSmtp = System.Text.Encoding.Unicode.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strSendRepSmtp, "From");
                                                 }
                                                 #endregion
@@ -1071,7 +1070,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propBCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_BCC_W];
                                     if (propBCC != null)
                                     {
-                                        string strBCC = System.Text.Encoding.Default.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
+                                        string strBCC = System.Text.Encoding.Unicode.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
                                         add_address_to_list(strBCC, "BCC");
                                     }
 
@@ -1100,7 +1099,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_CC_W];
                                     if (propCC != null)
                                     {
-                                        string strCC = System.Text.Encoding.Default.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
+                                        string strCC = System.Text.Encoding.Unicode.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
                                         add_address_to_list(strCC, "CC");
                                     }
                                     #endregion
@@ -1128,7 +1127,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propTO = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_TO_W];
                                     if (propTO != null)
                                     {
-                                        string strTo = System.Text.Encoding.Default.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
+                                        string strTo = System.Text.Encoding.Unicode.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
                                         add_address_to_list(strTo, "To");
                                     }
                                     Aspose.Email.Mapi.MapiProperty propRcvdRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
@@ -1140,7 +1139,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propRecEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                     if (propRecEmail != null)
                                     {
-                                        string strRecEmail = System.Text.Encoding.Default.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
+                                        string strRecEmail = System.Text.Encoding.Unicode.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
                                         add_address_to_list(strRecEmail, "To");
                                     }
                                     #endregion
@@ -1153,19 +1152,19 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propSendEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                     if (propSendEmail != null)
                                     {
-                                        string strSendEmail = System.Text.Encoding.Default.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
+                                        string strSendEmail = System.Text.Encoding.Unicode.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
                                         add_address_to_list(strSendEmail, "From");
                                     }
                                     Aspose.Email.Mapi.MapiProperty propSendRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                     if (propSendRepEmail != null)
                                     {
-                                        string strSendRepEmail = System.Text.Encoding.Default.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
+                                        string strSendRepEmail = System.Text.Encoding.Unicode.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
                                         add_address_to_list(strSendRepEmail, "From");
                                     }
                                     Aspose.Email.Mapi.MapiProperty propSendRepSmtp = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                     if (propSendRepSmtp != null)
                                     {
-                                        string strSendRepSmtp = System.Text.Encoding.Default.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
+                                        string strSendRepSmtp = System.Text.Encoding.Unicode.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
                                         add_address_to_list(strSendRepSmtp, "From");
                                     }
                                     #endregion
@@ -1480,7 +1479,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propBCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_BCC_W];
                                     if (propBCC != null)
                                     {
-                                        string strBCC = System.Text.Encoding.Default.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
+                                        string strBCC = System.Text.Encoding.Unicode.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
                                         add_address_to_list(strBCC, "BCC");
                                     }
 
@@ -1509,7 +1508,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_CC_W];
                                     if (propCC != null)
                                     {
-                                        string strCC = System.Text.Encoding.Default.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
+                                        string strCC = System.Text.Encoding.Unicode.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
                                         add_address_to_list(strCC, "CC");
                                     }
                                     #endregion
@@ -1537,7 +1536,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propTO = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_TO_W];
                                     if (propTO != null)
                                     {
-                                        string strTo = System.Text.Encoding.Default.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
+                                        string strTo = System.Text.Encoding.Unicode.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
                                         add_address_to_list(strTo, "To");
                                     }
                                     Aspose.Email.Mapi.MapiProperty propRcvdRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
@@ -1549,7 +1548,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propRecEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                     if (propRecEmail != null)
                                     {
-                                        string strRecEmail = System.Text.Encoding.Default.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
+                                        string strRecEmail = System.Text.Encoding.Unicode.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
                                         add_address_to_list(strRecEmail, "To");
                                     }
                                     #endregion
@@ -1562,19 +1561,19 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propSendEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                     if (propSendEmail != null)
                                     {
-                                        string strSendEmail = System.Text.Encoding.Default.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
+                                        string strSendEmail = System.Text.Encoding.Unicode.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
                                         add_address_to_list(strSendEmail, "From");
                                     }
                                     Aspose.Email.Mapi.MapiProperty propSendRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                     if (propSendRepEmail != null)
                                     {
-                                        string strSendRepEmail = System.Text.Encoding.Default.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
+                                        string strSendRepEmail = System.Text.Encoding.Unicode.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
                                         add_address_to_list(strSendRepEmail, "From");
                                     }
                                     Aspose.Email.Mapi.MapiProperty propSendRepSmtp = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                     if (propSendRepSmtp != null)
                                     {
-                                        string strSendRepSmtp = System.Text.Encoding.Default.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
+                                        string strSendRepSmtp = System.Text.Encoding.Unicode.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
                                         add_address_to_list(strSendRepSmtp, "From");
                                     }
                                     #endregion
@@ -1877,7 +1876,7 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propBCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_BCC_W];
                                         if (propBCC != null)
                                         {
-                                            string strBCC = System.Text.Encoding.Default.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
+                                            string strBCC = System.Text.Encoding.Unicode.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
                                             add_address_to_list(strBCC, "BCC");
                                         }
 
@@ -1906,7 +1905,7 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_CC_W];
                                         if (propCC != null)
                                         {
-                                            string strCC = System.Text.Encoding.Default.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
+                                            string strCC = System.Text.Encoding.Unicode.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
                                             add_address_to_list(strCC, "CC");
                                         }
                                         #endregion
@@ -1934,7 +1933,7 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propTO = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_TO_W];
                                         if (propTO != null)
                                         {
-                                            string strTo = System.Text.Encoding.Default.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
+                                            string strTo = System.Text.Encoding.Unicode.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
                                             add_address_to_list(strTo, "To");
                                         }
                                         Aspose.Email.Mapi.MapiProperty propRcvdRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
@@ -1946,7 +1945,7 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propRecEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                         if (propRecEmail != null)
                                         {
-                                            string strRecEmail = System.Text.Encoding.Default.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
+                                            string strRecEmail = System.Text.Encoding.Unicode.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
                                             add_address_to_list(strRecEmail, "To");
                                         }
                                         #endregion
@@ -1959,19 +1958,19 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propSendEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                         if (propSendEmail != null)
                                         {
-                                            string strSendEmail = System.Text.Encoding.Default.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
+                                            string strSendEmail = System.Text.Encoding.Unicode.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
                                             add_address_to_list(strSendEmail, "From");
                                         }
                                         Aspose.Email.Mapi.MapiProperty propSendRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                         if (propSendRepEmail != null)
                                         {
-                                            string strSendRepEmail = System.Text.Encoding.Default.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
+                                            string strSendRepEmail = System.Text.Encoding.Unicode.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
                                             add_address_to_list(strSendRepEmail, "From");
                                         }
                                         Aspose.Email.Mapi.MapiProperty propSendRepSmtp = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                         if (propSendRepSmtp != null)
                                         {
-                                            string strSendRepSmtp = System.Text.Encoding.Default.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
+                                            string strSendRepSmtp = System.Text.Encoding.Unicode.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
                                             add_address_to_list(strSendRepSmtp, "From");
                                         }
                                         #endregion

@@ -194,7 +194,7 @@ namespace BelsaNor
             {
                 MapiProperty property = msg.Properties[tag];
                 if (property != null && property.Data != null)
-                    add_address_to_list(System.Text.Encoding.Default.GetString(property.Data, 0, property.Data.Length).Replace("\0", ""), strCategory);
+                    add_address_to_list(System.Text.Encoding.Unicode.GetString(property.Data, 0, property.Data.Length).Replace("\0", ""), strCategory);
             }
         }
 

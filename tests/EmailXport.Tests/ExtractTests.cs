@@ -209,6 +209,17 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void AnAddressBeyondAsciiIsSavedAsItIsWritten()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
+            Write(eml, "m.eml", EmlWithAttachments("jörg@exämple.com", "bob@example.com", null, "Grüße"));
+
+            TaskRun run = RunOn(new[] { new[] { "EML Folder", eml } }, "buttonEmail", Options(output, ("checkBoxTo", false)));
+
+            Assert.Equal(new[] { "Type,Email Address", "From,jörg@exämple.com" }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
+        }
+
+        [Fact]
         public void ExtractionFromSelectedRowsIsRefusedByTheTrial()
         {
             TaskRun attachments = null, addresses = null;
