@@ -456,7 +456,7 @@ namespace BelsaNor
                                             // NUL characters in the raw property bytes are stripped.
                                             // The property text goes on as one string even when it
                                             // names several recipients.
-                                            string strtemp = System.Text.Encoding.Default.GetString(mph.Data, 0, mph.Data.Length).Replace("\0", "");
+                                            string strtemp = System.Text.Encoding.Unicode.GetString(mph.Data, 0, mph.Data.Length).Replace("\0", "");
                                             add_address_to_list(strtemp, "BCC");
                                         }
                                     }
@@ -479,7 +479,7 @@ namespace BelsaNor
                                         MapiProperty mph = mainMsg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
                                         if (mph != null)
                                         {
-                                            string strtemp = System.Text.Encoding.Default.GetString(mph.Data, 0, mph.Data.Length).Replace("\0", "");
+                                            string strtemp = System.Text.Encoding.Unicode.GetString(mph.Data, 0, mph.Data.Length).Replace("\0", "");
                                             add_address_to_list(strtemp, "CC");
                                         }
                                     }
@@ -502,7 +502,7 @@ namespace BelsaNor
                                         MapiProperty mpTo = mainMsg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
                                         if (mpTo != null)
                                         {
-                                            string strtemp = System.Text.Encoding.Default.GetString(mpTo.Data, 0, mpTo.Data.Length).Replace("\0", "");
+                                            string strtemp = System.Text.Encoding.Unicode.GetString(mpTo.Data, 0, mpTo.Data.Length).Replace("\0", "");
                                             add_address_to_list(strtemp, "To");
                                         }
                                         // Addresses the message was received by, or received on behalf
@@ -510,13 +510,13 @@ namespace BelsaNor
                                         MapiProperty mpTo2 = mainMsg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
                                         if (mpTo2 != null)
                                         {
-                                            string strtemp = System.Text.Encoding.Default.GetString(mpTo2.Data, 0, mpTo2.Data.Length).Replace("\0", "");
+                                            string strtemp = System.Text.Encoding.Unicode.GetString(mpTo2.Data, 0, mpTo2.Data.Length).Replace("\0", "");
                                             add_address_to_list(strtemp, "To");
                                         }
                                         MapiProperty mpTo3 = mainMsg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                         if (mpTo3 != null)
                                         {
-                                            string strtemp = System.Text.Encoding.Default.GetString(mpTo3.Data, 0, mpTo3.Data.Length).Replace("\0", "");
+                                            string strtemp = System.Text.Encoding.Unicode.GetString(mpTo3.Data, 0, mpTo3.Data.Length).Replace("\0", "");
                                             add_address_to_list(strtemp, "To");
                                         }
                                     }
@@ -528,20 +528,20 @@ namespace BelsaNor
                                         MapiProperty mpFrom = mainMsg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                         if (mpFrom != null)
                                         {
-                                            string strtemp = System.Text.Encoding.Default.GetString(mpFrom.Data, 0, mpFrom.Data.Length).Replace("\0", "");
+                                            string strtemp = System.Text.Encoding.Unicode.GetString(mpFrom.Data, 0, mpFrom.Data.Length).Replace("\0", "");
                                             add_address_to_list(strtemp, "From");
                                         }
 
                                         MapiProperty mpFrom1 = mainMsg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                         if (mpFrom1 != null)
                                         {
-                                            string strtemp = System.Text.Encoding.Default.GetString(mpFrom1.Data, 0, mpFrom1.Data.Length).Replace("\0", "");
+                                            string strtemp = System.Text.Encoding.Unicode.GetString(mpFrom1.Data, 0, mpFrom1.Data.Length).Replace("\0", "");
                                             add_address_to_list(strtemp, "From");
                                         }
                                         MapiProperty mpFrom2 = mainMsg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                         if (mpFrom2 != null)
                                         {
-                                            string strtemp = System.Text.Encoding.Default.GetString(mpFrom2.Data, 0, mpFrom2.Data.Length).Replace("\0", "");
+                                            string strtemp = System.Text.Encoding.Unicode.GetString(mpFrom2.Data, 0, mpFrom2.Data.Length).Replace("\0", "");
                                             add_address_to_list(strtemp, "From");
                                         }
                                     }

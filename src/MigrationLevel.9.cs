@@ -545,11 +545,10 @@ namespace BelsaNor
                                                                 MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
                                                                 if (prBcc != null)
                                                                 {
-                                                                    // The property bytes are decoded with the system
-                                                                    // default code page and every NUL character is
-                                                                    // removed. Wide-string data would otherwise carry a
-                                                                    // zero between letters and a terminating zero.
-                                                                    string strTemp = System.Text.Encoding.Default.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
+                                                                    // The property bytes are UTF-16 text, so they are
+                                                                    // decoded as Unicode, and any NUL character, such
+                                                                    // as the terminating one, is removed.
+                                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
                                                                     add_address_to_list(strTemp, "BCC");
                                                                 }
                                                             }
@@ -574,7 +573,7 @@ namespace BelsaNor
                                                                 MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
                                                                 if (prCC != null)
                                                                 {
-                                                                    string strTemp = System.Text.Encoding.Default.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
+                                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
                                                                     add_address_to_list(strTemp, "CC");
                                                                 }
                                                             }
@@ -599,7 +598,7 @@ namespace BelsaNor
                                                                 MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
                                                                 if (prTo != null)
                                                                 {
-                                                                    string strTemp = System.Text.Encoding.Default.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
+                                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
                                                                     add_address_to_list(strTemp, "To");
                                                                 }
 
@@ -617,7 +616,7 @@ namespace BelsaNor
                                                                 MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                                                 if (prRecBy != null)
                                                                 {
-                                                                    string strTemp = System.Text.Encoding.Default.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
+                                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
                                                                     add_address_to_list(strTemp, "To");
                                                                 }
                                                             }
@@ -630,21 +629,21 @@ namespace BelsaNor
                                                                 MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                                                 if (msgFrom != null)
                                                                 {
-                                                                    string strTemp = System.Text.Encoding.Default.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
+                                                                    string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
                                                                     add_address_to_list(strTemp, "From");
                                                                 }
 
                                                                 MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                                                 if (msgFromRep != null)
                                                                 {
-                                                                    string strTemp = System.Text.Encoding.Default.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
+                                                                    string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
                                                                     add_address_to_list(strTemp, "From");
                                                                 }
 
                                                                 MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                                                 if (msgFromRepSmtp != null)
                                                                 {
-                                                                    string strTemp = System.Text.Encoding.Default.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
+                                                                    string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
                                                                     add_address_to_list(strTemp, "From");
                                                                 }
                                                             }
@@ -968,7 +967,7 @@ namespace BelsaNor
                                             MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
                                             if (prBcc != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "BCC");
                                             }
                                         }
@@ -993,7 +992,7 @@ namespace BelsaNor
                                             MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
                                             if (prCC != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "CC");
                                             }
                                         }
@@ -1018,21 +1017,21 @@ namespace BelsaNor
                                             MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
                                             if (prTo != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "To");
                                             }
 
                                             MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
                                             if (prRec != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "To");
                                             }
 
                                             MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                             if (prRecBy != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "To");
                                             }
                                         }
@@ -1041,21 +1040,21 @@ namespace BelsaNor
                                             MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                             if (msgFrom != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "From");
                                             }
 
                                             MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                             if (msgFromRep != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "From");
                                             }
 
                                             MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                             if (msgFromRepSmtp != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "From");
                                             }
                                         }
@@ -1136,7 +1135,7 @@ namespace BelsaNor
                                             MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
                                             if (prBcc != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "BCC");
                                             }
                                         }
@@ -1161,7 +1160,7 @@ namespace BelsaNor
                                             MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
                                             if (prCC != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "CC");
                                             }
                                         }
@@ -1186,21 +1185,21 @@ namespace BelsaNor
                                             MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
                                             if (prTo != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "To");
                                             }
 
                                             MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
                                             if (prRec != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "To");
                                             }
 
                                             MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                             if (prRecBy != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "To");
                                             }
                                         }
@@ -1209,21 +1208,21 @@ namespace BelsaNor
                                             MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                             if (msgFrom != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "From");
                                             }
 
                                             MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                             if (msgFromRep != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "From");
                                             }
 
                                             MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                             if (msgFromRepSmtp != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "From");
                                             }
                                         }
@@ -1300,7 +1299,7 @@ namespace BelsaNor
                                             MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
                                             if (prBcc != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "BCC");
                                             }
                                         }
@@ -1325,7 +1324,7 @@ namespace BelsaNor
                                             MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
                                             if (prCC != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "CC");
                                             }
                                         }
@@ -1350,21 +1349,21 @@ namespace BelsaNor
                                             MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
                                             if (prTo != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "To");
                                             }
 
                                             MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
                                             if (prRec != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "To");
                                             }
 
                                             MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                             if (prRecBy != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "To");
                                             }
                                         }
@@ -1373,21 +1372,21 @@ namespace BelsaNor
                                             MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                             if (msgFrom != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "From");
                                             }
 
                                             MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                             if (msgFromRep != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "From");
                                             }
 
                                             MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                             if (msgFromRepSmtp != null)
                                             {
-                                                string strTemp = System.Text.Encoding.Default.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
+                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
                                                 add_address_to_list(strTemp, "From");
                                             }
                                         }
@@ -1592,7 +1591,7 @@ namespace BelsaNor
                                                         MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
                                                         if (prBcc != null)
                                                         {
-                                                            string strTemp = System.Text.Encoding.Default.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
+                                                            string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
                                                             add_address_to_list(strTemp, "BCC");
                                                         }
                                                     }
@@ -1617,7 +1616,7 @@ namespace BelsaNor
                                                         MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
                                                         if (prCC != null)
                                                         {
-                                                            string strTemp = System.Text.Encoding.Default.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
+                                                            string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
                                                             add_address_to_list(strTemp, "CC");
                                                         }
                                                     }
@@ -1642,21 +1641,21 @@ namespace BelsaNor
                                                         MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
                                                         if (prTo != null)
                                                         {
-                                                            string strTemp = System.Text.Encoding.Default.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
+                                                            string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
                                                             add_address_to_list(strTemp, "To");
                                                         }
 
                                                         MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
                                                         if (prRec != null)
                                                         {
-                                                            string strTemp = System.Text.Encoding.Default.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
+                                                            string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
                                                             add_address_to_list(strTemp, "To");
                                                         }
 
                                                         MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                                         if (prRecBy != null)
                                                         {
-                                                            string strTemp = System.Text.Encoding.Default.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
+                                                            string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
                                                             add_address_to_list(strTemp, "To");
                                                         }
                                                     }
@@ -1665,21 +1664,21 @@ namespace BelsaNor
                                                         MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                                         if (msgFrom != null)
                                                         {
-                                                            string strTemp = System.Text.Encoding.Default.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
+                                                            string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
                                                             add_address_to_list(strTemp, "From");
                                                         }
 
                                                         MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                                         if (msgFromRep != null)
                                                         {
-                                                            string strTemp = System.Text.Encoding.Default.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
+                                                            string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
                                                             add_address_to_list(strTemp, "From");
                                                         }
 
                                                         MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                                         if (msgFromRepSmtp != null)
                                                         {
-                                                            string strTemp = System.Text.Encoding.Default.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
+                                                            string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
                                                             add_address_to_list(strTemp, "From");
                                                         }
                                                     }
@@ -2006,7 +2005,7 @@ namespace BelsaNor
                                                     MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
                                                     if (prBcc != null)
                                                     {
-                                                        string strTemp = System.Text.Encoding.Default.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
+                                                        string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
                                                         add_address_to_list(strTemp, "BCC");
                                                     }
                                                 }
@@ -2031,7 +2030,7 @@ namespace BelsaNor
                                                     MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
                                                     if (prCC != null)
                                                     {
-                                                        string strTemp = System.Text.Encoding.Default.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
+                                                        string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
                                                         add_address_to_list(strTemp, "CC");
                                                     }
                                                 }
@@ -2056,21 +2055,21 @@ namespace BelsaNor
                                                     MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
                                                     if (prTo != null)
                                                     {
-                                                        string strTemp = System.Text.Encoding.Default.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
+                                                        string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
                                                         add_address_to_list(strTemp, "To");
                                                     }
 
                                                     MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
                                                     if (prRec != null)
                                                     {
-                                                        string strTemp = System.Text.Encoding.Default.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
+                                                        string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
                                                         add_address_to_list(strTemp, "To");
                                                     }
 
                                                     MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                                     if (prRecBy != null)
                                                     {
-                                                        string strTemp = System.Text.Encoding.Default.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
+                                                        string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
                                                         add_address_to_list(strTemp, "To");
                                                     }
                                                 }
@@ -2079,21 +2078,21 @@ namespace BelsaNor
                                                     MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                                     if (msgFrom != null)
                                                     {
-                                                        string strTemp = System.Text.Encoding.Default.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
+                                                        string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
                                                         add_address_to_list(strTemp, "From");
                                                     }
 
                                                     MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                                     if (msgFromRep != null)
                                                     {
-                                                        string strTemp = System.Text.Encoding.Default.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
+                                                        string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
                                                         add_address_to_list(strTemp, "From");
                                                     }
 
                                                     MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                                     if (msgFromRepSmtp != null)
                                                     {
-                                                        string strTemp = System.Text.Encoding.Default.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
+                                                        string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
                                                         add_address_to_list(strTemp, "From");
                                                     }
                                                 }
