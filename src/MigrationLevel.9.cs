@@ -369,9 +369,7 @@ namespace BelsaNor
                                     try
                                     {
                                         // The PST is opened for each folder and disposed after the
-                                        // item loop. The catch only clears the reference, so a
-                                        // failure mid-folder leaves the dispose to the garbage
-                                        // collector.
+                                        // item loop, or in the catch when the folder fails.
                                         pst = PersonalStorage.FromFile(objGS.Path);
 
                                         Aspose.Email.Storage.Pst.FolderInfo fi;
@@ -871,12 +869,17 @@ namespace BelsaNor
                                                 }
                                             }
                                         }
-                                        // Disposal happens only on the success path.
+                                        // On success the storage is disposed here; on failure the
+                                        // catch below disposes it.
                                         pst.Dispose();
                                         pst = null;
                                     }
                                     catch (Exception ex)
                                     {
+                                        if (pst != null)
+                                        {
+                                            pst.Dispose();
+                                        }
                                         pst = null;
                                         // Messages that match these texts are only logged. Any
                                         // other error is also shown in a message box on objTop,
