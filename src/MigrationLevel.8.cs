@@ -1829,8 +1829,13 @@ namespace BelsaNor
                         }
                     }
                 }
-                // Clears the storage reference so a later run does not try to dispose a handle
-                // left from this one.
+                // Releases the storage that the last PST folder left open (a folder with no items
+                // skips the Dispose after its chunk loop) and clears the reference, so a later run
+                // does not try to dispose a handle left from this one.
+                if (m_PS != null)
+                {
+                    m_PS.Dispose();
+                }
                 m_PS = null;
 
                 // Whether the run was stopped or finished, the button becomes "Done" and the bar
