@@ -1168,8 +1168,13 @@ namespace BelsaNor
                                         {
                                             progressBar1.Maximum = 0;
                                         }));
-                                        // m_OLM is opened for each OLM folder and is not disposed
-                                        // in this method.
+                                        // m_OLM is opened for each OLM folder. The storage left
+                                        // open by an earlier folder is disposed first, so only one
+                                        // handle is held at a time.
+                                        if (m_OLM != null)
+                                        {
+                                            m_OLM.Dispose();
+                                        }
                                         m_OLM = OlmStorage.FromFile(objGS.Path);
                                         OlmFolder objchild = null;
                                         // RootID is taken as a backslash-separated folder path
