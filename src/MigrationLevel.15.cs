@@ -464,6 +464,8 @@ namespace BelsaNor
             try
             {
                 string strPath = funToMirrorPath(tr);
+                if (m_OLM != null)
+                    m_OLM.Dispose();
                 m_OLM = OlmStorage.FromFile(path);
                 if (tr.Parent == null)
                 {

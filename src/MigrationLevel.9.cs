@@ -1426,8 +1426,13 @@ namespace BelsaNor
                                     {
                                         this.progressBar1.Maximum = 0;
                                     }));
-                                    // The OLM storage is kept in the m_OLM field and is not
-                                    // disposed in this branch.
+                                    // The OLM storage is kept in the m_OLM field. The one left
+                                    // open by an earlier folder is disposed first, so only one
+                                    // handle is held at a time.
+                                    if (m_OLM != null)
+                                    {
+                                        m_OLM.Dispose();
+                                    }
                                     m_OLM = Aspose.Email.Storage.Olm.OlmStorage.FromFile(objGS.Path);
 
                                     Aspose.Email.Storage.Olm.OlmFolder fi = null;
