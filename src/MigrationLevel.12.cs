@@ -213,6 +213,9 @@ namespace BelsaNor
         {
             try
             {
+                // Stays true only while every save succeeds; a failed save is reported through
+                // strError and the result, and the remaining files are still read.
+                bool blSaved = true;
                 DirectoryInfo dir = new DirectoryInfo(strSrcPath);
                 foreach (FileInfo file in dir.GetFiles())
                 {
@@ -226,14 +229,16 @@ namespace BelsaNor
                         // files in this folder are not read and the method returns false.
                         MapiMessage mapiMessage = MapiMessage.Load(file.FullName, msgLoadOptions);
                         if (mapiMessage.Attachments.Count > 0)
-                            SaveAttachment(strDestPath, mapiMessage.Attachments, ref strError);
+                            if (!SaveAttachment(strDestPath, mapiMessage.Attachments, ref strError))
+                                blSaved = false;
                     }
                 }
-                return true;
+                return blSaved;
             }
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                strError = ex.Message;
                 return false;
             }
         }
@@ -256,7 +261,7 @@ namespace BelsaNor
                                 attachmentName = attachmentName.Replace(c, '_');
                         }
                         // A failed save ends the loop for this message's remaining attachments and
-                        // returns false.
+                        // returns false, with the error in strError.
                         item.Save(Path.Combine(strDestPath, attachmentName));
                     }
                 }
@@ -265,6 +270,7 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                strError = ex.Message;
                 return false;
             }
         }
