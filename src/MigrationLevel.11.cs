@@ -120,8 +120,8 @@ namespace BelsaNor
                 // Maximum is the full selection count. When a trial cap stops a loop early, the
                 // bar is pushed to Maximum at the end instead.
                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = MainFormCustom.m_DGV_Selected.Count; }));
-                // m_bool is the cancel flag. It is cleared here and tested inside the Outlook, OLM
-                // and OST/PST loops.
+                // m_bool is the cancel flag. It is cleared here and tested inside the loop of each
+                // source.
                 m_bool = false;
 
                 if (MainFormCustom.m_ViewType == "Outlook")
@@ -630,12 +630,14 @@ namespace BelsaNor
                                 var messages = SR.EnumerateMessages().ToList();
 
                                 int i = 1;
-                                // The cancel flag is not checked in this loop, so an MBOX run
-                                // continues to the end of the selection or the trial cap.
+                                // The cancel flag is checked before each item, as in the OLM
+                                // and OST/PST loops.
                                 foreach (DataGridViewRow mail in MainFormCustom.m_DGV_Selected)
                                 {
                                     // A free or expired copy stops after 10 MBOX items.
                                     if ((CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true) && i > 10) break;
+
+                                    if (m_bool) { break; }
 
                                     {
                                         progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
@@ -1002,13 +1004,15 @@ namespace BelsaNor
                     // for free and expired copies.
                     long uploaded = 0;
                     int i = 1;
-                    // This loop has no cancel check. A file that fails to load is logged and shown,
-                    // and the loop goes on with the next one.
+                    // The cancel flag is checked before each file. A file that fails to load is
+                    // logged and shown, and the loop goes on with the next one.
                     foreach (DataGridViewRow mail in MainFormCustom.m_DGV_Selected)
                     {
                         // A free or expired copy stops after 25 files here: the pass with i = 26
                         // breaks. The other sources stop after 25 or 10.
                         if ((CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true) && i > 25) break;
+
+                        if (m_bool) { break; }
 
                         // The size is added before the file is loaded, so a file that later fails
                         // to load is still included in the total.
@@ -1424,7 +1428,7 @@ namespace BelsaNor
 
                     // The MSG branch follows the same pattern as the EML branch: size counting for
                     // licensed copies, a 25-file cap for free and expired copies, a per-item try
-                    // and no cancel check.
+                    // and a cancel check.
                     long uploaded = 0;
 
                     int i = 1;
@@ -1432,6 +1436,8 @@ namespace BelsaNor
                     foreach (DataGridViewRow mail in MainFormCustom.m_DGV_Selected)
                     {
                         if ((CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true) && i > 25) break;
+
+                        if (m_bool) { break; }
 
                         if (!(CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true))
                         {
