@@ -100,8 +100,7 @@ namespace BelsaNor
                 // below.
                 progressBar1.Invoke(new Action(() => progressBar1.Maximum = MainFormCustom.m_DGV_Selected.Count));
                 // m_bool is the abort flag. It is cleared here, so an abort from an earlier run
-                // does not stop this one. Only the Outlook, OLM and PST/OST loops check it between
-                // rows.
+                // does not stop this one. The loop of each source checks it between rows.
                 m_bool = false;
                 string fullpath = MainFormCustom.m_MainPath;
                 // The output folder is created on demand. Every save below builds its path from
@@ -360,6 +359,10 @@ namespace BelsaNor
                                 int iFor = 1;
                                 foreach (DataGridViewRow drow in MainFormCustom.m_DGV_Selected)
                                 {
+                                    if (m_bool)
+                                    {
+                                        break;
+                                    }
                                     // Trial limit for MBOX is 10 messages, the same as OLM and
                                     // PST/OST.
                                     if ((CForLaunchUp.m_bFreeVersion || (CForLaunchUp.m_bExpiredVersion)) && (iFor > 10))
@@ -495,6 +498,10 @@ namespace BelsaNor
                     int iFor = 1;
                     foreach (DataGridViewRow drow in MainFormCustom.m_DGV_Selected)
                     {
+                        if (m_bool)
+                        {
+                            break;
+                        }
                         // Trial limit for EML is checked with iFor > 25, so items 1 to 25 are
                         // extracted and the 26th stops the loop, as in the Outlook branch.
                         if (CForLaunchUp.m_bFreeVersion || (CForLaunchUp.m_bExpiredVersion))
@@ -657,6 +664,10 @@ namespace BelsaNor
                     int iFor = 1;
                     foreach (DataGridViewRow drow in MainFormCustom.m_DGV_Selected)
                     {
+                        if (m_bool)
+                        {
+                            break;
+                        }
                         if (CForLaunchUp.m_bFreeVersion || (CForLaunchUp.m_bExpiredVersion))
                         {
                             if (iFor > 25)
@@ -806,6 +817,10 @@ namespace BelsaNor
                     int iFor = 1;
                     foreach (DataGridViewRow drow in MainFormCustom.m_DGV_Selected)
                     {
+                        if (m_bool)
+                        {
+                            break;
+                        }
                         if (CForLaunchUp.m_bFreeVersion || (CForLaunchUp.m_bExpiredVersion))
                         {
                             if (iFor > 25)
