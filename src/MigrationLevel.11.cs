@@ -212,10 +212,9 @@ namespace BelsaNor
                                 Aspose.Email.Mapi.MapiMessage Am_newMsg = m_OLM.ExtractMapiMessage((Aspose.Email.Storage.Olm.OlmMessageInfo)olkmessage.Tag);
 
                                 string strMC = Am_newMsg.MessageClass;
-                                // Message classes are compared exactly and with case. Only these
-                                // three spellings count as mail, so a class such as
-                                // "IPM.Note.SMIME" matches none of the branches and adds nothing.
-                                if (strMC.Equals("IPM.Note") || strMC.Equals("IPM.NOTE") || strMC.Equals("IPM.Post"))
+                                // Mail and posts are matched by prefix in any case, so a derived
+                                // class such as "IPM.Note.SMIME" is read as mail too.
+                                if (strMC.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strMC.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                                 {
                                     #region Email
 
@@ -648,7 +647,7 @@ namespace BelsaNor
                                         // other sources.
                                         Aspose.Email.Mapi.MapiMessage Am_newMsg = Aspose.Email.Mapi.MapiMessage.FromMailMessage(messages[(int)mail.Tag]);
                                         string strMC = Am_newMsg.MessageClass;
-                                        if (strMC.Equals("IPM.Note") || strMC.Equals("IPM.NOTE") || strMC.Equals("IPM.Post"))
+                                        if (strMC.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strMC.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                                         {
                                             #region Email
 
@@ -1046,7 +1045,7 @@ namespace BelsaNor
                             }
 
                             string strMC = Am_newMsg.MessageClass;
-                            if (strMC.Equals("IPM.Note") || strMC.Equals("IPM.NOTE") || strMC.Equals("IPM.Post"))
+                            if (strMC.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strMC.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                             {
                                 #region Email
 
@@ -1457,7 +1456,7 @@ namespace BelsaNor
                             Aspose.Email.Mapi.MapiMessage Am_newMsg = Aspose.Email.Mapi.MapiMessage.Load((string)mail.Tag, loMsg);
 
                             string strMC = Am_newMsg.MessageClass;
-                            if (strMC.Equals("IPM.Note") || strMC.Equals("IPM.NOTE") || strMC.Equals("IPM.Post"))
+                            if (strMC.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strMC.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                             {
                                 #region Email
 
@@ -1854,7 +1853,7 @@ namespace BelsaNor
                                 Aspose.Email.Mapi.MapiMessage Am_newMsg = OST.ExtractMessage((string)message.Tag);
                                 string strMC = Am_newMsg.MessageClass;
 
-                                if (strMC.Equals("IPM.Note") || strMC.Equals("IPM.NOTE") || strMC.Equals("IPM.Post"))
+                                if (strMC.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strMC.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                                 {
                                     #region Email
 

@@ -423,10 +423,9 @@ namespace BelsaNor
                             {
                                 MessageInfo minfo = messageCollection[counter];
                                 string strmsgclass = minfo.MessageClass;
-                                // The comparison is exact and case-sensitive. Only these three
-                                // spellings count as mail, and classes such as "IPM.Note.SMIME" match
-                                // no branch and are skipped.
-                                if (strmsgclass.Equals("IPM.Note") || strmsgclass.Equals("IPM.NOTE") || strmsgclass.Equals("IPM.Post"))
+                                // Mail and posts are matched by prefix in any case, so derived
+                                // classes such as "IPM.Note.SMIME" count as mail too.
+                                if (strmsgclass.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strmsgclass.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                                 {
 
 

@@ -506,11 +506,11 @@ namespace BelsaNor
                                                         Aspose.Email.Storage.Pst.MessageInfo mi = OutlookEmails2[i];
                                                         string strClass = mi.MessageClass;
 
-                                                        // Both casings of the note class are compared,
-                                                        // because Equals here is ordinal and case-sensitive.
-                                                        // Other classes are routed to the branches below,
-                                                        // and unknown classes are skipped.
-                                                        if (strClass.Equals("IPM.Note") || strClass.Equals("IPM.NOTE") || strClass.Equals("IPM.Post"))
+                                                        // Mail and posts are matched by prefix in any case,
+                                                        // so derived classes such as "IPM.Note.SMIME" count
+                                                        // as mail. Other classes are routed to the branches
+                                                        // below, and unknown classes are skipped.
+                                                        if (strClass.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strClass.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                                                         {
                                                             // The message is extracted only for classes that are
                                                             // handled, so skipped classes cost no read.
@@ -1576,7 +1576,7 @@ namespace BelsaNor
                                                 emlOptions.PreserveRtfContent = true;
 
                                                 string strClass = mi.MessageClass;
-                                                if (strClass.Equals("IPM.Note") || strClass.Equals("IPM.NOTE") || strClass.Equals("IPM.Post"))
+                                                if (strClass.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strClass.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                                                 {
                                                     MapiMessage msg = (MapiMessage)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
                                                     if (m_BoolBCC)
