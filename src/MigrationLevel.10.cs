@@ -253,8 +253,9 @@ namespace BelsaNor
                                                     }
                                                     catch (Exception ex)
                                                     {
-                                                        // This catch only shows the error and moves on to
-                                                        // the next attachment.
+                                                        // This catch logs and shows the error and moves on
+                                                        // to the next attachment.
+                                                        WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                         objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                     }
                                                 }
@@ -414,6 +415,7 @@ namespace BelsaNor
                                                             }
                                                             catch (Exception ex)
                                                             {
+                                                                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                             }
                                                         }
@@ -563,6 +565,7 @@ namespace BelsaNor
                                                 }
                                                 catch (Exception ex)
                                                 {
+                                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                 }
                                             }
@@ -724,6 +727,7 @@ namespace BelsaNor
                                                 }
                                                 catch (Exception ex)
                                                 {
+                                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                 }
                                             }
@@ -876,6 +880,7 @@ namespace BelsaNor
                                                 }
                                                 catch (Exception ex)
                                                 {
+                                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                 }
                                             }
@@ -1028,6 +1033,7 @@ namespace BelsaNor
                                                         }
                                                         catch (Exception ex)
                                                         {
+                                                            WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                             objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                         }
                                                     }

@@ -396,6 +396,7 @@ namespace BelsaNor
                                                 }
                                                 catch (Exception ex)
                                                 {
+                                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                 }
                                             }
@@ -614,6 +615,7 @@ namespace BelsaNor
                                                 }
                                                 catch (Exception ex)
                                                 {
+                                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                 }
                                             }

@@ -204,10 +204,10 @@ namespace BelsaNor
                                                 }
                                                 catch (Exception e)
                                                 {
-                                                    // A failed save shows an error for that one
-                                                    // attachment and the loop moves on. This branch does
-                                                    // not write to the log.
+                                                    // A failed save is logged and shown for that one
+                                                    // attachment, and the loop moves on.
                                                     Exception ex = e;
+                                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     objTop.Invoke(new Action(delegate ()
                                                     {
                                                         MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -497,6 +497,7 @@ namespace BelsaNor
                                                 catch (Exception e)
                                                 {
                                                     Exception ex = e;
+                                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     objTop.Invoke(new Action(delegate ()
                                                     {
                                                         MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -807,6 +808,7 @@ namespace BelsaNor
                                             catch (Exception e)
                                             {
                                                 Exception ex = e;
+                                                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                 objTop.Invoke(new Action(delegate ()
                                                 {
                                                     MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
