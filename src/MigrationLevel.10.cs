@@ -100,8 +100,7 @@ namespace BelsaNor
                 // below.
                 progressBar1.Invoke(new Action(() => progressBar1.Maximum = MainFormCustom.m_DGV_Selected.Count));
                 // m_bool is the abort flag. It is cleared here, so an abort from an earlier run
-                // does not stop this one. Only the Outlook, OLM and PST/OST loops check it between
-                // rows.
+                // does not stop this one. The loop of each source checks it between rows.
                 m_bool = false;
                 string fullpath = MainFormCustom.m_MainPath;
                 // The output folder is created on demand. Every save below builds its path from
@@ -254,8 +253,9 @@ namespace BelsaNor
                                                     }
                                                     catch (Exception ex)
                                                     {
-                                                        // This catch only shows the error and moves on to
-                                                        // the next attachment.
+                                                        // This catch logs and shows the error and moves on
+                                                        // to the next attachment.
+                                                        WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                         objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                     }
                                                 }
@@ -360,6 +360,10 @@ namespace BelsaNor
                                 int iFor = 1;
                                 foreach (DataGridViewRow drow in MainFormCustom.m_DGV_Selected)
                                 {
+                                    if (m_bool)
+                                    {
+                                        break;
+                                    }
                                     // Trial limit for MBOX is 10 messages, the same as OLM and
                                     // PST/OST.
                                     if ((CForLaunchUp.m_bFreeVersion || (CForLaunchUp.m_bExpiredVersion)) && (iFor > 10))
@@ -411,6 +415,7 @@ namespace BelsaNor
                                                             }
                                                             catch (Exception ex)
                                                             {
+                                                                WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                             }
                                                         }
@@ -495,6 +500,10 @@ namespace BelsaNor
                     int iFor = 1;
                     foreach (DataGridViewRow drow in MainFormCustom.m_DGV_Selected)
                     {
+                        if (m_bool)
+                        {
+                            break;
+                        }
                         // Trial limit for EML is checked with iFor > 25, so items 1 to 25 are
                         // extracted and the 26th stops the loop, as in the Outlook branch.
                         if (CForLaunchUp.m_bFreeVersion || (CForLaunchUp.m_bExpiredVersion))
@@ -556,6 +565,7 @@ namespace BelsaNor
                                                 }
                                                 catch (Exception ex)
                                                 {
+                                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                 }
                                             }
@@ -657,6 +667,10 @@ namespace BelsaNor
                     int iFor = 1;
                     foreach (DataGridViewRow drow in MainFormCustom.m_DGV_Selected)
                     {
+                        if (m_bool)
+                        {
+                            break;
+                        }
                         if (CForLaunchUp.m_bFreeVersion || (CForLaunchUp.m_bExpiredVersion))
                         {
                             if (iFor > 25)
@@ -713,6 +727,7 @@ namespace BelsaNor
                                                 }
                                                 catch (Exception ex)
                                                 {
+                                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                 }
                                             }
@@ -806,6 +821,10 @@ namespace BelsaNor
                     int iFor = 1;
                     foreach (DataGridViewRow drow in MainFormCustom.m_DGV_Selected)
                     {
+                        if (m_bool)
+                        {
+                            break;
+                        }
                         if (CForLaunchUp.m_bFreeVersion || (CForLaunchUp.m_bExpiredVersion))
                         {
                             if (iFor > 25)
@@ -861,6 +880,7 @@ namespace BelsaNor
                                                 }
                                                 catch (Exception ex)
                                                 {
+                                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                 }
                                             }
@@ -1013,6 +1033,7 @@ namespace BelsaNor
                                                         }
                                                         catch (Exception ex)
                                                         {
+                                                            WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                             objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                         }
                                                     }

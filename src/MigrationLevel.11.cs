@@ -120,8 +120,8 @@ namespace BelsaNor
                 // Maximum is the full selection count. When a trial cap stops a loop early, the
                 // bar is pushed to Maximum at the end instead.
                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = MainFormCustom.m_DGV_Selected.Count; }));
-                // m_bool is the cancel flag. It is cleared here and tested inside the Outlook, OLM
-                // and OST/PST loops.
+                // m_bool is the cancel flag. It is cleared here and tested inside the loop of each
+                // source.
                 m_bool = false;
 
                 if (MainFormCustom.m_ViewType == "Outlook")
@@ -212,10 +212,9 @@ namespace BelsaNor
                                 Aspose.Email.Mapi.MapiMessage Am_newMsg = m_OLM.ExtractMapiMessage((Aspose.Email.Storage.Olm.OlmMessageInfo)olkmessage.Tag);
 
                                 string strMC = Am_newMsg.MessageClass;
-                                // Message classes are compared exactly and with case. Only these
-                                // three spellings count as mail, so a class such as
-                                // "IPM.Note.SMIME" matches none of the branches and adds nothing.
-                                if (strMC.Equals("IPM.Note") || strMC.Equals("IPM.NOTE") || strMC.Equals("IPM.Post"))
+                                // Mail and posts are matched by prefix in any case, so a derived
+                                // class such as "IPM.Note.SMIME" is read as mail too.
+                                if (strMC.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strMC.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                                 {
                                     #region Email
 
@@ -247,13 +246,12 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propBCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_BCC_W];
                                         if (propBCC != null)
                                         {
-                                            // The raw property bytes are decoded with the system
-                                            // ANSI code page and then every NUL is removed. For
-                                            // ASCII text stored as UTF-16, the bytes 61 00 62 00
-                                            // become "a\0b\0" and then "ab". Display strings can
+                                            // The property holds UTF-16 text, so its bytes are
+                                            // decoded as Unicode and any NUL, such as the
+                                            // terminating one, is removed. Display strings can
                                             // hold several names, and they are passed on as one
                                             // string.
-                                            string strBCC = System.Text.Encoding.Default.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
+                                            string strBCC = System.Text.Encoding.Unicode.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
                                             add_address_to_list(strBCC, "BCC");
                                         }
 
@@ -284,7 +282,7 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_CC_W];
                                         if (propCC != null)
                                         {
-                                            string strCC = System.Text.Encoding.Default.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
+                                            string strCC = System.Text.Encoding.Unicode.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
                                             add_address_to_list(strCC, "CC");
                                         }
                                         #endregion
@@ -315,11 +313,11 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propTO = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_TO_W];
                                         if (propTO != null)
                                         {
-                                            string strTo = System.Text.Encoding.Default.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
+                                            string strTo = System.Text.Encoding.Unicode.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
                                             add_address_to_list(strTo, "To");
                                         }
-                                        // Unlike its neighbours, this tag has no _W suffix, but it
-                                        // is decoded the same way as the Unicode properties.
+                                        // Unlike its neighbours, this tag has no _W suffix, so its
+                                        // 8-bit text is decoded with the ANSI code page.
                                         Aspose.Email.Mapi.MapiProperty propRcvdRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
                                         if (propRcvdRepEmail != null)
                                         {
@@ -329,7 +327,7 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propRecEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                         if (propRecEmail != null)
                                         {
-                                            string strRecEmail = System.Text.Encoding.Default.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
+                                            string strRecEmail = System.Text.Encoding.Unicode.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
                                             add_address_to_list(strRecEmail, "To");
                                         }
                                         #endregion
@@ -346,19 +344,19 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propSendEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                         if (propSendEmail != null)
                                         {
-                                            string strSendEmail = System.Text.Encoding.Default.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
+                                            string strSendEmail = System.Text.Encoding.Unicode.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
                                             add_address_to_list(strSendEmail, "From");
                                         }
                                         Aspose.Email.Mapi.MapiProperty propSendRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                         if (propSendRepEmail != null)
                                         {
-                                            string strSendRepEmail = System.Text.Encoding.Default.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
+                                            string strSendRepEmail = System.Text.Encoding.Unicode.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
                                             add_address_to_list(strSendRepEmail, "From");
                                         }
                                         Aspose.Email.Mapi.MapiProperty propSendRepSmtp = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                         if (propSendRepSmtp != null)
                                         {
-                                            string strSendRepSmtp = System.Text.Encoding.Default.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
+                                            string strSendRepSmtp = System.Text.Encoding.Unicode.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
                                             add_address_to_list(strSendRepSmtp, "From");
                                         }
                                         #endregion
@@ -556,9 +554,9 @@ namespace BelsaNor
                                     #region
                                     if (m_BoolJournal)
                                     {
-                                        // For journal items, only recipients typed as BCC are
-                                        // taken. Other recipient types on a journal entry are
-                                        // ignored.
+                                        // For journal items, the recipients typed as To are
+                                        // taken: they are the entry's contacts. Other recipient
+                                        // types on a journal entry are ignored.
                                         Aspose.Email.Mapi.MapiJournal journal = (Aspose.Email.Mapi.MapiJournal)Am_newMsg.ToMapiMessageItem();
                                         try
                                         {
@@ -566,7 +564,7 @@ namespace BelsaNor
                                             {
                                                 foreach (Aspose.Email.Mapi.MapiRecipient recipient in journal.Recipients)
                                                 {
-                                                    if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_BCC))
+                                                    if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_TO))
                                                     {
                                                         string strJournal = recipient.EmailAddress;
                                                         if (strJournal != null)
@@ -631,12 +629,14 @@ namespace BelsaNor
                                 var messages = SR.EnumerateMessages().ToList();
 
                                 int i = 1;
-                                // The cancel flag is not checked in this loop, so an MBOX run
-                                // continues to the end of the selection or the trial cap.
+                                // The cancel flag is checked before each item, as in the OLM
+                                // and OST/PST loops.
                                 foreach (DataGridViewRow mail in MainFormCustom.m_DGV_Selected)
                                 {
                                     // A free or expired copy stops after 10 MBOX items.
                                     if ((CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true) && i > 10) break;
+
+                                    if (m_bool) { break; }
 
                                     {
                                         progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
@@ -647,7 +647,7 @@ namespace BelsaNor
                                         // other sources.
                                         Aspose.Email.Mapi.MapiMessage Am_newMsg = Aspose.Email.Mapi.MapiMessage.FromMailMessage(messages[(int)mail.Tag]);
                                         string strMC = Am_newMsg.MessageClass;
-                                        if (strMC.Equals("IPM.Note") || strMC.Equals("IPM.NOTE") || strMC.Equals("IPM.Post"))
+                                        if (strMC.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strMC.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                                         {
                                             #region Email
 
@@ -675,7 +675,7 @@ namespace BelsaNor
                                                 Aspose.Email.Mapi.MapiProperty propBCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_BCC_W];
                                                 if (propBCC != null)
                                                 {
-                                                    string strBCC = System.Text.Encoding.Default.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
+                                                    string strBCC = System.Text.Encoding.Unicode.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strBCC, "BCC");
                                                 }
 
@@ -704,7 +704,7 @@ namespace BelsaNor
                                                 Aspose.Email.Mapi.MapiProperty propCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_CC_W];
                                                 if (propCC != null)
                                                 {
-                                                    string strCC = System.Text.Encoding.Default.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
+                                                    string strCC = System.Text.Encoding.Unicode.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strCC, "CC");
                                                 }
                                                 #endregion
@@ -732,7 +732,7 @@ namespace BelsaNor
                                                 Aspose.Email.Mapi.MapiProperty propTO = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_TO_W];
                                                 if (propTO != null)
                                                 {
-                                                    string strTo = System.Text.Encoding.Default.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
+                                                    string strTo = System.Text.Encoding.Unicode.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strTo, "To");
                                                 }
                                                 Aspose.Email.Mapi.MapiProperty propRcvdRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
@@ -744,7 +744,7 @@ namespace BelsaNor
                                                 Aspose.Email.Mapi.MapiProperty propRecEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                                 if (propRecEmail != null)
                                                 {
-                                                    string strRecEmail = System.Text.Encoding.Default.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
+                                                    string strRecEmail = System.Text.Encoding.Unicode.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strRecEmail, "To");
                                                 }
                                                 #endregion
@@ -757,19 +757,19 @@ namespace BelsaNor
                                                 Aspose.Email.Mapi.MapiProperty propSendEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                                 if (propSendEmail != null)
                                                 {
-                                                    string strSendEmail = System.Text.Encoding.Default.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
+                                                    string strSendEmail = System.Text.Encoding.Unicode.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strSendEmail, "From");
                                                 }
                                                 Aspose.Email.Mapi.MapiProperty propSendRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                                 if (propSendRepEmail != null)
                                                 {
-                                                    string strSendRepEmail = System.Text.Encoding.Default.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
+                                                    string strSendRepEmail = System.Text.Encoding.Unicode.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strSendRepEmail, "From");
                                                 }
                                                 Aspose.Email.Mapi.MapiProperty propSendRepSmtp = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                                 if (propSendRepSmtp != null)
                                                 {
-                                                    string strSendRepSmtp = System.Text.Encoding.Default.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
+                                                    string strSendRepSmtp = System.Text.Encoding.Unicode.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
                                                     add_address_to_list(strSendRepSmtp, "From");
                                                 }
                                                 #endregion
@@ -958,7 +958,7 @@ namespace BelsaNor
                                                     {
                                                         foreach (Aspose.Email.Mapi.MapiRecipient recipient in journal.Recipients)
                                                         {
-                                                            if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_BCC))
+                                                            if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_TO))
                                                             {
                                                                 string strJournal = recipient.EmailAddress;
                                                                 if (strJournal != null)
@@ -1003,14 +1003,15 @@ namespace BelsaNor
                     // for free and expired copies.
                     long uploaded = 0;
                     int i = 1;
-                    // This loop has no per-item try and no cancel check. A file that fails to load
-                    // ends the whole method through the outer catch, and the size update below is
-                    // then skipped.
+                    // The cancel flag is checked before each file. A file that fails to load is
+                    // logged and shown, and the loop goes on with the next one.
                     foreach (DataGridViewRow mail in MainFormCustom.m_DGV_Selected)
                     {
                         // A free or expired copy stops after 25 files here: the pass with i = 26
                         // breaks. The other sources stop after 25 or 10.
                         if ((CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true) && i > 25) break;
+
+                        if (m_bool) { break; }
 
                         // The size is added before the file is loaded, so a file that later fails
                         // to load is still included in the total.
@@ -1021,6 +1022,7 @@ namespace BelsaNor
                             uploaded += (int)theFile.Length;
                         }
 
+                        try
                         {
                             progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
                             label1.Invoke(new Action(() => { label1.Text = "Extracting item No.- " + i.ToString() + " of " + MainFormCustom.m_DGV_Selected.Count.ToString(); }));
@@ -1043,7 +1045,7 @@ namespace BelsaNor
                             }
 
                             string strMC = Am_newMsg.MessageClass;
-                            if (strMC.Equals("IPM.Note") || strMC.Equals("IPM.NOTE") || strMC.Equals("IPM.Post"))
+                            if (strMC.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strMC.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                             {
                                 #region Email
 
@@ -1071,7 +1073,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propBCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_BCC_W];
                                     if (propBCC != null)
                                     {
-                                        string strBCC = System.Text.Encoding.Default.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
+                                        string strBCC = System.Text.Encoding.Unicode.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
                                         add_address_to_list(strBCC, "BCC");
                                     }
 
@@ -1100,7 +1102,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_CC_W];
                                     if (propCC != null)
                                     {
-                                        string strCC = System.Text.Encoding.Default.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
+                                        string strCC = System.Text.Encoding.Unicode.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
                                         add_address_to_list(strCC, "CC");
                                     }
                                     #endregion
@@ -1128,7 +1130,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propTO = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_TO_W];
                                     if (propTO != null)
                                     {
-                                        string strTo = System.Text.Encoding.Default.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
+                                        string strTo = System.Text.Encoding.Unicode.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
                                         add_address_to_list(strTo, "To");
                                     }
                                     Aspose.Email.Mapi.MapiProperty propRcvdRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
@@ -1140,7 +1142,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propRecEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                     if (propRecEmail != null)
                                     {
-                                        string strRecEmail = System.Text.Encoding.Default.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
+                                        string strRecEmail = System.Text.Encoding.Unicode.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
                                         add_address_to_list(strRecEmail, "To");
                                     }
                                     #endregion
@@ -1153,19 +1155,19 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propSendEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                     if (propSendEmail != null)
                                     {
-                                        string strSendEmail = System.Text.Encoding.Default.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
+                                        string strSendEmail = System.Text.Encoding.Unicode.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
                                         add_address_to_list(strSendEmail, "From");
                                     }
                                     Aspose.Email.Mapi.MapiProperty propSendRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                     if (propSendRepEmail != null)
                                     {
-                                        string strSendRepEmail = System.Text.Encoding.Default.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
+                                        string strSendRepEmail = System.Text.Encoding.Unicode.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
                                         add_address_to_list(strSendRepEmail, "From");
                                     }
                                     Aspose.Email.Mapi.MapiProperty propSendRepSmtp = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                     if (propSendRepSmtp != null)
                                     {
-                                        string strSendRepSmtp = System.Text.Encoding.Default.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
+                                        string strSendRepSmtp = System.Text.Encoding.Unicode.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
                                         add_address_to_list(strSendRepSmtp, "From");
                                     }
                                     #endregion
@@ -1352,7 +1354,7 @@ namespace BelsaNor
                                         {
                                             foreach (Aspose.Email.Mapi.MapiRecipient recipient in journal.Recipients)
                                             {
-                                                if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_BCC))
+                                                if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_TO))
                                                 {
                                                     string strJournal = recipient.EmailAddress;
                                                     if (strJournal != null)
@@ -1372,6 +1374,14 @@ namespace BelsaNor
                                 #endregion
                             }
 
+                        }
+                        catch (Exception exc)
+                        {
+                            Exception MEEE = exc;
+
+                            WriteLog(DateTime.Now.ToString() + "___" + MEEE.Message + "\n" + MEEE.StackTrace + "\n______________________________________\n\n\n");
+
+                            objTop.Invoke(new Action(() => { MessageBox.Show(objTop, MEEE.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                         }
                         i++;
                     }
@@ -1416,8 +1426,8 @@ namespace BelsaNor
                     #region stepThr6
 
                     // The MSG branch follows the same pattern as the EML branch: size counting for
-                    // licensed copies, a 25-file cap for free and expired copies, and no per-item
-                    // try or cancel check.
+                    // licensed copies, a 25-file cap for free and expired copies, a per-item try
+                    // and a cancel check.
                     long uploaded = 0;
 
                     int i = 1;
@@ -1426,12 +1436,15 @@ namespace BelsaNor
                     {
                         if ((CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true) && i > 25) break;
 
+                        if (m_bool) { break; }
+
                         if (!(CForLaunchUp.m_bFreeVersion == true || CForLaunchUp.m_bExpiredVersion == true))
                         {
                             FileInfo theFile = new FileInfo((string)mail.Tag);
                             uploaded += (int)theFile.Length;
                         }
 
+                        try
                         {
                             progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
                             label1.Invoke(new Action(() => { label1.Text = "Extracting item No.- " + i.ToString() + " of " + MainFormCustom.m_DGV_Selected.Count.ToString(); }));
@@ -1443,7 +1456,7 @@ namespace BelsaNor
                             Aspose.Email.Mapi.MapiMessage Am_newMsg = Aspose.Email.Mapi.MapiMessage.Load((string)mail.Tag, loMsg);
 
                             string strMC = Am_newMsg.MessageClass;
-                            if (strMC.Equals("IPM.Note") || strMC.Equals("IPM.NOTE") || strMC.Equals("IPM.Post"))
+                            if (strMC.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strMC.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                             {
                                 #region Email
 
@@ -1471,7 +1484,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propBCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_BCC_W];
                                     if (propBCC != null)
                                     {
-                                        string strBCC = System.Text.Encoding.Default.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
+                                        string strBCC = System.Text.Encoding.Unicode.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
                                         add_address_to_list(strBCC, "BCC");
                                     }
 
@@ -1500,7 +1513,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_CC_W];
                                     if (propCC != null)
                                     {
-                                        string strCC = System.Text.Encoding.Default.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
+                                        string strCC = System.Text.Encoding.Unicode.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
                                         add_address_to_list(strCC, "CC");
                                     }
                                     #endregion
@@ -1528,7 +1541,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propTO = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_TO_W];
                                     if (propTO != null)
                                     {
-                                        string strTo = System.Text.Encoding.Default.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
+                                        string strTo = System.Text.Encoding.Unicode.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
                                         add_address_to_list(strTo, "To");
                                     }
                                     Aspose.Email.Mapi.MapiProperty propRcvdRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
@@ -1540,7 +1553,7 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propRecEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                     if (propRecEmail != null)
                                     {
-                                        string strRecEmail = System.Text.Encoding.Default.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
+                                        string strRecEmail = System.Text.Encoding.Unicode.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
                                         add_address_to_list(strRecEmail, "To");
                                     }
                                     #endregion
@@ -1553,19 +1566,19 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiProperty propSendEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                     if (propSendEmail != null)
                                     {
-                                        string strSendEmail = System.Text.Encoding.Default.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
+                                        string strSendEmail = System.Text.Encoding.Unicode.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
                                         add_address_to_list(strSendEmail, "From");
                                     }
                                     Aspose.Email.Mapi.MapiProperty propSendRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                     if (propSendRepEmail != null)
                                     {
-                                        string strSendRepEmail = System.Text.Encoding.Default.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
+                                        string strSendRepEmail = System.Text.Encoding.Unicode.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
                                         add_address_to_list(strSendRepEmail, "From");
                                     }
                                     Aspose.Email.Mapi.MapiProperty propSendRepSmtp = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                     if (propSendRepSmtp != null)
                                     {
-                                        string strSendRepSmtp = System.Text.Encoding.Default.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
+                                        string strSendRepSmtp = System.Text.Encoding.Unicode.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
                                         add_address_to_list(strSendRepSmtp, "From");
                                     }
                                     #endregion
@@ -1752,7 +1765,7 @@ namespace BelsaNor
                                         {
                                             foreach (Aspose.Email.Mapi.MapiRecipient recipient in journal.Recipients)
                                             {
-                                                if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_BCC))
+                                                if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_TO))
                                                 {
                                                     string strJournal = recipient.EmailAddress;
                                                     if (strJournal != null)
@@ -1771,6 +1784,14 @@ namespace BelsaNor
                                 }
                                 #endregion
                             }
+                        }
+                        catch (Exception exc)
+                        {
+                            Exception MEEE = exc;
+
+                            WriteLog(DateTime.Now.ToString() + "___" + MEEE.Message + "\n" + MEEE.StackTrace + "\n______________________________________\n\n\n");
+
+                            objTop.Invoke(new Action(() => { MessageBox.Show(objTop, MEEE.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                         }
                         i++;
                     }
@@ -1832,7 +1853,7 @@ namespace BelsaNor
                                 Aspose.Email.Mapi.MapiMessage Am_newMsg = OST.ExtractMessage((string)message.Tag);
                                 string strMC = Am_newMsg.MessageClass;
 
-                                if (strMC.Equals("IPM.Note") || strMC.Equals("IPM.NOTE") || strMC.Equals("IPM.Post"))
+                                if (strMC.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strMC.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                                 {
                                     #region Email
 
@@ -1860,7 +1881,7 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propBCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_BCC_W];
                                         if (propBCC != null)
                                         {
-                                            string strBCC = System.Text.Encoding.Default.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
+                                            string strBCC = System.Text.Encoding.Unicode.GetString(propBCC.Data, 0, propBCC.Data.Length).Replace("\0", "");
                                             add_address_to_list(strBCC, "BCC");
                                         }
 
@@ -1889,7 +1910,7 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propCC = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_CC_W];
                                         if (propCC != null)
                                         {
-                                            string strCC = System.Text.Encoding.Default.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
+                                            string strCC = System.Text.Encoding.Unicode.GetString(propCC.Data, 0, propCC.Data.Length).Replace("\0", "");
                                             add_address_to_list(strCC, "CC");
                                         }
                                         #endregion
@@ -1917,7 +1938,7 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propTO = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_DISPLAY_TO_W];
                                         if (propTO != null)
                                         {
-                                            string strTo = System.Text.Encoding.Default.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
+                                            string strTo = System.Text.Encoding.Unicode.GetString(propTO.Data, 0, propTO.Data.Length).Replace("\0", "");
                                             add_address_to_list(strTo, "To");
                                         }
                                         Aspose.Email.Mapi.MapiProperty propRcvdRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS];
@@ -1929,7 +1950,7 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propRecEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
                                         if (propRecEmail != null)
                                         {
-                                            string strRecEmail = System.Text.Encoding.Default.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
+                                            string strRecEmail = System.Text.Encoding.Unicode.GetString(propRecEmail.Data, 0, propRecEmail.Data.Length).Replace("\0", "");
                                             add_address_to_list(strRecEmail, "To");
                                         }
                                         #endregion
@@ -1942,19 +1963,19 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiProperty propSendEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
                                         if (propSendEmail != null)
                                         {
-                                            string strSendEmail = System.Text.Encoding.Default.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
+                                            string strSendEmail = System.Text.Encoding.Unicode.GetString(propSendEmail.Data, 0, propSendEmail.Data.Length).Replace("\0", "");
                                             add_address_to_list(strSendEmail, "From");
                                         }
                                         Aspose.Email.Mapi.MapiProperty propSendRepEmail = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
                                         if (propSendRepEmail != null)
                                         {
-                                            string strSendRepEmail = System.Text.Encoding.Default.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
+                                            string strSendRepEmail = System.Text.Encoding.Unicode.GetString(propSendRepEmail.Data, 0, propSendRepEmail.Data.Length).Replace("\0", "");
                                             add_address_to_list(strSendRepEmail, "From");
                                         }
                                         Aspose.Email.Mapi.MapiProperty propSendRepSmtp = systemMessage.Properties[Aspose.Email.Mapi.MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
                                         if (propSendRepSmtp != null)
                                         {
-                                            string strSendRepSmtp = System.Text.Encoding.Default.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
+                                            string strSendRepSmtp = System.Text.Encoding.Unicode.GetString(propSendRepSmtp.Data, 0, propSendRepSmtp.Data.Length).Replace("\0", "");
                                             add_address_to_list(strSendRepSmtp, "From");
                                         }
                                         #endregion
@@ -2141,7 +2162,7 @@ namespace BelsaNor
                                             {
                                                 foreach (Aspose.Email.Mapi.MapiRecipient recipient in journal.Recipients)
                                                 {
-                                                    if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_BCC))
+                                                    if (recipient.RecipientType.Equals(Aspose.Email.Mapi.MapiRecipientType.MAPI_TO))
                                                     {
                                                         string strJournal = recipient.EmailAddress;
                                                         if (strJournal != null)

@@ -213,6 +213,9 @@ namespace BelsaNor
         {
             try
             {
+                // Stays true only while every save succeeds; a failed save is reported through
+                // strError and the result, and the remaining files are still read.
+                bool blSaved = true;
                 DirectoryInfo dir = new DirectoryInfo(strSrcPath);
                 foreach (FileInfo file in dir.GetFiles())
                 {
@@ -226,14 +229,16 @@ namespace BelsaNor
                         // files in this folder are not read and the method returns false.
                         MapiMessage mapiMessage = MapiMessage.Load(file.FullName, msgLoadOptions);
                         if (mapiMessage.Attachments.Count > 0)
-                            SaveAttachment(strDestPath, mapiMessage.Attachments, ref strError);
+                            if (!SaveAttachment(strDestPath, mapiMessage.Attachments, ref strError))
+                                blSaved = false;
                     }
                 }
-                return true;
+                return blSaved;
             }
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                strError = ex.Message;
                 return false;
             }
         }
@@ -256,7 +261,8 @@ namespace BelsaNor
                                 attachmentName = attachmentName.Replace(c, '_');
                         }
                         // A name already taken in the folder gets (1), (2) and so on. A failed save
-                        // ends the loop for this message's remaining attachments and returns false.
+                        // ends the loop for this message's remaining attachments and returns false,
+                        // with the error in strError.
                         string strSavePath = Path.Combine(strDestPath, attachmentName);
                         for (int n = 1; File.Exists(strSavePath); n++)
                             strSavePath = Path.Combine(strDestPath, GetFileNameWithoutExtension(attachmentName) + "(" + n + ")" + GetExtension(attachmentName));
@@ -268,6 +274,7 @@ namespace BelsaNor
             catch (Exception ex)
             {
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                strError = ex.Message;
                 return false;
             }
         }
@@ -394,6 +401,7 @@ namespace BelsaNor
                                                 }
                                                 catch (Exception ex)
                                                 {
+                                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                 }
                                             }
@@ -573,6 +581,7 @@ namespace BelsaNor
 
                     progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
                     label1.Invoke(new Action(() => { label1.Text = "Exporting item No.- " + i.ToString() + " of " + iTotal.ToString(); }));
+                    try
                     {
                         EmlLoadOptions emlLoadOptions = new EmlLoadOptions();
                         // TNEF attachments are kept as they are when the .eml is loaded.
@@ -611,6 +620,7 @@ namespace BelsaNor
                                                 }
                                                 catch (Exception ex)
                                                 {
+                                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                                     objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                                                 }
                                             }
@@ -667,6 +677,13 @@ namespace BelsaNor
                                 }
                             }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        // A message that fails to load is logged and shown, and the loop moves on to the
+                        // next one, so the folder's size and its subfolders still follow.
+                        WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                        objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                     }
                     i++;
                 }

@@ -135,6 +135,7 @@ namespace BelsaNor
                     // for a root only when it is a disk folder.
                     foreach (TreeNode tr in list)
                     {
+                        try
                         {
                             if (m_bool)
                             {
@@ -775,9 +776,9 @@ namespace BelsaNor
                                     }
                                     else if (objGS.Type.Equals("EML Folder"))
                                     {
-                                        // This EML branch has no try of its own. A failure while
-                                        // loading a file outside the per-attachment try ends the
-                                        // whole run through the outer catch.
+                                        // This EML branch has no try of its own. A failure outside
+                                        // the per-file and per-attachment tries ends this folder
+                                        // through the catch of the list loop.
                                         string strPath = MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "");
                                         strPath = funToMakeDirAcceptable(strPath);
                                         labelMigratingFolder.Invoke(new Action(delegate
@@ -822,8 +823,23 @@ namespace BelsaNor
                                             // decoded, so they appear in the attachment
                                             // collection.
                                             options.PreserveTnefAttachments = true;
-                                            MapiAttachmentCollection attachments1 = MapiMessage.Load(file, options).Attachments;
-                                            if (attachments1.Count != 0)
+                                            // A message that fails to load is logged and shown, and
+                                            // the loop moves on to the next file.
+                                            MapiAttachmentCollection attachments1 = null;
+                                            try
+                                            {
+                                                attachments1 = MapiMessage.Load(file, options).Attachments;
+                                            }
+                                            catch (Exception exp)
+                                            {
+                                                Exception ex = exp;
+                                                WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                objTop.Invoke(new Action(delegate
+                                                {
+                                                    System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                }));
+                                            }
+                                            if (attachments1 != null && attachments1.Count != 0)
                                             {
 
                                                 foreach (MapiAttachment attachment in attachments1)
@@ -990,8 +1006,23 @@ namespace BelsaNor
                                             Aspose.Email.MsgLoadOptions options = new Aspose.Email.MsgLoadOptions();
                                             options.PreserveTnefAttachments = true;
 
-                                            MapiAttachmentCollection attachments1 = MapiMessage.Load(file, options).Attachments;
-                                            if (attachments1.Count != 0)
+                                            // A message that fails to load is logged and shown, and
+                                            // the loop moves on to the next file.
+                                            MapiAttachmentCollection attachments1 = null;
+                                            try
+                                            {
+                                                attachments1 = MapiMessage.Load(file, options).Attachments;
+                                            }
+                                            catch (Exception exp)
+                                            {
+                                                Exception ex = exp;
+                                                WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                objTop.Invoke(new Action(delegate
+                                                {
+                                                    System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                }));
+                                            }
+                                            if (attachments1 != null && attachments1.Count != 0)
                                             {
 
                                                 foreach (MapiAttachment attachment in attachments1)
@@ -1137,8 +1168,13 @@ namespace BelsaNor
                                         {
                                             progressBar1.Maximum = 0;
                                         }));
-                                        // m_OLM is opened for each OLM folder and is not disposed
-                                        // in this method.
+                                        // m_OLM is opened for each OLM folder. The storage left
+                                        // open by an earlier folder is disposed first, so only one
+                                        // handle is held at a time.
+                                        if (m_OLM != null)
+                                        {
+                                            m_OLM.Dispose();
+                                        }
                                         m_OLM = OlmStorage.FromFile(objGS.Path);
                                         OlmFolder objchild = null;
                                         // RootID is taken as a backslash-separated folder path
@@ -1785,10 +1821,26 @@ namespace BelsaNor
                                 }
                             }
                         }
+                        catch (Exception exp)
+                        {
+                            // A failure in one folder ends that folder only, as in the EMLX
+                            // branch. The list loop goes on to the next node.
+                            Exception ex = exp;
+                            WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                            objTop.Invoke(new Action(delegate
+                            {
+                                System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            }));
+                        }
                     }
                 }
-                // Clears the storage reference so a later run does not try to dispose a handle
-                // left from this one.
+                // Releases the storage that the last PST folder left open (a folder with no items
+                // skips the Dispose after its chunk loop) and clears the reference, so a later run
+                // does not try to dispose a handle left from this one.
+                if (m_PS != null)
+                {
+                    m_PS.Dispose();
+                }
                 m_PS = null;
 
                 // Whether the run was stopped or finished, the button becomes "Done" and the bar

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -338,6 +339,17 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void AnAddressBeyondAsciiIsSavedAsItIsWritten()
+        {
+            string root = NewFolder(), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
+            Write(eml, "m.eml", EmlWithAttachments("jörg@exämple.com", "bob@example.com", null, "Grüße"));
+
+            TaskRun run = RunOn(new[] { new[] { "EML Folder", eml } }, "buttonEmail", Options(output, ("checkBoxTo", false)));
+
+            Assert.Equal(new[] { "Type,Email Address", "From,jörg@exämple.com" }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
+        }
+
+        [Fact]
         public void ExtractionFromSelectedRowsIsRefusedByTheTrial()
         {
             TaskRun attachments = null, addresses = null;
@@ -498,6 +510,42 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void TheAttachmentsOfAnOutlookMeetingRequestAreSaved()
+        {
+            string root = NewFolder(), profiles = Path.Combine(root, "Profiles"), inbox = Path.Combine(profiles, "P", "Store", "Inbox"), output = Path.Combine(root, "out");
+            string eml = Write(root, "m.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Meeting", "agenda.txt"));
+            Aspose.Email.Mapi.MapiMessage request = Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eml, new Aspose.Email.EmlLoadOptions()));
+            request.MessageClass = "IPM.Schedule.Meeting.Request";
+            Directory.CreateDirectory(inbox);
+            request.Save(Path.Combine(inbox, "m.msg"), Aspose.Email.SaveOptions.DefaultMsgUnicode);
+            string profilesBefore = Environment.GetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES");
+            TaskRun run = null;
+
+            try
+            {
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profiles);
+                Ui.Run(() =>
+                {
+                    using (MainWindow w = new MainWindow())
+                    {
+                        w.Wait(w.Form.funToAddSource("Outlook", "P"));
+                        w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Inbox"), true);
+                        run = RunTask(w, "buttonAttachment", Options(output));
+                    }
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profilesBefore);
+                MainFormCustom.m_NS = null;
+                MainFormCustom.m_ChoosedProfile = "";
+            }
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "Store/Inbox/agenda.txt" }, Files(output));
+        }
+
+        [Fact]
         public void TheTrialCapsTheItemsOfEachFolder()
         {
             string root = NewFolder(), eml = Path.Combine(root, "eml");
@@ -571,5 +619,105 @@ namespace BelsaNor.Tests
             Assert.Equal(2, failed.Messages.Count);
             Assert.Equal("Extraction stopped by an error.", failed.Status);
         }
-    }
+    
+
+        [Fact]
+        public void ADamagedMessageEndsOnlyItsFolderAndTheRunGoesOn()
+        {
+            string root = NewFolder(), msg = Path.Combine(root, "msg"), eml = Path.Combine(root, "eml"), output = Path.Combine(root, "out");
+            string bad = Msg(msg, "bad.msg", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Bad", "x.txt"));
+            File.WriteAllBytes(bad, Damaged(File.ReadAllBytes(bad)));
+            Msg(Path.Combine(msg, "Sub"), "s.msg", EmlWithAttachments("carol@example.com", "bob@example.com", null, "Sub", "s.txt"));
+            Msg(Path.Combine(msg, "Other"), "o.msg", EmlWithAttachments("dave@example.com", "bob@example.com", null, "Other", "o.txt"));
+            Write(eml, "top.eml", EmlWithAttachments("erin@example.com", "bob@example.com", null, "Top", "a.txt"));
+            TaskRun run = null;
+
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource("MSG Folder", Win(msg)));
+                    w.Wait(w.Form.funToAddSource("EML Folder", Win(eml)));
+                    foreach (TreeNode node in w.Tree.Nodes)
+                        w.Form.funToCheckNode(node, true);
+                    // msg is partly checked, so its own messages are read first, and one is damaged.
+                    w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Other"), false);
+                    run = RunTask(w, "buttonAttachment", Options(output));
+                }
+            });
+
+            Assert.Contains("Invalid storage type: 9.", run.Messages);
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "eml/a.txt", "msg/Sub/s.txt" }, Files(output));
+        }
+
+        [Fact]
+        public void ADamagedMessageOfACheckedMsgFolderLeavesItsOtherMessagesAndSubfolders()
+        {
+            string root = NewFolder(), msg = Path.Combine(root, "msg"), output = Path.Combine(root, "out");
+            string bad = Msg(msg, "bad.msg", EmlWithAttachments("alice@example.com", "bob@example.com", null, "Bad", "x.txt"));
+            File.WriteAllBytes(bad, Damaged(File.ReadAllBytes(bad)));
+            Msg(msg, "good.msg", EmlWithAttachments("carol@example.com", "bob@example.com", null, "Good", "g.txt"));
+            Msg(Path.Combine(msg, "Sub"), "s.msg", EmlWithAttachments("dave@example.com", "bob@example.com", null, "Sub", "s.txt"));
+
+            TaskRun run = RunOn(new[] { new[] { "MSG Folder", msg } }, "buttonAttachment", Options(output));
+
+            Assert.Contains("Invalid storage type: 9.", run.Messages);
+            Assert.Equal(new[] { "msg/Sub/s.txt", "msg/g.txt" }, Files(output));
+        }
+
+        [Fact]
+        public void EachUnreadableFileOfAnEmlFileSetIsShownAndTheOthersAreRead()
+        {
+            string root = NewFolder(), set = Path.Combine(root, "set"), output = Path.Combine(root, "out");
+            Write(set, "a.eml", "");
+            Write(set, "b.eml", "");
+            Write(set, "c.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "C", "c.txt"));
+
+            TaskRun run = RunOn(new[] { new[] { "EML File", set } }, "buttonAttachment", Options(output));
+
+            Assert.Equal(2, run.Messages.Count(m => m == "End of stream."));
+            Assert.Equal(new[] { "set/c.txt" }, Files(output));
+        }
+
+        [Fact]
+        public void AnUnreadableItemOfAPstFolderLeavesItsOtherItemsAndSubfolders()
+        {
+            string root = NewFolder(), output = Path.Combine(root, "out");
+            string pst = StoreSourceTests.MakePst(root, 2);
+            // The first item of Inbox (from alice) is damaged.
+            using (ZipArchive zip = ZipFile.Open(pst, ZipArchiveMode.Update))
+            {
+                ZipArchiveEntry entry = zip.GetEntry("Inbox/000001.msg");
+                MemoryStream bytes = new MemoryStream();
+                using (Stream stream = entry.Open())
+                    stream.CopyTo(bytes);
+                using (Stream stream = entry.Open())
+                    stream.Write(Damaged(bytes.ToArray()), 0, (int)bytes.Length);
+            }
+
+            TaskRun run = RunOn(new[] { new[] { "OST/PST", pst } }, "buttonEmail", Options(output));
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "Type,Email Address", "To,bob@example.com", "From,bob@example.com", "From,carol@example.com" },
+                File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
+        }
+
+        [Fact]
+        public void TheContactsOfAJournalEntryAreJournalAddresses()
+        {
+            string root = NewFolder(), pst = Path.Combine(root, "journal.pst"), output = Path.Combine(root, "out");
+            string eml = Write(root, "j.eml", EmlWithAttachments("alice@example.com", "bob@example.com, carol@example.com", null, "Call"));
+            Aspose.Email.Mapi.MapiMessage entry = Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eml, new Aspose.Email.EmlLoadOptions()));
+            entry.MessageClass = "IPM.Activity";
+            using (Aspose.Email.Storage.Pst.PersonalStorage storage = Aspose.Email.Storage.Pst.PersonalStorage.Create(pst, Aspose.Email.Storage.Pst.FileFormatVersion.Unicode))
+                storage.RootFolder.AddSubFolder("Journal", "IPF.Journal").AddMessage(entry);
+
+            TaskRun run = RunOn(new[] { new[] { "OST/PST", pst } }, "buttonEmail",
+                Options(output, ("checkBoxTo", false), ("checkBoxCC", false), ("checkBoxBCC", false), ("checkBoxFrom", false)));
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "Type,Email Address", "Journal,bob@example.com", "Journal,carol@example.com" }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
+        }
+}
 }
