@@ -485,6 +485,10 @@ namespace BelsaNor
                             // The recursion depth equals the folder nesting depth. Each call
                             // reuses the same labels, progress bar and temp file.
                             ExportRecurseOutlook(objSubFolder.EntryID, fullName, strStoreID);
+                            // The call logs off and on again, so the folder and its subfolders are
+                            // fetched again from the new session.
+                            objinbox = MainFormCustom.m_NS.GetStoreFromID(strStoreID, Type.Missing).GetFolderFromID(id, Type.Missing);
+                            objFolders = objinbox.Folders;
                         }
                     }
                 }

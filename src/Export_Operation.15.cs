@@ -295,6 +295,10 @@ namespace BelsaNor
 
                             }
                             ExportRecurseOutlookToMBOX(localFolder.EntryID, strPathl, strStoreID, recursive);
+                            // The call logs off and on again, so the folder and its subfolders are
+                            // fetched again from the new session.
+                            fs = MainFormCustom.m_NS.GetStoreFromID(strStoreID).GetFolderFromID(id);
+                            localFolders = fs.Folders;
 
                         }
                     }
