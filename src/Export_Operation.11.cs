@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.IO;
+using System.Linq;
 using Microsoft.Win32;
 using Aspose.Email.Storage.Mbox;
 namespace BelsaNor
@@ -362,13 +363,13 @@ namespace BelsaNor
                 // The file list is read twice, once here for the count and once for the loop.
                 // Files added or removed between the two reads can make the count and the loop
                 // disagree.
-                int iTotal = Directory.GetFiles(sDir, emlFile).Length;
+                int iTotal = Directory.GetFiles(sDir, emlFile).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)).Count();
                 f = strToCreateDirectory(dDir, iTotal);
                 int i = 1;
                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = iTotal; }));
                 long db = 0;
 
-                foreach (string fileName in Directory.GetFiles(sDir, emlFile))
+                foreach (string fileName in Directory.GetFiles(sDir, emlFile).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)))
                 {
                     if (m_bool)
                     {
