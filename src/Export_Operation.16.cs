@@ -631,7 +631,7 @@ namespace BelsaNor
                 // name being created.
                 labelMigratingFolder.Invoke(new Action(() => toolTip1.SetToolTip(labelMigratingFolder, sDir)));
                 string p_StrSearchPattern = "*.eml";
-                string[] arrayOfFiles = Directory.GetFiles(sDir, p_StrSearchPattern);
+                string[] arrayOfFiles = Directory.GetFiles(sDir, p_StrSearchPattern).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)).ToArray();
                 int iTotal = arrayOfFiles.Length;
                 FolderInfo fri = null;
                 //ADD NEW FOLDER TO THE DESTINATION
