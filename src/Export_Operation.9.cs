@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 namespace BelsaNor
@@ -1304,7 +1305,7 @@ namespace BelsaNor
                                                 }
                                                 string strCreateDest = "";
                                                 string strSearchExtension = "*.eml";
-                                                int iTotal = Directory.GetFiles(folderIdObj.Path, strSearchExtension).Length;
+                                                int iTotal = Directory.GetFiles(folderIdObj.Path, strSearchExtension).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)).Count();
                                                 // The output directory is the folder's place under
                                                 // the destination (strTemPath). The files themselves
                                                 // are read from the folder's own path.
@@ -1312,7 +1313,7 @@ namespace BelsaNor
                                                 int i = 1;
                                                 long iTotalSize = 0;
                                                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = iTotal; }));
-                                                foreach (string file in Directory.GetFiles(folderIdObj.Path, strSearchExtension))
+                                                foreach (string file in Directory.GetFiles(folderIdObj.Path, strSearchExtension).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)))
                                                 {
                                                     if (m_bool)
                                                     {
