@@ -142,7 +142,7 @@ namespace BelsaNor
                 }));
                 string strDestinationPath = "";
                 string strmPath = "*.eml";
-                string[] strFileArr = Directory.GetFiles(sDir, strmPath);
+                string[] strFileArr = Directory.GetFiles(sDir, strmPath).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)).ToArray();
                 int iTotal = strFileArr.Length;
                 strDestinationPath = strToCreateDirectory(dDir,iTotal);
 
