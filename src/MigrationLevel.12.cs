@@ -558,12 +558,12 @@ namespace BelsaNor
                 // get folder name
                 string sName = String.Empty;
                 string searchPattern = "*.eml";
-                int iTotal = Directory.GetFiles(sDir, searchPattern).Length;
+                int iTotal = Directory.GetFiles(sDir, searchPattern).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)).Count();
                 sName = strToCreateDirectory(dDir, iTotal);
                 int i = 1;
                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = iTotal; }));
                 // iterating file
-                foreach (string sFile in Directory.GetFiles(sDir, searchPattern))
+                foreach (string sFile in Directory.GetFiles(sDir, searchPattern).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)))
                 {
                     if (m_bool)
                         break;
