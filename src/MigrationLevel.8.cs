@@ -792,7 +792,7 @@ namespace BelsaNor
                                         string setupdogPath = "";
                                         string extension = "*.eml";
 
-                                        int iTotal = Directory.GetFiles(objGS.Path, extension).Length;
+                                        int iTotal = Directory.GetFiles(objGS.Path, extension).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)).Count();
                                         setupdogPath = strToCreateDirectory(strPath, iTotal);
 
                                         int iCnt = 1;
@@ -800,7 +800,7 @@ namespace BelsaNor
                                         {
                                             progressBar1.Maximum = iTotal;
                                         }));
-                                        foreach (string file in Directory.GetFiles(objGS.Path, extension))
+                                        foreach (string file in Directory.GetFiles(objGS.Path, extension).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)))
                                         {
                                             if (CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion)
                                             {
