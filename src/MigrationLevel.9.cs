@@ -914,7 +914,7 @@ namespace BelsaNor
                                     // Only files directly in the folder that match *.eml are
                                     // counted and read, with no subfolders. The directory is
                                     // listed twice, once to count and once to iterate.
-                                    int iEmailCount = Directory.GetFiles(objGS.Path, pEML).Length;
+                                    int iEmailCount = Directory.GetFiles(objGS.Path, pEML).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)).Count();
                                     strCompleteFolPath = strToCreateDirectory(strPath, iEmailCount);
                                     // The counter is 1-based, so the first file shows as item 1 of
                                     // iEmailCount.
@@ -923,7 +923,7 @@ namespace BelsaNor
                                     {
                                         this.progressBar1.Maximum = iEmailCount;
                                     }));
-                                    foreach (var eachEmlFile in Directory.GetFiles(objGS.Path, pEML))
+                                    foreach (var eachEmlFile in Directory.GetFiles(objGS.Path, pEML).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)))
                                     {
                                         // With i starting at 1, "i > 25" stops free and expired
                                         // runs after exactly 25 files.
