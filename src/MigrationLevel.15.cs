@@ -265,7 +265,7 @@ namespace BelsaNor
             try
             {
                 funToShowFolder(sDir);
-                string[] files = Directory.GetFiles(sDir, searchPattern);
+                string[] files = Directory.GetFiles(sDir, searchPattern).Where(p => Path.GetExtension(p).Equals(searchPattern.Substring(1), StringComparison.OrdinalIgnoreCase)).ToArray();
                 int iTotal = files.Length;
                 string strFolder = funToStartAddressFolder(dDir, iTotal);
                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = iTotal; }));
