@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -90,7 +91,7 @@ namespace BelsaNor
                         // throws for a missing or inaccessible folder, and that lands in the catch
                         // below, so nothing is added and the error is shown.
                         DirectoryInfo dir = new DirectoryInfo(path);
-                        int emlfleslen = dir.GetFiles("*.eml").Length;
+                        int emlfleslen = dir.GetFiles("*.eml").Where(f => f.Extension.Equals(".eml", StringComparison.OrdinalIgnoreCase)).Count();
                         if (emlfleslen > 0)
                         {
                             if (emlfleslen > 0)
