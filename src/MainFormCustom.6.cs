@@ -209,7 +209,7 @@ namespace BelsaNor
             {
                 string strSubPath = path.TrimEnd('\\') + "\\" + dir.Name;
                 List<TreeNode> trSubList = funToCollectNode(pathRoot, strSubPath, type);
-                if (trSubList.Count == 0 && dir.GetFiles(strPattern).Length == 0)
+                if (trSubList.Count == 0 && dir.GetFiles(strPattern).Where(f => f.Extension.Equals(strPattern.Substring(1), StringComparison.OrdinalIgnoreCase)).Count() == 0)
                     continue;
                 TreeNode trNode = new TreeNode(dir.Name, trSubList.ToArray());
                 trNode.ImageIndex = trNode.SelectedImageIndex = type == "MSG Folder" ? 3 : 2;
