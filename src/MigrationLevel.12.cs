@@ -352,6 +352,7 @@ namespace BelsaNor
 
                     progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
                     label1.Invoke(new Action(() => { label1.Text = "Exporting item No.- " + i.ToString() + " of " + iTotal.ToString(); }));
+                    try
                     {
                         EmlxLoadOptions emlxLoadOptions = new EmlxLoadOptions();
                         emlxLoadOptions.PreserveEmbeddedMessageFormat = true;
@@ -462,6 +463,13 @@ namespace BelsaNor
                             }
                         }
                     }
+                    catch (Exception ex)
+                    {
+                        // A message that fails to load is logged and shown, and the loop moves on to the
+                        // next one, so the folder's size and its subfolders still follow.
+                        WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                        objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+                    }
                     i++;
                 }
                 // Usage is recorded only for paid, unexpired editions and only for the listed file
@@ -516,8 +524,8 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
-                // An error outside the per-attachment handlers ends this folder and all of its
-                // subfolders. The parent folder carries on with its next subfolder.
+                // An error outside the per-message and per-attachment handlers ends this folder
+                // and all of its subfolders. The parent folder carries on with its next subfolder.
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
             }

@@ -451,11 +451,24 @@ namespace BelsaNor
                         // their original format. There is no TNEF setting here.
                         var loadOptions = new Aspose.Email.EmlxLoadOptions();
                         loadOptions.PreserveEmbeddedMessageFormat = true;
-                        // A load failure ends this folder through the outer catch, as in the EML
-                        // export.
-                        var attachments = Aspose.Email.Mapi.MapiMessage.Load(a, loadOptions).Attachments;
+                        // A message that fails to load is logged and shown, and the loop moves on
+                        // to the next one, as in the EML export.
+                        MapiAttachmentCollection attachments = null;
+                        try
+                        {
+                            attachments = Aspose.Email.Mapi.MapiMessage.Load(a, loadOptions).Attachments;
+                        }
+                        catch (Exception e)
+                        {
+                            Exception ex = e;
+                            WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                            objTop.Invoke(new Action(delegate ()
+                            {
+                                MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            }));
+                        }
                         // iterate through all attachments in the message
-                        if (attachments.Count != 0)
+                        if (attachments != null && attachments.Count != 0)
                         {
                             foreach (MapiAttachment attachment in attachments)
                             {

@@ -636,8 +636,23 @@ namespace BelsaNor
                                                 // their own format and not flattened, so they come
                                                 // back as attachments.
                                                 options.PreserveEmbeddedMessageFormat = true;
-                                                MapiAttachmentCollection attachments1 = MapiMessage.Load(file, options).Attachments;
-                                                if (attachments1.Count != 0)
+                                                // A message that fails to load is logged and shown,
+                                                // and the loop moves on to the next file.
+                                                MapiAttachmentCollection attachments1 = null;
+                                                try
+                                                {
+                                                    attachments1 = MapiMessage.Load(file, options).Attachments;
+                                                }
+                                                catch (Exception exp)
+                                                {
+                                                    Exception ex = exp;
+                                                    WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                    objTop.Invoke(new Action(delegate
+                                                    {
+                                                        System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                    }));
+                                                }
+                                                if (attachments1 != null && attachments1.Count != 0)
                                                 {
 
                                                     foreach (MapiAttachment attachment in attachments1)
@@ -764,8 +779,9 @@ namespace BelsaNor
                                         }
                                         catch (Exception exp)
                                         {
-                                            // A failure anywhere in the EMLX folder ends that
-                                            // folder only. The list loop goes on to the next node.
+                                            // A failure in the EMLX folder outside the per-file
+                                            // and per-attachment tries ends that folder only. The
+                                            // list loop goes on to the next node.
                                             Exception ex = exp;
                                             WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                             objTop.Invoke(new Action(delegate

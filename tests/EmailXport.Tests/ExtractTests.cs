@@ -139,6 +139,15 @@ namespace BelsaNor.Tests
                 .Select(f => f.Substring(folder.Length + 1).Replace('\\', '/')).OrderBy(f => f, StringComparer.Ordinal).ToArray();
         }
 
+        // Writes the message of the EML text as name in folder, in the form its extension names.
+        private static void Message(string folder, string name, string eml)
+        {
+            if (name.EndsWith(".msg"))
+                Msg(folder, name, eml);
+            else
+                Write(folder, name, name.EndsWith(".emlx") ? eml.Length + "\n" + eml : eml);
+        }
+
         [Fact]
         public void AttachmentsOfTheCheckedFoldersAreSavedInACopyOfTheirTree()
         {
@@ -666,18 +675,63 @@ namespace BelsaNor.Tests
             Assert.Equal(new[] { "msg/Sub/s.txt", "msg/g.txt" }, Files(output));
         }
 
-        [Fact]
-        public void EachUnreadableFileOfAnEmlFileSetIsShownAndTheOthersAreRead()
+        [Theory]
+        [InlineData("EML File", "buttonAttachment")]
+        [InlineData("EMLX File", "buttonAttachment")]
+        public void EachUnreadableFileOfAFileSetIsShownAndTheOthersAreRead(string type, string job)
         {
             string root = NewFolder(), set = Path.Combine(root, "set"), output = Path.Combine(root, "out");
-            Write(set, "a.eml", "");
-            Write(set, "b.eml", "");
-            Write(set, "c.eml", EmlWithAttachments("alice@example.com", "bob@example.com", null, "C", "c.txt"));
+            string ext = "." + type.Split(' ')[0].ToLowerInvariant();
+            Write(set, "a" + ext, "");
+            Write(set, "b" + ext, "");
+            Message(set, "c" + ext, EmlWithAttachments("alice@example.com", "bob@example.com", null, "C", "c.txt"));
 
-            TaskRun run = RunOn(new[] { new[] { "EML File", set } }, "buttonAttachment", Options(output));
+            TaskRun run = RunOn(new[] { new[] { type, set } }, job, job == "buttonEmail" ? Options(output, ("checkBoxTo", false)) : Options(output));
 
             Assert.Equal(2, run.Messages.Count(m => m == "End of stream."));
-            Assert.Equal(new[] { "set/c.txt" }, Files(output));
+            if (job == "buttonEmail")
+                Assert.Equal(new[] { "Type,Email Address", "From,alice@example.com" }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
+            else
+                Assert.Equal(new[] { "set/c.txt" }, Files(output));
+        }
+
+        /// <summary>The folder In of the source "mail" holds two empty files, which are no
+        /// messages, and one from carol; below it Sub holds one from dave and Other one from erin.
+        /// whole ticks In; else Other is left unticked, so In's own messages are read apart.</summary>
+        [Theory]
+        [InlineData("EMLX Folder", "buttonAttachment", true)]
+        [InlineData("EMLX Folder", "buttonAttachment", false)]
+        public void EachUnreadableMessageOfAFolderIsShownAndItsOtherMessagesAndSubfoldersAreRead(string type, string job, bool whole)
+        {
+            string root = NewFolder(), mail = Path.Combine(root, "mail"), output = Path.Combine(root, "out");
+            string ext = "." + type.Split(' ')[0].ToLowerInvariant(), folder = Path.Combine(mail, "In");
+            Write(folder, "a" + ext, "");
+            Write(folder, "b" + ext, "");
+            Message(folder, "c" + ext, EmlWithAttachments("carol@example.com", "bob@example.com", null, "C", "c.txt"));
+            Message(Path.Combine(folder, "Sub"), "d" + ext, EmlWithAttachments("dave@example.com", "bob@example.com", null, "D", "d.txt"));
+            Message(Path.Combine(folder, "Other"), "e" + ext, EmlWithAttachments("erin@example.com", "bob@example.com", null, "E", "e.txt"));
+            TaskRun run = null;
+
+            Ui.Run(() =>
+            {
+                using (MainWindow w = new MainWindow())
+                {
+                    w.Wait(w.Form.funToAddSource(type, Win(mail)));
+                    TreeNode node = w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "In");
+                    w.Form.funToCheckNode(node, true);
+                    if (!whole)
+                        w.Form.funToCheckNode(node.Nodes.Cast<TreeNode>().Single(n => n.Text == "Other"), false);
+                    run = RunTask(w, job, job == "buttonEmail" ? Options(output, ("checkBoxTo", false)) : Options(output));
+                }
+            });
+
+            Assert.Equal(2, run.Messages.Count(m => m == "End of stream."));
+            Assert.Equal("Extraction Completed.", run.Status);
+            if (job == "buttonEmail")
+                Assert.Equal(whole ? new[] { "From,carol@example.com", "From,dave@example.com", "From,erin@example.com" } : new[] { "From,carol@example.com", "From,dave@example.com" },
+                    File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")).Skip(1).OrderBy(l => l, StringComparer.Ordinal));
+            else
+                Assert.Equal(whole ? new[] { "mail/In/Other/e.txt", "mail/In/Sub/d.txt", "mail/In/c.txt" } : new[] { "mail/In/Sub/d.txt", "mail/In/c.txt" }, Files(output));
         }
 
         [Fact]
