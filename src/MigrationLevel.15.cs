@@ -257,7 +257,7 @@ namespace BelsaNor
         /// <summary>
         /// Collects the addresses of the messages directly in sDir (25 per folder in the trial),
         /// then recurses into its subfolders with dDir extended by each subfolder's name. A
-        /// message that cannot be read ends this folder and its subfolders, as in the attachment
+        /// message that cannot be read is reported and the next one is read, as in the attachment
         /// exporters.
         /// </summary>
         private void ExportRecurseFolderAdd(string dDir, string sDir, string searchPattern, LoadOptions options)
@@ -277,7 +277,14 @@ namespace BelsaNor
                     if ((CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion) && i > 25)
                         break;
                     funToShowItem(i, iTotal);
-                    funToAddAddresses(MapiMessage.FromMailMessage(MailMessage.Load(file, options)));
+                    try
+                    {
+                        funToAddAddresses(MapiMessage.FromMailMessage(MailMessage.Load(file, options)));
+                    }
+                    catch (Exception ex)
+                    {
+                        funToReportError(ex);
+                    }
                     i++;
                 }
                 funToEndAddressFolder(strFolder);
@@ -331,7 +338,14 @@ namespace BelsaNor
                     if ((CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion) && i > 25)
                         break;
                     funToShowItem(i, iTotal);
-                    funToAddAddresses(MapiMessage.FromMailMessage(MailMessage.Load(file, options)));
+                    try
+                    {
+                        funToAddAddresses(MapiMessage.FromMailMessage(MailMessage.Load(file, options)));
+                    }
+                    catch (Exception ex)
+                    {
+                        funToReportError(ex);
+                    }
                     i++;
                 }
                 funToEndAddressFolder(strFolder);
@@ -363,10 +377,17 @@ namespace BelsaNor
                     if ((CForLaunchUp.m_bFreeVersion || CForLaunchUp.m_bExpiredVersion) && i > 25)
                         break;
                     funToShowItem(i, iTotal);
-                    foreach (MapiAttachment attachment in MapiMessage.Load(file, new MsgLoadOptions { PreserveTnefAttachments = true }).Attachments)
+                    try
                     {
-                        if (attachment.BinaryData != null)
-                            funToSaveFilteredAttachment(strFolder, attachment.LongFileName, "MSG", attachment);
+                        foreach (MapiAttachment attachment in MapiMessage.Load(file, new MsgLoadOptions { PreserveTnefAttachments = true }).Attachments)
+                        {
+                            if (attachment.BinaryData != null)
+                                funToSaveFilteredAttachment(strFolder, attachment.LongFileName, "MSG", attachment);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        funToReportError(ex);
                     }
                     i++;
                 }

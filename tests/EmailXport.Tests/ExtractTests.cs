@@ -678,6 +678,8 @@ namespace BelsaNor.Tests
         [Theory]
         [InlineData("EML File", "buttonAttachment")]
         [InlineData("EMLX File", "buttonAttachment")]
+        [InlineData("MSG File", "buttonAttachment")]
+        [InlineData("EML File", "buttonEmail")]
         public void EachUnreadableFileOfAFileSetIsShownAndTheOthersAreRead(string type, string job)
         {
             string root = NewFolder(), set = Path.Combine(root, "set"), output = Path.Combine(root, "out");
@@ -701,6 +703,7 @@ namespace BelsaNor.Tests
         [Theory]
         [InlineData("EMLX Folder", "buttonAttachment", true)]
         [InlineData("EMLX Folder", "buttonAttachment", false)]
+        [InlineData("EML Folder", "buttonEmail", true)]
         public void EachUnreadableMessageOfAFolderIsShownAndItsOtherMessagesAndSubfoldersAreRead(string type, string job, bool whole)
         {
             string root = NewFolder(), mail = Path.Combine(root, "mail"), output = Path.Combine(root, "out");
