@@ -941,124 +941,144 @@ namespace BelsaNor
                                             label1.Text = "Extracting item No.- " + i.ToString() + " of " + iEmailCount.ToString();
                                         }));
 
-                                        string[] strName = eachEmlFile.Split('\\');
-
-                                        Aspose.Email.EmlLoadOptions oEmlOptions = new Aspose.Email.EmlLoadOptions();
-                                        // TNEF attachments are kept as they are during loading.
-                                        // The result is converted to MapiMessage so that the same
-                                        // property reads serve every file type.
-                                        oEmlOptions.PreserveTnefAttachments = true;
-                                        MapiMessage msg = MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eachEmlFile, oEmlOptions));
-
-                                        if (m_BoolBCC)
+                                        try
                                         {
-                                            if (msg.Recipients.Count > 0)
+                                            string[] strName = eachEmlFile.Split('\\');
+
+                                            Aspose.Email.EmlLoadOptions oEmlOptions = new Aspose.Email.EmlLoadOptions();
+                                            // TNEF attachments are kept as they are during loading.
+                                            // The result is converted to MapiMessage so that the same
+                                            // property reads serve every file type.
+                                            oEmlOptions.PreserveTnefAttachments = true;
+                                            MapiMessage msg = MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eachEmlFile, oEmlOptions));
+
+                                            if (m_BoolBCC)
                                             {
-                                                foreach (MapiRecipient objRec in msg.Recipients)
+                                                if (msg.Recipients.Count > 0)
                                                 {
-                                                    MapiRecipientType recipientType = objRec.RecipientType;
-                                                    if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
+                                                    foreach (MapiRecipient objRec in msg.Recipients)
                                                     {
-                                                        string strTemp = objRec.EmailAddress;
-                                                        if (strTemp != null)
+                                                        MapiRecipientType recipientType = objRec.RecipientType;
+                                                        if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
                                                         {
-                                                            add_address_to_list(strTemp, "BCC");
+                                                            string strTemp = objRec.EmailAddress;
+                                                            if (strTemp != null)
+                                                            {
+                                                                add_address_to_list(strTemp, "BCC");
+                                                            }
                                                         }
                                                     }
                                                 }
-                                            }
-                                            MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
-                                            if (prBcc != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "BCC");
-                                            }
-                                        }
-                                        if (m_BoolCC)
-                                        {
-                                            if (msg.Recipients.Count > 0)
-                                            {
-                                                foreach (MapiRecipient objRec in msg.Recipients)
+                                                MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
+                                                if (prBcc != null)
                                                 {
-                                                    MapiRecipientType recipientType = objRec.RecipientType;
-                                                    if (recipientType.Equals(MapiRecipientType.MAPI_CC))
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "BCC");
+                                                }
+                                            }
+                                            if (m_BoolCC)
+                                            {
+                                                if (msg.Recipients.Count > 0)
+                                                {
+                                                    foreach (MapiRecipient objRec in msg.Recipients)
                                                     {
-                                                        string strTemp = objRec.EmailAddress;
-                                                        if (strTemp != null)
+                                                        MapiRecipientType recipientType = objRec.RecipientType;
+                                                        if (recipientType.Equals(MapiRecipientType.MAPI_CC))
                                                         {
-                                                            add_address_to_list(strTemp, "CC");
+                                                            string strTemp = objRec.EmailAddress;
+                                                            if (strTemp != null)
+                                                            {
+                                                                add_address_to_list(strTemp, "CC");
+                                                            }
                                                         }
                                                     }
                                                 }
-                                            }
 
-                                            MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
-                                            if (prCC != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "CC");
-                                            }
-                                        }
-                                        if (m_BoolTo)
-                                        {
-                                            if (msg.Recipients.Count > 0)
-                                            {
-                                                foreach (MapiRecipient objRec in msg.Recipients)
+                                                MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
+                                                if (prCC != null)
                                                 {
-                                                    MapiRecipientType recipientType = objRec.RecipientType;
-                                                    if (recipientType.Equals(MapiRecipientType.MAPI_TO))
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "CC");
+                                                }
+                                            }
+                                            if (m_BoolTo)
+                                            {
+                                                if (msg.Recipients.Count > 0)
+                                                {
+                                                    foreach (MapiRecipient objRec in msg.Recipients)
                                                     {
-                                                        string strTemp = objRec.EmailAddress;
-                                                        if (strTemp != null)
+                                                        MapiRecipientType recipientType = objRec.RecipientType;
+                                                        if (recipientType.Equals(MapiRecipientType.MAPI_TO))
                                                         {
-                                                            add_address_to_list(strTemp, "To");
+                                                            string strTemp = objRec.EmailAddress;
+                                                            if (strTemp != null)
+                                                            {
+                                                                add_address_to_list(strTemp, "To");
+                                                            }
                                                         }
                                                     }
                                                 }
-                                            }
 
-                                            MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
-                                            if (prTo != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "To");
-                                            }
+                                                MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
+                                                if (prTo != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "To");
+                                                }
 
-                                            MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
-                                            if (prRec != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "To");
-                                            }
+                                                MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
+                                                if (prRec != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "To");
+                                                }
 
-                                            MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
-                                            if (prRecBy != null)
+                                                MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
+                                                if (prRecBy != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "To");
+                                                }
+                                            }
+                                            if (m_BoolFrom)
                                             {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "To");
+                                                MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
+                                                if (msgFrom != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "From");
+                                                }
+
+                                                MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
+                                                if (msgFromRep != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "From");
+                                                }
+
+                                                MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
+                                                if (msgFromRepSmtp != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "From");
+                                                }
                                             }
                                         }
-                                        if (m_BoolFrom)
+                                        catch (Exception ex)
                                         {
-                                            MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
-                                            if (msgFrom != null)
+                                            // A message that cannot be read is reported as the catch of the
+                                            // run reports it, but the loop goes on with the next file.
+                                            if (ex.Message.Contains("is not supported by now") || ex.Message == "Unable to read beyond the end of the stream." || ex.Message.Contains("Invalid"))
                                             {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "From");
+                                                WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                             }
-
-                                            MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
-                                            if (msgFromRep != null)
+                                            else
                                             {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "From");
-                                            }
-
-                                            MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
-                                            if (msgFromRepSmtp != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "From");
+                                                WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                objTop.Invoke(new Action(delegate
+                                                {
+                                                    MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                }));
                                             }
                                         }
                                         i++;
@@ -1108,125 +1128,145 @@ namespace BelsaNor
                                             label1.Text = "Extracting item No.- " + i.ToString() + " of " + iEmailCount.ToString();
                                         }));
 
-                                        string[] strName = eachEmlFile.Split('\\');
-
-                                        Aspose.Email.EmlxLoadOptions options = new Aspose.Email.EmlxLoadOptions();
-
-                                        options.PreserveEmbeddedMessageFormat = true;
-
-
-
-                                        MapiMessage msg = Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eachEmlFile, options));
-
-                                        if (m_BoolBCC)
+                                        try
                                         {
-                                            if (msg.Recipients.Count > 0)
+                                            string[] strName = eachEmlFile.Split('\\');
+
+                                            Aspose.Email.EmlxLoadOptions options = new Aspose.Email.EmlxLoadOptions();
+
+                                            options.PreserveEmbeddedMessageFormat = true;
+
+
+
+                                            MapiMessage msg = Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eachEmlFile, options));
+
+                                            if (m_BoolBCC)
                                             {
-                                                foreach (MapiRecipient objRec in msg.Recipients)
+                                                if (msg.Recipients.Count > 0)
                                                 {
-                                                    MapiRecipientType recipientType = objRec.RecipientType;
-                                                    if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
+                                                    foreach (MapiRecipient objRec in msg.Recipients)
                                                     {
-                                                        string strTemp = objRec.EmailAddress;
-                                                        if (strTemp != null)
+                                                        MapiRecipientType recipientType = objRec.RecipientType;
+                                                        if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
                                                         {
-                                                            add_address_to_list(strTemp, "BCC");
+                                                            string strTemp = objRec.EmailAddress;
+                                                            if (strTemp != null)
+                                                            {
+                                                                add_address_to_list(strTemp, "BCC");
+                                                            }
                                                         }
                                                     }
                                                 }
-                                            }
-                                            MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
-                                            if (prBcc != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "BCC");
-                                            }
-                                        }
-                                        if (m_BoolCC)
-                                        {
-                                            if (msg.Recipients.Count > 0)
-                                            {
-                                                foreach (MapiRecipient objRec in msg.Recipients)
+                                                MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
+                                                if (prBcc != null)
                                                 {
-                                                    MapiRecipientType recipientType = objRec.RecipientType;
-                                                    if (recipientType.Equals(MapiRecipientType.MAPI_CC))
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "BCC");
+                                                }
+                                            }
+                                            if (m_BoolCC)
+                                            {
+                                                if (msg.Recipients.Count > 0)
+                                                {
+                                                    foreach (MapiRecipient objRec in msg.Recipients)
                                                     {
-                                                        string strTemp = objRec.EmailAddress;
-                                                        if (strTemp != null)
+                                                        MapiRecipientType recipientType = objRec.RecipientType;
+                                                        if (recipientType.Equals(MapiRecipientType.MAPI_CC))
                                                         {
-                                                            add_address_to_list(strTemp, "CC");
+                                                            string strTemp = objRec.EmailAddress;
+                                                            if (strTemp != null)
+                                                            {
+                                                                add_address_to_list(strTemp, "CC");
+                                                            }
                                                         }
                                                     }
                                                 }
-                                            }
 
-                                            MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
-                                            if (prCC != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "CC");
-                                            }
-                                        }
-                                        if (m_BoolTo)
-                                        {
-                                            if (msg.Recipients.Count > 0)
-                                            {
-                                                foreach (MapiRecipient objRec in msg.Recipients)
+                                                MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
+                                                if (prCC != null)
                                                 {
-                                                    MapiRecipientType recipientType = objRec.RecipientType;
-                                                    if (recipientType.Equals(MapiRecipientType.MAPI_TO))
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "CC");
+                                                }
+                                            }
+                                            if (m_BoolTo)
+                                            {
+                                                if (msg.Recipients.Count > 0)
+                                                {
+                                                    foreach (MapiRecipient objRec in msg.Recipients)
                                                     {
-                                                        string strTemp = objRec.EmailAddress;
-                                                        if (strTemp != null)
+                                                        MapiRecipientType recipientType = objRec.RecipientType;
+                                                        if (recipientType.Equals(MapiRecipientType.MAPI_TO))
                                                         {
-                                                            add_address_to_list(strTemp, "To");
+                                                            string strTemp = objRec.EmailAddress;
+                                                            if (strTemp != null)
+                                                            {
+                                                                add_address_to_list(strTemp, "To");
+                                                            }
                                                         }
                                                     }
                                                 }
-                                            }
 
-                                            MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
-                                            if (prTo != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "To");
-                                            }
+                                                MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
+                                                if (prTo != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "To");
+                                                }
 
-                                            MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
-                                            if (prRec != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "To");
-                                            }
+                                                MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
+                                                if (prRec != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "To");
+                                                }
 
-                                            MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
-                                            if (prRecBy != null)
+                                                MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
+                                                if (prRecBy != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "To");
+                                                }
+                                            }
+                                            if (m_BoolFrom)
                                             {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "To");
+                                                MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
+                                                if (msgFrom != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "From");
+                                                }
+
+                                                MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
+                                                if (msgFromRep != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "From");
+                                                }
+
+                                                MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
+                                                if (msgFromRepSmtp != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "From");
+                                                }
                                             }
                                         }
-                                        if (m_BoolFrom)
+                                        catch (Exception ex)
                                         {
-                                            MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
-                                            if (msgFrom != null)
+                                            // A message that cannot be read is reported as the catch of the
+                                            // run reports it, but the loop goes on with the next file.
+                                            if (ex.Message.Contains("is not supported by now") || ex.Message == "Unable to read beyond the end of the stream." || ex.Message.Contains("Invalid"))
                                             {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "From");
+                                                WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                             }
-
-                                            MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
-                                            if (msgFromRep != null)
+                                            else
                                             {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "From");
-                                            }
-
-                                            MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
-                                            if (msgFromRepSmtp != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "From");
+                                                WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                objTop.Invoke(new Action(delegate
+                                                {
+                                                    MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                }));
                                             }
                                         }
                                         i++;
@@ -1274,126 +1314,146 @@ namespace BelsaNor
                                             label1.Text = "Extracting item No.- " + i.ToString() + " of " + iEmailCount.ToString();
                                         }));
 
-                                        string[] strName = eachEmlFile.Split('\\');
-
-                                        Aspose.Email.MsgLoadOptions msgLoad = new Aspose.Email.MsgLoadOptions();
-
-                                        msgLoad.PreserveTnefAttachments = true;
-
-                                        MapiMessage msg = MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eachEmlFile, msgLoad));
-
-                                        if (m_BoolBCC)
+                                        try
                                         {
-                                            if (msg.Recipients.Count > 0)
+                                            string[] strName = eachEmlFile.Split('\\');
+
+                                            Aspose.Email.MsgLoadOptions msgLoad = new Aspose.Email.MsgLoadOptions();
+
+                                            msgLoad.PreserveTnefAttachments = true;
+
+                                            MapiMessage msg = MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eachEmlFile, msgLoad));
+
+                                            if (m_BoolBCC)
                                             {
-                                                foreach (MapiRecipient objRec in msg.Recipients)
+                                                if (msg.Recipients.Count > 0)
                                                 {
-                                                    MapiRecipientType recipientType = objRec.RecipientType;
-                                                    if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
+                                                    foreach (MapiRecipient objRec in msg.Recipients)
                                                     {
-                                                        string strTemp = objRec.EmailAddress;
-                                                        if (strTemp != null)
+                                                        MapiRecipientType recipientType = objRec.RecipientType;
+                                                        if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
                                                         {
-                                                            add_address_to_list(strTemp, "BCC");
+                                                            string strTemp = objRec.EmailAddress;
+                                                            if (strTemp != null)
+                                                            {
+                                                                add_address_to_list(strTemp, "BCC");
+                                                            }
                                                         }
                                                     }
                                                 }
-                                            }
-                                            MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
-                                            if (prBcc != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "BCC");
-                                            }
-                                        }
-                                        if (m_BoolCC)
-                                        {
-                                            if (msg.Recipients.Count > 0)
-                                            {
-                                                foreach (MapiRecipient objRec in msg.Recipients)
+                                                MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
+                                                if (prBcc != null)
                                                 {
-                                                    MapiRecipientType recipientType = objRec.RecipientType;
-                                                    if (recipientType.Equals(MapiRecipientType.MAPI_CC))
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "BCC");
+                                                }
+                                            }
+                                            if (m_BoolCC)
+                                            {
+                                                if (msg.Recipients.Count > 0)
+                                                {
+                                                    foreach (MapiRecipient objRec in msg.Recipients)
                                                     {
-                                                        string strTemp = objRec.EmailAddress;
-                                                        if (strTemp != null)
+                                                        MapiRecipientType recipientType = objRec.RecipientType;
+                                                        if (recipientType.Equals(MapiRecipientType.MAPI_CC))
                                                         {
-                                                            add_address_to_list(strTemp, "CC");
+                                                            string strTemp = objRec.EmailAddress;
+                                                            if (strTemp != null)
+                                                            {
+                                                                add_address_to_list(strTemp, "CC");
+                                                            }
                                                         }
                                                     }
                                                 }
-                                            }
 
-                                            MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
-                                            if (prCC != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "CC");
-                                            }
-                                        }
-                                        if (m_BoolTo)
-                                        {
-                                            if (msg.Recipients.Count > 0)
-                                            {
-                                                foreach (MapiRecipient objRec in msg.Recipients)
+                                                MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
+                                                if (prCC != null)
                                                 {
-                                                    MapiRecipientType recipientType = objRec.RecipientType;
-                                                    if (recipientType.Equals(MapiRecipientType.MAPI_TO))
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "CC");
+                                                }
+                                            }
+                                            if (m_BoolTo)
+                                            {
+                                                if (msg.Recipients.Count > 0)
+                                                {
+                                                    foreach (MapiRecipient objRec in msg.Recipients)
                                                     {
-                                                        string strTemp = objRec.EmailAddress;
-                                                        if (strTemp != null)
+                                                        MapiRecipientType recipientType = objRec.RecipientType;
+                                                        if (recipientType.Equals(MapiRecipientType.MAPI_TO))
                                                         {
-                                                            add_address_to_list(strTemp, "To");
+                                                            string strTemp = objRec.EmailAddress;
+                                                            if (strTemp != null)
+                                                            {
+                                                                add_address_to_list(strTemp, "To");
+                                                            }
                                                         }
                                                     }
                                                 }
+
+                                                MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
+                                                if (prTo != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "To");
+                                                }
+
+                                                MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
+                                                if (prRec != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "To");
+                                                }
+
+                                                MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
+                                                if (prRecBy != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "To");
+                                                }
+                                            }
+                                            if (m_BoolFrom)
+                                            {
+                                                MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
+                                                if (msgFrom != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "From");
+                                                }
+
+                                                MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
+                                                if (msgFromRep != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "From");
+                                                }
+
+                                                MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
+                                                if (msgFromRepSmtp != null)
+                                                {
+                                                    string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
+                                                    add_address_to_list(strTemp, "From");
+                                                }
                                             }
 
-                                            MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
-                                            if (prTo != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "To");
-                                            }
-
-                                            MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
-                                            if (prRec != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "To");
-                                            }
-
-                                            MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
-                                            if (prRecBy != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "To");
-                                            }
                                         }
-                                        if (m_BoolFrom)
+                                        catch (Exception ex)
                                         {
-                                            MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
-                                            if (msgFrom != null)
+                                            // A message that cannot be read is reported as the catch of the
+                                            // run reports it, but the loop goes on with the next file.
+                                            if (ex.Message.Contains("is not supported by now") || ex.Message == "Unable to read beyond the end of the stream." || ex.Message.Contains("Invalid"))
                                             {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "From");
+                                                WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                             }
-
-                                            MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
-                                            if (msgFromRep != null)
+                                            else
                                             {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "From");
-                                            }
-
-                                            MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
-                                            if (msgFromRepSmtp != null)
-                                            {
-                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
-                                                add_address_to_list(strTemp, "From");
+                                                WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                objTop.Invoke(new Action(delegate
+                                                {
+                                                    MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                }));
                                             }
                                         }
-
                                         i++;
                                     }
                                     if (ExtractEmailAddresses.m_BoolOmitStructure)

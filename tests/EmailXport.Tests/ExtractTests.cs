@@ -611,10 +611,13 @@ namespace BelsaNor.Tests
                     noKind = RunTask(w, "buttonEmail", Options(Path.Combine(root, "out"), ("checkBoxTo", false), ("checkBoxCC", false), ("checkBoxBCC", false),
                         ("checkBoxFrom", false), ("checkBoxContact", false), ("checkBoxCalendar", false), ("checkBoxTask", false), ("checkBoxJournal", false)));
 
-                    // Inbox is partly checked (one subfolder unticked), so the run reads Inbox's own
-                    // messages first, and one of them is not a message.
-                    File.WriteAllText(Path.Combine(eml, "Inbox", "in.eml"), "");
-                    failed = RunTask(w, "buttonEmail", Options(Path.Combine(root, "failed")));
+                    // Inbox is partly checked (one subfolder unticked), so the run lists Inbox's own
+                    // messages first, and Inbox is deleted while the dialog is open.
+                    failed = RunTask(w, "buttonEmail", form =>
+                    {
+                        Directory.Delete(Path.Combine(eml, "Inbox"), true);
+                        Options(Path.Combine(root, "failed"))(form);
+                    });
                 }
             });
 
@@ -624,7 +627,7 @@ namespace BelsaNor.Tests
             Assert.All(new[] { noFolder, noExtension, noKind }, run => Assert.Null(run.Status));
             Assert.False(Directory.Exists(Path.Combine(root, "out")));
 
-            // The reader's error is shown, and the window still reaches Done.
+            // The error is shown, and the window still reaches Done.
             Assert.Equal(2, failed.Messages.Count);
             Assert.Equal("Extraction stopped by an error.", failed.Status);
         }
@@ -704,6 +707,9 @@ namespace BelsaNor.Tests
         [InlineData("EMLX Folder", "buttonAttachment", true)]
         [InlineData("EMLX Folder", "buttonAttachment", false)]
         [InlineData("EML Folder", "buttonEmail", true)]
+        [InlineData("EML Folder", "buttonEmail", false)]
+        [InlineData("EMLX Folder", "buttonEmail", false)]
+        [InlineData("MSG Folder", "buttonEmail", false)]
         public void EachUnreadableMessageOfAFolderIsShownAndItsOtherMessagesAndSubfoldersAreRead(string type, string job, bool whole)
         {
             string root = NewFolder(), mail = Path.Combine(root, "mail"), output = Path.Combine(root, "out");
