@@ -638,6 +638,7 @@ namespace BelsaNor
 
                                     if (m_bool) { break; }
 
+                                    try
                                     {
                                         progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
                                         label1.Invoke(new Action(() => { label1.Text = "Extracting item No.- " + i.ToString() + " of " + MainFormCustom.m_DGV_Selected.Count.ToString(); }));
@@ -977,11 +978,18 @@ namespace BelsaNor
                                             }
                                             #endregion
                                         }
-                                        // i advances only when an item completes. An exception
-                                        // leaves the loop through the outer catch, so the
-                                        // remaining MBOX items are skipped.
-                                        i++;
                                     }
+                                    catch (Exception exc)
+                                    {
+                                        // An item that fails is logged and shown, and the loop
+                                        // goes on with the next one.
+                                        Exception MEEE = exc;
+
+                                        WriteLog(DateTime.Now.ToString() + "___" + MEEE.Message + "\n" + MEEE.StackTrace + "\n______________________________________\n\n\n");
+
+                                        objTop.Invoke(new Action(() => { MessageBox.Show(objTop, MEEE.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+                                    }
+                                    i++;
                                 }
                             }
                         }
