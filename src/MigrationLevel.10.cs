@@ -970,7 +970,7 @@ namespace BelsaNor
                 {
                     // Every view type not matched above is treated as a personal storage file
                     // opened from m_ViewFile. Each row's Tag is an entry ID inside that file.
-                    PersonalStorage objPersonalStorage;
+                    PersonalStorage objPersonalStorage = null;
                     try
                     {
                         int iFor = 1;
@@ -1107,14 +1107,19 @@ namespace BelsaNor
                             }
                             iFor++;
                         }
-                        // The storage is disposed once after the loop. The local is cleared so the
-                        // error path below and this path leave it in the same state.
+                        // The storage is disposed once after the loop, or in the catch below when
+                        // the run fails. The local is cleared so both paths leave it in the same
+                        // state.
                         objPersonalStorage.Dispose();
                         objPersonalStorage = null;
                     }
                     catch (Exception ex)
                     {
                         WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                        if (objPersonalStorage != null)
+                        {
+                            objPersonalStorage.Dispose();
+                        }
                         objPersonalStorage = null;
                         objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
                     }

@@ -1837,9 +1837,9 @@ namespace BelsaNor
                 {
                     #region stepThr8
 
+                    Aspose.Email.Storage.Pst.PersonalStorage OST = null;
                     try
                     {
-                        Aspose.Email.Storage.Pst.PersonalStorage OST;
                         int i = 1;
                         // The PST or OST file is opened once for the run. Each row's Tag is the
                         // entry ID string passed to ExtractMessage.
@@ -2201,13 +2201,18 @@ namespace BelsaNor
 
                             i++;
                         }
-                        // The storage is disposed only when the loop completes. If opening the
-                        // file fails, the catch below runs instead and nothing has been opened.
+                        // The storage is disposed when the loop completes, or in the catch below
+                        // when the run fails after the file was opened.
                         OST.Dispose();
                         OST = null;
                     }
                     catch (Exception exc)
                     {
+                        if (OST != null)
+                        {
+                            OST.Dispose();
+                        }
+                        OST = null;
                         Exception MEEE = exc;
 
                         WriteLog(DateTime.Now.ToString() + "___" + MEEE.Message + "\n" + MEEE.StackTrace + "\n______________________________________\n\n\n");
