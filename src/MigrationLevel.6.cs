@@ -161,9 +161,9 @@ namespace BelsaNor
                             {
                                 try
                                 {
-                                    // CC recipients follow a stricter rule than To. A resolved
-                                    // entry adds its address only when it is an Exchange user or a
-                                    // remote user, so an SMTP-type entry adds nothing here.
+                                    // CC recipients follow the rule of To. A resolved entry adds
+                                    // its address when it is SMTP, an Exchange user or a remote
+                                    // user.
                                     if (objEmail.Recipients[i].AddressEntry != null)
                                     {
 
@@ -198,9 +198,8 @@ namespace BelsaNor
                                         }
                                         catch { }
                                         // emailForm is always true inside this block, so in
-                                        // practice the result depends only on the two Exchange
-                                        // type flags.
-                                        if (emailForm && (seviceAddrEntry || senderAddrUser))
+                                        // practice the result depends only on the entry type.
+                                        if (emailForm && (seviceAddrEntry || senderAddrUser || objEmail.Recipients[i].AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                         {
                                             string reciver = objEmail.Recipients[i].SMTPAddress;
                                             if (null != reciver)
@@ -246,8 +245,8 @@ namespace BelsaNor
                                 try
                                 {
                                     // BCC uses the same rule as CC: a resolved entry adds its
-                                    // address only if it is Exchange or remote, and an unresolved
-                                    // one falls back to SMTPAddress.
+                                    // address only if it is SMTP, Exchange or remote, and an
+                                    // unresolved one falls back to SMTPAddress.
                                     if (objEmail.Recipients[i].AddressEntry != null)
                                     {
                                         bool emailForm = false;
@@ -280,7 +279,7 @@ namespace BelsaNor
                                             }
                                         }
                                         catch { }
-                                        if (emailForm && (seviceAddrEntry || senderAddrUser))
+                                        if (emailForm && (seviceAddrEntry || senderAddrUser || objEmail.Recipients[i].AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                         {
                                             string reciver = objEmail.Recipients[i].SMTPAddress;
                                             if (null != reciver)
@@ -408,10 +407,10 @@ namespace BelsaNor
                                                 }
                                             }
                                             catch { }
-                                            // A member adds its address only if it is an Exchange
-                                            // user or remote user entry, or if it has no entry but
-                                            // does have an SMTPAddress.
-                                            if (emailForm && (seviceAddrEntry || senderAddrUser))
+                                            // A member adds its address only if it is an SMTP,
+                                            // Exchange user or remote user entry, or if it has no
+                                            // entry but does have an SMTPAddress.
+                                            if (emailForm && (seviceAddrEntry || senderAddrUser || objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                             {
                                                 string senderaddr = objEmail.SMTPAddress;
                                                 if (null != senderaddr)
@@ -499,9 +498,9 @@ namespace BelsaNor
                                         }
                                         catch { }
 
-                                        // As with CC, only Exchange and remote entries, or entries
-                                        // with no address entry, add an address.
-                                        if (emailForm && (seviceAddrEntry || senderAddrUser))
+                                        // As with CC, only SMTP, Exchange and remote entries, or
+                                        // entries with no address entry, add an address.
+                                        if (emailForm && (seviceAddrEntry || senderAddrUser || objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                         {
                                             string senderaddr = objEmail.SMTPAddress;
 
@@ -581,7 +580,7 @@ namespace BelsaNor
                                         }
                                         catch { }
 
-                                        if (emailForm && (seviceAddrEntry || senderAddrUser))
+                                        if (emailForm && (seviceAddrEntry || senderAddrUser || objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                         {
                                             string senderaddr = objEmail.SMTPAddress;
 
@@ -752,9 +751,9 @@ namespace BelsaNor
                                         }
                                         catch { }
 
-                                        // Only Exchange and remote entries, or entries with no
-                                        // address entry, add an address here.
-                                        if (emailForm && (seviceAddrEntry || senderAddrUser))
+                                        // Only SMTP, Exchange and remote entries, or entries with
+                                        // no address entry, add an address here.
+                                        if (emailForm && (seviceAddrEntry || senderAddrUser || objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                         {
                                             string senderaddr = objEmail.SMTPAddress;
 

@@ -519,6 +519,38 @@ namespace BelsaNor.Tests
         }
 
         [Fact]
+        public void TheCcRecipientsOfAnOutlookMailAreCcAddresses()
+        {
+            string root = NewFolder(), profiles = Path.Combine(root, "Profiles"), output = Path.Combine(root, "out");
+            Write(Path.Combine(profiles, "P", "Store", "Inbox"), "m.eml", EmlWithAttachments("alice@example.com", "bob@example.com", "carol@example.com", "Mail"));
+            string profilesBefore = Environment.GetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES");
+            TaskRun run = null;
+
+            try
+            {
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profiles);
+                Ui.Run(() =>
+                {
+                    using (MainWindow w = new MainWindow())
+                    {
+                        w.Wait(w.Form.funToAddSource("Outlook", "P"));
+                        w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Inbox"), true);
+                        run = RunTask(w, "buttonEmail", Options(output, ("checkBoxTo", false), ("checkBoxFrom", false)));
+                    }
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profilesBefore);
+                MainFormCustom.m_NS = null;
+                MainFormCustom.m_ChoosedProfile = "";
+            }
+
+            Assert.Equal("Extraction Completed.", run.Status);
+            Assert.Equal(new[] { "Type,Email Address", "CC,carol@example.com" }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
+        }
+
+        [Fact]
         public void TheAttachmentsOfAnOutlookMeetingRequestAreSaved()
         {
             string root = NewFolder(), profiles = Path.Combine(root, "Profiles"), inbox = Path.Combine(profiles, "P", "Store", "Inbox"), output = Path.Combine(root, "out");
