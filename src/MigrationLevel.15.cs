@@ -535,7 +535,14 @@ namespace BelsaNor
                 if (m_bool)
                     break;
                 funToShowItem(i, iTotal);
-                funToAddAddresses(m_OLM.ExtractMapiMessage(messages[i]));
+                try
+                {
+                    funToAddAddresses(m_OLM.ExtractMapiMessage(messages[i]));
+                }
+                catch (Exception ex)
+                {
+                    funToReportError(ex);
+                }
             }
             funToEndAddressFolder(strFolder);
 

@@ -1324,7 +1324,23 @@ namespace BelsaNor
                                                     // then into a MailMessage. Attachments are read from
                                                     // the MailMessage, so their name is Attachment.Name
                                                     // and their data is ContentStream.
-                                                    MapiMessage mm = m_OLM.ExtractMapiMessage(objItem);
+                                                    // A message that fails to load is logged and shown,
+                                                    // and the loop moves on to the next item.
+                                                    MapiMessage mm;
+                                                    try
+                                                    {
+                                                        mm = m_OLM.ExtractMapiMessage(objItem);
+                                                    }
+                                                    catch (Exception exp)
+                                                    {
+                                                        Exception ex = exp;
+                                                        WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                        objTop.Invoke(new Action(delegate
+                                                        {
+                                                            System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                        }));
+                                                        continue;
+                                                    }
                                                     Aspose.Email.Mapi.MailConversionOptions options = new Aspose.Email.Mapi.MailConversionOptions();
                                                     // Keeps the original addresses, embedded message
                                                     // format and RTF body through the conversion, so the

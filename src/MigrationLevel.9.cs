@@ -1622,299 +1622,75 @@ namespace BelsaNor
                                                     label1.Text = "Extracting item No.- " + i.ToString() + " of " + iTotal.ToString();
                                                 }));
 
-                                                Aspose.Email.Storage.Olm.OlmMessageInfo mi = OutlookEmails2[i];
-                                                // This extraction result is not used. Each class
-                                                // branch below extracts the message again.
-                                                m_OLM.ExtractMapiMessage(mi);
-
-                                                // These conversion options are set but not passed to
-                                                // any call in this loop.
-                                                Aspose.Email.Mapi.MailConversionOptions emlOptions = new Aspose.Email.Mapi.MailConversionOptions();
-
-                                                emlOptions.KeepOriginalEmailAddresses = true;
-                                                emlOptions.PreserveEmbeddedMessageFormat = true;
-                                                emlOptions.PreserveRtfContent = true;
-
-                                                string strClass = mi.MessageClass;
-                                                if (strClass.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strClass.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
+                                                try
                                                 {
-                                                    MapiMessage msg = (MapiMessage)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
-                                                    if (m_BoolBCC)
+                                                    Aspose.Email.Storage.Olm.OlmMessageInfo mi = OutlookEmails2[i];
+                                                    // This extraction result is not used. Each class
+                                                    // branch below extracts the message again.
+                                                    m_OLM.ExtractMapiMessage(mi);
+
+                                                    // These conversion options are set but not passed to
+                                                    // any call in this loop.
+                                                    Aspose.Email.Mapi.MailConversionOptions emlOptions = new Aspose.Email.Mapi.MailConversionOptions();
+
+                                                    emlOptions.KeepOriginalEmailAddresses = true;
+                                                    emlOptions.PreserveEmbeddedMessageFormat = true;
+                                                    emlOptions.PreserveRtfContent = true;
+
+                                                    string strClass = mi.MessageClass;
+                                                    if (strClass.StartsWith("IPM.Note", StringComparison.OrdinalIgnoreCase) || strClass.StartsWith("IPM.Post", StringComparison.OrdinalIgnoreCase))
                                                     {
-                                                        if (msg.Recipients.Count > 0)
+                                                        MapiMessage msg = (MapiMessage)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
+                                                        if (m_BoolBCC)
                                                         {
-                                                            foreach (MapiRecipient objRec in msg.Recipients)
+                                                            if (msg.Recipients.Count > 0)
                                                             {
-                                                                MapiRecipientType recipientType = objRec.RecipientType;
-                                                                if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
+                                                                foreach (MapiRecipient objRec in msg.Recipients)
                                                                 {
-                                                                    string strTemp = objRec.EmailAddress;
-                                                                    if (strTemp != null)
+                                                                    MapiRecipientType recipientType = objRec.RecipientType;
+                                                                    if (recipientType.Equals(MapiRecipientType.MAPI_BCC))
                                                                     {
-                                                                        add_address_to_list(strTemp, "BCC");
+                                                                        string strTemp = objRec.EmailAddress;
+                                                                        if (strTemp != null)
+                                                                        {
+                                                                            add_address_to_list(strTemp, "BCC");
+                                                                        }
                                                                     }
                                                                 }
                                                             }
-                                                        }
-                                                        MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
-                                                        if (prBcc != null)
-                                                        {
-                                                            string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
-                                                            add_address_to_list(strTemp, "BCC");
-                                                        }
-                                                    }
-                                                    if (m_BoolCC)
-                                                    {
-                                                        if (msg.Recipients.Count > 0)
-                                                        {
-                                                            foreach (MapiRecipient objRec in msg.Recipients)
+                                                            MapiProperty prBcc = msg.Properties[MapiPropertyTag.PR_DISPLAY_BCC_W];
+                                                            if (prBcc != null)
                                                             {
-                                                                MapiRecipientType recipientType = objRec.RecipientType;
-                                                                if (recipientType.Equals(MapiRecipientType.MAPI_CC))
+                                                                string strTemp = System.Text.Encoding.Unicode.GetString(prBcc.Data, 0, prBcc.Data.Length).Replace("\0", "");
+                                                                add_address_to_list(strTemp, "BCC");
+                                                            }
+                                                        }
+                                                        if (m_BoolCC)
+                                                        {
+                                                            if (msg.Recipients.Count > 0)
+                                                            {
+                                                                foreach (MapiRecipient objRec in msg.Recipients)
                                                                 {
-                                                                    string strTemp = objRec.EmailAddress;
-                                                                    if (strTemp != null)
+                                                                    MapiRecipientType recipientType = objRec.RecipientType;
+                                                                    if (recipientType.Equals(MapiRecipientType.MAPI_CC))
                                                                     {
-                                                                        add_address_to_list(strTemp, "CC");
+                                                                        string strTemp = objRec.EmailAddress;
+                                                                        if (strTemp != null)
+                                                                        {
+                                                                            add_address_to_list(strTemp, "CC");
+                                                                        }
                                                                     }
                                                                 }
                                                             }
-                                                        }
 
-                                                        MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
-                                                        if (prCC != null)
-                                                        {
-                                                            string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
-                                                            add_address_to_list(strTemp, "CC");
-                                                        }
-                                                    }
-                                                    if (m_BoolTo)
-                                                    {
-                                                        if (msg.Recipients.Count > 0)
-                                                        {
-                                                            foreach (MapiRecipient objRec in msg.Recipients)
+                                                            MapiProperty prCC = msg.Properties[MapiPropertyTag.PR_DISPLAY_CC_W];
+                                                            if (prCC != null)
                                                             {
-                                                                MapiRecipientType recipientType = objRec.RecipientType;
-                                                                if (recipientType.Equals(MapiRecipientType.MAPI_TO))
-                                                                {
-                                                                    string strTemp = objRec.EmailAddress;
-                                                                    if (strTemp != null)
-                                                                    {
-                                                                        add_address_to_list(strTemp, "To");
-                                                                    }
-                                                                }
+                                                                string strTemp = System.Text.Encoding.Unicode.GetString(prCC.Data, 0, prCC.Data.Length).Replace("\0", "");
+                                                                add_address_to_list(strTemp, "CC");
                                                             }
                                                         }
-
-                                                        MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
-                                                        if (prTo != null)
-                                                        {
-                                                            string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
-                                                            add_address_to_list(strTemp, "To");
-                                                        }
-
-                                                        MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
-                                                        if (prRec != null)
-                                                        {
-                                                            string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
-                                                            add_address_to_list(strTemp, "To");
-                                                        }
-
-                                                        MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
-                                                        if (prRecBy != null)
-                                                        {
-                                                            string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
-                                                            add_address_to_list(strTemp, "To");
-                                                        }
-                                                    }
-                                                    if (m_BoolFrom)
-                                                    {
-                                                        MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
-                                                        if (msgFrom != null)
-                                                        {
-                                                            string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
-                                                            add_address_to_list(strTemp, "From");
-                                                        }
-
-                                                        MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
-                                                        if (msgFromRep != null)
-                                                        {
-                                                            string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
-                                                            add_address_to_list(strTemp, "From");
-                                                        }
-
-                                                        MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
-                                                        if (msgFromRepSmtp != null)
-                                                        {
-                                                            string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
-                                                            add_address_to_list(strTemp, "From");
-                                                        }
-                                                    }
-                                                }
-                                                else if (strClass.Equals("IPM.Contact"))
-                                                {
-                                                    if (m_BoolContact)
-                                                    {
-                                                        MapiContact msg = (MapiContact)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
-                                                        try
-                                                        {
-                                                            string strTemp = msg.ElectronicAddresses.Email1.EmailAddress;
-                                                            if (strTemp != null)
-                                                            {
-                                                                add_address_to_list(strTemp, "Contact");
-                                                            }
-                                                        }
-                                                        catch (Exception excp)
-                                                        {
-                                                            WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                            var strError = excp.Message;
-                                                        }
-                                                        try
-                                                        {
-                                                            string strTemp = msg.ElectronicAddresses.Email2.EmailAddress;
-                                                            if (strTemp != null)
-                                                            {
-                                                                add_address_to_list(strTemp, "Contact");
-                                                            }
-                                                        }
-                                                        catch (Exception excp)
-                                                        {
-                                                            WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                            var strError = excp.Message;
-                                                        }
-                                                        try
-                                                        {
-                                                            string strTemp = msg.ElectronicAddresses.Email3.EmailAddress;
-                                                            if (strTemp != null)
-                                                            {
-                                                                add_address_to_list(strTemp, "Contact");
-                                                            }
-                                                        }
-                                                        catch (Exception excp)
-                                                        {
-                                                            WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                            var strError = excp.Message;
-                                                        }
-                                                    }
-                                                }
-                                                else if (strClass.Equals("IPM.DistList"))
-                                                {
-                                                    if (m_BoolContact)
-                                                    {
-                                                        MapiDistributionList msg = (MapiDistributionList)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
-                                                        try
-                                                        {
-                                                            if (msg.Members.Count > 0)
-                                                            {
-                                                                foreach (MapiDistributionListMember objRec in msg.Members)
-                                                                {
-                                                                    if (objRec.EmailAddress != null)
-                                                                    {
-                                                                        add_address_to_list(objRec.EmailAddress, "Contact");
-                                                                    }
-                                                                }
-                                                            }
-                                                        }
-                                                        catch (Exception excp)
-                                                        {
-                                                            WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                            var strError = excp.Message;
-                                                        }
-                                                    }
-                                                }
-                                                else if (strClass.Equals("IPM.Task"))
-                                                {
-                                                    if (m_BoolTask)
-                                                    {
-                                                        MapiTask msg = (MapiTask)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
-                                                        try
-                                                        {
-                                                            foreach (MapiRecipient objRec in msg.Users.Attendees)
-                                                            {
-                                                                if (objRec.EmailAddress != null)
-                                                                {
-                                                                    add_address_to_list(objRec.EmailAddress, "Task");
-                                                                }
-                                                            }
-                                                        }
-                                                        catch (Exception excp)
-                                                        {
-                                                            WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                            var strError = excp.Message;
-                                                        }
-                                                        try
-                                                        {
-                                                            foreach (MapiRecipient objRec in msg.Recipients)
-                                                            {
-                                                                if (objRec.EmailAddress != null)
-                                                                {
-                                                                    add_address_to_list(objRec.EmailAddress, "Task");
-                                                                }
-                                                            }
-                                                        }
-                                                        catch (Exception excp)
-                                                        {
-                                                            WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                            var strError = excp.Message;
-                                                        }
-                                                    }
-                                                }
-                                                else if (strClass.Equals("IPM.Appointment"))
-                                                {
-                                                    if (m_BoolCalendar)
-                                                    {
-                                                        MapiCalendar msg = (MapiCalendar)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
-                                                        try
-                                                        {
-                                                            string strTemp = msg.Organizer.EmailAddress;
-                                                            if (strTemp != null)
-                                                            {
-                                                                add_address_to_list(strTemp, "Calendar");
-                                                            }
-                                                        }
-                                                        catch (Exception excp)
-                                                        {
-                                                            WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                            var strError = excp.Message;
-                                                        }
-                                                        try
-                                                        {
-                                                            foreach (MapiRecipient objRec in msg.Recipients)
-                                                            {
-                                                                if (objRec.EmailAddress != null)
-                                                                {
-                                                                    add_address_to_list(objRec.EmailAddress, "Calendar");
-                                                                }
-                                                            }
-                                                        }
-                                                        catch (Exception excp)
-                                                        {
-                                                            WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                            var strError = excp.Message;
-                                                        }
-                                                        try
-                                                        {
-                                                            foreach (MapiRecipient objRec in msg.Attendees.AppointmentRecipients)
-                                                            {
-                                                                if (objRec.EmailAddress != null)
-                                                                {
-                                                                    add_address_to_list(objRec.EmailAddress, "Calendar");
-                                                                }
-                                                            }
-                                                        }
-                                                        catch (Exception excp)
-                                                        {
-                                                            WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                            var strError = excp.Message;
-                                                        }
-                                                    }
-                                                }
-                                                else if (strClass.Equals("IPM.Activity"))
-                                                {
-                                                    if (m_BoolJournal)
-                                                    {
-                                                        MapiJournal msg = (MapiJournal)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
-                                                        try
+                                                        if (m_BoolTo)
                                                         {
                                                             if (msg.Recipients.Count > 0)
                                                             {
@@ -1926,18 +1702,262 @@ namespace BelsaNor
                                                                         string strTemp = objRec.EmailAddress;
                                                                         if (strTemp != null)
                                                                         {
-                                                                            add_address_to_list(strTemp, "Journal");
+                                                                            add_address_to_list(strTemp, "To");
                                                                         }
                                                                     }
                                                                 }
                                                             }
 
+                                                            MapiProperty prTo = msg.Properties[MapiPropertyTag.PR_DISPLAY_TO_W];
+                                                            if (prTo != null)
+                                                            {
+                                                                string strTemp = System.Text.Encoding.Unicode.GetString(prTo.Data, 0, prTo.Data.Length).Replace("\0", "");
+                                                                add_address_to_list(strTemp, "To");
+                                                            }
+
+                                                            MapiProperty prRec = msg.Properties[MapiPropertyTag.PR_RCVD_REPRESENTING_EMAIL_ADDRESS_W];
+                                                            if (prRec != null)
+                                                            {
+                                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRec.Data, 0, prRec.Data.Length).Replace("\0", "");
+                                                                add_address_to_list(strTemp, "To");
+                                                            }
+
+                                                            MapiProperty prRecBy = msg.Properties[MapiPropertyTag.PR_RECEIVED_BY_EMAIL_ADDRESS_W];
+                                                            if (prRecBy != null)
+                                                            {
+                                                                string strTemp = System.Text.Encoding.Unicode.GetString(prRecBy.Data, 0, prRecBy.Data.Length).Replace("\0", "");
+                                                                add_address_to_list(strTemp, "To");
+                                                            }
                                                         }
-                                                        catch (Exception excp)
+                                                        if (m_BoolFrom)
                                                         {
-                                                            WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
-                                                            var strError = excp.Message;
+                                                            MapiProperty msgFrom = msg.Properties[MapiPropertyTag.PR_SENDER_EMAIL_ADDRESS_W];
+                                                            if (msgFrom != null)
+                                                            {
+                                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFrom.Data, 0, msgFrom.Data.Length).Replace("\0", "");
+                                                                add_address_to_list(strTemp, "From");
+                                                            }
+
+                                                            MapiProperty msgFromRep = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_EMAIL_ADDRESS_W];
+                                                            if (msgFromRep != null)
+                                                            {
+                                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRep.Data, 0, msgFromRep.Data.Length).Replace("\0", "");
+                                                                add_address_to_list(strTemp, "From");
+                                                            }
+
+                                                            MapiProperty msgFromRepSmtp = msg.Properties[MapiPropertyTag.PR_SENT_REPRESENTING_SMTP_ADDRESS_W];
+                                                            if (msgFromRepSmtp != null)
+                                                            {
+                                                                string strTemp = System.Text.Encoding.Unicode.GetString(msgFromRepSmtp.Data, 0, msgFromRepSmtp.Data.Length).Replace("\0", "");
+                                                                add_address_to_list(strTemp, "From");
+                                                            }
                                                         }
+                                                    }
+                                                    else if (strClass.Equals("IPM.Contact"))
+                                                    {
+                                                        if (m_BoolContact)
+                                                        {
+                                                            MapiContact msg = (MapiContact)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
+                                                            try
+                                                            {
+                                                                string strTemp = msg.ElectronicAddresses.Email1.EmailAddress;
+                                                                if (strTemp != null)
+                                                                {
+                                                                    add_address_to_list(strTemp, "Contact");
+                                                                }
+                                                            }
+                                                            catch (Exception excp)
+                                                            {
+                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                var strError = excp.Message;
+                                                            }
+                                                            try
+                                                            {
+                                                                string strTemp = msg.ElectronicAddresses.Email2.EmailAddress;
+                                                                if (strTemp != null)
+                                                                {
+                                                                    add_address_to_list(strTemp, "Contact");
+                                                                }
+                                                            }
+                                                            catch (Exception excp)
+                                                            {
+                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                var strError = excp.Message;
+                                                            }
+                                                            try
+                                                            {
+                                                                string strTemp = msg.ElectronicAddresses.Email3.EmailAddress;
+                                                                if (strTemp != null)
+                                                                {
+                                                                    add_address_to_list(strTemp, "Contact");
+                                                                }
+                                                            }
+                                                            catch (Exception excp)
+                                                            {
+                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                var strError = excp.Message;
+                                                            }
+                                                        }
+                                                    }
+                                                    else if (strClass.Equals("IPM.DistList"))
+                                                    {
+                                                        if (m_BoolContact)
+                                                        {
+                                                            MapiDistributionList msg = (MapiDistributionList)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
+                                                            try
+                                                            {
+                                                                if (msg.Members.Count > 0)
+                                                                {
+                                                                    foreach (MapiDistributionListMember objRec in msg.Members)
+                                                                    {
+                                                                        if (objRec.EmailAddress != null)
+                                                                        {
+                                                                            add_address_to_list(objRec.EmailAddress, "Contact");
+                                                                        }
+                                                                    }
+                                                                }
+                                                            }
+                                                            catch (Exception excp)
+                                                            {
+                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                var strError = excp.Message;
+                                                            }
+                                                        }
+                                                    }
+                                                    else if (strClass.Equals("IPM.Task"))
+                                                    {
+                                                        if (m_BoolTask)
+                                                        {
+                                                            MapiTask msg = (MapiTask)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
+                                                            try
+                                                            {
+                                                                foreach (MapiRecipient objRec in msg.Users.Attendees)
+                                                                {
+                                                                    if (objRec.EmailAddress != null)
+                                                                    {
+                                                                        add_address_to_list(objRec.EmailAddress, "Task");
+                                                                    }
+                                                                }
+                                                            }
+                                                            catch (Exception excp)
+                                                            {
+                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                var strError = excp.Message;
+                                                            }
+                                                            try
+                                                            {
+                                                                foreach (MapiRecipient objRec in msg.Recipients)
+                                                                {
+                                                                    if (objRec.EmailAddress != null)
+                                                                    {
+                                                                        add_address_to_list(objRec.EmailAddress, "Task");
+                                                                    }
+                                                                }
+                                                            }
+                                                            catch (Exception excp)
+                                                            {
+                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                var strError = excp.Message;
+                                                            }
+                                                        }
+                                                    }
+                                                    else if (strClass.Equals("IPM.Appointment"))
+                                                    {
+                                                        if (m_BoolCalendar)
+                                                        {
+                                                            MapiCalendar msg = (MapiCalendar)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
+                                                            try
+                                                            {
+                                                                string strTemp = msg.Organizer.EmailAddress;
+                                                                if (strTemp != null)
+                                                                {
+                                                                    add_address_to_list(strTemp, "Calendar");
+                                                                }
+                                                            }
+                                                            catch (Exception excp)
+                                                            {
+                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                var strError = excp.Message;
+                                                            }
+                                                            try
+                                                            {
+                                                                foreach (MapiRecipient objRec in msg.Recipients)
+                                                                {
+                                                                    if (objRec.EmailAddress != null)
+                                                                    {
+                                                                        add_address_to_list(objRec.EmailAddress, "Calendar");
+                                                                    }
+                                                                }
+                                                            }
+                                                            catch (Exception excp)
+                                                            {
+                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                var strError = excp.Message;
+                                                            }
+                                                            try
+                                                            {
+                                                                foreach (MapiRecipient objRec in msg.Attendees.AppointmentRecipients)
+                                                                {
+                                                                    if (objRec.EmailAddress != null)
+                                                                    {
+                                                                        add_address_to_list(objRec.EmailAddress, "Calendar");
+                                                                    }
+                                                                }
+                                                            }
+                                                            catch (Exception excp)
+                                                            {
+                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                var strError = excp.Message;
+                                                            }
+                                                        }
+                                                    }
+                                                    else if (strClass.Equals("IPM.Activity"))
+                                                    {
+                                                        if (m_BoolJournal)
+                                                        {
+                                                            MapiJournal msg = (MapiJournal)m_OLM.ExtractMapiMessage(mi).ToMapiMessageItem();
+                                                            try
+                                                            {
+                                                                if (msg.Recipients.Count > 0)
+                                                                {
+                                                                    foreach (MapiRecipient objRec in msg.Recipients)
+                                                                    {
+                                                                        MapiRecipientType recipientType = objRec.RecipientType;
+                                                                        if (recipientType.Equals(MapiRecipientType.MAPI_TO))
+                                                                        {
+                                                                            string strTemp = objRec.EmailAddress;
+                                                                            if (strTemp != null)
+                                                                            {
+                                                                                add_address_to_list(strTemp, "Journal");
+                                                                            }
+                                                                        }
+                                                                    }
+                                                                }
+
+                                                            }
+                                                            catch (Exception excp)
+                                                            {
+                                                                WriteLog(DateTime.Now + "___" + excp.Message + "\n" + excp.StackTrace + "\n______________________________________\n\n\n");
+                                                                var strError = excp.Message;
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                                catch (Exception ex)
+                                                {
+                                                    // A message that cannot be read is reported as the catch of the
+                                                    // run reports it, but the loop goes on with the next item.
+                                                    if (ex.Message.Contains("is not supported by now") || ex.Message == "Unable to read beyond the end of the stream." || ex.Message.Contains("Invalid"))
+                                                    {
+                                                        WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                    }
+                                                    else
+                                                    {
+                                                        WriteLog(DateTime.Now + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                                        objTop.Invoke(new Action(delegate
+                                                        {
+                                                            MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                                        }));
                                                     }
                                                 }
                                             }

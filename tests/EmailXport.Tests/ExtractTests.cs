@@ -734,7 +734,8 @@ namespace BelsaNor.Tests
 
         /// <summary>The folder In of the source "mail" holds two empty files, which are no
         /// messages, and one from carol; below it Sub holds one from dave and Other one from erin.
-        /// whole ticks In; else Other is left unticked, so In's own messages are read apart.</summary>
+        /// whole ticks In; else Other is left unticked, so In's own messages are read apart. An
+        /// OLM source is the file "mail" holding these folders.</summary>
         [Theory]
         [InlineData("EMLX Folder", "buttonAttachment", true)]
         [InlineData("EMLX Folder", "buttonAttachment", false)]
@@ -742,22 +743,27 @@ namespace BelsaNor.Tests
         [InlineData("EML Folder", "buttonEmail", false)]
         [InlineData("EMLX Folder", "buttonEmail", false)]
         [InlineData("MSG Folder", "buttonEmail", false)]
+        [InlineData("OLM", "buttonAttachment", true)]
+        [InlineData("OLM", "buttonEmail", true)]
+        [InlineData("OLM", "buttonEmail", false)]
         public void EachUnreadableMessageOfAFolderIsShownAndItsOtherMessagesAndSubfoldersAreRead(string type, string job, bool whole)
         {
             string root = NewFolder(), mail = Path.Combine(root, "mail"), output = Path.Combine(root, "out");
-            string ext = "." + type.Split(' ')[0].ToLowerInvariant(), folder = Path.Combine(mail, "In");
+            string ext = type == "OLM" ? ".eml" : "." + type.Split(' ')[0].ToLowerInvariant(), folder = Path.Combine(mail, "In"), source = mail;
             Write(folder, "a" + ext, "");
             Write(folder, "b" + ext, "");
             Message(folder, "c" + ext, EmlWithAttachments("carol@example.com", "bob@example.com", null, "C", "c.txt"));
             Message(Path.Combine(folder, "Sub"), "d" + ext, EmlWithAttachments("dave@example.com", "bob@example.com", null, "D", "d.txt"));
             Message(Path.Combine(folder, "Other"), "e" + ext, EmlWithAttachments("erin@example.com", "bob@example.com", null, "E", "e.txt"));
+            if (type == "OLM")
+                ZipFile.CreateFromDirectory(mail, source = Path.Combine(Directory.CreateDirectory(Path.Combine(root, "olm")).FullName, "mail"));
             TaskRun run = null;
 
             Ui.Run(() =>
             {
                 using (MainWindow w = new MainWindow())
                 {
-                    w.Wait(w.Form.funToAddSource(type, Win(mail)));
+                    w.Wait(w.Form.funToAddSource(type, Win(source)));
                     TreeNode node = w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "In");
                     w.Form.funToCheckNode(node, true);
                     if (!whole)
