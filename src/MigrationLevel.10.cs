@@ -370,15 +370,23 @@ namespace BelsaNor
                                     {
                                         break;
                                     }
-                                    // Unlike the per-message try in the other store branches, an
-                                    // error here leaves the MBOX loop and skips the remaining
-                                    // rows.
+                                    // A message that fails here is logged and shown, and the loop
+                                    // moves on to the next row.
                                     progressBar1.Invoke(new Action(() => progressBar1.Value = iFor));
                                     label1.Invoke(new Action(() => label1.Text = "Extracting item No.- " + iFor.ToString() + " of " + MainFormCustom.m_DGV_Selected.Count.ToString()));
                                     // The MailMessage is converted to a MapiMessage so the same
                                     // attachment handling as the other sources applies.
-                                    MapiAttachmentCollection objAttachlist = MapiMessage.FromMailMessage(lstItems[(int)drow.Tag]).Attachments;
-                                    if (objAttachlist.Count != 0)
+                                    MapiAttachmentCollection objAttachlist = null;
+                                    try
+                                    {
+                                        objAttachlist = MapiMessage.FromMailMessage(lstItems[(int)drow.Tag]).Attachments;
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                                        objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+                                    }
+                                    if (objAttachlist != null && objAttachlist.Count != 0)
                                     {
                                         foreach (MapiAttachment objAttach in objAttachlist)
                                         {
@@ -525,10 +533,19 @@ namespace BelsaNor
                         EmlLoadOptions objOption = new EmlLoadOptions();
                         // TNEF attachments are kept as they are when the EML file is loaded.
                         objOption.PreserveTnefAttachments = true;
-                        // A load error here is not caught per row. It ends the EML loop and
-                        // reaches the outer catch, which also skips the size recording below.
-                        MapiAttachmentCollection objAttachlist = MapiMessage.Load((string)drow.Tag, objOption).Attachments;
-                        if (objAttachlist.Count != 0)
+                        // A file that fails to load is logged and shown, and the loop moves on
+                        // to the next row.
+                        MapiAttachmentCollection objAttachlist = null;
+                        try
+                        {
+                            objAttachlist = MapiMessage.Load((string)drow.Tag, objOption).Attachments;
+                        }
+                        catch (Exception ex)
+                        {
+                            WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                            objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+                        }
+                        if (objAttachlist != null && objAttachlist.Count != 0)
                         {
                             foreach (MapiAttachment objAttach in objAttachlist)
                             {
@@ -689,8 +706,17 @@ namespace BelsaNor
                         // With this option set, embedded messages keep their original format when
                         // the EMLX file is loaded.
                         objOption.PreserveEmbeddedMessageFormat = true;
-                        MapiAttachmentCollection objAttachlist = MapiMessage.Load((string)drow.Tag, objOption).Attachments;
-                        if (objAttachlist.Count != 0)
+                        MapiAttachmentCollection objAttachlist = null;
+                        try
+                        {
+                            objAttachlist = MapiMessage.Load((string)drow.Tag, objOption).Attachments;
+                        }
+                        catch (Exception ex)
+                        {
+                            WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                            objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+                        }
+                        if (objAttachlist != null && objAttachlist.Count != 0)
                         {
                             foreach (MapiAttachment objAttach in objAttachlist)
                             {
@@ -842,8 +868,17 @@ namespace BelsaNor
                         MsgLoadOptions objOption = new MsgLoadOptions();
                         // TNEF attachments are kept as they are when the MSG file is loaded.
                         objOption.PreserveTnefAttachments = true;
-                        MapiAttachmentCollection objAttachlist = MapiMessage.Load((string)drow.Tag, objOption).Attachments;
-                        if (objAttachlist.Count != 0)
+                        MapiAttachmentCollection objAttachlist = null;
+                        try
+                        {
+                            objAttachlist = MapiMessage.Load((string)drow.Tag, objOption).Attachments;
+                        }
+                        catch (Exception ex)
+                        {
+                            WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                            objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+                        }
+                        if (objAttachlist != null && objAttachlist.Count != 0)
                         {
                             foreach (MapiAttachment objAttach in objAttachlist)
                             {
