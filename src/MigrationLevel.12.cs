@@ -213,8 +213,8 @@ namespace BelsaNor
         {
             try
             {
-                // Stays true only while every save succeeds; a failed save is reported through
-                // strError and the result, and the remaining files are still read.
+                // Stays true only while every load and save succeeds; a failed one is reported
+                // through strError and the result, and the remaining files are still read.
                 bool blSaved = true;
                 DirectoryInfo dir = new DirectoryInfo(strSrcPath);
                 foreach (FileInfo file in dir.GetFiles())
@@ -225,9 +225,18 @@ namespace BelsaNor
                     {
                         MsgLoadOptions msgLoadOptions = new MsgLoadOptions();
                         msgLoadOptions.PreserveTnefAttachments = true;
-                        // If a message fails to load, the outer catch ends the loop. The remaining
-                        // files in this folder are not read and the method returns false.
-                        MapiMessage mapiMessage = MapiMessage.Load(file.FullName, msgLoadOptions);
+                        MapiMessage mapiMessage;
+                        try
+                        {
+                            mapiMessage = MapiMessage.Load(file.FullName, msgLoadOptions);
+                        }
+                        catch (Exception ex)
+                        {
+                            WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                            strError = ex.Message;
+                            blSaved = false;
+                            continue;
+                        }
                         if (mapiMessage.Attachments.Count > 0)
                             if (!SaveAttachment(strDestPath, mapiMessage.Attachments, ref strError))
                                 blSaved = false;
