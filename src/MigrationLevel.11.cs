@@ -638,6 +638,7 @@ namespace BelsaNor
 
                                     if (m_bool) { break; }
 
+                                    try
                                     {
                                         progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
                                         label1.Invoke(new Action(() => { label1.Text = "Extracting item No.- " + i.ToString() + " of " + MainFormCustom.m_DGV_Selected.Count.ToString(); }));
@@ -977,11 +978,18 @@ namespace BelsaNor
                                             }
                                             #endregion
                                         }
-                                        // i advances only when an item completes. An exception
-                                        // leaves the loop through the outer catch, so the
-                                        // remaining MBOX items are skipped.
-                                        i++;
                                     }
+                                    catch (Exception exc)
+                                    {
+                                        // An item that fails is logged and shown, and the loop
+                                        // goes on with the next one.
+                                        Exception MEEE = exc;
+
+                                        WriteLog(DateTime.Now.ToString() + "___" + MEEE.Message + "\n" + MEEE.StackTrace + "\n______________________________________\n\n\n");
+
+                                        objTop.Invoke(new Action(() => { MessageBox.Show(objTop, MEEE.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+                                    }
+                                    i++;
                                 }
                             }
                         }
@@ -1829,9 +1837,9 @@ namespace BelsaNor
                 {
                     #region stepThr8
 
+                    Aspose.Email.Storage.Pst.PersonalStorage OST = null;
                     try
                     {
-                        Aspose.Email.Storage.Pst.PersonalStorage OST;
                         int i = 1;
                         // The PST or OST file is opened once for the run. Each row's Tag is the
                         // entry ID string passed to ExtractMessage.
@@ -2193,13 +2201,18 @@ namespace BelsaNor
 
                             i++;
                         }
-                        // The storage is disposed only when the loop completes. If opening the
-                        // file fails, the catch below runs instead and nothing has been opened.
+                        // The storage is disposed when the loop completes, or in the catch below
+                        // when the run fails after the file was opened.
                         OST.Dispose();
                         OST = null;
                     }
                     catch (Exception exc)
                     {
+                        if (OST != null)
+                        {
+                            OST.Dispose();
+                        }
+                        OST = null;
                         Exception MEEE = exc;
 
                         WriteLog(DateTime.Now.ToString() + "___" + MEEE.Message + "\n" + MEEE.StackTrace + "\n______________________________________\n\n\n");

@@ -213,8 +213,8 @@ namespace BelsaNor
         {
             try
             {
-                // Stays true only while every save succeeds; a failed save is reported through
-                // strError and the result, and the remaining files are still read.
+                // Stays true only while every load and save succeeds; a failed one is reported
+                // through strError and the result, and the remaining files are still read.
                 bool blSaved = true;
                 DirectoryInfo dir = new DirectoryInfo(strSrcPath);
                 foreach (FileInfo file in dir.GetFiles())
@@ -225,9 +225,18 @@ namespace BelsaNor
                     {
                         MsgLoadOptions msgLoadOptions = new MsgLoadOptions();
                         msgLoadOptions.PreserveTnefAttachments = true;
-                        // If a message fails to load, the outer catch ends the loop. The remaining
-                        // files in this folder are not read and the method returns false.
-                        MapiMessage mapiMessage = MapiMessage.Load(file.FullName, msgLoadOptions);
+                        MapiMessage mapiMessage;
+                        try
+                        {
+                            mapiMessage = MapiMessage.Load(file.FullName, msgLoadOptions);
+                        }
+                        catch (Exception ex)
+                        {
+                            WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                            strError = ex.Message;
+                            blSaved = false;
+                            continue;
+                        }
                         if (mapiMessage.Attachments.Count > 0)
                             if (!SaveAttachment(strDestPath, mapiMessage.Attachments, ref strError))
                                 blSaved = false;
@@ -352,6 +361,7 @@ namespace BelsaNor
 
                     progressBar1.Invoke(new Action(() => { progressBar1.Value = i; }));
                     label1.Invoke(new Action(() => { label1.Text = "Exporting item No.- " + i.ToString() + " of " + iTotal.ToString(); }));
+                    try
                     {
                         EmlxLoadOptions emlxLoadOptions = new EmlxLoadOptions();
                         emlxLoadOptions.PreserveEmbeddedMessageFormat = true;
@@ -462,6 +472,13 @@ namespace BelsaNor
                             }
                         }
                     }
+                    catch (Exception ex)
+                    {
+                        // A message that fails to load is logged and shown, and the loop moves on to the
+                        // next one, so the folder's size and its subfolders still follow.
+                        WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
+                        objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
+                    }
                     i++;
                 }
                 // Usage is recorded only for paid, unexpired editions and only for the listed file
@@ -516,8 +533,8 @@ namespace BelsaNor
             }
             catch (Exception ex)
             {
-                // An error outside the per-attachment handlers ends this folder and all of its
-                // subfolders. The parent folder carries on with its next subfolder.
+                // An error outside the per-message and per-attachment handlers ends this folder
+                // and all of its subfolders. The parent folder carries on with its next subfolder.
                 WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                 objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error); }));
             }
