@@ -112,6 +112,36 @@ namespace BelsaNor.Tests
             return run;
         }
 
+        /// <summary>
+        /// Adds the Outlook profile P of the given profiles folder, ticks its store's folder of
+        /// that name and runs the task; then puts the profile setting and the session back.
+        /// </summary>
+        private static TaskRun RunOnOutlookFolder(string profiles, string folder, string taskButton, Action<Form> setOptions)
+        {
+            TaskRun run = null;
+            string profilesBefore = Environment.GetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES");
+            try
+            {
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profiles);
+                Ui.Run(() =>
+                {
+                    using (MainWindow w = new MainWindow())
+                    {
+                        w.Wait(w.Form.funToAddSource("Outlook", "P"));
+                        w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == folder), true);
+                        run = RunTask(w, taskButton, setOptions);
+                    }
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profilesBefore);
+                MainFormCustom.m_NS = null;
+                MainFormCustom.m_ChoosedProfile = "";
+            }
+            return run;
+        }
+
         private static Action<Form> Options(string output, params (string name, object value)[] settings)
         {
             return form =>
@@ -489,30 +519,7 @@ namespace BelsaNor.Tests
             Aspose.Email.Mapi.MapiMessage request = Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eml, new Aspose.Email.EmlLoadOptions()));
             request.MessageClass = "IPM.TaskRequest";
             request.Save(Path.Combine(tasks, "t.msg"), Aspose.Email.SaveOptions.DefaultMsgUnicode);
-            string profilesBefore = Environment.GetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES");
-            TaskRun run = null;
-
-            try
-            {
-                // The Outlook profile P with the store "Store" and its folder Tasks.
-                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profiles);
-                Ui.Run(() =>
-                {
-                    using (MainWindow w = new MainWindow())
-                    {
-                        w.Wait(w.Form.funToAddSource("Outlook", "P"));
-                        TreeNode folder = w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Tasks");
-                        w.Form.funToCheckNode(folder, true);
-                        run = RunTask(w, "buttonEmail", Options(output, ("checkBoxTo", false), ("checkBoxCC", false), ("checkBoxBCC", false), ("checkBoxFrom", false)));
-                    }
-                });
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profilesBefore);
-                MainFormCustom.m_NS = null;
-                MainFormCustom.m_ChoosedProfile = "";
-            }
+            TaskRun run = RunOnOutlookFolder(profiles, "Tasks", "buttonEmail", Options(output, ("checkBoxTo", false), ("checkBoxCC", false), ("checkBoxBCC", false), ("checkBoxFrom", false)));
 
             Assert.Equal("Extraction Completed.", run.Status);
             Assert.Equal(new[] { "Type,Email Address", "Task,bob@example.com", "Task,carol@example.com" }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
@@ -523,28 +530,7 @@ namespace BelsaNor.Tests
         {
             string root = NewFolder(), profiles = Path.Combine(root, "Profiles"), output = Path.Combine(root, "out");
             Write(Path.Combine(profiles, "P", "Store", "Inbox"), "m.eml", EmlWithAttachments("alice@example.com", "bob@example.com", "carol@example.com", "Mail"));
-            string profilesBefore = Environment.GetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES");
-            TaskRun run = null;
-
-            try
-            {
-                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profiles);
-                Ui.Run(() =>
-                {
-                    using (MainWindow w = new MainWindow())
-                    {
-                        w.Wait(w.Form.funToAddSource("Outlook", "P"));
-                        w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Inbox"), true);
-                        run = RunTask(w, "buttonEmail", Options(output, ("checkBoxTo", false), ("checkBoxFrom", false)));
-                    }
-                });
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profilesBefore);
-                MainFormCustom.m_NS = null;
-                MainFormCustom.m_ChoosedProfile = "";
-            }
+            TaskRun run = RunOnOutlookFolder(profiles, "Inbox", "buttonEmail", Options(output, ("checkBoxTo", false), ("checkBoxFrom", false)));
 
             Assert.Equal("Extraction Completed.", run.Status);
             Assert.Equal(new[] { "Type,Email Address", "CC,carol@example.com" }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
@@ -559,28 +545,7 @@ namespace BelsaNor.Tests
             request.MessageClass = "IPM.Schedule.Meeting.Request";
             Directory.CreateDirectory(inbox);
             request.Save(Path.Combine(inbox, "m.msg"), Aspose.Email.SaveOptions.DefaultMsgUnicode);
-            string profilesBefore = Environment.GetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES");
-            TaskRun run = null;
-
-            try
-            {
-                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profiles);
-                Ui.Run(() =>
-                {
-                    using (MainWindow w = new MainWindow())
-                    {
-                        w.Wait(w.Form.funToAddSource("Outlook", "P"));
-                        w.Form.funToCheckNode(w.Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Inbox"), true);
-                        run = RunTask(w, "buttonAttachment", Options(output));
-                    }
-                });
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("EMAILXPORT_OUTLOOK_PROFILES", profilesBefore);
-                MainFormCustom.m_NS = null;
-                MainFormCustom.m_ChoosedProfile = "";
-            }
+            TaskRun run = RunOnOutlookFolder(profiles, "Inbox", "buttonAttachment", Options(output));
 
             Assert.Equal("Extraction Completed.", run.Status);
             Assert.Equal(new[] { "Store/Inbox/agenda.txt" }, Files(output));
