@@ -510,19 +510,21 @@ namespace BelsaNor.Tests
             Assert.All(files, f => Assert.Equal(System.Text.Encoding.ASCII.GetBytes("Content of " + Path.GetFileName(f)), File.ReadAllBytes(Path.Combine(output, f))));
         }
 
-        [Fact]
-        public void TheRecipientsOfAnOutlookTaskRequestAreTaskAddresses()
+        [Theory]
+        [InlineData("IPM.TaskRequest", "Task")]
+        [InlineData("IPM.Schedule.Meeting.Request", "Calendar")]
+        public void TheRecipientsOfAnOutlookRequestAreAddressesOfItsKind(string messageClass, string kind)
         {
             string root = NewFolder(), profiles = Path.Combine(root, "Profiles"), tasks = Path.Combine(profiles, "P", "Store", "Tasks"), output = Path.Combine(root, "out");
             Directory.CreateDirectory(tasks);
             string eml = Write(root, "t.eml", EmlWithAttachments("alice@example.com", "bob@example.com", "carol@example.com", "Task"));
             Aspose.Email.Mapi.MapiMessage request = Aspose.Email.Mapi.MapiMessage.FromMailMessage(Aspose.Email.MailMessage.Load(eml, new Aspose.Email.EmlLoadOptions()));
-            request.MessageClass = "IPM.TaskRequest";
+            request.MessageClass = messageClass;
             request.Save(Path.Combine(tasks, "t.msg"), Aspose.Email.SaveOptions.DefaultMsgUnicode);
             TaskRun run = RunOnOutlookFolder(profiles, "Tasks", "buttonEmail", Options(output, ("checkBoxTo", false), ("checkBoxCC", false), ("checkBoxBCC", false), ("checkBoxFrom", false)));
 
             Assert.Equal("Extraction Completed.", run.Status);
-            Assert.Equal(new[] { "Type,Email Address", "Task,bob@example.com", "Task,carol@example.com" }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
+            Assert.Equal(new[] { "Type,Email Address", kind + ",bob@example.com", kind + ",carol@example.com" }, File.ReadAllLines(Path.Combine(output, "Email Addresses.csv")));
         }
 
         [Fact]
