@@ -354,7 +354,7 @@ namespace BelsaNor
         /// <summary>
         /// Unlike WriteLog, this has no try/catch, so any exception reaches the caller.
         /// </summary>
-        public static void WriteDuplicasy(string strLog)
+        public static void WriteLogOrThrow(string strLog)
         {
             //create log folder and file path
             FileStream logFileStream = null;
