@@ -27,7 +27,7 @@ namespace BelsaNor
                     // Subfolder nodes are collected first. A non-empty result adds the folder even
                     // when it holds no files of its own, so the direct file count is only checked
                     // when this list is empty.
-                    List<TreeNode> trListSubCol = funToCollectNode(pathRoot, path, type);
+                    List<TreeNode> trSubList = funToCollectNode(pathRoot, path, type);
 
                     // The node text is the last path segment. For "C:\Mail\Inbox" that gives
                     // "Inbox". A path ending in a backslash yields an empty segment here, and
@@ -35,31 +35,31 @@ namespace BelsaNor
                     string[] patharr = path.Split('\\');
 
                     string name = patharr[patharr.Length - 1];
-                    string name0_00 = funToEditNodeName(name, path);
+                    string nodeName = funToEditNodeName(name, path);
 
-                    if (trListSubCol.Count > 0)
+                    if (trSubList.Count > 0)
                     {
-                        TreeNode trtoAdd = new TreeNode(name0_00);
+                        TreeNode trtoAdd = new TreeNode(nodeName);
                         trtoAdd.StateImageIndex = 0;
                         trtoAdd.ImageIndex = 2;
                         trtoAdd.SelectedImageIndex = 2;
 
-                        FolderIdGetSet folderIdGetSet1 = new FolderIdGetSet();
-                        folderIdGetSet1.Name = name0_00;
-                        folderIdGetSet1.Id = "";
-                        folderIdGetSet1.Path = path;
-                        folderIdGetSet1.StoreId = "";
-                        folderIdGetSet1.Type = "EML Folder";
-                        folderIdGetSet1.RootID = pathRoot;
+                        FolderIdGetSet folderIdGetSet = new FolderIdGetSet();
+                        folderIdGetSet.Name = nodeName;
+                        folderIdGetSet.Id = "";
+                        folderIdGetSet.Path = path;
+                        folderIdGetSet.StoreId = "";
+                        folderIdGetSet.Type = "EML Folder";
+                        folderIdGetSet.RootID = pathRoot;
                         // The Tag carries the folder's path, type and root, so later code can work
                         // from the node without re-parsing its text. Id and StoreId are left empty
                         // for file-system folders.
-                        trtoAdd.Tag = folderIdGetSet1;
+                        trtoAdd.Tag = folderIdGetSet;
 
                         trtoAdd.ContextMenuStrip = cmsRemove;
                         trtoAdd.ToolTipText = "(EML Folder) " + path;
 
-                        trtoAdd.Nodes.AddRange(trListSubCol.ToArray());
+                        trtoAdd.Nodes.AddRange(trSubList.ToArray());
 
                         // ImageIndex 2 on buttonSelectAll marks "select all" as active. New nodes
                         // follow it so the tree stays consistent with the button. StateImageIndex
@@ -91,24 +91,24 @@ namespace BelsaNor
                         // throws for a missing or inaccessible folder, and that lands in the catch
                         // below, so nothing is added and the error is shown.
                         DirectoryInfo dir = new DirectoryInfo(path);
-                        int emlfleslen = dir.GetFiles("*.eml").Where(f => f.Extension.Equals(".eml", StringComparison.OrdinalIgnoreCase)).Count();
-                        if (emlfleslen > 0)
+                        int fileCount = dir.GetFiles("*.eml").Where(f => f.Extension.Equals(".eml", StringComparison.OrdinalIgnoreCase)).Count();
+                        if (fileCount > 0)
                         {
-                            if (emlfleslen > 0)
+                            if (fileCount > 0)
                             {
-                                TreeNode trtoAdd = new TreeNode(name0_00);
+                                TreeNode trtoAdd = new TreeNode(nodeName);
                                 trtoAdd.StateImageIndex = 0;
                                 trtoAdd.ImageIndex = 2;
                                 trtoAdd.SelectedImageIndex = 2;
 
-                                FolderIdGetSet folderIdGetSet1 = new FolderIdGetSet();
-                                folderIdGetSet1.Name = name0_00;
-                                folderIdGetSet1.Id = "";
-                                folderIdGetSet1.Path = path;
-                                folderIdGetSet1.StoreId = "";
-                                folderIdGetSet1.Type = "EML Folder";
-                                folderIdGetSet1.RootID = pathRoot;
-                                trtoAdd.Tag = folderIdGetSet1;
+                                FolderIdGetSet folderIdGetSet = new FolderIdGetSet();
+                                folderIdGetSet.Name = nodeName;
+                                folderIdGetSet.Id = "";
+                                folderIdGetSet.Path = path;
+                                folderIdGetSet.StoreId = "";
+                                folderIdGetSet.Type = "EML Folder";
+                                folderIdGetSet.RootID = pathRoot;
+                                trtoAdd.Tag = folderIdGetSet;
 
                                 trtoAdd.ContextMenuStrip = cmsRemove;
                                 trtoAdd.ToolTipText = "(EML Folder) " + path;
@@ -139,33 +139,33 @@ namespace BelsaNor
                 else if (type == "EMLX Folder")
                 {
 
-                    List<TreeNode> trListSubCol = funToCollectNode(pathRoot, path, type);
+                    List<TreeNode> trSubList = funToCollectNode(pathRoot, path, type);
 
                     string[] patharr = path.Split('\\');
 
                     string name = patharr[patharr.Length - 1];
-                    string name0_00 = funToEditNodeName(name, path);
+                    string nodeName = funToEditNodeName(name, path);
 
-                    if (trListSubCol.Count > 0)
+                    if (trSubList.Count > 0)
                     {
-                        TreeNode trtoAdd = new TreeNode(name0_00);
+                        TreeNode trtoAdd = new TreeNode(nodeName);
                         trtoAdd.StateImageIndex = 0;
                         trtoAdd.ImageIndex = 2;
                         trtoAdd.SelectedImageIndex = 2;
 
-                        FolderIdGetSet folderIdGetSet1 = new FolderIdGetSet();
-                        folderIdGetSet1.Name = name0_00;
-                        folderIdGetSet1.Id = "";
-                        folderIdGetSet1.Path = path;
-                        folderIdGetSet1.StoreId = "";
-                        folderIdGetSet1.Type = "EMLX Folder";
-                        folderIdGetSet1.RootID = pathRoot;
-                        trtoAdd.Tag = folderIdGetSet1;
+                        FolderIdGetSet folderIdGetSet = new FolderIdGetSet();
+                        folderIdGetSet.Name = nodeName;
+                        folderIdGetSet.Id = "";
+                        folderIdGetSet.Path = path;
+                        folderIdGetSet.StoreId = "";
+                        folderIdGetSet.Type = "EMLX Folder";
+                        folderIdGetSet.RootID = pathRoot;
+                        trtoAdd.Tag = folderIdGetSet;
 
                         trtoAdd.ContextMenuStrip = cmsRemove;
                         trtoAdd.ToolTipText = "(EMLX Folder) " + path;
 
-                        trtoAdd.Nodes.AddRange(trListSubCol.ToArray());
+                        trtoAdd.Nodes.AddRange(trSubList.ToArray());
 
                         if (buttonSelectAll.ImageIndex == 2)
                         {
@@ -187,24 +187,24 @@ namespace BelsaNor
                     else
                     {
                         DirectoryInfo dir = new DirectoryInfo(path);
-                        int fleslen = dir.GetFiles("*.emlx").Length;
-                        if (fleslen > 0)
+                        int fileCount = dir.GetFiles("*.emlx").Length;
+                        if (fileCount > 0)
                         {
-                            if (fleslen > 0)
+                            if (fileCount > 0)
                             {
-                                TreeNode trtoAdd = new TreeNode(name0_00);
+                                TreeNode trtoAdd = new TreeNode(nodeName);
                                 trtoAdd.StateImageIndex = 0;
                                 trtoAdd.ImageIndex = 2;
                                 trtoAdd.SelectedImageIndex = 2;
 
-                                FolderIdGetSet folderIdGetSet1 = new FolderIdGetSet();
-                                folderIdGetSet1.Name = name0_00;
-                                folderIdGetSet1.Id = "";
-                                folderIdGetSet1.Path = path;
-                                folderIdGetSet1.StoreId = "";
-                                folderIdGetSet1.Type = "EMLX Folder";
-                                folderIdGetSet1.RootID = pathRoot;
-                                trtoAdd.Tag = folderIdGetSet1;
+                                FolderIdGetSet folderIdGetSet = new FolderIdGetSet();
+                                folderIdGetSet.Name = nodeName;
+                                folderIdGetSet.Id = "";
+                                folderIdGetSet.Path = path;
+                                folderIdGetSet.StoreId = "";
+                                folderIdGetSet.Type = "EMLX Folder";
+                                folderIdGetSet.RootID = pathRoot;
+                                trtoAdd.Tag = folderIdGetSet;
 
                                 trtoAdd.ContextMenuStrip = cmsRemove;
                                 trtoAdd.ToolTipText = "(EMLX Folder) " + path;
@@ -238,33 +238,33 @@ namespace BelsaNor
                 else if (type == "MSG Folder")
                 {
 
-                    List<TreeNode> trListSubCol = funToCollectNode(pathRoot, path, type);
+                    List<TreeNode> trSubList = funToCollectNode(pathRoot, path, type);
 
                     string[] patharr = path.Split('\\');
 
                     string name = patharr[patharr.Length - 1];
-                    string name0_00 = funToEditNodeName(name, path);
+                    string nodeName = funToEditNodeName(name, path);
 
-                    if (trListSubCol.Count > 0)
+                    if (trSubList.Count > 0)
                     {
-                        TreeNode trtoAdd = new TreeNode(name0_00);
+                        TreeNode trtoAdd = new TreeNode(nodeName);
                         trtoAdd.StateImageIndex = 0;
                         // MSG folders use image 3, while EML and EMLX folders use image 2.
                         trtoAdd.ImageIndex = 3;
                         trtoAdd.SelectedImageIndex = 3;
 
-                        FolderIdGetSet folderIdGetSet1 = new FolderIdGetSet();
-                        folderIdGetSet1.Name = name0_00;
-                        folderIdGetSet1.Id = "";
-                        folderIdGetSet1.Path = path;
-                        folderIdGetSet1.StoreId = "";
-                        folderIdGetSet1.Type = "MSG Folder";
-                        folderIdGetSet1.RootID = pathRoot;
-                        trtoAdd.Tag = folderIdGetSet1;
+                        FolderIdGetSet folderIdGetSet = new FolderIdGetSet();
+                        folderIdGetSet.Name = nodeName;
+                        folderIdGetSet.Id = "";
+                        folderIdGetSet.Path = path;
+                        folderIdGetSet.StoreId = "";
+                        folderIdGetSet.Type = "MSG Folder";
+                        folderIdGetSet.RootID = pathRoot;
+                        trtoAdd.Tag = folderIdGetSet;
 
                         trtoAdd.ContextMenuStrip = cmsRemove;
                         trtoAdd.ToolTipText = "(MSG Folder) " + path;
-                        trtoAdd.Nodes.AddRange(trListSubCol.ToArray());
+                        trtoAdd.Nodes.AddRange(trSubList.ToArray());
 
                         if (buttonSelectAll.ImageIndex == 2)
                         {
@@ -288,24 +288,24 @@ namespace BelsaNor
                         // On Windows, "*.msg" also matches longer extensions that start with
                         // "msg", because of short-name matching for three-letter patterns. The
                         // same applies to "*.eml", which can match ".emlx" files.
-                        int fleslen = dir.GetFiles("*.msg").Length;
-                        if (fleslen > 0)
+                        int fileCount = dir.GetFiles("*.msg").Length;
+                        if (fileCount > 0)
                         {
-                            if (fleslen > 0)
+                            if (fileCount > 0)
                             {
-                                TreeNode trtoAdd = new TreeNode(name0_00);
+                                TreeNode trtoAdd = new TreeNode(nodeName);
                                 trtoAdd.StateImageIndex = 0;
                                 trtoAdd.ImageIndex = 3;
                                 trtoAdd.SelectedImageIndex = 3;
 
-                                FolderIdGetSet folderIdGetSet1 = new FolderIdGetSet();
-                                folderIdGetSet1.Name = name0_00;
-                                folderIdGetSet1.Id = "";
-                                folderIdGetSet1.Path = path;
-                                folderIdGetSet1.StoreId = "";
-                                folderIdGetSet1.Type = "MSG Folder";
-                                folderIdGetSet1.RootID = pathRoot;
-                                trtoAdd.Tag = folderIdGetSet1;
+                                FolderIdGetSet folderIdGetSet = new FolderIdGetSet();
+                                folderIdGetSet.Name = nodeName;
+                                folderIdGetSet.Id = "";
+                                folderIdGetSet.Path = path;
+                                folderIdGetSet.StoreId = "";
+                                folderIdGetSet.Type = "MSG Folder";
+                                folderIdGetSet.RootID = pathRoot;
+                                trtoAdd.Tag = folderIdGetSet;
 
                                 trtoAdd.ContextMenuStrip = cmsRemove;
                                 trtoAdd.ToolTipText = "(MSG Folder) " + path;
