@@ -21,7 +21,7 @@ namespace BelsaNor
             this.menuStrip1 = new System.Windows.Forms.MenuStrip();
             this.addSourceToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItemExport = new System.Windows.Forms.ToolStripMenuItem();
-            this.sToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.tasksToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItemAttachment = new System.Windows.Forms.ToolStripMenuItem();
             this.panelTreeview = new System.Windows.Forms.Panel();
             this.treeView1 = new System.Windows.Forms.TreeView();
@@ -74,7 +74,7 @@ namespace BelsaNor
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.addSourceToolStripMenuItem,
             this.toolStripMenuItemExport,
-            this.sToolStripMenuItem});
+            this.tasksToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
             this.menuStrip1.Name = "menuStrip1";
             this.menuStrip1.Size = new System.Drawing.Size(1084, 24);
@@ -103,14 +103,14 @@ namespace BelsaNor
             this.toolStripMenuItemExport.Text = "Export";
             this.toolStripMenuItemExport.Click += new System.EventHandler(this.toolStripMenuItemExport_Click);
             // 
-            // sToolStripMenuItem
+            // tasksToolStripMenuItem
             // 
-            this.sToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.tasksToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.toolStripMenuItemAttachment});
-            this.sToolStripMenuItem.Enabled = false;
-            this.sToolStripMenuItem.Name = "sToolStripMenuItem";
-            this.sToolStripMenuItem.Text = "Tasks";
-            this.sToolStripMenuItem.Click += new System.EventHandler(this.sToolStripMenuItem_Click);
+            this.tasksToolStripMenuItem.Enabled = false;
+            this.tasksToolStripMenuItem.Name = "tasksToolStripMenuItem";
+            this.tasksToolStripMenuItem.Text = "Tasks";
+            this.tasksToolStripMenuItem.Click += new System.EventHandler(this.tasksToolStripMenuItem_Click);
             // 
             // toolStripMenuItemAttachment
             // 
@@ -423,7 +423,7 @@ namespace BelsaNor
         private System.Windows.Forms.MenuStrip menuStrip1;
         private System.Windows.Forms.ToolStripMenuItem addSourceToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemExport;
-        private System.Windows.Forms.ToolStripMenuItem sToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem tasksToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemAttachment;
         private System.Windows.Forms.Panel panelTreeview;
         private System.Windows.Forms.TreeView treeView1;

@@ -465,7 +465,7 @@ namespace BelsaNor
                                 treeView1.Nodes.Clear();
                                 panelMainBack.Visible = true;
                                 panelMainLower.Visible = false;
-                                sToolStripMenuItem.Enabled = false;
+                                tasksToolStripMenuItem.Enabled = false;
                                 toolStripMenuItemExport.Enabled = false;
                                 buttonRemoveAll.ImageIndex = 0;
                                 buttonSelectAll.ImageIndex = 0;
@@ -518,7 +518,7 @@ namespace BelsaNor
                             treeView1.Nodes.Clear();
                             panelMainBack.Visible = true;
                             panelMainLower.Visible = false;
-                            sToolStripMenuItem.Enabled = false;
+                            tasksToolStripMenuItem.Enabled = false;
                             toolStripMenuItemExport.Enabled = false;
                             buttonRemoveAll.ImageIndex = 0;
                             buttonSelectAll.ImageIndex = 0;
@@ -592,7 +592,7 @@ namespace BelsaNor
 
         }
 
-        private void sToolStripMenuItem_Click(object sender, EventArgs e)
+        private void tasksToolStripMenuItem_Click(object sender, EventArgs e)
         {
 
         }

@@ -303,7 +303,7 @@ namespace BelsaNor
             bool bAny = treeView1.Nodes.Count > 0;
             panelMainBack.Visible = !bAny;
             panelMainLower.Visible = bAny;
-            sToolStripMenuItem.Enabled = bAny;
+            tasksToolStripMenuItem.Enabled = bAny;
             toolStripMenuItemExport.Enabled = bAny;
             funToUpdateCheckButtons();
         }
