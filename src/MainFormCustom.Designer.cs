@@ -332,7 +332,7 @@ namespace BelsaNor
             this.buttonSettingView.Size = new System.Drawing.Size(80, 24);
             this.buttonSettingView.TabIndex = 2;
             this.buttonSettingView.Text = "Filter";
-            this.buttonSettingView.Click += new System.EventHandler(this.buttonSettingView_Click_1);
+            this.buttonSettingView.Click += new System.EventHandler(this.buttonSettingView_Click);
             // 
             // panelTasks
             // 

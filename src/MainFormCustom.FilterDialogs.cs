@@ -23,7 +23,7 @@ namespace BelsaNor
         /// with all items when the filter is reset. A modal wait form covers the work, which runs
         /// on a worker thread.
         /// </summary>
-        private void buttonSettingView_Click_1(object sender, EventArgs e)
+        private void buttonSettingView_Click(object sender, EventArgs e)
         {
             // The view filter flags are cleared only for a new filter. For any other status the
             // earlier choices stay in ClassForValueStore, so the dialogs can start from them.
