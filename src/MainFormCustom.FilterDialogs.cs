@@ -415,7 +415,7 @@ namespace BelsaNor
                 {
                     // Tag must hold a FolderIdGetSet. A failed cast here is outside the inner try,
                     // so it reaches the outer catch at the end of the method.
-                    FolderIdGetSet getId = (FolderIdGetSet)m_ViewNode.Tag;
+                    FolderIdGetSet folderIdGetSet = (FolderIdGetSet)m_ViewNode.Tag;
                     try
                     {
                         // MBOX and the file-based views hold only mail, so the mail dialog is
@@ -430,7 +430,7 @@ namespace BelsaNor
                                 m_instanceBool = true;
                                 try
                                 {
-                                    using (var MboxReader = MboxStorageReader.CreateReader(getId.Path, false))
+                                    using (var MboxReader = MboxStorageReader.CreateReader(folderIdGetSet.Path, false))
                                     {
                                         // An empty mailbox skips everything, so the grid is not
                                         // cleared and the counter is not changed.
@@ -540,7 +540,7 @@ namespace BelsaNor
                 }
                 else if (m_ViewType.Equals("EML Folder"))
                 {
-                    FolderIdGetSet getId = (FolderIdGetSet)m_ViewNode.Tag;
+                    FolderIdGetSet folderIdGetSet = (FolderIdGetSet)m_ViewNode.Tag;
                     try
                     {
                         FilterMailItem fi = new FilterMailItem();
@@ -645,7 +645,7 @@ namespace BelsaNor
                 }
                 else if (m_ViewType.Equals("EMLX Folder"))
                 {
-                    FolderIdGetSet getId = (FolderIdGetSet)m_ViewNode.Tag;
+                    FolderIdGetSet folderIdGetSet = (FolderIdGetSet)m_ViewNode.Tag;
                     try
                     {
                         FilterMailItem fi = new FilterMailItem();
@@ -739,7 +739,7 @@ namespace BelsaNor
                 }
                 else if (m_ViewType.Equals("MSG Folder"))
                 {
-                    FolderIdGetSet getId = (FolderIdGetSet)m_ViewNode.Tag;
+                    FolderIdGetSet folderIdGetSet = (FolderIdGetSet)m_ViewNode.Tag;
                     try
                     {
                         FilterMailItem fi = new FilterMailItem();
@@ -834,7 +834,7 @@ namespace BelsaNor
                 }
                 else if (m_ViewType.Equals("EML File"))
                 {
-                    FolderIdGetSet getId = (FolderIdGetSet)m_ViewNode.Tag;
+                    FolderIdGetSet folderIdGetSet = (FolderIdGetSet)m_ViewNode.Tag;
                     try
                     {
                         FilterMailItem fi = new FilterMailItem();
@@ -849,7 +849,7 @@ namespace BelsaNor
                                 {
                                     // Here the files come from the list stored on the tree node,
                                     // not from reading a directory. Only those paths are filtered.
-                                    string[] files = getId.files;
+                                    string[] files = folderIdGetSet.files;
                                     int totalCount = files.Length;
                                     // An empty file list leaves the grid and the counter as they
                                     // were.
@@ -931,7 +931,7 @@ namespace BelsaNor
                 }
                 else if (m_ViewType.Equals("EMLX File"))
                 {
-                    FolderIdGetSet getId = (FolderIdGetSet)m_ViewNode.Tag;
+                    FolderIdGetSet folderIdGetSet = (FolderIdGetSet)m_ViewNode.Tag;
                     try
                     {
                         FilterMailItem fi = new FilterMailItem();
@@ -946,7 +946,7 @@ namespace BelsaNor
                                 {
                                     // Like the EML file view, the paths come from the node tag.
                                     // Each is loaded with EMLX options.
-                                    string[] files = getId.files;
+                                    string[] files = folderIdGetSet.files;
                                     int totalCount = files.Length;
                                     if (totalCount > 0)
                                     {
@@ -1024,7 +1024,7 @@ namespace BelsaNor
                 }
                 else if (m_ViewType.Equals("MSG File"))
                 {
-                    FolderIdGetSet getId = (FolderIdGetSet)m_ViewNode.Tag;
+                    FolderIdGetSet folderIdGetSet = (FolderIdGetSet)m_ViewNode.Tag;
                     try
                     {
                         FilterMailItem fi = new FilterMailItem();
@@ -1039,7 +1039,7 @@ namespace BelsaNor
                                 {
                                     // Like the other file views, the paths come from the node tag.
                                     // Each is loaded as MSG with TNEF attachments kept.
-                                    string[] files = getId.files;
+                                    string[] files = folderIdGetSet.files;
                                     int totalCount = files.Length;
                                     if (totalCount > 0)
                                     {
