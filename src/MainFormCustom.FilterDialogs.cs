@@ -1047,13 +1047,13 @@ namespace BelsaNor
                                         List<string> numList = new List<string>();
                                         for (int iCO = 0; iCO < totalCount; iCO++)
                                         {
-                                            MsgLoadOptions msg1 = new MsgLoadOptions();
-                                            msg1.PreserveTnefAttachments = true;
+                                            MsgLoadOptions msgOptions = new MsgLoadOptions();
+                                            msgOptions.PreserveTnefAttachments = true;
 
-                                            MapiMessage msg2 = MapiMessage.Load(files[iCO], msg1);
-                                            if (FunToCheckFilterMailItemAll(msg2))
+                                            MapiMessage msg1 = MapiMessage.Load(files[iCO], msgOptions);
+                                            if (FunToCheckFilterMailItemAll(msg1))
                                             {
-                                                listMail.Add(msg2);
+                                                listMail.Add(msg1);
                                                 numList.Add(files[iCO]);
                                             }
                                         }
