@@ -67,13 +67,11 @@ namespace BelsaNor
                                                     if (!File.Exists(_path))
                                                     {
                                                         StreamWriter sw = new StreamWriter(_path);
-                                                        string bodytext1 = "<!DOCTYPE html><html><body></body></html>";
-                                                        sw.WriteLine(bodytext1);
+                                                        sw.WriteLine("<!DOCTYPE html><html><body></body></html>");
                                                         sw.Close();
                                                     }
-                                                    string m_File = m_TempDirectory + "\\Preview.html";
 
-                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(m_File);
+                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
                                                     // Every browser call goes through Invoke so it runs
                                                     // on the control's own thread, whichever thread
                                                     // handles the click.
@@ -108,13 +106,11 @@ namespace BelsaNor
                                                     if (!File.Exists(_path))
                                                     {
                                                         StreamWriter sw = new StreamWriter(_path);
-                                                        string bodytext1 = "<!DOCTYPE html><html><body></body></html>";
-                                                        sw.WriteLine(bodytext1);
+                                                        sw.WriteLine("<!DOCTYPE html><html><body></body></html>");
                                                         sw.Close();
                                                     }
-                                                    string m_File = m_TempDirectory + "\\Preview.html";
 
-                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(m_File);
+                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
                                                     wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
@@ -170,13 +166,11 @@ namespace BelsaNor
                                                     if (!File.Exists(_path))
                                                     {
                                                         StreamWriter sw = new StreamWriter(_path);
-                                                        string bodytext1 = "<!DOCTYPE html><html><body></body></html>";
-                                                        sw.WriteLine(bodytext1);
+                                                        sw.WriteLine("<!DOCTYPE html><html><body></body></html>");
                                                         sw.Close();
                                                     }
-                                                    string m_File = m_TempDirectory + "\\Preview.html";
 
-                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(m_File);
+                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
                                                     wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
@@ -203,13 +197,11 @@ namespace BelsaNor
                                                     if (!File.Exists(_path))
                                                     {
                                                         StreamWriter sw = new StreamWriter(_path);
-                                                        string bodytext1 = "<!DOCTYPE html><html><body></body></html>";
-                                                        sw.WriteLine(bodytext1);
+                                                        sw.WriteLine("<!DOCTYPE html><html><body></body></html>");
                                                         sw.Close();
                                                     }
-                                                    string m_File = m_TempDirectory + "\\Preview.html";
 
-                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(m_File);
+                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
                                                     wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
@@ -234,13 +226,11 @@ namespace BelsaNor
                                                     if (!File.Exists(_path))
                                                     {
                                                         StreamWriter sw = new StreamWriter(_path);
-                                                        string bodytext1 = "<!DOCTYPE html><html><body></body></html>";
-                                                        sw.WriteLine(bodytext1);
+                                                        sw.WriteLine("<!DOCTYPE html><html><body></body></html>");
                                                         sw.Close();
                                                     }
-                                                    string m_File = m_TempDirectory + "\\Preview.html";
 
-                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(m_File);
+                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
                                                     wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
@@ -265,13 +255,11 @@ namespace BelsaNor
                                                     if (!File.Exists(_path))
                                                     {
                                                         StreamWriter sw = new StreamWriter(_path);
-                                                        string bodytext1 = "<!DOCTYPE html><html><body></body></html>";
-                                                        sw.WriteLine(bodytext1);
+                                                        sw.WriteLine("<!DOCTYPE html><html><body></body></html>");
                                                         sw.Close();
                                                     }
-                                                    string m_File = m_TempDirectory + "\\Preview.html";
 
-                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(m_File);
+                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
                                                     wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
@@ -296,13 +284,11 @@ namespace BelsaNor
                                                     if (!File.Exists(_path))
                                                     {
                                                         StreamWriter sw = new StreamWriter(_path);
-                                                        string bodytext1 = "<!DOCTYPE html><html><body></body></html>";
-                                                        sw.WriteLine(bodytext1);
+                                                        sw.WriteLine("<!DOCTYPE html><html><body></body></html>");
                                                         sw.Close();
                                                     }
-                                                    string m_File = m_TempDirectory + "\\Preview.html";
 
-                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(m_File);
+                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
                                                     wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
@@ -329,13 +315,11 @@ namespace BelsaNor
                                                     if (!File.Exists(_path))
                                                     {
                                                         StreamWriter sw = new StreamWriter(_path);
-                                                        string bodytext1 = "<!DOCTYPE html><html><body></body></html>";
-                                                        sw.WriteLine(bodytext1);
+                                                        sw.WriteLine("<!DOCTYPE html><html><body></body></html>");
                                                         sw.Close();
                                                     }
-                                                    string m_File = m_TempDirectory + "\\Preview.html";
 
-                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(m_File);
+                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
                                                     wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
@@ -360,13 +344,11 @@ namespace BelsaNor
                                                     if (!File.Exists(_path))
                                                     {
                                                         StreamWriter sw = new StreamWriter(_path);
-                                                        string bodytext1 = "<!DOCTYPE html><html><body></body></html>";
-                                                        sw.WriteLine(bodytext1);
+                                                        sw.WriteLine("<!DOCTYPE html><html><body></body></html>");
                                                         sw.Close();
                                                     }
-                                                    string m_File = m_TempDirectory + "\\Preview.html";
 
-                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(m_File);
+                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
                                                     wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
@@ -391,13 +373,11 @@ namespace BelsaNor
                                                     if (!File.Exists(_path))
                                                     {
                                                         StreamWriter sw = new StreamWriter(_path);
-                                                        string bodytext1 = "<!DOCTYPE html><html><body></body></html>";
-                                                        sw.WriteLine(bodytext1);
+                                                        sw.WriteLine("<!DOCTYPE html><html><body></body></html>");
                                                         sw.Close();
                                                     }
-                                                    string m_File = m_TempDirectory + "\\Preview.html";
 
-                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(m_File);
+                                                    System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
                                                     wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
@@ -443,13 +423,11 @@ namespace BelsaNor
                                 if (!File.Exists(_path))
                                 {
                                     StreamWriter sw = new StreamWriter(_path);
-                                    string bodytext1 = "<!DOCTYPE html><html><body></body></html>";
-                                    sw.WriteLine(bodytext1);
+                                    sw.WriteLine("<!DOCTYPE html><html><body></body></html>");
                                     sw.Close();
                                 }
-                                string m_File = m_TempDirectory + "\\Preview.html";
 
-                                System.IO.FileInfo fInfo = new System.IO.FileInfo(m_File);
+                                System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
                                 wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
                                 wB.Invoke(new Action(() => { wB.Refresh(); }));
                                 wB.Invoke(new Action(() => { wB.Show(); }));
@@ -495,13 +473,11 @@ namespace BelsaNor
                             if (!File.Exists(_path))
                             {
                                 StreamWriter sw = new StreamWriter(_path);
-                                string bodytext1 = "<!DOCTYPE html><html><body></body></html>";
-                                sw.WriteLine(bodytext1);
+                                sw.WriteLine("<!DOCTYPE html><html><body></body></html>");
                                 sw.Close();
                             }
-                            string m_File = m_TempDirectory + "\\Preview.html";
 
-                            System.IO.FileInfo fInfo = new System.IO.FileInfo(m_File);
+                            System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
                             wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
                             wB.Invoke(new Action(() => { wB.Refresh(); }));
                             wB.Invoke(new Action(() => { wB.Show(); }));
