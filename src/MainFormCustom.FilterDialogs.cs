@@ -80,8 +80,8 @@ namespace BelsaNor
                     m_NS.Logon(m_ChoosedProfile);
                     // The folder is found through its store: the store entry ID comes first, then
                     // the folder entry ID inside that store.
-                    Redemption.RDOFolder f1 = m_NS.GetStoreFromID(m_ViewStoreID).GetFolderFromID(m_ViewFolder);
-                    string messageClass = f1.DefaultMessageClass;
+                    Redemption.RDOFolder folder = m_NS.GetStoreFromID(m_ViewStoreID).GetFolderFromID(m_ViewFolder);
+                    string messageClass = folder.DefaultMessageClass;
                     // The string comparison is case sensitive, so "IPM.Note" and "IPM.NOTE" are
                     // both listed. Any other message class matches no branch, so no dialog opens
                     // and the list stays as it is.
