@@ -397,8 +397,8 @@ namespace BelsaNor
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Export Status";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MigrationLevel_FormClosing);
-            this.Load += new System.EventHandler(this.MigrationLevel_Load);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Export_Operation_FormClosing);
+            this.Load += new System.EventHandler(this.Export_Operation_Load);
             this.ResumeLayout(false);
 
         }

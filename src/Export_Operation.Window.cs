@@ -36,7 +36,7 @@ namespace BelsaNor
         /// Starts the run on a worker thread once the window exists, so the window keeps pumping
         /// for the worker's Invoke calls.
         /// </summary>
-        private void MigrationLevel_Load(object sender, EventArgs e)
+        private void Export_Operation_Load(object sender, EventArgs e)
         {
             Thread worker = new Thread(funToRunExport);
             worker.IsBackground = true;
@@ -89,7 +89,7 @@ namespace BelsaNor
                 MessageBox.Show(objTop, "No data found, so there is nothing to display.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
-        private void MigrationLevel_FormClosing(object sender, FormClosingEventArgs e)
+        private void Export_Operation_FormClosing(object sender, FormClosingEventArgs e)
         {
             try
             {
