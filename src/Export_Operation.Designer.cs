@@ -81,7 +81,7 @@ namespace BelsaNor
         }
         #endregion
 
-        #region Veriables
+        #region Variables
         public static List<string> EAContact = new List<string>();
         public static List<string> EACalendar = new List<string>();
         public static List<string> EATask = new List<string>();

@@ -18,7 +18,7 @@ namespace BelsaNor
     public partial class Export_Operation : Form
     {
 
-        #region  Export Filew.r.t. Recurse Outlook Folder
+        #region  Export File w.r.t. Recurse Outlook Folder
 
         /// <summary>
         /// Exports one mail folder and then recurses into its subfolders. id and strStoreID are the

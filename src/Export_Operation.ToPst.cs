@@ -774,7 +774,7 @@ namespace BelsaNor
 
         #endregion
 
-        #region  ExportEMLToPST
+        #region  ExportEMLXToPST
 
 
         /// <summary>
