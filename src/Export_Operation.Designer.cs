@@ -229,8 +229,7 @@ namespace BelsaNor
                                 RootMailFolder.AddMessage(email);
                             // An exception in Load or AddMessage skips this increment, and the
                             // catch lets the loop go on with the next file.
-                            int iCurrent = i;
-                            i = iCurrent + 1;
+                            i++;
 
                             if (m_BoolSplitPST)
                             {
@@ -314,7 +313,7 @@ namespace BelsaNor
         /// </summary>
         public long FileSize(long fi)
         {
-            return Convert.ToInt64((fi / 1024) / 1024 / 1024);
+            return (fi / 1024) / 1024 / 1024;
         }
 
         private void button2_Click(object sender, System.EventArgs e)

@@ -69,57 +69,57 @@ namespace BelsaNor
                     // "IPM.Task". Otherwise a task request would be cast as a task item.
                     if (item.MessageClass.ToUpper().Contains("IPM.Note".ToUpper()))
                     {
-                        ((RDOMail)(item as RDOMail)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDOMail).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                     else if (item.MessageClass.ToUpper().Contains("IPM.Post".ToUpper()))
                     {
-                        ((RDOPostItem)(item as RDOPostItem)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDOPostItem).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                     else if (item.MessageClass.ToUpper().Contains("IPM.Contact".ToUpper()))
                     {
-                        ((RDOContactItem)(item as RDOContactItem)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDOContactItem).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                     else if (item.MessageClass.ToUpper().Contains("IPM.distlist".ToUpper()))
                     {
-                        ((RDODistListItem)(item as RDODistListItem)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDODistListItem).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                     else if (item.MessageClass.ToUpper().Contains("IPM.document".ToUpper()))
                     {
-                        ((RDODocumentItem)(item as RDODocumentItem)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDODocumentItem).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                     else if (item.MessageClass.ToUpper().Contains("IPM.Appointment".ToUpper()))
                     {
-                        ((RDOAppointmentItem)(item as RDOAppointmentItem)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDOAppointmentItem).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                     else if (item.MessageClass.ToUpper().Contains("IPM.Meeting".ToUpper()))
                     {
-                        ((RDOMeetingItem)(item as RDOMeetingItem)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDOMeetingItem).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                     else if (item.MessageClass.ToUpper().Contains("IPM.Stickynote".ToUpper()))
                     {
-                        ((RDONoteItem)(item as RDONoteItem)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDONoteItem).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                     else if (item.MessageClass.ToUpper().Contains("IPM.TaskRequest".ToUpper()))
                     {
-                        ((RDOTaskRequestItem)(item as RDOTaskRequestItem)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDOTaskRequestItem).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                     else if (item.MessageClass.ToUpper().Contains("IPM.Task".ToUpper()))
                     {
-                        ((RDOTaskItem)(item as RDOTaskItem)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDOTaskItem).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                     else if (item.MessageClass.ToUpper().Contains("IPM.report".ToUpper()))
                     {
-                        ((RDOReportItem)(item as RDOReportItem)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDOReportItem).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                     else if (item.MessageClass.ToUpper().Contains("IPM.journal".ToUpper()) || item.MessageClass.ToUpper().Contains("IPM.activity".ToUpper()))
                     {
-                        ((RDOJournalItem)(item as RDOJournalItem)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDOJournalItem).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                     else
                     {
                         RDOMail mail1 = (RDOMail)Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("02ABB20A-FB8A-4433-8D66-135C6CCD0F32")));
 
-                        ((RDOMail)(item as RDOMail)).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
+                        (item as RDOMail).SaveAs(myFile, rdoSaveAsType.olMHTMLWithAddresses);
                     }
                 }
             }

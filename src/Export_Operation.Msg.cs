@@ -45,55 +45,55 @@ namespace BelsaNor
                         // not listed falls back to RDOMail.
                         if (item.MessageClass.ToUpper().Contains("IPM.Note".ToUpper()))
                         {
-                            ((RDOMail)(item as RDOMail)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDOMail).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
                         }
                         else if (item.MessageClass.ToUpper().Contains("IPM.Post".ToUpper()))
                         {
-                            ((RDOPostItem)(item as RDOPostItem)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDOPostItem).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
                         }
                         else if (item.MessageClass.ToUpper().Contains("IPM.Contact".ToUpper()))
                         {
-                            ((RDOContactItem)(item as RDOContactItem)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDOContactItem).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
                         }
                         else if (item.MessageClass.ToUpper().Contains("IPM.distlist".ToUpper()))
                         {
-                            ((RDODistListItem)(item as RDODistListItem)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDODistListItem).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
                         }
                         else if (item.MessageClass.ToUpper().Contains("IPM.document".ToUpper()))
                         {
-                            ((RDODocumentItem)(item as RDODocumentItem)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDODocumentItem).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
                         }
                         else if (item.MessageClass.ToUpper().Contains("IPM.Appointment".ToUpper()))
                         {
-                            ((RDOAppointmentItem)(item as RDOAppointmentItem)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDOAppointmentItem).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
                         }
                         else if (item.MessageClass.ToUpper().Contains("IPM.Meeting".ToUpper()))
                         {
-                            ((RDOMeetingItem)(item as RDOMeetingItem)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDOMeetingItem).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
                         }
                         else if (item.MessageClass.ToUpper().Contains("IPM.Stickynote".ToUpper()))
                         {
-                            ((RDONoteItem)(item as RDONoteItem)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDONoteItem).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
                         }
                         else if (item.MessageClass.ToUpper().Contains("IPM.TaskRequest".ToUpper()))
                         {
-                            ((RDOTaskRequestItem)(item as RDOTaskRequestItem)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDOTaskRequestItem).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
                         }
                         else if (item.MessageClass.ToUpper().Contains("IPM.Task".ToUpper()))
                         {
-                            ((RDOTaskItem)(item as RDOTaskItem)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDOTaskItem).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
                         }
                         else if (item.MessageClass.ToUpper().Contains("IPM.report".ToUpper()))
                         {
-                            ((RDOReportItem)(item as RDOReportItem)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDOReportItem).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
                         }
                         else if (item.MessageClass.ToUpper().Contains("IPM.journal".ToUpper()) || item.MessageClass.ToUpper().Contains("IPM.activity".ToUpper()))
                         {
-                            ((RDOJournalItem)(item as RDOJournalItem)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDOJournalItem).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
                         }
                         else
                         {
-                            ((RDOMail)(item as RDOMail)).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
+                            (item as RDOMail).SaveAs(myFile, rdoSaveAsType.olMSGUnicode);
 
                         }
                     }

@@ -266,7 +266,7 @@ namespace BelsaNor
                         // Subfolder collections are 1-based too, so the index starts at 1 plus the
                         // offset.
                         int iFirstIndex = 1;
-                        for (int iOffset = 0; iOffset < (int)localFolders.Count; iOffset++)
+                        for (int iOffset = 0; iOffset < localFolders.Count; iOffset++)
                         {
                             RDOFolder localFolder = localFolders[iFirstIndex + iOffset];
                             if (m_bool)
