@@ -39,19 +39,19 @@ namespace BelsaNor
 				{
 					'\\'
 				});
-				string text = "";
-				foreach (string text2 in array)
+				string strFolderPath = "";
+				foreach (string strPart in array)
 				{
-					if (text.Equals(""))
+					if (strFolderPath.Equals(""))
 					{
-						text = text2.Trim();
+						strFolderPath = strPart.Trim();
 					}
 					else
 					{
-						text = text + "\\" + text2.Trim();
+						strFolderPath = strFolderPath + "\\" + strPart.Trim();
 					}
 				}
-				text = funToMakeDirAcceptable(text);
+				strFolderPath = funToMakeDirAcceptable(strFolderPath);
 				if (this.m_PS != null)
 				{
 					this.m_PS.Dispose();
@@ -67,20 +67,20 @@ namespace BelsaNor
 							{
 								break;
 							}
-							string strfull = text + "\\" + DisplayNameToFolderSegment(folderInfo.DisplayName);
+							string strfull = strFolderPath + "\\" + DisplayNameToFolderSegment(folderInfo.DisplayName);
 							this.ExportRecursePST(folderInfo, strfull);
 						}
 					}
 					else
 					{
-						FolderInfo folderInfo2 = this.m_PS.RootFolder.GetSubFolder("Root - Mailbox");
-						FolderInfo folderInfo3 = null;
-						if (folderInfo2 == null)
+						FolderInfo rootMailbox = this.m_PS.RootFolder.GetSubFolder("Root - Mailbox");
+						FolderInfo ipmSubtree = null;
+						if (rootMailbox == null)
 						{
-							foreach (FolderInfo folderInfo4 in this.m_PS.RootFolder.GetSubFolders())
+							foreach (FolderInfo rootSubFolder in this.m_PS.RootFolder.GetSubFolders())
 							{
-								folderInfo3 = folderInfo4.GetSubFolder("IPM_SUBTREE");
-								if (folderInfo3 != null && folderInfo3.HasSubFolders)
+								ipmSubtree = rootSubFolder.GetSubFolder("IPM_SUBTREE");
+								if (ipmSubtree != null && ipmSubtree.HasSubFolders)
 								{
 									break;
 								}
@@ -88,22 +88,22 @@ namespace BelsaNor
 						}
 						else
 						{
-							folderInfo3 = folderInfo2.GetSubFolder("IPM_SUBTREE");
+							ipmSubtree = rootMailbox.GetSubFolder("IPM_SUBTREE");
 						}
-						if (folderInfo3 == null)
+						if (ipmSubtree == null)
 						{
 							TopMostMessageBox.Show(path + "\nIPM_SUBTREE not found under 'Root - Mailbox'.", "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 						}
 						else
 						{
-							foreach (FolderInfo folderInfo5 in folderInfo3.GetSubFolders())
+							foreach (FolderInfo subFolder in ipmSubtree.GetSubFolders())
 							{
 								if(Export_Operation.m_bool)
 								{
 									break;
 								}
-								string strfull2 = text + "\\" + DisplayNameToFolderSegment(folderInfo5.DisplayName);
-								this.ExportRecursePST(folderInfo5, strfull2);
+								string strSubFolderPath = strFolderPath + "\\" + DisplayNameToFolderSegment(subFolder.DisplayName);
+								this.ExportRecursePST(subFolder, strSubFolderPath);
 							}
 						}
 					}
@@ -113,7 +113,7 @@ namespace BelsaNor
 					var fi = (FolderIdGetSet)tr.Tag;
 					FolderInfo fI1 = null;
 					if (this.m_PS.TryToGetFolderById(fi.Id, out fI1))
-						ExportRecursePST(fI1, text);
+						ExportRecursePST(fI1, strFolderPath);
 				}
 
 				if (this.m_PS != null)
@@ -139,25 +139,25 @@ namespace BelsaNor
 			{
 				'\\'
 			});
-			string text = "";
+			string strFolderPath = "";
 			MboxStorageWriter mboxStorageWriter = null;
 
 			try
 			{
-				foreach (string text2 in array)
+				foreach (string strPart in array)
 				{
-					if (text.Equals(""))
+					if (strFolderPath.Equals(""))
 					{
-						text = text2.Trim();
+						strFolderPath = strPart.Trim();
 					}
 					else
 					{
-						text = text + "\\" + text2.Trim();
+						strFolderPath = strFolderPath + "\\" + strPart.Trim();
 					}
 				}
-				this.labelMigratingFolder.Invoke(new System.Action(() => this.labelMigratingFolder.Text = text.Replace(MainFormCustom.m_MainPath + "\\", "")));
-				this.labelMigratingFolder.Invoke(new System.Action(() => this.toolTip1.SetToolTip(this.labelMigratingFolder, text.Replace(MainFormCustom.m_MainPath + "\\", ""))));
-				text = this.funToMakeDirAcceptable(text);
+				this.labelMigratingFolder.Invoke(new System.Action(() => this.labelMigratingFolder.Text = strFolderPath.Replace(MainFormCustom.m_MainPath + "\\", "")));
+				this.labelMigratingFolder.Invoke(new System.Action(() => this.toolTip1.SetToolTip(this.labelMigratingFolder, strFolderPath.Replace(MainFormCustom.m_MainPath + "\\", ""))));
+				strFolderPath = this.funToMakeDirAcceptable(strFolderPath);
 				this.progressBar1.Invoke(new System.Action(() => this.progressBar1.Value = 0));
 				this.iProcessing = 0;
 				this.progressBar1.Invoke(new System.Action(() => this.progressBar1.Maximum = 0));
@@ -180,231 +180,231 @@ namespace BelsaNor
 						messageInfoCollection = fI.GetContents();
 					}
 				}
-				int num;
+				int iTotal;
 				if (messageInfoCollection == null || messageInfoCollection.Count == 0)
 				{
-					num = 0;
+					iTotal = 0;
 				}
 				else
 				{
-					num = messageInfoCollection.Count;
+					iTotal = messageInfoCollection.Count;
 				}
-				string text3 = "";
-				text3 = this.strToCreateDirectory(text, num);
-				this.progressBar1.Invoke(new System.Action(() => this.progressBar1.Maximum = num));
-				int num2 = num / 1000;
-				int num3 = num % 1000;
-				int num4 = 0;
-				int num5;
-				if (num2 == 0)
+				string strExportFolder = "";
+				strExportFolder = this.strToCreateDirectory(strFolderPath, iTotal);
+				this.progressBar1.Invoke(new System.Action(() => this.progressBar1.Maximum = iTotal));
+				int iDiv = iTotal / 1000;
+				int iRem = iTotal % 1000;
+				int iLeftCount = 0;
+				int iTotalFor;
+				if (iDiv == 0)
 				{
-					num5 = 1;
+					iTotalFor = 1;
 				}
-				else if (num3 != 0)
+				else if (iRem != 0)
 				{
-					num5 = num2 + 1;
+					iTotalFor = iDiv + 1;
 				}
 				else
 				{
-					num5 = num2;
+					iTotalFor = iDiv;
 				}
-				if (num > 0)
+				if (iTotal > 0)
 				{
-					while (num5 > num4)
+					while (iTotalFor > iLeftCount)
 					{
 						if(Export_Operation.m_bool)
 						{
 							break;
 						}
-						int num6 = 0;
-						int num7 = 0;
-						if (num5 - 1 == num4)
+						int iStartCount = 0;
+						int iEndCount = 0;
+						if (iTotalFor - 1 == iLeftCount)
 						{
-							if (num3 != 0)
+							if (iRem != 0)
 							{
-								num6 = num4 * 1000;
-								num7 = num6 + num3;
+								iStartCount = iLeftCount * 1000;
+								iEndCount = iStartCount + iRem;
 							}
 							else
 							{
-								num6 = num4 * 1000;
-								num7 = num6 + 1000;
+								iStartCount = iLeftCount * 1000;
+								iEndCount = iStartCount + 1000;
 							}
 						}
 						else
 						{
-							num6 = num4 * 1000;
-							num7 = num6 + 1000;
+							iStartCount = iLeftCount * 1000;
+							iEndCount = iStartCount + 1000;
 						}
 						mboxStorageWriter = null;
-						for (int num8 = num6; num8 < num7; num8++)
+						for (int iItem = iStartCount; iItem < iEndCount; iItem++)
 						{
 							if(Export_Operation.m_bool)
 							{
 								break;
 							}
-							this.progressBar1.Invoke(new System.Action(() => this.progressBar1.Value = num8));
-							this.label1.Invoke(new System.Action(() => this.label1.Text = "Exporting item No.- " + num8.ToString() + " of " + num.ToString()));
-							MessageInfo messageInfo = messageInfoCollection[num8];
+							this.progressBar1.Invoke(new System.Action(() => this.progressBar1.Value = iItem));
+							this.label1.Invoke(new System.Action(() => this.label1.Text = "Exporting item No.- " + iItem.ToString() + " of " + iTotal.ToString()));
+							MessageInfo messageInfo = messageInfoCollection[iItem];
 							MapiMessage mapiMessage = this.m_PS.ExtractMessage(messageInfo);
-							bool flag = true;
+							bool bInDateRange = true;
 							if (Export_Operation.m_BoolFilterFrom || Export_Operation.m_BoolFilterTo)
 							{
 								if (!this.funToFilterDate(mapiMessage, "mapi"))
 								{
-									flag = false;
+									bInDateRange = false;
 								}
 							}
 							else
 							{
-								flag = true;
+								bInDateRange = true;
 							}
-							if (flag)
+							if (bInDateRange)
 							{
-								string text4 = "";
+								string strFileName = "";
 								if (MainFormCustom.m_Choosed == "PDF")
 								{
 									if (Export_Operation.m_BoolSaveAttachment)
 									{
-										this.FunToSaveAttachment(mapiMessage, text3, 1);
+										this.FunToSaveAttachment(mapiMessage, strExportFolder, 1);
 									}
-									text4 = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
-									string text5 = "\":|<>*?/\\\n\t\u0001\u0002\u0003";
-									for (int i = 0; i < text5.Length; i++)
+									strFileName = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
+									string strInvalidChars = "\":|<>*?/\\\n\t\u0001\u0002\u0003";
+									for (int i = 0; i < strInvalidChars.Length; i++)
 									{
-										char c = text5[i];
-										text4 = text4.Replace(c, '_');
+										char c = strInvalidChars[i];
+										strFileName = strFileName.Replace(c, '_');
 									}
-									text4 = string.Concat(text4.Split(Path.GetInvalidFileNameChars())).Trim();
-									string text6 = this.FunToReturnAcceptedPath(text3 + "\\" + text4 + ".pdf");
-									if (text6.Length > 260 && !text6.Contains("\\\\?\\"))
+									strFileName = string.Concat(strFileName.Split(Path.GetInvalidFileNameChars())).Trim();
+									string strFilePath = this.FunToReturnAcceptedPath(strExportFolder + "\\" + strFileName + ".pdf");
+									if (strFilePath.Length > 260 && !strFilePath.Contains("\\\\?\\"))
 									{
-										text6 = "\\\\?\\" + text6;
+										strFilePath = "\\\\?\\" + strFilePath;
 									}
-									this.funToExportInPDF(mapiMessage, "MSG", text6);
+									this.funToExportInPDF(mapiMessage, "MSG", strFilePath);
 								}
 								if (MainFormCustom.m_Choosed == "DOC")
 								{
 									if (Export_Operation.m_BoolSaveAttachment)
 									{
-										this.FunToSaveAttachment(mapiMessage, text3, 1);
+										this.FunToSaveAttachment(mapiMessage, strExportFolder, 1);
 									}
-									text4 = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
-									string text5 = "\":|<>*?/\\\n\t\u0001\u0002\u0003";
-									for (int i = 0; i < text5.Length; i++)
+									strFileName = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
+									string strInvalidChars = "\":|<>*?/\\\n\t\u0001\u0002\u0003";
+									for (int i = 0; i < strInvalidChars.Length; i++)
 									{
-										char c = text5[i];
-										text4 = text4.Replace(c, '_');
+										char c = strInvalidChars[i];
+										strFileName = strFileName.Replace(c, '_');
 									}
-									text4 = string.Concat(text4.Split(Path.GetInvalidFileNameChars())).Trim();
-									string text7 = this.FunToReturnAcceptedPath(text3 + "\\" + text4 + ".doc");
-									if (text7.Length > 260 && !text7.Contains("\\\\?\\"))
+									strFileName = string.Concat(strFileName.Split(Path.GetInvalidFileNameChars())).Trim();
+									string strFilePath = this.FunToReturnAcceptedPath(strExportFolder + "\\" + strFileName + ".doc");
+									if (strFilePath.Length > 260 && !strFilePath.Contains("\\\\?\\"))
 									{
-										text7 = "\\\\?\\" + text7;
+										strFilePath = "\\\\?\\" + strFilePath;
 									}
-									this.funToExportInDOC(mapiMessage, "MSG", text7);
+									this.funToExportInDOC(mapiMessage, "MSG", strFilePath);
 								}
 								if (MainFormCustom.m_Choosed == "HTML")
 								{
 									if (Export_Operation.m_BoolSaveAttachment)
 									{
-										this.FunToSaveAttachment(mapiMessage, text3, 1);
+										this.FunToSaveAttachment(mapiMessage, strExportFolder, 1);
 									}
-									text4 = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
-									string text5 = "";
-									for (int i = 0; i < text5.Length; i++)
+									strFileName = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
+									string strInvalidChars = "";
+									for (int i = 0; i < strInvalidChars.Length; i++)
 									{
-										char c = text5[i];
-										text4 = text4.Replace(c, '_');
+										char c = strInvalidChars[i];
+										strFileName = strFileName.Replace(c, '_');
 									}
-									text4 = string.Concat(text4.Split(Path.GetInvalidFileNameChars())).Trim();
-									string text8 = this.FunToReturnAcceptedPath(text3 + "\\" + text4 + ".html");
-									if (text8.Length > 260 && !text8.Contains("\\\\?\\"))
+									strFileName = string.Concat(strFileName.Split(Path.GetInvalidFileNameChars())).Trim();
+									string strFilePath = this.FunToReturnAcceptedPath(strExportFolder + "\\" + strFileName + ".html");
+									if (strFilePath.Length > 260 && !strFilePath.Contains("\\\\?\\"))
 									{
-										text8 = "\\\\?\\" + text8;
+										strFilePath = "\\\\?\\" + strFilePath;
 									}
-									this.funToExportInHTML(mapiMessage, "MSG", text8);
+									this.funToExportInHTML(mapiMessage, "MSG", strFilePath);
 								}
 								if (MainFormCustom.m_Choosed == "MHT")
 								{
 									if (Export_Operation.m_BoolSaveAttachment)
 									{
-										this.FunToSaveAttachment(mapiMessage, text3, 1);
+										this.FunToSaveAttachment(mapiMessage, strExportFolder, 1);
 									}
-									text4 = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
-									string text5 = "\":|<>*?/\\\n\t\u0001\u0002\u0003";
-									for (int i = 0; i < text5.Length; i++)
+									strFileName = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
+									string strInvalidChars = "\":|<>*?/\\\n\t\u0001\u0002\u0003";
+									for (int i = 0; i < strInvalidChars.Length; i++)
 									{
-										char c = text5[i];
-										text4 = text4.Replace(c, '_');
+										char c = strInvalidChars[i];
+										strFileName = strFileName.Replace(c, '_');
 									}
-									text4 = string.Concat(text4.Split(Path.GetInvalidFileNameChars())).Trim();
-									string text9 = this.FunToReturnAcceptedPath(text3 + "\\" + text4 + ".mht");
-									if (text9.Length > 260 && !text9.Contains("\\\\?\\"))
+									strFileName = string.Concat(strFileName.Split(Path.GetInvalidFileNameChars())).Trim();
+									string strFilePath = this.FunToReturnAcceptedPath(strExportFolder + "\\" + strFileName + ".mht");
+									if (strFilePath.Length > 260 && !strFilePath.Contains("\\\\?\\"))
 									{
-										text9 = "\\\\?\\" + text9;
+										strFilePath = "\\\\?\\" + strFilePath;
 									}
-									this.funToExportInMHT(mapiMessage, "MSG", text9);
+									this.funToExportInMHT(mapiMessage, "MSG", strFilePath);
 								}
 								if (MainFormCustom.m_Choosed == "EML")
 								{
 									if (Export_Operation.m_BoolSaveAttachment)
 									{
-										this.FunToSaveAttachment(mapiMessage, text3, 1);
+										this.FunToSaveAttachment(mapiMessage, strExportFolder, 1);
 									}
-									text4 = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
-									string text5 = "\":|<>*?/\\\n\t\u0001\u0002\u0003";
-									for (int i = 0; i < text5.Length; i++)
+									strFileName = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
+									string strInvalidChars = "\":|<>*?/\\\n\t\u0001\u0002\u0003";
+									for (int i = 0; i < strInvalidChars.Length; i++)
 									{
-										char c = text5[i];
-										text4 = text4.Replace(c, '_');
+										char c = strInvalidChars[i];
+										strFileName = strFileName.Replace(c, '_');
 									}
-									text4 = string.Concat(text4.Split(Path.GetInvalidFileNameChars())).Trim();
-									string text10 = text3 + "\\" + text4 + ".eml";
-									text10 = this.FunToReturnAcceptedPath(text10);
-									this.funToExportInEML(mapiMessage, "MSG", text10);
+									strFileName = string.Concat(strFileName.Split(Path.GetInvalidFileNameChars())).Trim();
+									string strFilePath = strExportFolder + "\\" + strFileName + ".eml";
+									strFilePath = this.FunToReturnAcceptedPath(strFilePath);
+									this.funToExportInEML(mapiMessage, "MSG", strFilePath);
 								}
 								if (MainFormCustom.m_Choosed == "MSG")
 								{
 									if (Export_Operation.m_BoolSaveAttachment)
 									{
-										this.FunToSaveAttachment(mapiMessage, text3, 1);
+										this.FunToSaveAttachment(mapiMessage, strExportFolder, 1);
 									}
-									text4 = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
-									string text5 = "\":|<>*?/\\\n\t\u0001\u0002\u0003";
-									for (int i = 0; i < text5.Length; i++)
+									strFileName = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
+									string strInvalidChars = "\":|<>*?/\\\n\t\u0001\u0002\u0003";
+									for (int i = 0; i < strInvalidChars.Length; i++)
 									{
-										char c = text5[i];
-										text4 = text4.Replace(c, '_');
+										char c = strInvalidChars[i];
+										strFileName = strFileName.Replace(c, '_');
 									}
-									text4 = string.Concat(text4.Split(Path.GetInvalidFileNameChars())).Trim();
-									string text11 = this.FunToReturnAcceptedPath(text3 + "\\" + text4 + ".msg");
-									if (text11.Length > 260 && !text11.Contains("\\\\?\\"))
+									strFileName = string.Concat(strFileName.Split(Path.GetInvalidFileNameChars())).Trim();
+									string strFilePath = this.FunToReturnAcceptedPath(strExportFolder + "\\" + strFileName + ".msg");
+									if (strFilePath.Length > 260 && !strFilePath.Contains("\\\\?\\"))
 									{
-										text11 = "\\\\?\\" + text11;
+										strFilePath = "\\\\?\\" + strFilePath;
 									}
-									this.funToExportInMSG(mapiMessage, "MSG", text11);
+									this.funToExportInMSG(mapiMessage, "MSG", strFilePath);
 								}
 								if (MainFormCustom.m_Choosed == "DOCX")
 								{
 									if (Export_Operation.m_BoolSaveAttachment)
 									{
-										this.FunToSaveAttachment(mapiMessage, text3, 1);
+										this.FunToSaveAttachment(mapiMessage, strExportFolder, 1);
 									}
-									text4 = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
-									string text5 = "\":|<>*?/\\\n\t\u0001\u0002\u0003";
-									for (int i = 0; i < text5.Length; i++)
+									strFileName = this.FunToReturnNameType(mapiMessage, Export_Operation.m_FileNamingIndex, 1);
+									string strInvalidChars = "\":|<>*?/\\\n\t\u0001\u0002\u0003";
+									for (int i = 0; i < strInvalidChars.Length; i++)
 									{
-										char c = text5[i];
-										text4 = text4.Replace(c, '_');
+										char c = strInvalidChars[i];
+										strFileName = strFileName.Replace(c, '_');
 									}
-									text4 = string.Concat(text4.Split(Path.GetInvalidFileNameChars())).Trim();
-									string text12 = this.FunToReturnAcceptedPath(text3 + "\\" + text4 + ".docx");
-									if (text12.Length > 260 && !text12.Contains("\\\\?\\"))
+									strFileName = string.Concat(strFileName.Split(Path.GetInvalidFileNameChars())).Trim();
+									string strFilePath = this.FunToReturnAcceptedPath(strExportFolder + "\\" + strFileName + ".docx");
+									if (strFilePath.Length > 260 && !strFilePath.Contains("\\\\?\\"))
 									{
-										text12 = "\\\\?\\" + text12;
+										strFilePath = "\\\\?\\" + strFilePath;
 									}
-									this.funToExportInDOCX(mapiMessage, "MSG", text12);
+									this.funToExportInDOCX(mapiMessage, "MSG", strFilePath);
 								}
 								if (MainFormCustom.m_Choosed == "MBOX")
 								{
@@ -412,7 +412,7 @@ namespace BelsaNor
 									{
 										if (mboxStorageWriter == null)
 										{
-											mboxStorageWriter = new MboxrdStorageWriter(this.FunToReturnAcceptedPath(text3 + "\\" + Path.GetFileNameWithoutExtension(text3) + ".mbox"), false);
+											mboxStorageWriter = new MboxrdStorageWriter(this.FunToReturnAcceptedPath(strExportFolder + "\\" + Path.GetFileNameWithoutExtension(strExportFolder) + ".mbox"), false);
 										}
 										MailConversionOptions mailConversionOptions = new MailConversionOptions();
 										mailConversionOptions.PreserveRtfContent = true;
@@ -426,7 +426,7 @@ namespace BelsaNor
 						{
 							mboxStorageWriter.Dispose();
 						}
-						num4++;
+						iLeftCount++;
 					}
 				}
 			}
@@ -451,8 +451,8 @@ namespace BelsaNor
 					{
 						break;
 					}
-					string strfull2 = text + "\\" + DisplayNameToFolderSegment(folderInfo.DisplayName);
-					this.ExportRecursePST(folderInfo, strfull2);
+					string strSubFolderPath = strFolderPath + "\\" + DisplayNameToFolderSegment(folderInfo.DisplayName);
+					this.ExportRecursePST(folderInfo, strSubFolderPath);
 				}
 			}
 		}
@@ -465,20 +465,20 @@ namespace BelsaNor
 				{
 					'\\'
 				});
-				string text = "";
-				foreach (string text2 in array)
+				string strFolderPath = "";
+				foreach (string strPart in array)
 				{
-					if (text.Equals(""))
+					if (strFolderPath.Equals(""))
 					{
-						text = text2.Trim();
+						strFolderPath = strPart.Trim();
 					}
 					else
 					{
-						text = text + "\\" + text2.Trim();
+						strFolderPath = strFolderPath + "\\" + strPart.Trim();
 					}
 				}
-				text = this.funToMakeDirAcceptable(text);
-				this.ExportRecurseOutlook(id, text, strStoreID);
+				strFolderPath = this.funToMakeDirAcceptable(strFolderPath);
+				this.ExportRecurseOutlook(id, strFolderPath, strStoreID);
 				if (MainFormCustom.m_NS != null && MainFormCustom.m_NS.LoggedOn)
 				{
 					MainFormCustom.m_NS.Logoff();
