@@ -141,19 +141,19 @@ namespace BelsaNor
                 // Colons are stripped from the tree path so a drive-letter node does not produce
                 // an invalid directory name; each segment is then trimmed and rejoined.
                 String[] strt = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split('\\');
-                string strB2 = "";
+                string strFolderPath = "";
                 foreach (string strt1 in strt)
                 {
-                    if (strB2.Equals(""))
-                        strB2 = strt1.Trim();
+                    if (strFolderPath.Equals(""))
+                        strFolderPath = strt1.Trim();
                     else
-                        strB2 = strB2 + "\\" + strt1.Trim();
+                        strFolderPath = strFolderPath + "\\" + strt1.Trim();
                 }
-                strB2 = funToMakeDirAcceptable(strB2);
-                if (!Directory.Exists(strB2))
-                    Directory.CreateDirectory(strB2);
+                strFolderPath = funToMakeDirAcceptable(strFolderPath);
+                if (!Directory.Exists(strFolderPath))
+                    Directory.CreateDirectory(strFolderPath);
 
-                string strPropPath = funToMakeDirAcceptable(strB2 + "\\" + tr.Text + ".pst");
+                string strPropPath = funToMakeDirAcceptable(strFolderPath + "\\" + tr.Text + ".pst");
                 // Paths over 260 characters get the \\?\ prefix so Windows does not reject them
                 // for exceeding MAX_PATH.
                 if (strPropPath.Length > 260 && !strPropPath.Contains(@"\\?\"))

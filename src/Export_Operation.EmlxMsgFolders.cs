@@ -148,8 +148,8 @@ namespace BelsaNor
                             }
                             // FunToReturnAcceptedPath receives the full proposed path, so any
                             // clash with an existing file is handled there and not here.
-                            string dessendnew = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".pdf");
-                            funToExportInPDF(oldMessage, "MSG", dessendnew);
+                            string strFilePath = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".pdf");
+                            funToExportInPDF(oldMessage, "MSG", strFilePath);
 
                         }
                         if (MainFormCustom.m_Choosed == "DOC")
@@ -167,8 +167,8 @@ namespace BelsaNor
                             {
                                 sFileName = sFileName.Replace(c, '_');
                             }
-                            string dessendnew = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".doc");
-                            funToExportInDOC(oldMessage, "MSG", dessendnew);
+                            string strFilePath = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".doc");
+                            funToExportInDOC(oldMessage, "MSG", strFilePath);
 
                         }
                         if (MainFormCustom.m_Choosed == "HTML")
@@ -186,8 +186,8 @@ namespace BelsaNor
                             {
                                 sFileName = sFileName.Replace(c, '_');
                             }
-                            string dessendnew = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".html");
-                            funToExportInHTML(oldMessage, "MSG", dessendnew);
+                            string strFilePath = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".html");
+                            funToExportInHTML(oldMessage, "MSG", strFilePath);
                         }
                         if (MainFormCustom.m_Choosed == "MHT")
                         {
@@ -204,8 +204,8 @@ namespace BelsaNor
                             {
                                 sFileName = sFileName.Replace(c, '_');
                             }
-                            string dessendnew = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".mht");
-							funToExportInMHT(oldMessage, "MSG", dessendnew);
+                            string strFilePath = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".mht");
+							funToExportInMHT(oldMessage, "MSG", strFilePath);
                         }
                         if (MainFormCustom.m_Choosed == "EML")
                         {
@@ -222,8 +222,8 @@ namespace BelsaNor
                             {
                                 sFileName = sFileName.Replace(c, '_');
                             }
-                            string dessendnew = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".eml");
-                            funToExportInEML(oldMessage, "MSG", dessendnew);
+                            string strFilePath = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".eml");
+                            funToExportInEML(oldMessage, "MSG", strFilePath);
                         }
                         if (MainFormCustom.m_Choosed == "MSG")
                         {
@@ -240,8 +240,8 @@ namespace BelsaNor
                             {
                                 sFileName = sFileName.Replace(c, '_');
                             }
-                            string dessendnew = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".msg");
-                            funToExportInMSG(oldMessage, "MSG", dessendnew);
+                            string strFilePath = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".msg");
+                            funToExportInMSG(oldMessage, "MSG", strFilePath);
                         }
                         if (MainFormCustom.m_Choosed == "DOCX")
                         {
@@ -258,8 +258,8 @@ namespace BelsaNor
                             {
                                 sFileName = sFileName.Replace(c, '_');
                             }
-                            string dessendnew = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".docx");
-                            funToExportInDOCX(oldMessage, "MSG", dessendnew);
+                            string strFilePath = FunToReturnAcceptedPath(sPath + @"\" + sFileName + ".docx");
+                            funToExportInDOCX(oldMessage, "MSG", strFilePath);
                         }
 
 
@@ -546,8 +546,8 @@ namespace BelsaNor
                                                 {
                                                     sFileName = sFileName.Replace(c, '_');
                                                 }
-                                                string dessendnew = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".pdf");
-                                                funToExportInPDF(msg, "MSG", dessendnew);
+                                                string strFilePath = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".pdf");
+                                                funToExportInPDF(msg, "MSG", strFilePath);
 
                                             }
                                             if (MainFormCustom.m_Choosed == "DOC")
@@ -574,8 +574,8 @@ namespace BelsaNor
                                                 {
                                                     sFileName = sFileName.Replace(c, '_');
                                                 }
-                                                string dessendnew = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".doc");
-                                                funToExportInDOC(msg, "MSG", dessendnew);
+                                                string strFilePath = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".doc");
+                                                funToExportInDOC(msg, "MSG", strFilePath);
                                             }
                                             if (MainFormCustom.m_Choosed == "HTML")
                                             {
@@ -601,8 +601,8 @@ namespace BelsaNor
                                                 {
                                                     sFileName = sFileName.Replace(c, '_');
                                                 }
-                                                string dessendnew = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".html");
-                                                funToExportInHTML(msg, "MSG", dessendnew);
+                                                string strFilePath = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".html");
+                                                funToExportInHTML(msg, "MSG", strFilePath);
                                             }
                                             if (MainFormCustom.m_Choosed == "MHT")
                                             {
@@ -628,8 +628,8 @@ namespace BelsaNor
                                                 {
                                                     sFileName = sFileName.Replace(c, '_');
                                                 }
-                                                string dessendnew = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".mht");
-                                                funToExportInMHT(msg, "MSG", dessendnew);
+                                                string strFilePath = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".mht");
+                                                funToExportInMHT(msg, "MSG", strFilePath);
                                         }
                                         if (MainFormCustom.m_Choosed == "EML")
                                             {
@@ -647,8 +647,8 @@ namespace BelsaNor
                                                 {
                                                     sFileName = sFileName.Replace(c, '_');
                                                 }
-                                                string dessendnew = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".eml");
-                                                funToExportInEML(msg, "MSG", dessendnew);
+                                                string strFilePath = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".eml");
+                                                funToExportInEML(msg, "MSG", strFilePath);
                                             }
                                             if (MainFormCustom.m_Choosed == "MSG")
                                             {
@@ -666,8 +666,8 @@ namespace BelsaNor
                                                 {
                                                     sFileName = sFileName.Replace(c, '_');
                                                 }
-                                                string dessendnew = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".msg");
-                                                funToExportInMSG(msg, "MSG", dessendnew);
+                                                string strFilePath = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".msg");
+                                                funToExportInMSG(msg, "MSG", strFilePath);
                                             }
                                             if (MainFormCustom.m_Choosed == "DOCX")
                                             {
@@ -685,8 +685,8 @@ namespace BelsaNor
                                                 {
                                                     sFileName = sFileName.Replace(c, '_');
                                                 }
-                                                string dessendnew = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".docx");
-                                                funToExportInDOCX(msg, "MSG", dessendnew);
+                                                string strFilePath = FunToReturnAcceptedPath(sFinalPath + @"\" + sFileName + ".docx");
+                                                funToExportInDOCX(msg, "MSG", strFilePath);
                                             }
                                             if (MainFormCustom.m_Choosed == "MBOX")
                                             {

@@ -117,15 +117,15 @@ namespace BelsaNor
                         if (folderObj.Type.Equals("OST/PST"))
                         {
                             m_PS = PersonalStorage.FromFile(folderObj.Path);
-                            string str64 = funToMakeDirAcceptable(subDirectoryPath + "\\" + nodes.Text + ".pst");
+                            string strPstPath = funToMakeDirAcceptable(subDirectoryPath + "\\" + nodes.Text + ".pst");
                             // Paths over 260 characters get the \\?\ prefix, so PST creation can
                             // go past the classic MAX_PATH limit.
-                            if (str64.Length > 260)
+                            if (strPstPath.Length > 260)
                             {
-                                if (!str64.Contains(@"\\?\"))
-                                    str64 = @"\\?\" + str64;
+                                if (!strPstPath.Contains(@"\\?\"))
+                                    strPstPath = @"\\?\" + strPstPath;
                             }
-                            m_LastCreatedPST = str64;
+                            m_LastCreatedPST = strPstPath;
                             // The destination PST is created in Unicode format. The ANSI PST
                             // format is limited to about 2 GB.
                             m_PSDes = PersonalStorage.Create(m_LastCreatedPST, FileFormatVersion.Unicode);
@@ -134,7 +134,7 @@ namespace BelsaNor
                             // named after the PST file name without its extension.
                             if (strDisName == null || strDisName == "")
                             {
-                                strDisName = Path.GetFileNameWithoutExtension(str64);
+                                strDisName = Path.GetFileNameWithoutExtension(strPstPath);
                             }
                             m_PSDes.Store.ChangeDisplayName(strDisName);
                             FolderInfo destinationFolder = m_PSDes.RootFolder;
@@ -161,7 +161,7 @@ namespace BelsaNor
                                         // the current part is disposed so it is closed before the
                                         // next one is created. Later parts keep the source display
                                         // name.
-                                        m_LastCreatedPST = FunToReturnAcceptedPath(str64);
+                                        m_LastCreatedPST = FunToReturnAcceptedPath(strPstPath);
                                         m_PSDes.Dispose();
                                         m_PSDes = PersonalStorage.Create(m_LastCreatedPST, FileFormatVersion.Unicode);
                                         fileInfo = new FileInfo(m_LastCreatedPST);
@@ -174,7 +174,7 @@ namespace BelsaNor
                                 // If the folder ID is not found, oFolderInfo stays null and is
                                 // passed on unchanged.
                                 m_PS.TryToGetFolderById(folderIdObj.Id, out oFolderInfo);
-                                ExportSubPstToPST(destinationFolder, oFolderInfo, node.FullPath, str64, strDisName);
+                                ExportSubPstToPST(destinationFolder, oFolderInfo, node.FullPath, strPstPath, strDisName);
                             }
                             if (m_PSDes != null)
                                 m_PSDes.Dispose();

@@ -119,8 +119,8 @@ namespace BelsaNor
                             {
                                 strNumberedFolderPath = strNumberedFolderPath.Replace(c, '_');
                             }
-                            string urefr = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".pdf");
-                            funToExportInPDF(msg, "MSG", urefr);
+                            string strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".pdf");
+                            funToExportInPDF(msg, "MSG", strFilePath);
                         }
                         if (MainFormCustom.m_Choosed == "DOC")
                         {
@@ -138,8 +138,8 @@ namespace BelsaNor
                             {
                                 strNumberedFolderPath = strNumberedFolderPath.Replace(c, '_');
                             }
-                            string urefr = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".doc");
-                            funToExportInDOC(msg, "MSG", urefr);
+                            string strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".doc");
+                            funToExportInDOC(msg, "MSG", strFilePath);
                         }
                         if (MainFormCustom.m_Choosed == "HTML")
                         {
@@ -157,8 +157,8 @@ namespace BelsaNor
                             {
                                 strNumberedFolderPath = strNumberedFolderPath.Replace(c, '_');
                             }
-                            string urefr = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".html");
-                            funToExportInHTML(msg, "MSG", urefr);
+                            string strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".html");
+                            funToExportInHTML(msg, "MSG", strFilePath);
                         }
                         if (MainFormCustom.m_Choosed == "MHT")
                         {
@@ -176,8 +176,8 @@ namespace BelsaNor
                             {
                                 strNumberedFolderPath = strNumberedFolderPath.Replace(c, '_');
                             }
-                            string urefr = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".mht");
-                            funToExportInMHT(msg, "MSG", urefr);
+                            string strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".mht");
+                            funToExportInMHT(msg, "MSG", strFilePath);
                         }
                         if (MainFormCustom.m_Choosed == "EML")
                         {
@@ -195,8 +195,8 @@ namespace BelsaNor
                             {
                                 strNumberedFolderPath = strNumberedFolderPath.Replace(c, '_');
                             }
-                            string urefr = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".eml");
-                            funToExportInEML(msg, "MSG", urefr);
+                            string strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".eml");
+                            funToExportInEML(msg, "MSG", strFilePath);
                         }
                         if (MainFormCustom.m_Choosed == "MSG")
                         {
@@ -214,8 +214,8 @@ namespace BelsaNor
                             {
                                 strNumberedFolderPath = strNumberedFolderPath.Replace(c, '_');
                             }
-                            string urefr = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".msg");
-                            funToExportInMSG(msg, "MSG", urefr);
+                            string strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".msg");
+                            funToExportInMSG(msg, "MSG", strFilePath);
                         }
                         if (MainFormCustom.m_Choosed == "MBOX")
                         {
@@ -224,8 +224,8 @@ namespace BelsaNor
                             // to it, and it is closed after the loop.
                             if (mbxOut == null)
                             {
-                                string urefr = FunToReturnAcceptedPath(dirPath_New + "\\" + Path.GetFileNameWithoutExtension(sDir) + ".mbox");
-                                mbxOut = new MboxrdStorageWriter(urefr, false);
+                                string strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + Path.GetFileNameWithoutExtension(sDir) + ".mbox");
+                                mbxOut = new MboxrdStorageWriter(strFilePath, false);
                             }
 
                             MailConversionOptions cnvopt = new MailConversionOptions();
@@ -249,8 +249,8 @@ namespace BelsaNor
                             {
                                 strNumberedFolderPath = strNumberedFolderPath.Replace(c, '_');
                             }
-                            string urefr = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".docx");
-                            funToExportInDOCX(msg, "MSG", urefr);
+                            string strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strNumberedFolderPath + ".docx");
+                            funToExportInDOCX(msg, "MSG", strFilePath);
                         }
                     }
                     count++;
@@ -411,7 +411,7 @@ namespace BelsaNor
                                     label1.Text = "Exporting item No.- " + count + " of " + iCount;
                                 }));
 
-                                string uerwert = mes.Subject;
+                                string strFileName = mes.Subject;
 
                                 if (MainFormCustom.m_Choosed == "PDF")
                                 {
@@ -419,23 +419,23 @@ namespace BelsaNor
                                     {
                                         FunToSaveAttachment(mes, dirPath_New, 1);
                                     }
-                                    uerwert = FunToReturnNameType(mes, m_FileNamingIndex, 1);
+                                    strFileName = FunToReturnNameType(mes, m_FileNamingIndex, 1);
                                     string strReplacer_ = "\":|<>*?/\\\n\t\x0001\x0002\x0003";
                                     foreach (char c in strReplacer_)
                                     {
-                                        uerwert = uerwert.Replace(c, '_');
+                                        strFileName = strFileName.Replace(c, '_');
                                     }
                                     // After the fixed replacements, the remaining characters that
                                     // Windows rejects in file names are removed outright and not
                                     // replaced, and the result is trimmed.
-                                    uerwert = (String.Concat(uerwert.Split(Path.GetInvalidFileNameChars()))).Trim();
-                                    var path__ = FunToReturnAcceptedPath(dirPath_New + "\\" + uerwert + ".pdf");
+                                    strFileName = (String.Concat(strFileName.Split(Path.GetInvalidFileNameChars()))).Trim();
+                                    var strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strFileName + ".pdf");
                                     // Long path prefix for paths over 260 characters
-                                    if ((path__.Length > 260) && (!path__.Contains(@"\\?\")))
+                                    if ((strFilePath.Length > 260) && (!strFilePath.Contains(@"\\?\")))
                                     {
-                                        path__ = @"\\?\" + path__;
+                                        strFilePath = @"\\?\" + strFilePath;
                                     }
-                                    funToExportInPDF(mes, "MSG", path__);
+                                    funToExportInPDF(mes, "MSG", strFilePath);
                                 }
                                 if (MainFormCustom.m_Choosed == "DOC")
                                 {
@@ -443,20 +443,20 @@ namespace BelsaNor
                                     {
                                         FunToSaveAttachment(mes, dirPath_New, 1);
                                     }
-                                    uerwert = FunToReturnNameType(mes, m_FileNamingIndex, 1);
+                                    strFileName = FunToReturnNameType(mes, m_FileNamingIndex, 1);
                                     string strReplacer_ = "\":|<>*?/\\\n\t\x0001\x0002\x0003";
                                     foreach (char c in strReplacer_)
                                     {
-                                        uerwert = uerwert.Replace(c, '_');
+                                        strFileName = strFileName.Replace(c, '_');
                                     }
-                                    uerwert = (String.Concat(uerwert.Split(Path.GetInvalidFileNameChars()))).Trim();
-                                    var path__ = FunToReturnAcceptedPath(dirPath_New + "\\" + uerwert + ".doc");
+                                    strFileName = (String.Concat(strFileName.Split(Path.GetInvalidFileNameChars()))).Trim();
+                                    var strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strFileName + ".doc");
                                     // Long path prefix for paths over 260 characters
-                                    if ((path__.Length > 260) && (!path__.Contains(@"\\?\")))
+                                    if ((strFilePath.Length > 260) && (!strFilePath.Contains(@"\\?\")))
                                     {
-                                        path__ = @"\\?\" + path__;
+                                        strFilePath = @"\\?\" + strFilePath;
                                     }
-                                    funToExportInDOC(mes, "MSG", path__);
+                                    funToExportInDOC(mes, "MSG", strFilePath);
 
                                 }
                                 if (MainFormCustom.m_Choosed == "HTML")
@@ -465,20 +465,20 @@ namespace BelsaNor
                                     {
                                         FunToSaveAttachment(mes, dirPath_New, 1);
                                     }
-                                    uerwert = FunToReturnNameType(mes, m_FileNamingIndex, 1);
+                                    strFileName = FunToReturnNameType(mes, m_FileNamingIndex, 1);
                                     string strReplacer_ = "\":|<>*?/\\\n\t\x0001\x0002\x0003";
                                     foreach (char c in strReplacer_)
                                     {
-                                        uerwert = uerwert.Replace(c, '_');
+                                        strFileName = strFileName.Replace(c, '_');
                                     }
-                                    uerwert = (String.Concat(uerwert.Split(Path.GetInvalidFileNameChars()))).Trim();
-                                    var path__ = FunToReturnAcceptedPath(dirPath_New + "\\" + uerwert + ".html");
+                                    strFileName = (String.Concat(strFileName.Split(Path.GetInvalidFileNameChars()))).Trim();
+                                    var strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strFileName + ".html");
                                     // Long path prefix for paths over 260 characters
-                                    if ((path__.Length > 260) && (!path__.Contains(@"\\?\")))
+                                    if ((strFilePath.Length > 260) && (!strFilePath.Contains(@"\\?\")))
                                     {
-                                        path__ = @"\\?\" + path__;
+                                        strFilePath = @"\\?\" + strFilePath;
                                     }
-                                    funToExportInHTML(mes, "MSG", path__);
+                                    funToExportInHTML(mes, "MSG", strFilePath);
                                 }
                                 if (MainFormCustom.m_Choosed == "MHT")
                                 {
@@ -486,20 +486,20 @@ namespace BelsaNor
                                     {
                                         FunToSaveAttachment(mes, dirPath_New, 1);
                                     }
-                                    uerwert = FunToReturnNameType(mes, m_FileNamingIndex, 1);
+                                    strFileName = FunToReturnNameType(mes, m_FileNamingIndex, 1);
                                     string strReplacer_ = "\":|<>*?/\\\n\t\x0001\x0002\x0003";
                                     foreach (char c in strReplacer_)
                                     {
-                                        uerwert = uerwert.Replace(c, '_');
+                                        strFileName = strFileName.Replace(c, '_');
                                     }
-                                    uerwert = (String.Concat(uerwert.Split(Path.GetInvalidFileNameChars()))).Trim();
-                                    var path__ = FunToReturnAcceptedPath(dirPath_New + "\\" + uerwert + ".mht");
+                                    strFileName = (String.Concat(strFileName.Split(Path.GetInvalidFileNameChars()))).Trim();
+                                    var strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strFileName + ".mht");
                                     // Long path prefix for paths over 260 characters
-                                    if ((path__.Length > 260) && (!path__.Contains(@"\\?\")))
+                                    if ((strFilePath.Length > 260) && (!strFilePath.Contains(@"\\?\")))
                                     {
-                                        path__ = @"\\?\" + path__;
+                                        strFilePath = @"\\?\" + strFilePath;
                                     }
-                                    funToExportInMHT(mes, "MSG", path__);
+                                    funToExportInMHT(mes, "MSG", strFilePath);
                                 }
                                 if (MainFormCustom.m_Choosed == "EML")
                                 {
@@ -507,20 +507,20 @@ namespace BelsaNor
                                     {
                                         FunToSaveAttachment(mes, dirPath_New, 1);
                                     }
-                                    uerwert = FunToReturnNameType(mes, m_FileNamingIndex, 1);
+                                    strFileName = FunToReturnNameType(mes, m_FileNamingIndex, 1);
                                     string strReplacer_ = "\":|<>*?/\\\n\t\x0001\x0002\x0003";
                                     foreach (char c in strReplacer_)
                                     {
-                                        uerwert = uerwert.Replace(c, '_');
+                                        strFileName = strFileName.Replace(c, '_');
                                     }
-                                    uerwert = (String.Concat(uerwert.Split(Path.GetInvalidFileNameChars()))).Trim();
-                                    var path__ = FunToReturnAcceptedPath(dirPath_New + "\\" + uerwert + ".eml");
+                                    strFileName = (String.Concat(strFileName.Split(Path.GetInvalidFileNameChars()))).Trim();
+                                    var strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strFileName + ".eml");
                                     // Long path prefix for paths over 260 characters
-                                    if ((path__.Length > 260) && (!path__.Contains(@"\\?\")))
+                                    if ((strFilePath.Length > 260) && (!strFilePath.Contains(@"\\?\")))
                                     {
-                                        path__ = @"\\?\" + path__;
+                                        strFilePath = @"\\?\" + strFilePath;
                                     }
-                                    funToExportInEML(mes, "MSG", path__);
+                                    funToExportInEML(mes, "MSG", strFilePath);
                                 }
                                 if (MainFormCustom.m_Choosed == "MSG")
                                 {
@@ -528,20 +528,20 @@ namespace BelsaNor
                                     {
                                         FunToSaveAttachment(mes, dirPath_New, 1);
                                     }
-                                    uerwert = FunToReturnNameType(mes, m_FileNamingIndex, 1);
+                                    strFileName = FunToReturnNameType(mes, m_FileNamingIndex, 1);
                                     string strReplacer_ = "\":|<>*?/\\\n\t\x0001\x0002\x0003";
                                     foreach (char c in strReplacer_)
                                     {
-                                        uerwert = uerwert.Replace(c, '_');
+                                        strFileName = strFileName.Replace(c, '_');
                                     }
-                                    uerwert = (String.Concat(uerwert.Split(Path.GetInvalidFileNameChars()))).Trim();
-                                    var path__ = FunToReturnAcceptedPath(dirPath_New + "\\" + uerwert + ".msg");
+                                    strFileName = (String.Concat(strFileName.Split(Path.GetInvalidFileNameChars()))).Trim();
+                                    var strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strFileName + ".msg");
                                     // Long path prefix for paths over 260 characters
-                                    if ((path__.Length > 260) && (!path__.Contains(@"\\?\")))
+                                    if ((strFilePath.Length > 260) && (!strFilePath.Contains(@"\\?\")))
                                     {
-                                        path__ = @"\\?\" + path__;
+                                        strFilePath = @"\\?\" + strFilePath;
                                     }
-                                    funToExportInMSG(mes, "MSG", path__);
+                                    funToExportInMSG(mes, "MSG", strFilePath);
                                 }
 
                                 if (MainFormCustom.m_Choosed == "DOCX")
@@ -550,20 +550,20 @@ namespace BelsaNor
                                     {
                                         FunToSaveAttachment(mes, dirPath_New, 1);
                                     }
-                                    uerwert = FunToReturnNameType(mes, m_FileNamingIndex, 1);
+                                    strFileName = FunToReturnNameType(mes, m_FileNamingIndex, 1);
                                     string strReplacer_ = "\":|<>*?/\\\n\t\x0001\x0002\x0003";
                                     foreach (char c in strReplacer_)
                                     {
-                                        uerwert = uerwert.Replace(c, '_');
+                                        strFileName = strFileName.Replace(c, '_');
                                     }
-                                    uerwert = (String.Concat(uerwert.Split(Path.GetInvalidFileNameChars()))).Trim();
-                                    var path__ = FunToReturnAcceptedPath(dirPath_New + "\\" + uerwert + ".docx");
+                                    strFileName = (String.Concat(strFileName.Split(Path.GetInvalidFileNameChars()))).Trim();
+                                    var strFilePath = FunToReturnAcceptedPath(dirPath_New + "\\" + strFileName + ".docx");
                                     // Long path prefix for paths over 260 characters
-                                    if ((path__.Length > 260) && (!path__.Contains(@"\\?\")))
+                                    if ((strFilePath.Length > 260) && (!strFilePath.Contains(@"\\?\")))
                                     {
-                                        path__ = @"\\?\" + path__;
+                                        strFilePath = @"\\?\" + strFilePath;
                                     }
-                                    funToExportInDOCX(mes, "MSG", path__);
+                                    funToExportInDOCX(mes, "MSG", strFilePath);
                                 }
 
                                 if (MainFormCustom.m_Choosed == "MBOX")
