@@ -423,10 +423,10 @@ namespace BelsaNor
                 {
                     MailMessage msg_item = item;
 
-                    string fildeeeefolder = str + "\\" + "Attachments_Stored";
-                    if (!Directory.Exists(fildeeeefolder))
+                    string strAttachmentFolder = str + "\\" + "Attachments_Stored";
+                    if (!Directory.Exists(strAttachmentFolder))
                     {
-                        Directory.CreateDirectory(fildeeeefolder);
+                        Directory.CreateDirectory(strAttachmentFolder);
                     }
 
                     foreach (Attachment att in msg_item.Attachments)
@@ -436,11 +436,11 @@ namespace BelsaNor
                         {
                             // GetFileName keeps only the last part of the name, so directory parts
                             // in an attachment name cannot place the file outside this folder.
-                            string path_filee = System.IO.Path.Combine(fildeeeefolder, System.IO.Path.GetFileName(att.Name));
-                            path_filee = FunToReturnAcceptedPath(path_filee);
+                            string strAttachmentPath = System.IO.Path.Combine(strAttachmentFolder, System.IO.Path.GetFileName(att.Name));
+                            strAttachmentPath = FunToReturnAcceptedPath(strAttachmentPath);
                             try
                             {
-                                att.Save(path_filee);
+                                att.Save(strAttachmentPath);
 
                             }
                             catch (Exception e)
@@ -455,10 +455,10 @@ namespace BelsaNor
                 {
                     MapiMessage msg_item = item;
 
-                    string fildeeeefolder = str + "\\" + "Attachments_Stored";
-                    if (!Directory.Exists(fildeeeefolder))
+                    string strAttachmentFolder = str + "\\" + "Attachments_Stored";
+                    if (!Directory.Exists(strAttachmentFolder))
                     {
-                        Directory.CreateDirectory(fildeeeefolder);
+                        Directory.CreateDirectory(strAttachmentFolder);
                     }
 
                     foreach (MapiAttachment att in msg_item.Attachments)
@@ -491,11 +491,11 @@ namespace BelsaNor
                                 continue;
                             }
 
-                            string path_filee = System.IO.Path.Combine(fildeeeefolder, System.IO.Path.GetFileName(ex_type));
-                            path_filee = FunToReturnAcceptedPath(path_filee);
+                            string strAttachmentPath = System.IO.Path.Combine(strAttachmentFolder, System.IO.Path.GetFileName(ex_type));
+                            strAttachmentPath = FunToReturnAcceptedPath(strAttachmentPath);
                             try
                             {
-                                att.Save(path_filee);
+                                att.Save(strAttachmentPath);
 
                             }
                             catch (Exception e)
@@ -505,11 +505,11 @@ namespace BelsaNor
                         }
                         else if (nameString != "" && nameString.Contains("."))
                         {
-                            string path_filee = System.IO.Path.Combine(fildeeeefolder, System.IO.Path.GetFileName(nameString));
-                            path_filee = FunToReturnAcceptedPath(path_filee);
+                            string strAttachmentPath = System.IO.Path.Combine(strAttachmentFolder, System.IO.Path.GetFileName(nameString));
+                            strAttachmentPath = FunToReturnAcceptedPath(strAttachmentPath);
                             try
                             {
-                                att.Save(path_filee);
+                                att.Save(strAttachmentPath);
                             }
                             catch (Exception e)
                             {
@@ -623,20 +623,20 @@ namespace BelsaNor
                 string pDir = strToCreateDirectory(strPath, iTotal);
 
 
-                string path_filee = fI.DisplayName;
-                if (path_filee.Contains(":") || path_filee.Contains("/") || path_filee.Contains("?") || path_filee.Contains("*") || path_filee.Contains("<") || path_filee.Contains(">") || path_filee.Contains("|"))
+                string strFolderName = fI.DisplayName;
+                if (strFolderName.Contains(":") || strFolderName.Contains("/") || strFolderName.Contains("?") || strFolderName.Contains("*") || strFolderName.Contains("<") || strFolderName.Contains(">") || strFolderName.Contains("|"))
                 {
                     // These characters are removed rather than replaced, so a folder named "A?B"
                     // gives "AB.mbox".
-                    path_filee = path_filee.Replace("?", "");
-                    path_filee = path_filee.Replace("/", "");
-                    path_filee = path_filee.Replace("*", "");
-                    path_filee = path_filee.Replace("<", "");
-                    path_filee = path_filee.Replace(">", "");
-                    path_filee = path_filee.Replace("|", "");
-                    path_filee = path_filee.Replace(":", "");
+                    strFolderName = strFolderName.Replace("?", "");
+                    strFolderName = strFolderName.Replace("/", "");
+                    strFolderName = strFolderName.Replace("*", "");
+                    strFolderName = strFolderName.Replace("<", "");
+                    strFolderName = strFolderName.Replace(">", "");
+                    strFolderName = strFolderName.Replace("|", "");
+                    strFolderName = strFolderName.Replace(":", "");
                 }
-                smtpWriter = new MboxrdStorageWriter(pDir + "\\" + path_filee + ".mbox", false);
+                smtpWriter = new MboxrdStorageWriter(pDir + "\\" + strFolderName + ".mbox", false);
 
 
                 progressBar1.Invoke(new System.Action(() =>
