@@ -156,7 +156,7 @@ namespace BelsaNor
                             {
                                 break;
                             }
-                            int iw = 0;
+                            int iInnerFrom = 0;
                             int iInnerTo = 0;
                             // Redemption item collections are 1-based, so each batch starts at
                             // iStart*1000+1. With 2500 items the batches cover 1–1000, 1001–2000
@@ -165,21 +165,21 @@ namespace BelsaNor
                             {
                                 if (iRemainder != 0)
                                 {
-                                    iw = (iStart * 1000) + 1;
-                                    iInnerTo = iw + iRemainder;
+                                    iInnerFrom = (iStart * 1000) + 1;
+                                    iInnerTo = iInnerFrom + iRemainder;
                                 }
                                 else
                                 {
-                                    iw = (iStart * 1000) + 1;
-                                    iInnerTo = iw + 1000;
+                                    iInnerFrom = (iStart * 1000) + 1;
+                                    iInnerTo = iInnerFrom + 1000;
                                 }
                             }
                             else
                             {
-                                iw = (iStart * 1000) + 1;
-                                iInnerTo = iw + 1000;
+                                iInnerFrom = (iStart * 1000) + 1;
+                                iInnerTo = iInnerFrom + 1000;
                             }
-                            for (int i = iw; i < iInnerTo; i++)
+                            for (int i = iInnerFrom; i < iInnerTo; i++)
                             {
                                 if (m_bool)
                                 {
@@ -514,7 +514,7 @@ namespace BelsaNor
                         {
                             break;
                         }
-                        int iw = 0;
+                        int iInnerFrom = 0;
                         int iInnerTo = 0;
                         // The OLM and PST lists are 0-based, so the batches are 0–999, 1000–1999,
                         // and so on. With 2500 messages the last batch is 2000–2499.
@@ -522,21 +522,21 @@ namespace BelsaNor
                         {
                             if (iRemainder != 0)
                             {
-                                iw = (iStart * 1000);
-                                iInnerTo = iw + iRemainder;
+                                iInnerFrom = (iStart * 1000);
+                                iInnerTo = iInnerFrom + iRemainder;
                             }
                             else
                             {
-                                iw = (iStart * 1000);
-                                iInnerTo = iw + 1000;
+                                iInnerFrom = (iStart * 1000);
+                                iInnerTo = iInnerFrom + 1000;
                             }
                         }
                         else
                         {
-                            iw = (iStart * 1000);
-                            iInnerTo = iw + 1000;
+                            iInnerFrom = (iStart * 1000);
+                            iInnerTo = iInnerFrom + 1000;
                         }
-                        for (int i = iw; i < iInnerTo; i++)
+                        for (int i = iInnerFrom; i < iInnerTo; i++)
                         {
                             if (m_bool)
                             {
@@ -842,27 +842,27 @@ namespace BelsaNor
                             {
                                 break;
                             }
-                            int iw = 0;
+                            int iInnerFrom = 0;
                             int iInnerTo = 0;
                             if ((iLoop - 1) == iStart)
                             {
                                 if (iRemainder != 0)
                                 {
-                                    iw = (iStart * 1000);
-                                    iInnerTo = iw + iRemainder;
+                                    iInnerFrom = (iStart * 1000);
+                                    iInnerTo = iInnerFrom + iRemainder;
                                 }
                                 else
                                 {
-                                    iw = (iStart * 1000);
-                                    iInnerTo = iw + 1000;
+                                    iInnerFrom = (iStart * 1000);
+                                    iInnerTo = iInnerFrom + 1000;
                                 }
                             }
                             else
                             {
-                                iw = (iStart * 1000);
-                                iInnerTo = iw + 1000;
+                                iInnerFrom = (iStart * 1000);
+                                iInnerTo = iInnerFrom + 1000;
                             }
-                            for (int i = iw; i < iInnerTo; i++)
+                            for (int i = iInnerFrom; i < iInnerTo; i++)
                             {
                                 if (m_bool)
                                 {

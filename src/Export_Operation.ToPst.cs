@@ -126,7 +126,7 @@ namespace BelsaNor
                     {
                         if (m_bool == true)
                             break;
-                        int iLimitas = 0;
+                        int iLimit = 0;
                         int iDummyStart = 0;
                         // Only the last chunk can be partial. Its length is b when iTotal is not a
                         // multiple of 1000.
@@ -138,21 +138,21 @@ namespace BelsaNor
                                 // at iLoopStart * 1000 + 1. For example, chunk 2 of 2500 items
                                 // covers 2001 to 2500.
                                 iDummyStart = iLoopStart * 1000 + 1;
-                                iLimitas = iDummyStart + b;
+                                iLimit = iDummyStart + b;
                             }
                             else
                             {
                                 iDummyStart = iLoopStart * 1000 + 1;
-                                iLimitas = iDummyStart + 1000;
+                                iLimit = iDummyStart + 1000;
                             }
                         }
                         else
                         {
                             iDummyStart = iLoopStart * 1000 + 1;
-                            iLimitas = iDummyStart + 1000;
+                            iLimit = iDummyStart + 1000;
                         }
 
-                        for (int i = iDummyStart; i < iLimitas; i++)
+                        for (int i = iDummyStart; i < iLimit; i++)
                         {
                             if (m_bool == true)
                                 break;
@@ -346,7 +346,7 @@ namespace BelsaNor
                     {
                         if (m_bool == true)
                             break;
-                        int iLimitas = 0;
+                        int iLimit = 0;
                         int iDummyStart = 0;
                         if (iLoopIteration - 1 == iLoopStart)
                         {
@@ -356,21 +356,21 @@ namespace BelsaNor
                                 // iLoopStart * 1000. For example, 1500 messages give 0 to 999,
                                 // then 1000 to 1499.
                                 iDummyStart = iLoopStart * 1000;
-                                iLimitas = iDummyStart + b;
+                                iLimit = iDummyStart + b;
                             }
                             else
                             {
                                 iDummyStart = iLoopStart * 1000;
-                                iLimitas = (iDummyStart + 1000);
+                                iLimit = (iDummyStart + 1000);
                             }
                         }
                         else
                         {
                             iDummyStart = iLoopStart * 1000;
-                            iLimitas = (iDummyStart + 1000);
+                            iLimit = (iDummyStart + 1000);
                         }
 
-                        for (int i = iDummyStart; i < iLimitas; i++)
+                        for (int i = iDummyStart; i < iLimit; i++)
                         {
                             if (m_bool == true)
                                 break;
