@@ -618,11 +618,9 @@ namespace BelsaNor
                 int indexOfLastBackSlash = strPath.LastIndexOf("\\");
                 string beforePath;
                 beforePath = strPath.Substring(0, indexOfLastBackSlash);
-                int a___ = strPath.Length;
-                int kdjidf = a___ - (indexOfLastBackSlash + 1);
-                int length = strPath.Length;
-                int dhdj = length - indexOfextension;
-                string strTemp = strPath.Substring(indexOfLastBackSlash + 1, kdjidf - dhdj);
+                int fileNameLength = strPath.Length - (indexOfLastBackSlash + 1);
+                int extensionLength = strPath.Length - indexOfextension;
+                string strTemp = strPath.Substring(indexOfLastBackSlash + 1, fileNameLength - extensionLength);
                 string extension__ = strPath.Substring(indexOfextension, strPath.Length - indexOfextension);
                 // Long path prefix for folders over 248 characters
                 if (((beforePath.Length) <= 248) || (!beforePath.Contains(@"\\?\")))
