@@ -18,22 +18,22 @@ namespace BelsaNor
     public partial class Export_Operation : Form
     {
         /// <summary>
-        /// Builds a file name for one message. A t of 0 means msg1 is a MailMessage, and any other
-        /// t means a MapiMessage. i picks one of nine patterns, 0 to 8. Any other i leaves the name
-        /// empty before cleanup. On an exception the error is logged and shown, and the name built
-        /// so far is returned.
+        /// Builds a file name for one message. An iMessageType of 0 means msg1 is a MailMessage, and
+        /// any other iMessageType means a MapiMessage. iNamingIndex picks one of nine patterns, 0 to 8.
+        /// Any other iNamingIndex leaves the name empty before cleanup. On an exception the error is
+        /// logged and shown, and the name built so far is returned.
         /// </summary>
-        public string FunToReturnNameType(dynamic msg1, int i , int t)
+        public string FunToReturnNameType(dynamic msg1, int iNamingIndex , int iMessageType)
         {
 
             string strFilename = "";
 
             try
             {
-                if (t == 0)
+                if (iMessageType == 0)
                 {
                     MailMessage msg = msg1;
-                    if (i == 0)   // msg.Subject
+                    if (iNamingIndex == 0)   // msg.Subject
                     {
 
                         string strSubject = msg.Subject;
@@ -48,7 +48,7 @@ namespace BelsaNor
 
 
                     }
-                    else if (i == 1) //msg.Subject+date
+                    else if (iNamingIndex == 1) //msg.Subject+date
                     {
                         string strSubject = msg.Subject;
                         DateTime dateoutlook = msg.Date;
@@ -66,7 +66,7 @@ namespace BelsaNor
 
 
                     }
-                    else if (i == 2) // sender+ msg.Subject+Date(yyyy-MM-dd)
+                    else if (iNamingIndex == 2) // sender+ msg.Subject+Date(yyyy-MM-dd)
                     {
 
                         string strSubject = msg.Subject;
@@ -92,7 +92,7 @@ namespace BelsaNor
 
                     }
 
-                    else if (i == 3) // sender+ msg.Subject+Date(dd-MM-yyyy)
+                    else if (iNamingIndex == 3) // sender+ msg.Subject+Date(dd-MM-yyyy)
                     {
 
 
@@ -113,7 +113,7 @@ namespace BelsaNor
                         strFilename = sender + "_" + strSubject + "_" + strda;
 
                     }
-                    else if (i == 4)//Date(dd-MM-yyyy)+sender+ msg.Subject
+                    else if (iNamingIndex == 4)//Date(dd-MM-yyyy)+sender+ msg.Subject
                     {
                         string strSubject = msg.Subject;
                         DateTime dateoutlook = msg.Date;
@@ -133,7 +133,7 @@ namespace BelsaNor
 
                     }
 
-                    else if (i == 5)  // Date(yyyy-MM-dd) +  sender+ msg.Subject
+                    else if (iNamingIndex == 5)  // Date(yyyy-MM-dd) +  sender+ msg.Subject
                     {
 
                         string strSubject = msg.Subject;
@@ -154,7 +154,7 @@ namespace BelsaNor
 
                     }
 
-                    else if (i == 6) // yyyy-MM-dd-HH-mm-ss  + msg.Subject
+                    else if (iNamingIndex == 6) // yyyy-MM-dd-HH-mm-ss  + msg.Subject
                     {
                         DateTime dateoutlook = msg.Date;
                         // The time uses '-' instead of ':', which a Windows file name cannot
@@ -166,7 +166,7 @@ namespace BelsaNor
                         }
                         strFilename = strda + "_" + strSubject;
                     }
-                    else if (i == 7) // sender + yyyy-MM-dd-HH-mm-ss
+                    else if (iNamingIndex == 7) // sender + yyyy-MM-dd-HH-mm-ss
                     {
                         DateTime dateoutlook = msg.Date;
                         string strda = dateoutlook.ToString("yyyy-MM-dd-HH-mm-ss");
@@ -177,7 +177,7 @@ namespace BelsaNor
                         }
                         strFilename = sender + "_" + strda;
                     }
-                    else if (i == 8) // MM-dd-yyyy + msg.Subject + sender
+                    else if (iNamingIndex == 8) // MM-dd-yyyy + msg.Subject + sender
                     {
                         string strSubject = msg.Subject;
                         DateTime dateoutlook = msg.Date;
@@ -227,7 +227,7 @@ namespace BelsaNor
                 {
                     // In this branch the date comes from DeliveryTime.
                     MapiMessage msg = msg1;
-                    if (i == 0)
+                    if (iNamingIndex == 0)
                     {
                         string strSubject = msg.Subject;
                         if (strSubject == "" || strSubject == null)
@@ -239,7 +239,7 @@ namespace BelsaNor
                             strFilename = strSubject;
                         }
                     }
-                    else if (i == 1)
+                    else if (iNamingIndex == 1)
                     {
                         string strSubject = msg.Subject;
                         DateTime dateoutlook = msg.DeliveryTime;
@@ -254,7 +254,7 @@ namespace BelsaNor
                         }
 
                     }
-                    else if (i == 2)
+                    else if (iNamingIndex == 2)
                     {
                         string strSubject = msg.Subject;
                         DateTime dateoutlook = msg.DeliveryTime;
@@ -273,7 +273,7 @@ namespace BelsaNor
 
                         strFilename = sender + "_" + strSubject + "_" + strda;
                     }
-                    else if (i == 3)
+                    else if (iNamingIndex == 3)
                     {
                         string strSubject = msg.Subject;
                         DateTime dateoutlook = msg.DeliveryTime;
@@ -292,7 +292,7 @@ namespace BelsaNor
 
                         strFilename = sender + "_" + strSubject + "_" + strda;
                     }
-                    else if (i == 4)
+                    else if (iNamingIndex == 4)
                     {
                         string strSubject = msg.Subject;
                         DateTime dateoutlook = msg.DeliveryTime;
@@ -311,7 +311,7 @@ namespace BelsaNor
 
                         strFilename = strda + "_" + sender + "_" + strSubject;
                     }
-                    else if (i == 5)
+                    else if (iNamingIndex == 5)
                     {
                         string strSubject = msg.Subject;
                         DateTime dateoutlook = msg.DeliveryTime;
@@ -330,7 +330,7 @@ namespace BelsaNor
 
                         strFilename = strda + "_" + sender + "_" + strSubject;
                     }
-                    else if (i == 6)
+                    else if (iNamingIndex == 6)
                     {
                         string strSubject = msg.Subject;
                         if (strSubject == "")
@@ -341,7 +341,7 @@ namespace BelsaNor
                         string strda = dateoutlook.ToString("yyyy-MM-dd-HH-mm-ss");
                         strFilename = strda + "_" + strSubject;
                     }
-                    else if (i == 7)
+                    else if (iNamingIndex == 7)
                     {
                         DateTime dateoutlook = msg.DeliveryTime;
                         string strda = dateoutlook.ToString("yyyy-MM-dd-HH-mm-ss");
@@ -354,7 +354,7 @@ namespace BelsaNor
 
                         strFilename = sender + "_" + strda;
                     }
-                    else if (i == 8)
+                    else if (iNamingIndex == 8)
                     {
                         string strSubject = msg.Subject;
                         DateTime dateoutlook = msg.DeliveryTime;
@@ -481,17 +481,17 @@ namespace BelsaNor
                         if (nameString != "" && !nameString.Contains(".") && att.MimeTag != null )
                         {
                             string[] extention_splits = att.MimeTag.Split('/');
-                            string ex_type = "";
+                            string strAttachmentName = "";
                             if (extention_splits != null && extention_splits.Length == 2 && !(extention_splits[1].Equals("")))
                             {
-                                ex_type = nameString + "." + extention_splits[1];
+                                strAttachmentName = nameString + "." + extention_splits[1];
                             }
                             else
                             {
                                 continue;
                             }
 
-                            string strAttachmentPath = System.IO.Path.Combine(strAttachmentFolder, System.IO.Path.GetFileName(ex_type));
+                            string strAttachmentPath = System.IO.Path.Combine(strAttachmentFolder, System.IO.Path.GetFileName(strAttachmentName));
                             strAttachmentPath = FunToReturnAcceptedPath(strAttachmentPath);
                             try
                             {
@@ -646,26 +646,26 @@ namespace BelsaNor
 
 
                 // Items are read in batches of 1000, so itr is iTotal/1000 rounded up, and at
-                // least 1. With 2500 items, remain is 2 and mod is 500, so itr is 3 and the
+                // least 1. With 2500 items, quotient is 2 and mod is 500, so itr is 3 and the
                 // batches cover 0-999, 1000-1999 and 2000-2499. With 2000 items, itr is 2 and both
                 // batches are full.
-                int remain = iTotal / 1000;
+                int quotient = iTotal / 1000;
                 int mod = iTotal % 1000;
 
                 int count = 0;
                 int itr = 0;
 
-                if (remain == 0)
+                if (quotient == 0)
                 {
                     itr = 1;
                 }
                 else if (mod != 0)
                 {
-                    itr = remain + 1;
+                    itr = quotient + 1;
                 }
                 else
                 {
-                    itr = remain;
+                    itr = quotient;
                 }
 
 
@@ -686,7 +686,7 @@ namespace BelsaNor
                         int end = 0;
 
                         // Only the last batch may be short. It holds mod items when iTotal is not
-                        // a multiple of 1000. With 10 items, remain is 0, so the single batch runs
+                        // a multiple of 1000. With 10 items, quotient is 0, so the single batch runs
                         // from 0 up to 10.
                         if (itr - 1 == count)
                         {
