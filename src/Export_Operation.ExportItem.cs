@@ -724,12 +724,12 @@ namespace BelsaNor
                                                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = iTotal; }));
                                                 // Items are processed in batches of 1000. Worked
                                                 // example: 2500 items give iLoop = 2 and iRemaining
-                                                // = 500, so pop = 3 batches covering 0–999,
+                                                // = 500, so iBatchCount = 3 batches covering 0–999,
                                                 // 1000–1999 and 2000–2499.
                                                 int iLoop = iTotal / 1000;
                                                 int iRemaining = iTotal % 1000;
-                                                int popLoop = 0;
-                                                int pop = 0;
+                                                int iBatch = 0;
+                                                int iBatchCount = 0;
                                                 #region====Choose on Number of Files==========
                                                 // When there are fewer than 1000 items, iLoop is 0
                                                 // and a single batch is used. The last batch's range
@@ -737,16 +737,16 @@ namespace BelsaNor
                                                 // give indices 0 to 299.
                                                 if (iLoop == 0)
                                                 {
-                                                    pop = 1;
+                                                    iBatchCount = 1;
                                                 }
                                                 else if (iRemaining != 0)
                                                 {
-                                                    pop = iLoop + 1;
+                                                    iBatchCount = iLoop + 1;
                                                 }
                                                 else
-                                                    pop = iLoop;
+                                                    iBatchCount = iLoop;
                                                 #endregion
-                                                while (pop > popLoop)
+                                                while (iBatchCount > iBatch)
                                                 {
                                                     if (m_bool)
                                                     {
@@ -759,22 +759,22 @@ namespace BelsaNor
                                                     // is shortened only when the total is not an exact
                                                     // multiple of 1000. For 3000 items, the third batch
                                                     // still runs the full 2000 to 2999.
-                                                    if (pop - 1 == popLoop)
+                                                    if (iBatchCount - 1 == iBatch)
                                                     {
                                                         if (iRemaining != 0)
                                                         {
-                                                            MinValue = popLoop * (1000);
+                                                            MinValue = iBatch * (1000);
                                                             MaxValue = MinValue + iRemaining;
                                                         }
                                                         else
                                                         {
-                                                            MinValue = popLoop * (1000);
+                                                            MinValue = iBatch * (1000);
                                                             MaxValue = MinValue + 1000;
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        MinValue = popLoop * (1000);
+                                                        MinValue = iBatch * (1000);
                                                         MaxValue = MinValue + 1000;
                                                     }
                                                     #endregion
@@ -941,7 +941,7 @@ namespace BelsaNor
                                                         }
                                                     }
 
-                                                    popLoop++;
+                                                    iBatch++;
                                                 }
                                             }
                                             m_PS.Dispose();
@@ -1005,21 +1005,21 @@ namespace BelsaNor
                                             // collections are indexed from 1.
                                             int iLoop = iTotal / 1000;
                                             int iRemaining = iTotal % 1000;
-                                            int popLoop = 0;
-                                            int pop = 0;
+                                            int iBatch = 0;
+                                            int iBatchCount = 0;
                                             #region====Choose on Number of Files==========
                                             if (iLoop == 0)
                                             {
-                                                pop = 1;
+                                                iBatchCount = 1;
                                             }
                                             else if (iRemaining != 0)
                                             {
-                                                pop = iLoop + 1;
+                                                iBatchCount = iLoop + 1;
                                             }
                                             else
-                                                pop = iLoop;
+                                                iBatchCount = iLoop;
                                             #endregion
-                                            while (pop > popLoop)
+                                            while (iBatchCount > iBatch)
                                             {
                                                 if (m_bool)
                                                 {
@@ -1028,28 +1028,28 @@ namespace BelsaNor
                                                 #region=====choose number of Records======
                                                 int MinValue = 0;
                                                 int MaxValue = 0;
-                                                if (pop - 1 == popLoop)
+                                                if (iBatchCount - 1 == iBatch)
                                                 {
                                                     if (iRemaining != 0)
                                                     {
                                                         // Worked example for 1500 items. The first batch
                                                         // runs from MinValue 1 while ifor < 1001. The second
                                                         // starts at 1001 and stops before 1001 + 500 = 1501.
-                                                        MinValue = popLoop * (1000) + 1;
+                                                        MinValue = iBatch * (1000) + 1;
                                                         MaxValue = MinValue + iRemaining;
                                                     }
                                                     else
                                                     {
-                                                        MinValue = popLoop * (1000) + 1;
+                                                        MinValue = iBatch * (1000) + 1;
                                                         MaxValue = MinValue + 1000;
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    // Full batches begin at popLoop * 1000 + 1. MaxValue
+                                                    // Full batches begin at iBatch * 1000 + 1. MaxValue
                                                     // is MinValue + 1000, and the loop condition is
                                                     // strict, so a batch takes items 1 to 1000.
-                                                    MinValue = popLoop * (1000) + 1;
+                                                    MinValue = iBatch * (1000) + 1;
                                                     MaxValue = MinValue + 1000;
                                                 }
                                                 #endregion
@@ -1226,7 +1226,7 @@ namespace BelsaNor
                                                         objTop.Invoke(new Action(() => { MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Hand); }));
                                                     }
                                                 }
-                                                popLoop++;
+                                                iBatch++;
                                             }
 
                                         }
