@@ -21,20 +21,20 @@ namespace BelsaNor
                 // root. Each segment is trimmed, because surrounding spaces in a folder name would
                 // otherwise give a different directory. For example, "C: \ Inbox " becomes
                 // "C\Inbox".
-                string[] c = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split(Convert.ToChar(@"\"));
-                string d = "";
-                foreach (string iter in c)
+                string[] strPathParts = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split(Convert.ToChar(@"\"));
+                string strFolderPath = "";
+                foreach (string iter in strPathParts)
                 {
-                    if (d.Equals(""))
+                    if (strFolderPath.Equals(""))
                     {
-                        d = iter.Trim();
+                        strFolderPath = iter.Trim();
                     }
                     else
                     {
-                        d = d + "\\" + iter.Trim();
+                        strFolderPath = strFolderPath + "\\" + iter.Trim();
                     }
                 }
-                d = funToMakeDirAcceptable(d);
+                strFolderPath = funToMakeDirAcceptable(strFolderPath);
                 Aspose.Email.Storage.Mbox.MboxrdStorageWriter mboxrdStorageWriter = null;
                 // The inner handler reports failures in this folder. The outer one covers the
                 // setup steps above it. Both log the error, then show it on objTop through Invoke,
@@ -48,7 +48,7 @@ namespace BelsaNor
                     // iTotal is the full file count, before any cap or filter is applied. The
                     // progress bar maximum uses the same value, so a capped trial run ends short
                     // of full.
-                    f = strToCreateDirectory(d, iTotal);
+                    f = strToCreateDirectory(strFolderPath, iTotal);
                     int i = 1;
 
                     long db = 0;
