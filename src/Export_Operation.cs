@@ -75,68 +75,68 @@ namespace BelsaNor
 				{
 					// Every call writes to the same temp file and overwrites the previous item's
 					// MHTML.
-					string text = MainFormCustom.m_TempDirectory + "\\TempFile.mhtml";
+					string strTempFile = MainFormCustom.m_TempDirectory + "\\TempFile.mhtml";
 					// Tests are case-insensitive substring matches, so order matters:
 					// "IPM.TaskRequest" must be tested before "IPM.Task", which it contains.
 					// Classes matching nothing here, other than journal or activity, are saved as
 					// RDOMail.
 					if (item.MessageClass.ToUpper().Contains("IPM.Note".ToUpper()))
 					{
-						(item as RDOMail).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDOMail).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					else if (item.MessageClass.ToUpper().Contains("IPM.Post".ToUpper()))
 					{
-						(item as RDOPostItem).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDOPostItem).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					else if (item.MessageClass.ToUpper().Contains("IPM.Contact".ToUpper()))
 					{
-						(item as RDOContactItem).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDOContactItem).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					else if (item.MessageClass.ToUpper().Contains("IPM.distlist".ToUpper()))
 					{
-						(item as RDODistListItem).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDODistListItem).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					else if (item.MessageClass.ToUpper().Contains("IPM.document".ToUpper()))
 					{
-						(item as RDODocumentItem).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDODocumentItem).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					else if (item.MessageClass.ToUpper().Contains("IPM.Appointment".ToUpper()))
 					{
-						(item as RDOAppointmentItem).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDOAppointmentItem).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					else if (item.MessageClass.ToUpper().Contains("IPM.Meeting".ToUpper()))
 					{
-						(item as RDOMeetingItem).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDOMeetingItem).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					else if (item.MessageClass.ToUpper().Contains("IPM.Stickynote".ToUpper()))
 					{
-						(item as RDONoteItem).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDONoteItem).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					else if (item.MessageClass.ToUpper().Contains("IPM.TaskRequest".ToUpper()))
 					{
-						(item as RDOTaskRequestItem).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDOTaskRequestItem).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					else if (item.MessageClass.ToUpper().Contains("IPM.Task".ToUpper()))
 					{
-						(item as RDOTaskItem).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDOTaskItem).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					else if (item.MessageClass.ToUpper().Contains("IPM.report".ToUpper()))
 					{
-						(item as RDOReportItem).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDOReportItem).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					else if (!(item.MessageClass.ToUpper().Contains("IPM.journal".ToUpper()) || item.MessageClass.ToUpper().Contains("IPM.activity".ToUpper())))
 					{
-						(item as RDOMail).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDOMail).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					else
 					{
-						(item as RDOJournalItem).SaveAs(text, rdoSaveAsType.olHTMLEmbeddedImages);
+						(item as RDOJournalItem).SaveAs(strTempFile, rdoSaveAsType.olHTMLEmbeddedImages);
 					}
 					// For Outlook items an existing PDF is left untouched. The EML and MSG
 					// branches always write.
 					if (!File.Exists(myFile))
 					{
-						new Document(text).Save(myFile, Aspose.Words.SaveFormat.Pdf);
+						new Document(strTempFile).Save(myFile, Aspose.Words.SaveFormat.Pdf);
 						return;
 					}
 				}
