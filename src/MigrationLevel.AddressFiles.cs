@@ -108,7 +108,7 @@ namespace BelsaNor
                     switch (MainFormCustom.m_Choosed)
                     {
                         case "Attachment":
-                            Extract2();
+                            ExtractAllAttachments();
                             break;
                         case "Email":
                             ExtractEmails();

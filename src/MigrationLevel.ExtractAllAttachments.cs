@@ -26,7 +26,7 @@ namespace BelsaNor
         /// escapes the per-item and per-folder handlers ends the whole run and lands in the outer
         /// catch.
         /// </summary>
-        public void Extract2()
+        public void ExtractAllAttachments()
         {
             try
             {

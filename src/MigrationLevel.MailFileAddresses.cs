@@ -402,7 +402,7 @@ namespace BelsaNor
         #region MBOX
         /// <summary>
         /// Saves the attachments of the messages of the MBOX file at path (25 in the trial), as
-        /// the MBOX branch of Extract2 does for a partly checked node.
+        /// the MBOX branch of ExtractAllAttachments does for a partly checked node.
         /// </summary>
         private void ExportMBOXFolder(TreeNode tr, string id, string path)
         {
