@@ -97,26 +97,26 @@ namespace BelsaNor
                                         // "\\?\" is the Win32 extended-length prefix; it lets
                                         // paths longer than MAX_PATH through on .NET Framework
                                         // 4.7.2.
-                                        string str2 = "\\\\?\\";
+                                        string strPrefix = "\\\\?\\";
                                         // The prefix is added only once, so a path that already
                                         // carries it is not doubled.
-                                        if (strDownload.Contains(str2))
+                                        if (strDownload.Contains(strPrefix))
                                         {
                                             strDownloaddayout = strDownload;
                                         }
                                         else
                                         {
-                                            strDownloaddayout = str2 + strDownload;
+                                            strDownloaddayout = strPrefix + strDownload;
                                         }
                                         // The invalid-character pass runs again because the
                                         // prefixed string is a new value; the prefix characters
                                         // themselves are not in the invalid set.
-                                        char[] invalidPathChars2 = Path.GetInvalidPathChars();
-                                        foreach (char item2 in invalidPathChars2)
+                                        char[] invalidPathChars = Path.GetInvalidPathChars();
+                                        foreach (char item in invalidPathChars)
                                         {
-                                            if (strDownloaddayout.Contains(item2))
+                                            if (strDownloaddayout.Contains(item))
                                             {
-                                                strDownloaddayout = strDownloaddayout.Replace(item2, '_');
+                                                strDownloaddayout = strDownloaddayout.Replace(item, '_');
                                             }
                                         }
                                         if (!Directory.Exists(strDownloaddayout))
@@ -125,12 +125,12 @@ namespace BelsaNor
                                         }
                                         else
                                         {
-                                            string str3 = strDownloaddayout;
-                                            int value2 = 0;
+                                            string str = strDownloaddayout;
+                                            int value = 0;
                                             while (Directory.Exists(strDownloaddayout))
                                             {
-                                                strDownloaddayout = str3 + "(" + value2 + ")";
-                                                value2++;
+                                                strDownloaddayout = str + "(" + value + ")";
+                                                value++;
                                             }
                                             Directory.CreateDirectory(strDownloaddayout);
                                         }
@@ -141,7 +141,7 @@ namespace BelsaNor
                                     catch (Exception exc)
                                     {
                                         WriteLog(DateTime.Now.ToString() + "___" + exc.Message + "\n" + exc.StackTrace + "\n______________________________________\n\n\n");
-                                        string path3 = "";
+                                        string strUncPath = "";
                                         // Any "\\?\" already present is removed so the UNC form is
                                         // not prefixed twice.
                                         if (strDownload.Contains("\\\\?\\"))
@@ -152,40 +152,40 @@ namespace BelsaNor
                                             // here without the share's leading backslashes. It is
                                             // only valid when strDownload names a server share, so
                                             // a local path fails here too.
-                                            path3 = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
+                                            strUncPath = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
                                         }
                                         else
                                         {
                                             // The same form for a path without the "\\?\" prefix:
                                             // the share's leading "\\" is left out.
-                                            path3 = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
+                                            strUncPath = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
                                         }
-                                        char[] invalidPathChars3 = Path.GetInvalidPathChars();
-                                        foreach (char item3 in invalidPathChars3)
+                                        char[] invalidPathChars = Path.GetInvalidPathChars();
+                                        foreach (char item in invalidPathChars)
                                         {
-                                            if (path3.Contains(item3))
+                                            if (strUncPath.Contains(item))
                                             {
-                                                path3 = path3.Replace(item3, '_');
+                                                strUncPath = strUncPath.Replace(item, '_');
                                             }
                                         }
-                                        if (!Directory.Exists(path3))
+                                        if (!Directory.Exists(strUncPath))
                                         {
-                                            Directory.CreateDirectory(path3);
+                                            Directory.CreateDirectory(strUncPath);
                                         }
                                         else
                                         {
-                                            string str4 = path3;
-                                            int value3 = 0;
-                                            while (Directory.Exists(path3))
+                                            string str = strUncPath;
+                                            int value = 0;
+                                            while (Directory.Exists(strUncPath))
                                             {
-                                                path3 = str4 + "(" + value3 + ")";
-                                                value3++;
+                                                strUncPath = str + "(" + value + ")";
+                                                value++;
                                             }
-                                            Directory.CreateDirectory(path3);
+                                            Directory.CreateDirectory(strUncPath);
                                         }
                                         // If this third attempt throws, the outer catch swallows
                                         // the error and the method returns "".
-                                        strDownloadday = path3;
+                                        strDownloadday = strUncPath;
                                     }
                                 }
                                 // After a failure this returns whatever the retries produced,
@@ -212,12 +212,12 @@ namespace BelsaNor
                                 strDownload = strDownload.Replace(".\\", "\\");
                             }
                             strDownload = strDownload.TrimEnd('.');
-                            char[] invalidPathChars4 = Path.GetInvalidPathChars();
-                            foreach (char item4 in invalidPathChars4)
+                            char[] invalidPathChars = Path.GetInvalidPathChars();
+                            foreach (char item in invalidPathChars)
                             {
-                                if (strDownload.Contains(item4))
+                                if (strDownload.Contains(item))
                                 {
-                                    strDownload = strDownload.Replace(item4, '_');
+                                    strDownload = strDownload.Replace(item, '_');
                                 }
                             }
                             if (!Directory.Exists(strDownload))
@@ -226,12 +226,12 @@ namespace BelsaNor
                             }
                             else
                             {
-                                string str5 = strDownload;
-                                int value4 = 0;
+                                string str = strDownload;
+                                int value = 0;
                                 while (Directory.Exists(strDownload))
                                 {
-                                    strDownload = str5 + "(" + value4 + ")";
-                                    value4++;
+                                    strDownload = str + "(" + value + ")";
+                                    value++;
                                 }
                                 Directory.CreateDirectory(strDownload);
                             }
@@ -252,81 +252,81 @@ namespace BelsaNor
                             {
                                 try
                                 {
-                                    string strDownloaddayout2 = "";
-                                    string str6 = "\\\\?\\";
-                                    if (strDownload.Contains(str6))
+                                    string strDownloaddayout = "";
+                                    string strPrefix = "\\\\?\\";
+                                    if (strDownload.Contains(strPrefix))
                                     {
-                                        strDownloaddayout2 = strDownload;
+                                        strDownloaddayout = strDownload;
                                     }
                                     else
                                     {
-                                        strDownloaddayout2 = str6 + strDownload;
+                                        strDownloaddayout = strPrefix + strDownload;
                                     }
-                                    char[] invalidPathChars5 = Path.GetInvalidPathChars();
-                                    foreach (char item5 in invalidPathChars5)
+                                    char[] invalidPathChars = Path.GetInvalidPathChars();
+                                    foreach (char item in invalidPathChars)
                                     {
-                                        if (strDownloaddayout2.Contains(item5))
+                                        if (strDownloaddayout.Contains(item))
                                         {
-                                            strDownloaddayout2 = strDownloaddayout2.Replace(item5, '_');
+                                            strDownloaddayout = strDownloaddayout.Replace(item, '_');
                                         }
                                     }
-                                    if (!Directory.Exists(strDownloaddayout2))
+                                    if (!Directory.Exists(strDownloaddayout))
                                     {
-                                        Directory.CreateDirectory(strDownloaddayout2);
+                                        Directory.CreateDirectory(strDownloaddayout);
                                     }
                                     else
                                     {
-                                        string str7 = strDownloaddayout2;
-                                        int value5 = 0;
-                                        while (Directory.Exists(strDownloaddayout2))
+                                        string str = strDownloaddayout;
+                                        int value = 0;
+                                        while (Directory.Exists(strDownloaddayout))
                                         {
-                                            strDownloaddayout2 = str7 + "(" + value5 + ")";
-                                            value5++;
+                                            strDownloaddayout = str + "(" + value + ")";
+                                            value++;
                                         }
-                                        Directory.CreateDirectory(strDownloaddayout2);
+                                        Directory.CreateDirectory(strDownloaddayout);
                                     }
-                                    strDownloadday = strDownloaddayout2;
+                                    strDownloadday = strDownloaddayout;
                                 }
                                 catch (Exception exc2)
                                 {
                                     WriteLog(DateTime.Now.ToString() + "___" + exc2.Message + "\n" + exc2.StackTrace + "\n______________________________________\n\n\n");
-                                    string path8 = "";
+                                    string strUncPath = "";
                                     // This has the same UNC fallback as above; a "\\?\" left in
                                     // strDownload is removed, and the share's leading "\\" is left
                                     // out, before "\\?\UNC\" is added.
                                     if (strDownload.Contains("\\\\?\\"))
                                     {
                                         strDownload = strDownload.Replace("\\\\?\\", "");
-                                        path8 = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
+                                        strUncPath = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
                                     }
                                     else
                                     {
-                                        path8 = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
+                                        strUncPath = "\\\\?\\UNC\\" + strDownload.TrimStart('\\');
                                     }
-                                    char[] invalidPathChars6 = Path.GetInvalidPathChars();
-                                    foreach (char item6 in invalidPathChars6)
+                                    char[] invalidPathChars = Path.GetInvalidPathChars();
+                                    foreach (char item in invalidPathChars)
                                     {
-                                        if (path8.Contains(item6))
+                                        if (strUncPath.Contains(item))
                                         {
-                                            path8 = path8.Replace(item6, '_');
+                                            strUncPath = strUncPath.Replace(item, '_');
                                         }
                                     }
-                                    if (!Directory.Exists(path8))
+                                    if (!Directory.Exists(strUncPath))
                                     {
-                                        Directory.CreateDirectory(path8);
+                                        Directory.CreateDirectory(strUncPath);
                                     }
                                     else
                                     {
-                                        string str8 = path8;
-                                        int value6 = 0;
-                                        while (Directory.Exists(path8))
+                                        string str = strUncPath;
+                                        int value = 0;
+                                        while (Directory.Exists(strUncPath))
                                         {
-                                            path8 = str8 + "(" + value6 + ")";
-                                            value6++;
+                                            strUncPath = str + "(" + value + ")";
+                                            value++;
                                         }
-                                        Directory.CreateDirectory(path8);
+                                        Directory.CreateDirectory(strUncPath);
                                     }
-                                    strDownloadday = path8;
+                                    strDownloadday = strUncPath;
                                 }
                             }
                             return strDownloadday;
