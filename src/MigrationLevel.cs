@@ -39,7 +39,7 @@ namespace BelsaNor
             {
                 objFilestream = new FileStream(MainFormCustom.m_logFilePath, FileMode.Append);
             }
-            StreamWriter objStreamWriter = new StreamWriter((Stream)objFilestream);
+            StreamWriter objStreamWriter = new StreamWriter(objFilestream);
             objStreamWriter.WriteLine(strLog);
             // Closing the writer also closes the underlying FileStream, so the file is not left
             // locked between calls.
@@ -669,12 +669,11 @@ namespace BelsaNor
                                     }
                                 }
                             }
-                            catch (Exception message1)
+                            catch (Exception ex)
                             {
                                 // An item that cannot be read is reported as the catch below
                                 // reports it, but the loop goes on, so the folder's other items
                                 // and its subfolders still follow.
-                                var ex = message1;
                                 if (ex.Message.Contains("is not supported by now") || ex.Message == "Unable to read beyond the end of the stream." || ex.Message.Contains("Invalid"))
                                 {
                                     WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n" + "______________________________________" +
@@ -693,9 +692,8 @@ namespace BelsaNor
                 }
 
             }
-            catch (Exception message1)
+            catch (Exception ex)
             {
-                var ex = message1;
                 // Errors from unsupported or damaged items are only logged, with no message box,
                 // so a damaged folder does not stop a long run with a dialog. Subfolders of that
                 // folder are still skipped.
