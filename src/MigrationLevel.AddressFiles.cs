@@ -12,7 +12,7 @@ namespace BelsaNor
 {
     public partial class MigrationLevel : Form
     {
-        #region Veriables
+        #region Variables
         // The addresses collected per kind, saved by save_email_addresses.
         public static List<string> EAContact = new List<string>();
         public static List<string> EACalendar = new List<string>();

@@ -1431,7 +1431,7 @@ namespace BelsaNor
                 }
                 else if (MainFormCustom.m_ViewType == "MSG Folder" || MainFormCustom.m_ViewType == "MSG File")
                 {
-                    #region stepThr6
+                    #region MSG
 
                     // The MSG branch follows the same pattern as the EML branch: size counting for
                     // licensed copies, a 25-file cap for free and expired copies, a per-item try
@@ -1835,7 +1835,7 @@ namespace BelsaNor
                 }
                 else if (MainFormCustom.m_ViewType == "OST/PST")
                 {
-                    #region stepThr8
+                    #region OST/PST
 
                     Aspose.Email.Storage.Pst.PersonalStorage OST = null;
                     try
