@@ -313,10 +313,10 @@ namespace BelsaNor
                                             {
                                                 iTotal = coll.Count;
                                             }
-                                            string setupdogPath = "";
+                                            string strFolderPath = "";
                                             // The output directory is created even when the folder
                                             // has no items. iTotal is passed along with the path.
-                                            setupdogPath = strToCreateDirectory(strPath, iTotal);
+                                            strFolderPath = strToCreateDirectory(strPath, iTotal);
 
                                             // With no items, the chunk loop and the Dispose below
                                             // are skipped. m_PS then stays open until the next
@@ -460,7 +460,7 @@ namespace BelsaNor
                                                                                         // The "MSG" tag tells FunToSaveAttachmentUnique
                                                                                         // which attachment type it has been given. The name
                                                                                         // suggests it avoids overwriting an existing file.
-                                                                                        FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName,"MSG", attachment);
+                                                                                        FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName,"MSG", attachment);
                                                                                     }
                                                                                 }
                                                                                 catch (Exception exp)
@@ -502,7 +502,7 @@ namespace BelsaNor
                                                                                     }
                                                                                     if (attachment.BinaryData != null)
                                                                                     {
-                                                                                        FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName,"MSG", attachment);
+                                                                                        FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName,"MSG", attachment);
                                                                                     }
                                                                                 }
                                                                                 catch (Exception exp)
@@ -531,7 +531,7 @@ namespace BelsaNor
                                                                             }
                                                                             if (attachment.BinaryData != null)
                                                                             {
-                                                                                FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName,"MSG", attachment);
+                                                                                FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName,"MSG", attachment);
                                                                             }
                                                                         }
                                                                         catch (Exception exp)
@@ -593,7 +593,7 @@ namespace BelsaNor
                                             {
                                                 toolTip1.SetToolTip(labelMigratingFolder, objGS.Path);
                                             }));
-                                            string setupdogPath = "";
+                                            string strFolderPath = "";
                                             // Only files directly in the folder that match *.emlx
                                             // are counted and read, so subfolders are not searched
                                             // here.
@@ -603,7 +603,7 @@ namespace BelsaNor
                                             // once to walk. The count can differ if files change
                                             // in between.
                                             int iTotal = Directory.GetFiles(objGS.Path, extension).Length;
-                                            setupdogPath = strToCreateDirectory(strPath, iTotal);
+                                            strFolderPath = strToCreateDirectory(strPath, iTotal);
                                             // iCnt is one-based, so the progress value reaches
                                             // iTotal on the last file.
                                             int iCnt = 1;
@@ -690,7 +690,7 @@ namespace BelsaNor
                                                                             // Attachments with no content are skipped.
                                                                             if (attachment.Content != null)
                                                                             {
-                                                                                FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName,"MSG", attachment);
+                                                                                FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName,"MSG", attachment);
                                                                             }
                                                                         }
                                                                         catch (Exception exp)
@@ -729,7 +729,7 @@ namespace BelsaNor
                                                                             }
                                                                             if (attachment.Content != null)
                                                                             {
-                                                                                FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName,"MSG", attachment);
+                                                                                FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName,"MSG", attachment);
                                                                             }
                                                                         }
                                                                         catch (Exception exp)
@@ -758,7 +758,7 @@ namespace BelsaNor
                                                                     }
                                                                     if (attachment.Content != null)
                                                                     {
-                                                                        FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "MSG", attachment);
+                                                                        FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName, "MSG", attachment);
                                                                     }
                                                                 }
                                                                 catch (Exception exp)
@@ -805,11 +805,11 @@ namespace BelsaNor
                                         {
                                             toolTip1.SetToolTip(labelMigratingFolder, objGS.Path);
                                         }));
-                                        string setupdogPath = "";
+                                        string strFolderPath = "";
                                         string extension = "*.eml";
 
                                         int iTotal = Directory.GetFiles(objGS.Path, extension).Where(p => Path.GetExtension(p).Equals(".eml", StringComparison.OrdinalIgnoreCase)).Count();
-                                        setupdogPath = strToCreateDirectory(strPath, iTotal);
+                                        strFolderPath = strToCreateDirectory(strPath, iTotal);
 
                                         int iCnt = 1;
                                         progressBar1.Invoke(new Action(delegate
@@ -889,7 +889,7 @@ namespace BelsaNor
                                                                         }
                                                                         if (attachment.Content != null)
                                                                         {
-                                                                            FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName,"MSG", attachment);
+                                                                            FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName,"MSG", attachment);
                                                                         }
                                                                     }
                                                                     catch (Exception exp)
@@ -928,7 +928,7 @@ namespace BelsaNor
                                                                         }
                                                                         if (attachment.Content != null)
                                                                         {
-                                                                            FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "MSG", attachment);
+                                                                            FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName, "MSG", attachment);
                                                                         }
                                                                     }
                                                                     catch (Exception exp)
@@ -957,7 +957,7 @@ namespace BelsaNor
                                                                 }
                                                                 if (attachment.Content != null)
                                                                 {
-                                                                    FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "MSG", attachment);
+                                                                    FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName, "MSG", attachment);
                                                                 }
                                                             }
                                                             catch (Exception exp)
@@ -988,10 +988,10 @@ namespace BelsaNor
                                         {
                                             toolTip1.SetToolTip(labelMigratingFolder, objGS.Path);
                                         }));
-                                        string setupdogPath = "";
+                                        string strFolderPath = "";
                                         string extension = "*.msg";
                                         int iTotal = Directory.GetFiles(objGS.Path, extension).Length;
-                                        setupdogPath = strToCreateDirectory(strPath, iTotal);
+                                        strFolderPath = strToCreateDirectory(strPath, iTotal);
 
                                         int iCnt = 1;
                                         progressBar1.Invoke(new Action(delegate
@@ -1072,7 +1072,7 @@ namespace BelsaNor
                                                                         }
                                                                         if (attachment.Content != null)
                                                                         {
-                                                                            FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "MSG", attachment);
+                                                                            FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName, "MSG", attachment);
                                                                         }
                                                                     }
                                                                     catch (Exception exp)
@@ -1111,7 +1111,7 @@ namespace BelsaNor
                                                                         }
                                                                         if (attachment.Content != null)
                                                                         {
-                                                                            FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "MSG", attachment);
+                                                                            FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName, "MSG", attachment);
                                                                         }
                                                                     }
                                                                     catch (Exception exp)
@@ -1140,7 +1140,7 @@ namespace BelsaNor
                                                                 }
                                                                 if (attachment.Content != null)
                                                                 {
-                                                                    FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "MSG", attachment);
+                                                                    FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName, "MSG", attachment);
                                                                 }
                                                             }
                                                             catch (Exception exp)
@@ -1243,8 +1243,8 @@ namespace BelsaNor
                                         {
                                             iTotal = coll.Count;
                                         }
-                                        string setupdogPath = "";
-                                        setupdogPath = strToCreateDirectory(strPath, iTotal);
+                                        string strFolderPath = "";
+                                        strFolderPath = strToCreateDirectory(strPath, iTotal);
 
                                         progressBar1.Invoke(new Action(delegate
                                         {
@@ -1384,7 +1384,7 @@ namespace BelsaNor
                                                                                 // Attachments without a content stream are skipped.
                                                                                 if (attachment.ContentStream != null)
                                                                                 {
-                                                                                    FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "MAILMESSAGE", attachment);
+                                                                                    FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName, "MAILMESSAGE", attachment);
                                                                                 }
                                                                             }
                                                                             catch (Exception exp)
@@ -1423,7 +1423,7 @@ namespace BelsaNor
                                                                                 }
                                                                                 if (attachment.ContentStream != null)
                                                                                 {
-                                                                                    FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "MAILMESSAGE", attachment);
+                                                                                    FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName, "MAILMESSAGE", attachment);
                                                                                 }
                                                                             }
                                                                             catch (Exception exp)
@@ -1452,7 +1452,7 @@ namespace BelsaNor
                                                                         }
                                                                         if (attachment.ContentStream != null)
                                                                         {
-                                                                            FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName,"MAILMESSAGE", attachment);
+                                                                            FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName,"MAILMESSAGE", attachment);
                                                                         }
                                                                     }
                                                                     catch (Exception exp)
@@ -1541,8 +1541,8 @@ namespace BelsaNor
                                             string[] newPath = setupPathFile.Split(new char[] { '.' });
                                             setupPathFile = newPath[newPath.Length - 1];
                                             strPath = strPath + "\\" + setupPathFile;
-                                            string setupdogPath = "";
-                                            setupdogPath = strToCreateDirectory(strPath, iCount);
+                                            string strFolderPath = "";
+                                            strFolderPath = strToCreateDirectory(strPath, iCount);
                                             if (iCount > 0)
                                             {
                                                 // All messages are loaded into a list before the
@@ -1608,7 +1608,7 @@ namespace BelsaNor
                                                                                 }
                                                                                 if (attachment.Content != null)
                                                                                 {
-                                                                                    FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "MSG", attachment);
+                                                                                    FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName, "MSG", attachment);
                                                                                 }
                                                                             }
                                                                             catch (Exception exp)
@@ -1647,7 +1647,7 @@ namespace BelsaNor
                                                                                 }
                                                                                 if (attachment.Content != null)
                                                                                 {
-                                                                                    FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "MSG", attachment);
+                                                                                    FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName, "MSG", attachment);
                                                                                 }
                                                                             }
                                                                             catch (Exception exp)
@@ -1676,7 +1676,7 @@ namespace BelsaNor
                                                                         }
                                                                         if (attachment.Content != null)
                                                                         {
-                                                                            FunToSaveAttachmentUnique(setupdogPath + "\\" + attachmentName, "MSG", attachment);
+                                                                            FunToSaveAttachmentUnique(strFolderPath + "\\" + attachmentName, "MSG", attachment);
                                                                         }
                                                                     }
                                                                     catch (Exception exp)
@@ -1731,8 +1731,8 @@ namespace BelsaNor
                                                 iTotal = items1.Count;
                                             }
                                         }
-                                        string setupdogPath = "";
-                                        setupdogPath = strToCreateDirectory(strPath, iTotal);
+                                        string strFolderPath = "";
+                                        strFolderPath = strToCreateDirectory(strPath, iTotal);
                                         // The guard uses the real item count, while the loop
                                         // bounds use iTotal. Under the trial limit only iTotal
                                         // items are visited.
@@ -1816,7 +1816,7 @@ namespace BelsaNor
                                                     // and the loop moves on to the next item.
                                                     try
                                                     {
-                                                        funToSaveAttachmentOut(setupdogPath, item1);
+                                                        funToSaveAttachmentOut(strFolderPath, item1);
                                                     }
                                                     catch (Exception exp)
                                                     {
