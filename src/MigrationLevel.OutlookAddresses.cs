@@ -130,9 +130,9 @@ namespace BelsaNor
                                         add_address_to_list(objEmail.Recipients[i].SMTPAddress, "To");
                                     }
                                 }
-                                catch (Exception Could_Not_retrive_1)
+                                catch (Exception ex)
                                 {
-                                    WriteLog(DateTime.Now.ToString() + "___" + Could_Not_retrive_1.Message + "\n" + Could_Not_retrive_1.StackTrace + "\n______________________________________\n\n\n");
+                                    WriteLog(DateTime.Now.ToString() + "___" + ex.Message + "\n" + ex.StackTrace + "\n______________________________________\n\n\n");
                                     try
                                     {
                                         if (objEmail.Recipients[i].SMTPAddress != null)
@@ -622,8 +622,8 @@ namespace BelsaNor
                     {
                         if (m_BoolTask)
                         {
-                            var TAskE = item as RDOTaskRequestItem;
-                            foreach (RDORecipient objEmail in TAskE.Recipients)
+                            var taskRequest = item as RDOTaskRequestItem;
+                            foreach (RDORecipient objEmail in taskRequest.Recipients)
                             {
                                 try
                                 {
@@ -713,8 +713,8 @@ namespace BelsaNor
                     {
                         if (m_BoolTask)
                         {
-                            var TAsk = item as RDOTaskItem;
-                            foreach (RDORecipient objEmail in TAsk.Recipients)
+                            var task = item as RDOTaskItem;
+                            foreach (RDORecipient objEmail in task.Recipients)
                             {
                                 try
                                 {
