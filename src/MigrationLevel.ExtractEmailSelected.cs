@@ -505,10 +505,10 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiCalendar calendar = (Aspose.Email.Mapi.MapiCalendar)Am_newMsg.ToMapiMessageItem();
                                         try
                                         {
-                                            string strOrgnizer = calendar.Organizer.EmailAddress;
-                                            if (strOrgnizer != null)
+                                            string strOrganizer = calendar.Organizer.EmailAddress;
+                                            if (strOrganizer != null)
                                             {
-                                                add_address_to_list(strOrgnizer, "Calendar");
+                                                add_address_to_list(strOrganizer, "Calendar");
                                             }
                                         }
                                         catch (Exception exc)
@@ -903,10 +903,10 @@ namespace BelsaNor
                                                 Aspose.Email.Mapi.MapiCalendar calendar = (Aspose.Email.Mapi.MapiCalendar)Am_newMsg.ToMapiMessageItem();
                                                 try
                                                 {
-                                                    string strOrgnizer = calendar.Organizer.EmailAddress;
-                                                    if (strOrgnizer != null)
+                                                    string strOrganizer = calendar.Organizer.EmailAddress;
+                                                    if (strOrganizer != null)
                                                     {
-                                                        add_address_to_list(strOrgnizer, "Calendar");
+                                                        add_address_to_list(strOrganizer, "Calendar");
                                                     }
                                                 }
                                                 catch (Exception exc)
@@ -1306,10 +1306,10 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiCalendar calendar = (Aspose.Email.Mapi.MapiCalendar)Am_newMsg.ToMapiMessageItem();
                                     try
                                     {
-                                        string strOrgnizer = calendar.Organizer.EmailAddress;
-                                        if (strOrgnizer != null)
+                                        string strOrganizer = calendar.Organizer.EmailAddress;
+                                        if (strOrganizer != null)
                                         {
-                                            add_address_to_list(strOrgnizer, "Calendar");
+                                            add_address_to_list(strOrganizer, "Calendar");
                                         }
                                     }
                                     catch (Exception exc)
@@ -1717,10 +1717,10 @@ namespace BelsaNor
                                     Aspose.Email.Mapi.MapiCalendar calendar = (Aspose.Email.Mapi.MapiCalendar)Am_newMsg.ToMapiMessageItem();
                                     try
                                     {
-                                        string strOrgnizer = calendar.Organizer.EmailAddress;
-                                        if (strOrgnizer != null)
+                                        string strOrganizer = calendar.Organizer.EmailAddress;
+                                        if (strOrganizer != null)
                                         {
-                                            add_address_to_list(strOrgnizer, "Calendar");
+                                            add_address_to_list(strOrganizer, "Calendar");
                                         }
                                     }
                                     catch (Exception exc)
@@ -2114,10 +2114,10 @@ namespace BelsaNor
                                         Aspose.Email.Mapi.MapiCalendar calendar = (Aspose.Email.Mapi.MapiCalendar)Am_newMsg.ToMapiMessageItem();
                                         try
                                         {
-                                            string strOrgnizer = calendar.Organizer.EmailAddress;
-                                            if (strOrgnizer != null)
+                                            string strOrganizer = calendar.Organizer.EmailAddress;
+                                            if (strOrganizer != null)
                                             {
-                                                add_address_to_list(strOrgnizer, "Calendar");
+                                                add_address_to_list(strOrganizer, "Calendar");
                                             }
                                         }
                                         catch (Exception exc)

@@ -37,7 +37,7 @@ namespace BelsaNor
                         // try, so if one property read fails, the other can still set its flag.
                         bool emailForm = false;
                         bool senderAddrUser = false;
-                        bool seviceAddrEntry = false;
+                        bool serviceAddrEntry = false;
 
                         try
                         {
@@ -56,7 +56,7 @@ namespace BelsaNor
                                 {
                                     if (objEmail.Sender.AddressEntryUserType == rdoAddressEntryUserType.olExchangeRemoteUserAddressEntry)
                                     {
-                                        seviceAddrEntry = true;
+                                        serviceAddrEntry = true;
                                     }
                                 }
                                 catch { }
@@ -66,7 +66,7 @@ namespace BelsaNor
                         // Exchange user and remote user senders are read from Sender.Address.
                         // Every other sender, including one whose Sender is null or whose type
                         // read threw, falls back to SenderEmailAddress.
-                        if ((emailForm && seviceAddrEntry) || senderAddrUser)
+                        if ((emailForm && serviceAddrEntry) || senderAddrUser)
                         {
                             // Sender is read again here outside any local try. If it throws now,
                             // the outer catch ends the whole item, and no To, CC or BCC addresses
@@ -169,7 +169,7 @@ namespace BelsaNor
 
                                         bool emailForm = false;
                                         bool senderAddrUser = false;
-                                        bool seviceAddrEntry = false;
+                                        bool serviceAddrEntry = false;
                                         try
                                         {
                                             if (null != objEmail.Recipients[i].AddressEntry)
@@ -187,7 +187,7 @@ namespace BelsaNor
                                                 {
                                                     if (objEmail.Recipients[i].AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olExchangeRemoteUserAddressEntry)
                                                     {
-                                                        seviceAddrEntry = true;
+                                                        serviceAddrEntry = true;
                                                     }
                                                 }
                                                 catch { }
@@ -199,12 +199,12 @@ namespace BelsaNor
                                         catch { }
                                         // emailForm is always true inside this block, so in
                                         // practice the result depends only on the entry type.
-                                        if (emailForm && (seviceAddrEntry || senderAddrUser || objEmail.Recipients[i].AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
+                                        if (emailForm && (serviceAddrEntry || senderAddrUser || objEmail.Recipients[i].AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                         {
-                                            string reciver = objEmail.Recipients[i].SMTPAddress;
-                                            if (null != reciver)
+                                            string receiver = objEmail.Recipients[i].SMTPAddress;
+                                            if (null != receiver)
                                             {
-                                                string txtsmtp = reciver;
+                                                string txtsmtp = receiver;
                                                 if (null != txtsmtp && txtsmtp != null)
                                                 {
                                                     add_address_to_list(txtsmtp, "CC");
@@ -251,7 +251,7 @@ namespace BelsaNor
                                     {
                                         bool emailForm = false;
                                         bool senderAddrUser = false;
-                                        bool seviceAddrEntry = false;
+                                        bool serviceAddrEntry = false;
                                         try
                                         {
                                             if (objEmail.Recipients[i].AddressEntry != null)
@@ -269,7 +269,7 @@ namespace BelsaNor
                                                 {
                                                     if (objEmail.Recipients[i].AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olExchangeRemoteUserAddressEntry)
                                                     {
-                                                        seviceAddrEntry = true;
+                                                        serviceAddrEntry = true;
                                                     }
                                                 }
                                                 catch { }
@@ -279,12 +279,12 @@ namespace BelsaNor
                                             }
                                         }
                                         catch { }
-                                        if (emailForm && (seviceAddrEntry || senderAddrUser || objEmail.Recipients[i].AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
+                                        if (emailForm && (serviceAddrEntry || senderAddrUser || objEmail.Recipients[i].AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                         {
-                                            string reciver = objEmail.Recipients[i].SMTPAddress;
-                                            if (null != reciver)
+                                            string receiver = objEmail.Recipients[i].SMTPAddress;
+                                            if (null != receiver)
                                             {
-                                                string txtsmtp = reciver;
+                                                string txtsmtp = receiver;
                                                 if (null != txtsmtp && txtsmtp != null)
                                                 {
                                                     add_address_to_list(txtsmtp, "BCC");
@@ -379,7 +379,7 @@ namespace BelsaNor
                                         {
                                             bool emailForm = false;
                                             bool senderAddrUser = false;
-                                            bool seviceAddrEntry = false;
+                                            bool serviceAddrEntry = false;
                                             try
                                             {
                                                 if (objEmail.AddressEntry != null)
@@ -397,7 +397,7 @@ namespace BelsaNor
                                                     {
                                                         if (objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olExchangeRemoteUserAddressEntry)
                                                         {
-                                                            seviceAddrEntry = true;
+                                                            serviceAddrEntry = true;
                                                         }
                                                     }
                                                     catch { }
@@ -410,7 +410,7 @@ namespace BelsaNor
                                             // A member adds its address only if it is an SMTP,
                                             // Exchange user or remote user entry, or if it has no
                                             // entry but does have an SMTPAddress.
-                                            if (emailForm && (seviceAddrEntry || senderAddrUser || objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
+                                            if (emailForm && (serviceAddrEntry || senderAddrUser || objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                             {
                                                 string senderaddr = objEmail.SMTPAddress;
                                                 if (null != senderaddr)
@@ -469,7 +469,7 @@ namespace BelsaNor
                                     {
                                         bool emailForm = false;
                                         bool senderAddrUser = false;
-                                        bool seviceAddrEntry = false;
+                                        bool serviceAddrEntry = false;
                                         try
                                         {
                                             if (null != objEmail.AddressEntry)
@@ -487,7 +487,7 @@ namespace BelsaNor
                                                 {
                                                     if (objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olExchangeRemoteUserAddressEntry)
                                                     {
-                                                        seviceAddrEntry = true;
+                                                        serviceAddrEntry = true;
                                                     }
                                                 }
                                                 catch { }
@@ -500,7 +500,7 @@ namespace BelsaNor
 
                                         // As with CC, only SMTP, Exchange and remote entries, or
                                         // entries with no address entry, add an address.
-                                        if (emailForm && (seviceAddrEntry || senderAddrUser || objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
+                                        if (emailForm && (serviceAddrEntry || senderAddrUser || objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                         {
                                             string senderaddr = objEmail.SMTPAddress;
 
@@ -551,7 +551,7 @@ namespace BelsaNor
                                     {
                                         bool emailForm = false;
                                         bool senderAddrUser = false;
-                                        bool seviceAddrEntry = false;
+                                        bool serviceAddrEntry = false;
                                         try
                                         {
                                             if (objEmail.AddressEntry != null)
@@ -569,7 +569,7 @@ namespace BelsaNor
                                                 {
                                                     if (objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olExchangeRemoteUserAddressEntry)
                                                     {
-                                                        seviceAddrEntry = true;
+                                                        serviceAddrEntry = true;
                                                     }
                                                 }
                                                 catch { }
@@ -580,7 +580,7 @@ namespace BelsaNor
                                         }
                                         catch { }
 
-                                        if (emailForm && (seviceAddrEntry || senderAddrUser || objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
+                                        if (emailForm && (serviceAddrEntry || senderAddrUser || objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                         {
                                             string senderaddr = objEmail.SMTPAddress;
 
@@ -633,7 +633,7 @@ namespace BelsaNor
                                     // SMTPAddress is added as "Task", whatever its entry type.
                                     bool emailForm = false;
                                     bool senderAddrUser = false;
-                                    bool seviceAddrEntry = false;
+                                    bool serviceAddrEntry = false;
                                     try
                                     {
                                         if (objEmail.AddressEntry != null)
@@ -651,7 +651,7 @@ namespace BelsaNor
                                             {
                                                 if (objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olExchangeRemoteUserAddressEntry)
                                                 {
-                                                    seviceAddrEntry = true;
+                                                    serviceAddrEntry = true;
                                                 }
                                             }
                                             catch { }
@@ -662,7 +662,7 @@ namespace BelsaNor
                                     }
                                     catch { }
 
-                                    if (emailForm && (seviceAddrEntry || senderAddrUser))
+                                    if (emailForm && (serviceAddrEntry || senderAddrUser))
                                     {
                                         string senderaddr = objEmail.SMTPAddress;
 
@@ -722,7 +722,7 @@ namespace BelsaNor
                                     {
                                         bool emailForm = false;
                                         bool senderAddrUser = false;
-                                        bool seviceAddrEntry = false;
+                                        bool serviceAddrEntry = false;
                                         try
                                         {
                                             if (objEmail.AddressEntry != null)
@@ -740,7 +740,7 @@ namespace BelsaNor
                                                 {
                                                     if (objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olExchangeRemoteUserAddressEntry)
                                                     {
-                                                        seviceAddrEntry = true;
+                                                        serviceAddrEntry = true;
                                                     }
                                                 }
                                                 catch { }
@@ -753,7 +753,7 @@ namespace BelsaNor
 
                                         // Only SMTP, Exchange and remote entries, or entries with
                                         // no address entry, add an address here.
-                                        if (emailForm && (seviceAddrEntry || senderAddrUser || objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
+                                        if (emailForm && (serviceAddrEntry || senderAddrUser || objEmail.AddressEntry.AddressEntryUserType == rdoAddressEntryUserType.olSmtpAddressEntry))
                                         {
                                             string senderaddr = objEmail.SMTPAddress;
 

@@ -25,15 +25,15 @@ namespace BelsaNor
                 string WithPath = this.GetDirectoryName(strPath);
                 string OnlyName = this.GetFileNameWithoutExtension(strPath);
                 string nameWithExt = Path.GetFileName(strPath);
-                string ExtentionAtt = this.GetExtension(strPath);
+                string ExtensionAtt = this.GetExtension(strPath);
                 int count = 1;
                 // Appends (1), (2) and so on until the name is free, so an existing file is never
                 // overwritten. For example, a.txt becomes a(1).txt, then a(2).txt. The parts are
                 // taken from the original name, so the counters do not stack. A name without an
                 // extension is saved with ".png" added below, so that name must be free too.
-                while (File.Exists(strPath) || (ExtentionAtt.Equals("") && File.Exists(strPath + ".png")))
+                while (File.Exists(strPath) || (ExtensionAtt.Equals("") && File.Exists(strPath + ".png")))
                 {
-                    strPath = Path.Combine(WithPath, OnlyName + "(" + count.ToString() + ")" + ExtentionAtt);
+                    strPath = Path.Combine(WithPath, OnlyName + "(" + count.ToString() + ")" + ExtensionAtt);
                     count++;
                 }
                 //if attachment file length is greater than 256 then changes is made to fill the directory
@@ -104,7 +104,7 @@ namespace BelsaNor
                     // again where the file now goes.
                     string strLongPath = strPath;
                     count = 1;
-                    while (File.Exists(strPath) || (ExtentionAtt.Equals("") && File.Exists(strPath + ".png")))
+                    while (File.Exists(strPath) || (ExtensionAtt.Equals("") && File.Exists(strPath + ".png")))
                     {
                         strPath = Path.Combine(this.GetDirectoryName(strLongPath), this.GetFileNameWithoutExtension(strLongPath) + "(" + count.ToString() + ")" + this.GetExtension(strLongPath));
                         count++;
@@ -114,7 +114,7 @@ namespace BelsaNor
                 // leads it to memory stream and will check some of the known starting and ending byte of the png file format
                 //This is done using soapbinary also where file is read uisng file [ReadallBytes] and will
                 // transform it to string using soapbinary and by using tostring of soapbinary
-                if (ExtentionAtt == null || ExtentionAtt.Equals(""))
+                if (ExtensionAtt == null || ExtensionAtt.Equals(""))
                 {
                     // Files with no extension are handled here only when that option is on.
                     // Otherwise they are skipped entirely, because the save branch below runs only
