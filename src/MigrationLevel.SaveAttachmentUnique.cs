@@ -40,7 +40,7 @@ namespace BelsaNor
                 if (!strPath.Contains(@"\\?\") && strPath.Length > 256)
                 {
                     string DirOnly = this.GetDirectoryName(strPath);
-                    string FileOnlywithoutExtension = Path.GetFileName(strPath);
+                    string FileNameOnly = Path.GetFileName(strPath);
                     string extension = "";
                     extension = this.GetExtension(strPath);
                     //To make the path long enough
@@ -84,7 +84,7 @@ namespace BelsaNor
                         // For a directory of 230 characters or less, the file name is cut short
                         // and tagged. With no extension it keeps 14 characters plus "(Sorted)".
                         // With an extension it keeps 10 characters plus "(Sorted).temp", and the
-                        // real extension is dropped. FileOnlywithoutExtension holds the full name
+                        // real extension is dropped. FileNameOnly holds the full name
                         // including its extension, and it must be at least that long or Substring
                         // throws.
                         int sub = 0;
@@ -92,11 +92,11 @@ namespace BelsaNor
                         if (extension == null || extension.Equals(""))
                         {
                             sub = 22;
-                            nametotake = (FileOnlywithoutExtension.Substring(0, sub - 8)) + "(Sorted)" + extension;
+                            nametotake = (FileNameOnly.Substring(0, sub - 8)) + "(Sorted)" + extension;
                         }
                         else
                         {
-                            nametotake = (FileOnlywithoutExtension.Substring(0, 10)) + "(Sorted).temp";
+                            nametotake = (FileNameOnly.Substring(0, 10)) + "(Sorted).temp";
                         }
                         strPath = Path.Combine(DirOnly, nametotake);
                     }
