@@ -216,9 +216,9 @@ namespace BelsaNor
                                             if (ExtractAttachments.m_BoolInclude)
                                             {
                                                 bool found = false;
-                                                foreach (String m_Inc in ExtractAttachments.m_ExtFilter)
+                                                foreach (String ext in ExtractAttachments.m_ExtFilter)
                                                 {
-                                                    if (GetExtension(objAttach.LongFileName).Equals(m_Inc, StringComparison.CurrentCultureIgnoreCase))
+                                                    if (GetExtension(objAttach.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
                                                     {
                                                         found = true;
                                                     }
@@ -263,9 +263,9 @@ namespace BelsaNor
                                             else
                                             {
                                                 bool found = true;
-                                                foreach (String m_Exc in ExtractAttachments.m_ExtFilter)
+                                                foreach (String ext in ExtractAttachments.m_ExtFilter)
                                                 {
-                                                    if (GetExtension(objAttach.LongFileName).Equals(m_Exc, StringComparison.CurrentCultureIgnoreCase))
+                                                    if (GetExtension(objAttach.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
                                                     {
                                                         found = false;
                                                     }
@@ -397,9 +397,9 @@ namespace BelsaNor
                                                     if (ExtractAttachments.m_BoolInclude)
                                                     {
                                                         bool found = false;
-                                                        foreach (String m_Inc in ExtractAttachments.m_ExtFilter)
+                                                        foreach (String ext in ExtractAttachments.m_ExtFilter)
                                                         {
-                                                            if (GetExtension(objAttach.LongFileName).Equals(m_Inc, StringComparison.CurrentCultureIgnoreCase))
+                                                            if (GetExtension(objAttach.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
                                                             {
                                                                 found = true;
                                                             }
@@ -431,9 +431,9 @@ namespace BelsaNor
                                                     else
                                                     {
                                                         bool found = true;
-                                                        foreach (String m_Exc in ExtractAttachments.m_ExtFilter)
+                                                        foreach (String ext in ExtractAttachments.m_ExtFilter)
                                                         {
-                                                            if (GetExtension(objAttach.LongFileName).Equals(m_Exc, StringComparison.CurrentCultureIgnoreCase))
+                                                            if (GetExtension(objAttach.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
                                                             {
                                                                 found = false;
                                                             }
@@ -556,9 +556,9 @@ namespace BelsaNor
                                         if (ExtractAttachments.m_BoolInclude)
                                         {
                                             bool found = false;
-                                            foreach (String m_Inc in ExtractAttachments.m_ExtFilter)
+                                            foreach (String ext in ExtractAttachments.m_ExtFilter)
                                             {
-                                                if (GetExtension(objAttach.LongFileName).Equals(m_Inc, StringComparison.CurrentCultureIgnoreCase))
+                                                if (GetExtension(objAttach.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
                                                 {
                                                     found = true;
                                                 }
@@ -590,9 +590,9 @@ namespace BelsaNor
                                         else
                                         {
                                             bool found = true;
-                                            foreach (String m_Exc in ExtractAttachments.m_ExtFilter)
+                                            foreach (String ext in ExtractAttachments.m_ExtFilter)
                                             {
-                                                if (GetExtension(objAttach.LongFileName).Equals(m_Exc, StringComparison.CurrentCultureIgnoreCase))
+                                                if (GetExtension(objAttach.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
                                                 {
                                                     found = false;
                                                 }
@@ -727,9 +727,9 @@ namespace BelsaNor
                                         if (ExtractAttachments.m_BoolInclude)
                                         {
                                             bool found = false;
-                                            foreach (String m_Inc in ExtractAttachments.m_ExtFilter)
+                                            foreach (String ext in ExtractAttachments.m_ExtFilter)
                                             {
-                                                if (GetExtension(objAttach.LongFileName).Equals(m_Inc, StringComparison.CurrentCultureIgnoreCase))
+                                                if (GetExtension(objAttach.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
                                                 {
                                                     found = true;
                                                 }
@@ -761,9 +761,9 @@ namespace BelsaNor
                                         else
                                         {
                                             bool found = true;
-                                            foreach (String m_Exc in ExtractAttachments.m_ExtFilter)
+                                            foreach (String ext in ExtractAttachments.m_ExtFilter)
                                             {
-                                                if (GetExtension(objAttach.LongFileName).Equals(m_Exc, StringComparison.CurrentCultureIgnoreCase))
+                                                if (GetExtension(objAttach.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
                                                 {
                                                     found = false;
                                                 }
@@ -889,9 +889,9 @@ namespace BelsaNor
                                         if (ExtractAttachments.m_BoolInclude)
                                         {
                                             bool found = false;
-                                            foreach (String m_Inc in ExtractAttachments.m_ExtFilter)
+                                            foreach (String ext in ExtractAttachments.m_ExtFilter)
                                             {
-                                                if (GetExtension(objAttach.LongFileName).Equals(m_Inc, StringComparison.CurrentCultureIgnoreCase))
+                                                if (GetExtension(objAttach.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
                                                 {
                                                     found = true;
                                                 }
@@ -923,9 +923,9 @@ namespace BelsaNor
                                         else
                                         {
                                             bool found = true;
-                                            foreach (String m_Exc in ExtractAttachments.m_ExtFilter)
+                                            foreach (String ext in ExtractAttachments.m_ExtFilter)
                                             {
-                                                if (GetExtension(objAttach.LongFileName).Equals(m_Exc, StringComparison.CurrentCultureIgnoreCase))
+                                                if (GetExtension(objAttach.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
                                                 {
                                                     found = false;
                                                 }
@@ -1042,9 +1042,9 @@ namespace BelsaNor
                                                 if (ExtractAttachments.m_BoolInclude)
                                                 {
                                                     bool found = false;
-                                                    foreach (String m_Inc in ExtractAttachments.m_ExtFilter)
+                                                    foreach (String ext in ExtractAttachments.m_ExtFilter)
                                                     {
-                                                        if (GetExtension(objAttach.LongFileName).Equals(m_Inc, StringComparison.CurrentCultureIgnoreCase))
+                                                        if (GetExtension(objAttach.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
                                                         {
                                                             found = true;
                                                         }
@@ -1076,9 +1076,9 @@ namespace BelsaNor
                                                 else
                                                 {
                                                     bool found = true;
-                                                    foreach (String m_Exc in ExtractAttachments.m_ExtFilter)
+                                                    foreach (String ext in ExtractAttachments.m_ExtFilter)
                                                     {
-                                                        if (GetExtension(objAttach.LongFileName).Equals(m_Exc, StringComparison.CurrentCultureIgnoreCase))
+                                                        if (GetExtension(objAttach.LongFileName).Equals(ext, StringComparison.CurrentCultureIgnoreCase))
                                                         {
                                                             found = false;
                                                         }
