@@ -638,10 +638,10 @@ namespace BelsaNor
                                                 options.PreserveEmbeddedMessageFormat = true;
                                                 // A message that fails to load is logged and shown,
                                                 // and the loop moves on to the next file.
-                                                MapiAttachmentCollection attachments1 = null;
+                                                MapiAttachmentCollection attachments = null;
                                                 try
                                                 {
-                                                    attachments1 = MapiMessage.Load(file, options).Attachments;
+                                                    attachments = MapiMessage.Load(file, options).Attachments;
                                                 }
                                                 catch (Exception exp)
                                                 {
@@ -652,10 +652,10 @@ namespace BelsaNor
                                                         System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                                     }));
                                                 }
-                                                if (attachments1 != null && attachments1.Count != 0)
+                                                if (attachments != null && attachments.Count != 0)
                                                 {
 
-                                                    foreach (MapiAttachment attachment in attachments1)
+                                                    foreach (MapiAttachment attachment in attachments)
                                                     {
                                                         // EML, EMLX, MSG and MBOX items are named by
                                                         // FileName, while PST items above use LongFileName.
@@ -841,10 +841,10 @@ namespace BelsaNor
                                             options.PreserveTnefAttachments = true;
                                             // A message that fails to load is logged and shown, and
                                             // the loop moves on to the next file.
-                                            MapiAttachmentCollection attachments1 = null;
+                                            MapiAttachmentCollection attachments = null;
                                             try
                                             {
-                                                attachments1 = MapiMessage.Load(file, options).Attachments;
+                                                attachments = MapiMessage.Load(file, options).Attachments;
                                             }
                                             catch (Exception exp)
                                             {
@@ -855,10 +855,10 @@ namespace BelsaNor
                                                     System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                                 }));
                                             }
-                                            if (attachments1 != null && attachments1.Count != 0)
+                                            if (attachments != null && attachments.Count != 0)
                                             {
 
-                                                foreach (MapiAttachment attachment in attachments1)
+                                                foreach (MapiAttachment attachment in attachments)
                                                 {
                                                     if (!string.IsNullOrEmpty(attachment.FileName))
                                                     {
@@ -1024,10 +1024,10 @@ namespace BelsaNor
 
                                             // A message that fails to load is logged and shown, and
                                             // the loop moves on to the next file.
-                                            MapiAttachmentCollection attachments1 = null;
+                                            MapiAttachmentCollection attachments = null;
                                             try
                                             {
-                                                attachments1 = MapiMessage.Load(file, options).Attachments;
+                                                attachments = MapiMessage.Load(file, options).Attachments;
                                             }
                                             catch (Exception exp)
                                             {
@@ -1038,10 +1038,10 @@ namespace BelsaNor
                                                     System.Windows.Forms.MessageBox.Show(objTop, ex.Message, "EmailXport Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                                 }));
                                             }
-                                            if (attachments1 != null && attachments1.Count != 0)
+                                            if (attachments != null && attachments.Count != 0)
                                             {
 
-                                                foreach (MapiAttachment attachment in attachments1)
+                                                foreach (MapiAttachment attachment in attachments)
                                                 {
                                                     if (!string.IsNullOrEmpty(attachment.FileName))
                                                     {
@@ -1574,10 +1574,10 @@ namespace BelsaNor
                                                     // Each message is turned into a MapiMessage so its
                                                     // attachments can be handled the same way as the EML
                                                     // and MSG branches.
-                                                    MapiAttachmentCollection attachments1 = MapiMessage.FromMailMessage(message).Attachments;
-                                                    if (attachments1.Count != 0)
+                                                    MapiAttachmentCollection attachments = MapiMessage.FromMailMessage(message).Attachments;
+                                                    if (attachments.Count != 0)
                                                     {
-                                                        foreach (MapiAttachment attachment in attachments1)
+                                                        foreach (MapiAttachment attachment in attachments)
                                                         {
                                                             if (!string.IsNullOrEmpty(attachment.FileName))
                                                             {
@@ -1714,9 +1714,9 @@ namespace BelsaNor
                                         // The folder is found by store ID and then by entry ID.
                                         // Both come from the node's FolderIdGetSet.
                                         RDOFolder folder = MainFormCustom.m_NS.GetStoreFromID(objGS.StoreId).GetFolderFromID(objGS.Id);
-                                        RDOItems items1 = default(RDOItems);
-                                        items1 = folder.Items;
-                                        int iTotal = items1.Count;
+                                        RDOItems items = default(RDOItems);
+                                        items = folder.Items;
+                                        int iTotal = items.Count;
                                         // Free and expired copies take at most 25 Outlook items.
                                         // For example, 100 items give iTotal 25, and 10 items stay
                                         // 10.
@@ -1728,7 +1728,7 @@ namespace BelsaNor
                                             }
                                             else
                                             {
-                                                iTotal = items1.Count;
+                                                iTotal = items.Count;
                                             }
                                         }
                                         string strFolderPath = "";
@@ -1736,7 +1736,7 @@ namespace BelsaNor
                                         // The guard uses the real item count, while the loop
                                         // bounds use iTotal. Under the trial limit only iTotal
                                         // items are visited.
-                                        if (items1.Count > 0)
+                                        if (items.Count > 0)
                                         {
                                             progressBar1.Invoke(new Action(delegate
                                             {
@@ -1811,12 +1811,12 @@ namespace BelsaNor
                                                     {
                                                         label1.Text = "Extracting item No.- " + i + " of " + iTotal + "";
                                                     }));
-                                                    RDOMail item1 = items1[(i)];
+                                                    RDOMail item = items[i];
                                                     // A failure on one Outlook item is logged and shown,
                                                     // and the loop moves on to the next item.
                                                     try
                                                     {
-                                                        funToSaveAttachmentOut(strFolderPath, item1);
+                                                        funToSaveAttachmentOut(strFolderPath, item);
                                                     }
                                                     catch (Exception exp)
                                                     {
