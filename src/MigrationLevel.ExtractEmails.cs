@@ -430,22 +430,22 @@ namespace BelsaNor
                                         // [0,1000), [1000,2000) and [2000,2500). For iTotal 2000:
                                         // 2 batches, with the last one full. For iTotal 700: 1
                                         // batch, [0,700).
-                                        var maxItemOst3Thread = iTotal / 1000;
-                                        var remainingItemOst3Thread = iTotal % 1000;
+                                        var iFullBatches = iTotal / 1000;
+                                        var iRemainder = iTotal % 1000;
                                         int k1 = 0;
                                         int iForOST = 0;
 
-                                        if (maxItemOst3Thread == 0)
+                                        if (iFullBatches == 0)
                                         {
                                             iForOST = 1;
                                         }
-                                        else if (remainingItemOst3Thread != 0)
+                                        else if (iRemainder != 0)
                                         {
-                                            iForOST = maxItemOst3Thread + 1;
+                                            iForOST = iFullBatches + 1;
                                         }
                                         else
                                         {
-                                            iForOST = maxItemOst3Thread;
+                                            iForOST = iFullBatches;
                                         }
 
                                         // When iTotal is 0, iForOST is still 1, so this guard is
@@ -466,10 +466,10 @@ namespace BelsaNor
                                                 // is a full 1000.
                                                 if ((iForOST - 1) == k1)
                                                 {
-                                                    if (remainingItemOst3Thread != 0)
+                                                    if (iRemainder != 0)
                                                     {
                                                         iStartOST = (k1 * 1000 + 0);
-                                                        iEndOST = (iStartOST + remainingItemOst3Thread);
+                                                        iEndOST = (iStartOST + iRemainder);
                                                     }
                                                     else
                                                     {
@@ -1558,23 +1558,23 @@ namespace BelsaNor
                                     }));
                                     // The same 0-based batching of 1000 as the PST branch. For
                                     // iTotal 1500, the batches are [0,1000) and [1000,1500).
-                                    var maxItemOst3Thread = iTotal / 1000;
-                                    var remainingItemOst3Thread = iTotal % 1000;
+                                    var iFullBatches = iTotal / 1000;
+                                    var iRemainder = iTotal % 1000;
                                     int k1 = 0;
 
                                     int iForOST = 0;
 
-                                    if (maxItemOst3Thread == 0)
+                                    if (iFullBatches == 0)
                                     {
                                         iForOST = 1;
                                     }
-                                    else if (remainingItemOst3Thread != 0)
+                                    else if (iRemainder != 0)
                                     {
-                                        iForOST = maxItemOst3Thread + 1;
+                                        iForOST = iFullBatches + 1;
                                     }
                                     else
                                     {
-                                        iForOST = maxItemOst3Thread;
+                                        iForOST = iFullBatches;
                                     }
 
                                     if (iTotal > 0)
@@ -1590,10 +1590,10 @@ namespace BelsaNor
 
                                             if ((iForOST - 1) == k1)
                                             {
-                                                if (remainingItemOst3Thread != 0)
+                                                if (iRemainder != 0)
                                                 {
                                                     iStartOST = (k1 * 1000 + 0);
-                                                    iEndOST = (iStartOST + remainingItemOst3Thread);
+                                                    iEndOST = (iStartOST + iRemainder);
                                                 }
                                                 else
                                                 {
@@ -2245,23 +2245,23 @@ namespace BelsaNor
                                         // starts at k1 * 1000 + 1. For iTotal 2500, the batches
                                         // are [1,1001), [1001,2001) and [2001,2501), which covers
                                         // items 1 to 2500.
-                                        int xx = iTotal / 1000;
-                                        int xy = iTotal % 1000;
+                                        int iFullBatches = iTotal / 1000;
+                                        int iRemainder = iTotal % 1000;
                                         int k1 = 0;
 
                                         int iForOST = 0;
 
-                                        if (xx == 0)
+                                        if (iFullBatches == 0)
                                         {
                                             iForOST = 1;
                                         }
-                                        else if (xy != 0)
+                                        else if (iRemainder != 0)
                                         {
-                                            iForOST = xx + 1;
+                                            iForOST = iFullBatches + 1;
                                         }
                                         else
                                         {
-                                            iForOST = xx;
+                                            iForOST = iFullBatches;
                                         }
 
                                         for (; iForOST > k1; k1++)
@@ -2275,10 +2275,10 @@ namespace BelsaNor
 
                                             if ((iForOST - 1) == k1)
                                             {
-                                                if (xy != 0)
+                                                if (iRemainder != 0)
                                                 {
                                                     iStartOST = (k1 * 1000 + 1);
-                                                    iEndOST = (iStartOST + xy);
+                                                    iEndOST = (iStartOST + iRemainder);
                                                 }
                                                 else
                                                 {

@@ -112,30 +112,30 @@ namespace BelsaNor
 
                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = iTotal; }));
 
-                // Splits iTotal into batches of 1000. thousand is the number of batches, and y is
-                // the size of the last batch when iTotal is not a multiple of 1000. Example: 2500
-                // gives x = 2, y = 500 and thousand = 3, for items 1-1000, 1001-2000 and
-                // 2001-2500. 2000 gives thousand = 2 with two full batches. Anything under 1000
-                // gives one batch of y items.
-                int x = iTotal / 1000;
-                int y = iTotal % 1000;
-                int cost = 0;
-                int thousand = 0;
+                // Splits iTotal into batches of 1000. iBatches is the number of batches, and
+                // iRemainder is the size of the last batch when iTotal is not a multiple of 1000.
+                // Example: 2500 gives iFullBatches = 2, iRemainder = 500 and iBatches = 3, for items
+                // 1-1000, 1001-2000 and 2001-2500. 2000 gives iBatches = 2 with two full batches.
+                // Anything under 1000 gives one batch of iRemainder items.
+                int iFullBatches = iTotal / 1000;
+                int iRemainder = iTotal % 1000;
+                int iBatch = 0;
+                int iBatches = 0;
 
 
-                if (x == 0)
+                if (iFullBatches == 0)
                 {
-                    thousand = 1;
+                    iBatches = 1;
                 }
                 else
                 {
-                    if (y != 0)
+                    if (iRemainder != 0)
                     {
-                        thousand = (x + 1);
+                        iBatches = (iFullBatches + 1);
                     }
                     else
                     {
-                        thousand = x;
+                        iBatches = iFullBatches;
                     }
                 }
 
@@ -360,10 +360,11 @@ namespace BelsaNor
 
 
                 // This guard uses the uncapped count. Without it, an empty folder would still run
-                // the one-batch loop below over 1000 indexes, because y is 0 when iTotal is 0.
+                // the one-batch loop below over 1000 indexes, because iRemainder is 0 when iTotal is
+                // 0.
                 if (mailItems.Count > 0)
                 {
-                    while (thousand > cost)
+                    while (iBatches > iBatch)
                     {
                         if (m_bool == true)
                         {
@@ -375,22 +376,22 @@ namespace BelsaNor
 
                         // Only the last batch can be short. intCount is one past the last index,
                         // so a batch runs from intStart to intStart + size - 1.
-                        if ((thousand - 1) == cost)
+                        if ((iBatches - 1) == iBatch)
                         {
-                            if (y != 0)
+                            if (iRemainder != 0)
                             {
-                                intStart = (cost * 1000) + 1;
-                                intCount = intStart + (y);
+                                intStart = (iBatch * 1000) + 1;
+                                intCount = intStart + (iRemainder);
                             }
                             else
                             {
-                                intStart = (cost * 1000) + 1;
+                                intStart = (iBatch * 1000) + 1;
                                 intCount = intStart + 1000;
                             }
                         }
                         else
                         {
-                            intStart = (cost * 1000) + 1;
+                            intStart = (iBatch * 1000) + 1;
                             intCount = intStart + 1000;
                         }
 
@@ -423,7 +424,7 @@ namespace BelsaNor
 
                         }
 
-                        cost++;
+                        iBatch++;
                     }
 
 
@@ -798,25 +799,25 @@ namespace BelsaNor
                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = 0; }));
                 progressBar1.Invoke(new Action(() => { progressBar1.Maximum = iTotal; }));
 
-                int x = iTotal / 1000;
-                int y = iTotal % 1000;
-                int cost = 0;
-                int thousand = 0;
+                int iFullBatches = iTotal / 1000;
+                int iRemainder = iTotal % 1000;
+                int iBatch = 0;
+                int iBatches = 0;
 
 
-                if (x == 0)
+                if (iFullBatches == 0)
                 {
-                    thousand = 1;
+                    iBatches = 1;
                 }
                 else
                 {
-                    if (y != 0)
+                    if (iRemainder != 0)
                     {
-                        thousand = (x + 1);
+                        iBatches = (iFullBatches + 1);
                     }
                     else
                     {
-                        thousand = x;
+                        iBatches = iFullBatches;
                     }
                 }
 
@@ -827,7 +828,7 @@ namespace BelsaNor
                 // iTotal.
                 if (mailItems.Count > 0)
                 {
-                    while (thousand > cost)
+                    while (iBatches > iBatch)
                     {
                         if (m_bool == true)
                         {
@@ -837,22 +838,22 @@ namespace BelsaNor
                         int intCount = 0;
 
 
-                        if ((thousand - 1) == cost)
+                        if ((iBatches - 1) == iBatch)
                         {
-                            if (y != 0)
+                            if (iRemainder != 0)
                             {
-                                intStart = (cost * 1000) + 1;
-                                intCount = intStart + (y);
+                                intStart = (iBatch * 1000) + 1;
+                                intCount = intStart + (iRemainder);
                             }
                             else
                             {
-                                intStart = (cost * 1000) + 1;
+                                intStart = (iBatch * 1000) + 1;
                                 intCount = intStart + 1000;
                             }
                         }
                         else
                         {
-                            intStart = (cost * 1000) + 1;
+                            intStart = (iBatch * 1000) + 1;
                             intCount = intStart + 1000;
                         }
 
@@ -874,7 +875,7 @@ namespace BelsaNor
 
                         }
 
-                        cost++;
+                        iBatch++;
                     }
 
                     // Saving happens after the loop even if m_bool broke it, so a stopped folder

@@ -577,29 +577,29 @@ namespace BelsaNor
                         {
                             break;
                         }
-                        int r = 0;
-                        int img = 0;
+                        int iStart = 0;
+                        int iEnd = 0;
                         if (it - 1 == i)
                         {
                             if (rm != 0)
                             {
-                                r = i * 1000;
-                                img = r + rm;
+                                iStart = i * 1000;
+                                iEnd = iStart + rm;
                             }
                             else
                             {
-                                r = i * 1000;
-                                img = r + 1000;
+                                iStart = i * 1000;
+                                iEnd = iStart + 1000;
                             }
                         }
                         else
                         {
-                            r = i * 1000;
-                            img = r + 1000;
+                            iStart = i * 1000;
+                            iEnd = iStart + 1000;
                         }
-                        // p runs over indexes that are always inside Cont, because img never goes
+                        // p runs over indexes that are always inside Cont, because iEnd never goes
                         // past iTotal.
-                        for (int p = r; p < img; ++p)
+                        for (int p = iStart; p < iEnd; ++p)
                         {
                             if (m_bool)
                             {
