@@ -73,12 +73,12 @@ namespace BelsaNor
                         this.toolTip1.SetToolTip(this.labelMigratingFolder, tr.FullPath);
                     }));
 
-                    string PstDirName = "";
+                    string strFolderPath = "";
 
                     // The file count is used both to create the output directory and as the
                     // progress bar maximum. Value then runs from 1 up to this count.
                     int iTotal = folder_GetSet.files.Length;
-                    PstDirName = strToCreateDirectory(strNewDir, iTotal);
+                    strFolderPath = strToCreateDirectory(strNewDir, iTotal);
 
                     // The counter starts at 1 so that it works both as the shown item number and
                     // as the progress value.
@@ -199,7 +199,7 @@ namespace BelsaNor
                                                         // The file is written through
                                                         // FunToSaveAttachmentUnique, with "MSG" passed as
                                                         // the second argument for every source format.
-                                                        FunToSaveAttachmentUnique(PstDirName + "\\" + filename, "MSG", attachment);
+                                                        FunToSaveAttachmentUnique(strFolderPath + "\\" + filename, "MSG", attachment);
                                                     }
                                                 }
                                                 catch (Exception e)
@@ -242,7 +242,7 @@ namespace BelsaNor
                                                     }
                                                     if (attachment.BinaryData != null)
                                                     {
-                                                        FunToSaveAttachmentUnique(PstDirName + "\\" + filename, "MSG", attachment);
+                                                        FunToSaveAttachmentUnique(strFolderPath + "\\" + filename, "MSG", attachment);
                                                     }
                                                 }
                                                 catch (Exception e)
@@ -273,7 +273,7 @@ namespace BelsaNor
                                             }
                                             if (attachment.BinaryData != null)
                                             {
-                                                FunToSaveAttachmentUnique(PstDirName + "\\" + filename, "MSG", attachment);
+                                                FunToSaveAttachmentUnique(strFolderPath + "\\" + filename, "MSG", attachment);
                                             }
                                         }
                                         catch (Exception e)
@@ -401,10 +401,10 @@ namespace BelsaNor
                         this.toolTip1.SetToolTip(this.labelMigratingFolder, tr.FullPath);
                     }));
 
-                    string PstDirName = "";
+                    string strFolderPath = "";
 
                     int iTotal = folder_GetSet.files.Length;
-                    PstDirName = strToCreateDirectory(strNewDir, iTotal);
+                    strFolderPath = strToCreateDirectory(strNewDir, iTotal);
 
                     int i = 1;
 
@@ -504,7 +504,7 @@ namespace BelsaNor
                                                     }
                                                     if (attachment.BinaryData != null)
                                                     {
-                                                        FunToSaveAttachmentUnique(PstDirName + "\\" + filename, "MSG", attachment);
+                                                        FunToSaveAttachmentUnique(strFolderPath + "\\" + filename, "MSG", attachment);
                                                     }
                                                 }
                                                 catch (Exception e)
@@ -542,7 +542,7 @@ namespace BelsaNor
                                                     }
                                                     if (attachment.BinaryData != null)
                                                     {
-                                                        FunToSaveAttachmentUnique(PstDirName + "\\" + filename, "MSG", attachment);
+                                                        FunToSaveAttachmentUnique(strFolderPath + "\\" + filename, "MSG", attachment);
                                                     }
                                                 }
                                                 catch (Exception e)
@@ -571,7 +571,7 @@ namespace BelsaNor
                                             }
                                             if (attachment.BinaryData != null)
                                             {
-                                                FunToSaveAttachmentUnique(PstDirName + "\\" + filename, "MSG", attachment);
+                                                FunToSaveAttachmentUnique(strFolderPath + "\\" + filename, "MSG", attachment);
                                             }
                                         }
                                         catch (Exception e)
