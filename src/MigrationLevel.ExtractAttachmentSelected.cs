@@ -235,12 +235,12 @@ namespace BelsaNor
                                                         // becomes "a_b_.pdf". Path separators count as
                                                         // forbidden, so the result stays directly inside
                                                         // fullpath.
-                                                        string m_AttachmentPath = objAttach.LongFileName;
+                                                        string attachmentName = objAttach.LongFileName;
                                                         foreach (char c in Path.GetInvalidFileNameChars())
                                                         {
-                                                            if (m_AttachmentPath.Contains(c))
+                                                            if (attachmentName.Contains(c))
                                                             {
-                                                                m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                                attachmentName = attachmentName.Replace(c, '_');
                                                             }
                                                         }
                                                         // Attachments without binary data are not written.
@@ -248,7 +248,7 @@ namespace BelsaNor
                                                         {
                                                             // The "OST/PST" tag is passed for every source kind
                                                             // in this method, not only for PST files.
-                                                            FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                            FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                         }
                                                     }
                                                     catch (Exception ex)
@@ -274,17 +274,17 @@ namespace BelsaNor
                                                 {
                                                     try
                                                     {
-                                                        string m_AttachmentPath = objAttach.LongFileName;
+                                                        string attachmentName = objAttach.LongFileName;
                                                         foreach (char c in Path.GetInvalidFileNameChars())
                                                         {
-                                                            if (m_AttachmentPath.Contains(c))
+                                                            if (attachmentName.Contains(c))
                                                             {
-                                                                m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                                attachmentName = attachmentName.Replace(c, '_');
                                                             }
                                                         }
                                                         if (objAttach.BinaryData != null)
                                                         {
-                                                            FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                            FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                         }
                                                     }
                                                     catch (Exception ex)
@@ -299,17 +299,17 @@ namespace BelsaNor
                                         {
                                             try
                                             {
-                                                string m_AttachmentPath = objAttach.LongFileName;
+                                                string attachmentName = objAttach.LongFileName;
                                                 foreach (char c in Path.GetInvalidFileNameChars())
                                                 {
-                                                    if (m_AttachmentPath.Contains(c))
+                                                    if (attachmentName.Contains(c))
                                                     {
-                                                        m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                        attachmentName = attachmentName.Replace(c, '_');
                                                     }
                                                 }
                                                 if (objAttach.BinaryData != null)
                                                 {
-                                                    FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                    FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                 }
                                             }
                                             catch (Exception ex)
@@ -408,17 +408,17 @@ namespace BelsaNor
                                                         {
                                                             try
                                                             {
-                                                                string m_AttachmentPath = objAttach.LongFileName;
+                                                                string attachmentName = objAttach.LongFileName;
                                                                 foreach (char c in Path.GetInvalidFileNameChars())
                                                                 {
-                                                                    if (m_AttachmentPath.Contains(c))
+                                                                    if (attachmentName.Contains(c))
                                                                     {
-                                                                        m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                                        attachmentName = attachmentName.Replace(c, '_');
                                                                     }
                                                                 }
                                                                 if (objAttach.BinaryData != null)
                                                                 {
-                                                                    FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                                    FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                                 }
                                                             }
                                                             catch (Exception ex)
@@ -442,17 +442,17 @@ namespace BelsaNor
                                                         {
                                                             try
                                                             {
-                                                                string m_AttachmentPath = objAttach.LongFileName;
+                                                                string attachmentName = objAttach.LongFileName;
                                                                 foreach (char c in Path.GetInvalidFileNameChars())
                                                                 {
-                                                                    if (m_AttachmentPath.Contains(c))
+                                                                    if (attachmentName.Contains(c))
                                                                     {
-                                                                        m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                                        attachmentName = attachmentName.Replace(c, '_');
                                                                     }
                                                                 }
                                                                 if (objAttach.BinaryData != null)
                                                                 {
-                                                                    FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                                    FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                                 }
                                                             }
                                                             catch (Exception ex)
@@ -467,17 +467,17 @@ namespace BelsaNor
                                                 {
                                                     try
                                                     {
-                                                        string m_AttachmentPath = objAttach.LongFileName;
+                                                        string attachmentName = objAttach.LongFileName;
                                                         foreach (char c in Path.GetInvalidFileNameChars())
                                                         {
-                                                            if (m_AttachmentPath.Contains(c))
+                                                            if (attachmentName.Contains(c))
                                                             {
-                                                                m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                                attachmentName = attachmentName.Replace(c, '_');
                                                             }
                                                         }
                                                         if (objAttach.BinaryData != null)
                                                         {
-                                                            FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                            FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                         }
                                                     }
                                                     catch (Exception ex)
@@ -567,17 +567,17 @@ namespace BelsaNor
                                             {
                                                 try
                                                 {
-                                                    string m_AttachmentPath = objAttach.LongFileName;
+                                                    string attachmentName = objAttach.LongFileName;
                                                     foreach (char c in Path.GetInvalidFileNameChars())
                                                     {
-                                                        if (m_AttachmentPath.Contains(c))
+                                                        if (attachmentName.Contains(c))
                                                         {
-                                                            m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                            attachmentName = attachmentName.Replace(c, '_');
                                                         }
                                                     }
                                                     if (objAttach.BinaryData != null)
                                                     {
-                                                        FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                        FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                     }
                                                 }
                                                 catch (Exception ex)
@@ -601,17 +601,17 @@ namespace BelsaNor
                                             {
                                                 try
                                                 {
-                                                    string m_AttachmentPath = objAttach.LongFileName;
+                                                    string attachmentName = objAttach.LongFileName;
                                                     foreach (char c in Path.GetInvalidFileNameChars())
                                                     {
-                                                        if (m_AttachmentPath.Contains(c))
+                                                        if (attachmentName.Contains(c))
                                                         {
-                                                            m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                            attachmentName = attachmentName.Replace(c, '_');
                                                         }
                                                     }
                                                     if (objAttach.BinaryData != null)
                                                     {
-                                                        FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                        FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                     }
                                                 }
                                                 catch (Exception ex)
@@ -626,17 +626,17 @@ namespace BelsaNor
                                     {
                                         try
                                         {
-                                            string m_AttachmentPath = objAttach.LongFileName;
+                                            string attachmentName = objAttach.LongFileName;
                                             foreach (char c in Path.GetInvalidFileNameChars())
                                             {
-                                                if (m_AttachmentPath.Contains(c))
+                                                if (attachmentName.Contains(c))
                                                 {
-                                                    m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                    attachmentName = attachmentName.Replace(c, '_');
                                                 }
                                             }
                                             if (objAttach.BinaryData != null)
                                             {
-                                                FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                             }
                                         }
                                         catch (Exception ex)
@@ -738,17 +738,17 @@ namespace BelsaNor
                                             {
                                                 try
                                                 {
-                                                    string m_AttachmentPath = objAttach.LongFileName;
+                                                    string attachmentName = objAttach.LongFileName;
                                                     foreach (char c in Path.GetInvalidFileNameChars())
                                                     {
-                                                        if (m_AttachmentPath.Contains(c))
+                                                        if (attachmentName.Contains(c))
                                                         {
-                                                            m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                            attachmentName = attachmentName.Replace(c, '_');
                                                         }
                                                     }
                                                     if (objAttach.BinaryData != null)
                                                     {
-                                                        FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                        FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                     }
                                                 }
                                                 catch (Exception ex)
@@ -772,17 +772,17 @@ namespace BelsaNor
                                             {
                                                 try
                                                 {
-                                                    string m_AttachmentPath = objAttach.LongFileName;
+                                                    string attachmentName = objAttach.LongFileName;
                                                     foreach (char c in Path.GetInvalidFileNameChars())
                                                     {
-                                                        if (m_AttachmentPath.Contains(c))
+                                                        if (attachmentName.Contains(c))
                                                         {
-                                                            m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                            attachmentName = attachmentName.Replace(c, '_');
                                                         }
                                                     }
                                                     if (objAttach.BinaryData != null)
                                                     {
-                                                        FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                        FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                     }
                                                 }
                                                 catch (Exception ex)
@@ -797,17 +797,17 @@ namespace BelsaNor
                                     {
                                         try
                                         {
-                                            string m_AttachmentPath = objAttach.LongFileName;
+                                            string attachmentName = objAttach.LongFileName;
                                             foreach (char c in Path.GetInvalidFileNameChars())
                                             {
-                                                if (m_AttachmentPath.Contains(c))
+                                                if (attachmentName.Contains(c))
                                                 {
-                                                    m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                    attachmentName = attachmentName.Replace(c, '_');
                                                 }
                                             }
                                             if (objAttach.BinaryData != null)
                                             {
-                                                FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                             }
                                         }
                                         catch (Exception ex)
@@ -900,17 +900,17 @@ namespace BelsaNor
                                             {
                                                 try
                                                 {
-                                                    string m_AttachmentPath = objAttach.LongFileName;
+                                                    string attachmentName = objAttach.LongFileName;
                                                     foreach (char c in Path.GetInvalidFileNameChars())
                                                     {
-                                                        if (m_AttachmentPath.Contains(c))
+                                                        if (attachmentName.Contains(c))
                                                         {
-                                                            m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                            attachmentName = attachmentName.Replace(c, '_');
                                                         }
                                                     }
                                                     if (objAttach.BinaryData != null)
                                                     {
-                                                        FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                        FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                     }
                                                 }
                                                 catch (Exception ex)
@@ -934,17 +934,17 @@ namespace BelsaNor
                                             {
                                                 try
                                                 {
-                                                    string m_AttachmentPath = objAttach.LongFileName;
+                                                    string attachmentName = objAttach.LongFileName;
                                                     foreach (char c in Path.GetInvalidFileNameChars())
                                                     {
-                                                        if (m_AttachmentPath.Contains(c))
+                                                        if (attachmentName.Contains(c))
                                                         {
-                                                            m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                            attachmentName = attachmentName.Replace(c, '_');
                                                         }
                                                     }
                                                     if (objAttach.BinaryData != null)
                                                     {
-                                                        FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                        FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                     }
                                                 }
                                                 catch (Exception ex)
@@ -959,17 +959,17 @@ namespace BelsaNor
                                     {
                                         try
                                         {
-                                            string m_AttachmentPath = objAttach.LongFileName;
+                                            string attachmentName = objAttach.LongFileName;
                                             foreach (char c in Path.GetInvalidFileNameChars())
                                             {
-                                                if (m_AttachmentPath.Contains(c))
+                                                if (attachmentName.Contains(c))
                                                 {
-                                                    m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                    attachmentName = attachmentName.Replace(c, '_');
                                                 }
                                             }
                                             if (objAttach.BinaryData != null)
                                             {
-                                                FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                             }
                                         }
                                         catch (Exception ex)
@@ -1053,17 +1053,17 @@ namespace BelsaNor
                                                     {
                                                         try
                                                         {
-                                                            string m_AttachmentPath = objAttach.LongFileName;
+                                                            string attachmentName = objAttach.LongFileName;
                                                             foreach (char c in Path.GetInvalidFileNameChars())
                                                             {
-                                                                if (m_AttachmentPath.Contains(c))
+                                                                if (attachmentName.Contains(c))
                                                                 {
-                                                                    m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                                    attachmentName = attachmentName.Replace(c, '_');
                                                                 }
                                                             }
                                                             if (objAttach.BinaryData != null)
                                                             {
-                                                                FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                                FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                             }
                                                         }
                                                         catch (Exception ex)
@@ -1087,17 +1087,17 @@ namespace BelsaNor
                                                     {
                                                         try
                                                         {
-                                                            string m_AttachmentPath = objAttach.LongFileName;
+                                                            string attachmentName = objAttach.LongFileName;
                                                             foreach (char c in Path.GetInvalidFileNameChars())
                                                             {
-                                                                if (m_AttachmentPath.Contains(c))
+                                                                if (attachmentName.Contains(c))
                                                                 {
-                                                                    m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                                    attachmentName = attachmentName.Replace(c, '_');
                                                                 }
                                                             }
                                                             if (objAttach.BinaryData != null)
                                                             {
-                                                                FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                                FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                             }
                                                         }
                                                         catch (Exception ex)
@@ -1112,17 +1112,17 @@ namespace BelsaNor
                                             {
                                                 try
                                                 {
-                                                    string m_AttachmentPath = objAttach.LongFileName;
+                                                    string attachmentName = objAttach.LongFileName;
                                                     foreach (char c in Path.GetInvalidFileNameChars())
                                                     {
-                                                        if (m_AttachmentPath.Contains(c))
+                                                        if (attachmentName.Contains(c))
                                                         {
-                                                            m_AttachmentPath = m_AttachmentPath.Replace(c, '_');
+                                                            attachmentName = attachmentName.Replace(c, '_');
                                                         }
                                                     }
                                                     if (objAttach.BinaryData != null)
                                                     {
-                                                        FunToSaveAttachmentUnique(fullpath + "\\" + m_AttachmentPath, "OST/PST", objAttach);
+                                                        FunToSaveAttachmentUnique(fullpath + "\\" + attachmentName, "OST/PST", objAttach);
                                                     }
                                                 }
                                                 catch (Exception ex)
