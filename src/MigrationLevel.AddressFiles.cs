@@ -23,7 +23,7 @@ namespace BelsaNor
         public static List<string> EACC = new List<string>();
         public static List<string> EAMH = new List<string>();
         public static List<string> EAMB = new List<string>();
-        public static List<string> EAJornal = new List<string>();
+        public static List<string> EAJournal = new List<string>();
         public static List<int> emailAddressesCounter = new List<int>();
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace BelsaNor
                 case "Contact": return EAContact;
                 case "Calendar": return EACalendar;
                 case "Task": return EATask;
-                case "Journal": return EAJornal;
+                case "Journal": return EAJournal;
                 default: return null;
             }
         }
@@ -237,7 +237,7 @@ namespace BelsaNor
             EAFrom.Clear();
             EAMH.Clear();
             EAMB.Clear();
-            EAJornal.Clear();
+            EAJournal.Clear();
             emailAddressesCounter.Clear();
         }
 

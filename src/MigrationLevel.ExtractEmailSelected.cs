@@ -96,7 +96,7 @@ namespace BelsaNor
 
                 // The collections are cleared so a second run in the same window does not keep
                 // addresses from the previous selection.
-                EAJornal.Clear();
+                EAJournal.Clear();
                 EABCC.Clear();
                 EACalendar.Clear();
                 EACC.Clear();

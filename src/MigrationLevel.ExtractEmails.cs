@@ -28,7 +28,7 @@ namespace BelsaNor
                 // All address lists and the counter start empty for each run. Without this,
                 // addresses from an earlier extraction would be saved again with this run's
                 // folders.
-                EAJornal.Clear();
+                EAJournal.Clear();
                 EABCC.Clear();
                 EACalendar.Clear();
 
@@ -162,7 +162,7 @@ namespace BelsaNor
                             EAFrom.Clear();
                             EAMH.Clear();
                             EAMB.Clear();
-                            EAJornal.Clear();
+                            EAJournal.Clear();
                             emailAddressesCounter.Clear();
                         }
 

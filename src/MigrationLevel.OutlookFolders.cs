@@ -536,7 +536,7 @@ namespace BelsaNor
                     EAFrom.Clear();
                     EAMH.Clear();
                     EAMB.Clear();
-                    EAJornal.Clear();
+                    EAJournal.Clear();
                     emailAddressesCounter.Clear();
                 }
 

@@ -40,7 +40,7 @@ namespace BelsaNor
 
                     EAMH.Clear();
                     EAMB.Clear();
-                    EAJornal.Clear();
+                    EAJournal.Clear();
                     emailAddressesCounter.Clear();
                 }
 
