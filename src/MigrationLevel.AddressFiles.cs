@@ -243,7 +243,7 @@ namespace BelsaNor
 
         /// <summary>
         /// Saves the collected addresses in the folder strDir in the format chosen in the dialog:
-        /// m_SaveFormat "outlook" hands over to save_email_addressescsv; any other value writes
+        /// m_SaveFormat "outlook" hands over to save_outlook_contacts; any other value writes
         /// "Email Addresses.csv" with one "Type,Email Address" row per address and kind. Nothing
         /// is written when strDir is "" (strToCreateDirectory gives "" for an empty folder that
         /// is skipped, and after path errors) or when no address was found. An existing file is
@@ -253,7 +253,7 @@ namespace BelsaNor
         {
             if (m_SaveFormat == "outlook")
             {
-                save_email_addressescsv(strDir);
+                save_outlook_contacts(strDir);
                 return;
             }
             if (string.IsNullOrEmpty(strDir) || m_AddressKinds.All(k => funToAddressList(k).Count == 0))
@@ -284,7 +284,7 @@ namespace BelsaNor
         /// ';' as Outlook separates categories. The same rules as save_email_addresses apply to
         /// an empty strDir, to no addresses and to an existing file.
         /// </summary>
-        private void save_email_addressescsv(string strDir)
+        private void save_outlook_contacts(string strDir)
         {
             if (string.IsNullOrEmpty(strDir) || m_AddressKinds.All(k => funToAddressList(k).Count == 0))
                 return;

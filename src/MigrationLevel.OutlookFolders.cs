@@ -882,11 +882,11 @@ namespace BelsaNor
                     // writes what it has gathered so far. A folder with no items writes nothing.
                     if (ExtractEmailAddresses.m_BoolOmitStructure == true)
                     {
-                        // The value "outlook" selects save_email_addressescsv. Any other format,
+                        // The value "outlook" selects save_outlook_contacts. Any other format,
                         // empty included, goes to save_email_addresses.
                         if (m_SaveFormat == "outlook")
                         {
-                            save_email_addressescsv(strWorking);
+                            save_outlook_contacts(strWorking);
                         }
                         else
                         {

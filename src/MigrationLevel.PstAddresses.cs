@@ -768,14 +768,14 @@ namespace BelsaNor
                         }
                     }
                     // Saving happens per folder only in this mode, and only when the folder had
-                    // items. "outlook" goes through the CSV writer and every other format through
+                    // items. "outlook" goes through save_outlook_contacts and every other format through
                     // save_email_addresses. After the illegal-characters branch above, folderPath
                     // is still empty here.
                     if (ExtractEmailAddresses.m_BoolOmitStructure == true)
                     {
                         if (m_SaveFormat == "outlook")
                         {
-                            save_email_addressescsv(folderPath);
+                            save_outlook_contacts(folderPath);
                         }
                         else
                         {
