@@ -342,28 +342,29 @@ namespace BelsaNor
                 {
                     progressBar1.Maximum = iTotal;
                 }));
-                // Items are read in chunks of 1000. For iTotal 2500, num is 2, num1 is 500 and
-                // total is 3, giving [0,1000), [1000,2000) and [2000,2500). For iTotal 2000, num1
-                // is 0, so total is 2 and the last chunk is a full one. For iTotal 300, num is 0
-                // and total is 1, so that single chunk runs [0,300).
-                int num = (iTotal / 1000);
-                int num1 = iTotal % 1000;
-                int iok = 0;
-                int total = 0;
-                if (num == 0)
+                // Items are read in chunks of 1000. For iTotal 2500, iFullBatches is 2, iRemainder
+                // is 500 and iBatches is 3, giving [0,1000), [1000,2000) and [2000,2500). For
+                // iTotal 2000, iRemainder is 0, so iBatches is 2 and the last chunk is a full one.
+                // For iTotal 300, iFullBatches is 0 and iBatches is 1, so that single chunk runs
+                // [0,300).
+                int iFullBatches = (iTotal / 1000);
+                int iRemainder = iTotal % 1000;
+                int iBatch = 0;
+                int iBatches = 0;
+                if (iFullBatches == 0)
                 {
-                    total = 1;
+                    iBatches = 1;
                 }
                 else
                 {
                     
-                    if (num1 != 0)
+                    if (iRemainder != 0)
                     {
-                        total = num + 1;
+                        iBatches = iFullBatches + 1;
                     }
                     else
                     {
-                        total = num;
+                        iBatches = iFullBatches;
                     }
                 }
 
@@ -371,7 +372,7 @@ namespace BelsaNor
 
                 if (iTotal > 0)
                 {
-                    for (iok = 0; iok < total; iok++)
+                    for (iBatch = 0; iBatch < iBatches; iBatch++)
                     {
                         // m_bool stops the walk. It is checked before each chunk, each item and
                         // each subfolder. The save step below still runs after a break, with
@@ -380,29 +381,29 @@ namespace BelsaNor
                         {
                             break;
                         }
-                        int inext = 0;
-                        int irem = 0;
-                        // Only the last chunk can be short. It ends at iok * 1000 + num1 when the
-                        // count is not a multiple of 1000.
-                        if ((total - 1) == iok)
+                        int iStart = 0;
+                        int iEnd = 0;
+                        // Only the last chunk can be short. It ends at iBatch * 1000 + iRemainder
+                        // when the count is not a multiple of 1000.
+                        if ((iBatches - 1) == iBatch)
                         {
-                            if (num1 != 0)
+                            if (iRemainder != 0)
                             {
-                                inext = iok * 1000;
-                                irem = inext + num1;
+                                iStart = iBatch * 1000;
+                                iEnd = iStart + iRemainder;
                             }
                             else
                             {
-                                inext = iok * 1000;
-                                irem = inext + 1000;
+                                iStart = iBatch * 1000;
+                                iEnd = iStart + 1000;
                             }
                         }
                         else
                         {
-                            inext = iok * 1000;
-                            irem = inext + 1000;
+                            iStart = iBatch * 1000;
+                            iEnd = iStart + 1000;
                         }
-                        for (int counter = inext; counter < irem; counter++)
+                        for (int counter = iStart; counter < iEnd; counter++)
                         {
                             if (m_bool == true)
                             {
