@@ -78,7 +78,7 @@ namespace BelsaNor
                                     {
                                         // Include mode starts from "do not save". If m_ExtFilter
                                         // is empty, nothing is saved from this item.
-                                        bool boolTempDownload = false;
+                                        bool boolSave = false;
 
                                         // The loop does not break, but any single match is enough,
                                         // and extra matches change nothing. Matching only works if
@@ -89,11 +89,11 @@ namespace BelsaNor
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = true;
+                                                boolSave = true;
                                             }
                                         }
                                         // Reached only when at least one filter entry matched.
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -127,18 +127,18 @@ namespace BelsaNor
                                     {
                                         // Exclude mode starts from "save". An empty m_ExtFilter
                                         // therefore lets every named attachment through.
-                                        bool boolTempDownload = true;
+                                        bool boolSave = true;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             // Any one match flips the flag to false. The remaining
                                             // entries are still checked but cannot turn it back.
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = false;
+                                                boolSave = false;
                                             }
                                         }
                                         // Reached only when no filter entry matched.
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -235,15 +235,15 @@ namespace BelsaNor
                                     if (ExtractAttachments.m_BoolInclude)
                                     {
                                         // Include mode with an empty m_ExtFilter saves nothing.
-                                        bool boolTempDownload = false;
+                                        bool boolSave = false;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = true;
+                                                boolSave = true;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -265,15 +265,15 @@ namespace BelsaNor
                                     else
                                     {
                                         // Exclude mode with an empty m_ExtFilter saves everything.
-                                        bool boolTempDownload = true;
+                                        bool boolSave = true;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = false;
+                                                boolSave = false;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -356,7 +356,7 @@ namespace BelsaNor
                                     {
                                         // Whitelist mode: the flag stays false unless an entry
                                         // matches.
-                                        bool boolTempDownload = false;
+                                        bool boolSave = false;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             // The extension is taken from the already cleaned
@@ -364,10 +364,10 @@ namespace BelsaNor
                                             // compared.
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = true;
+                                                boolSave = true;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -390,15 +390,15 @@ namespace BelsaNor
                                     {
                                         // Blacklist mode: the flag stays true unless an entry
                                         // matches.
-                                        bool boolTempDownload = true;
+                                        bool boolSave = true;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = false;
+                                                boolSave = false;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -483,15 +483,15 @@ namespace BelsaNor
                                     {
                                         // An empty m_ExtFilter in include mode lets nothing
                                         // through.
-                                        bool boolTempDownload = false;
+                                        bool boolSave = false;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = true;
+                                                boolSave = true;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -515,15 +515,15 @@ namespace BelsaNor
                                     {
                                         // An empty m_ExtFilter in exclude mode lets everything
                                         // through.
-                                        bool boolTempDownload = true;
+                                        bool boolSave = true;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = false;
+                                                boolSave = false;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -606,7 +606,7 @@ namespace BelsaNor
                                     {
                                         // Save only on a match. An empty filter list means no
                                         // saves.
-                                        bool boolTempDownload = false;
+                                        bool boolSave = false;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             // The compare ignores case, so "Doc" and ".DOC" style
@@ -614,10 +614,10 @@ namespace BelsaNor
                                             // form.
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = true;
+                                                boolSave = true;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -640,15 +640,15 @@ namespace BelsaNor
                                     {
                                         // Save unless matched. An empty filter list means every
                                         // file is saved.
-                                        bool boolTempDownload = true;
+                                        bool boolSave = true;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = false;
+                                                boolSave = false;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -731,15 +731,15 @@ namespace BelsaNor
                                     {
                                         // Whitelist default is false, so an empty list blocks
                                         // every save.
-                                        bool boolTempDownload = false;
+                                        bool boolSave = false;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = true;
+                                                boolSave = true;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -762,15 +762,15 @@ namespace BelsaNor
                                     {
                                         // Blacklist default is true, so an empty list allows every
                                         // save.
-                                        bool boolTempDownload = true;
+                                        bool boolSave = true;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = false;
+                                                boolSave = false;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -851,15 +851,15 @@ namespace BelsaNor
                                     if (ExtractAttachments.m_BoolInclude)
                                     {
                                         // Starts false, so only a listed extension causes a save.
-                                        bool boolTempDownload = false;
+                                        bool boolSave = false;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = true;
+                                                boolSave = true;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -881,15 +881,15 @@ namespace BelsaNor
                                     else
                                     {
                                         // Starts true, so only a listed extension prevents a save.
-                                        bool boolTempDownload = true;
+                                        bool boolSave = true;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = false;
+                                                boolSave = false;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -973,15 +973,15 @@ namespace BelsaNor
                                     {
                                         // Include mode: an empty m_ExtFilter saves nothing from
                                         // the request.
-                                        bool boolTempDownload = false;
+                                        bool boolSave = false;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = true;
+                                                boolSave = true;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -1003,15 +1003,15 @@ namespace BelsaNor
                                     {
                                         // Exclude mode: an empty m_ExtFilter saves everything from
                                         // the request.
-                                        bool boolTempDownload = true;
+                                        bool boolSave = true;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = false;
+                                                boolSave = false;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -1092,15 +1092,15 @@ namespace BelsaNor
                                     if (ExtractAttachments.m_BoolInclude)
                                     {
                                         // An empty whitelist means nothing is saved.
-                                        bool boolTempDownload = false;
+                                        bool boolSave = false;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = true;
+                                                boolSave = true;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -1122,15 +1122,15 @@ namespace BelsaNor
                                     else
                                     {
                                         // An empty blacklist means everything is saved.
-                                        bool boolTempDownload = true;
+                                        bool boolSave = true;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = false;
+                                                boolSave = false;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -1212,15 +1212,15 @@ namespace BelsaNor
                                     {
                                         // Whitelist mode with an empty list saves nothing from the
                                         // report.
-                                        bool boolTempDownload = false;
+                                        bool boolSave = false;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = true;
+                                                boolSave = true;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -1243,15 +1243,15 @@ namespace BelsaNor
                                     {
                                         // Blacklist mode with an empty list saves every named
                                         // attachment.
-                                        bool boolTempDownload = true;
+                                        bool boolSave = true;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = false;
+                                                boolSave = false;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -1331,15 +1331,15 @@ namespace BelsaNor
                                     if (ExtractAttachments.m_BoolInclude)
                                     {
                                         // No saves if the include list is empty.
-                                        bool boolTempDownload = false;
+                                        bool boolSave = false;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = true;
+                                                boolSave = true;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
@@ -1361,15 +1361,15 @@ namespace BelsaNor
                                     {
                                         // All named attachments are saved if the exclude list is
                                         // empty.
-                                        bool boolTempDownload = true;
+                                        bool boolSave = true;
                                         foreach (string ExtFilter in ExtractAttachments.m_ExtFilter)
                                         {
                                             if (GetExtension(strTempDownload + "\\" + strFileName).Equals(ExtFilter, StringComparison.CurrentCultureIgnoreCase))
                                             {
-                                                boolTempDownload = false;
+                                                boolSave = false;
                                             }
                                         }
-                                        if (boolTempDownload)
+                                        if (boolSave)
                                         {
                                             try
                                             {
