@@ -295,9 +295,9 @@ namespace BelsaNor
                 // The destination is the main output path plus the tree node's path with colons
                 // removed. For example, "D:\Out" with node "C:\Mail\Inbox" becomes
                 // "D:\Out\C\Mail\Inbox". Each segment is trimmed.
-                string[] sSplit1 = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split('\\');
+                string[] sSplit = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split('\\');
                 string finalname = "";
-                foreach (var split in sSplit1)
+                foreach (var split in sSplit)
                 {
                     // An empty segment, from a leading or doubled backslash, keeps the result built
                     // so far; a leading one gives "\". A path starting with "\\server" therefore
@@ -544,9 +544,9 @@ namespace BelsaNor
         {
             try
             {
-                string[] sSplit1 = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split('\\');
+                string[] sSplit = (MainFormCustom.m_MainPath + "\\" + tr.FullPath.Replace(":", "")).Split('\\');
                 string finalname = "";
-                foreach (var split in sSplit1)
+                foreach (var split in sSplit)
                 {
                     if (split == "")
                         finalname = finalname == "" ? @"\" : finalname;
