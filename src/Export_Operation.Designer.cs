@@ -91,7 +91,7 @@ namespace BelsaNor
         public static List<string> EACC = new List<string>();
         public static List<string> EAMH = new List<string>();
         public static List<string> EAMB = new List<string>();
-        public static List<string> EAJornal = new List<string>();
+        public static List<string> EAJournal = new List<string>();
 
         /// <summary>
         /// These static settings are shared by every instance and keep their values between
