@@ -75,7 +75,7 @@ namespace BelsaNor
                                                     // Every browser call goes through Invoke so it runs
                                                     // on the control's own thread, whichever thread
                                                     // handles the click.
-                                                    wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
+                                                    wB.Invoke(new Action(() => { wB.Url = new Uri("file:///" + fInfo.FullName); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
 
@@ -111,7 +111,7 @@ namespace BelsaNor
                                                     }
 
                                                     System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
-                                                    wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
+                                                    wB.Invoke(new Action(() => { wB.Url = new Uri("file:///" + fInfo.FullName); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
 
@@ -171,7 +171,7 @@ namespace BelsaNor
                                                     }
 
                                                     System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
-                                                    wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
+                                                    wB.Invoke(new Action(() => { wB.Url = new Uri("file:///" + fInfo.FullName); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
 
@@ -202,7 +202,7 @@ namespace BelsaNor
                                                     }
 
                                                     System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
-                                                    wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
+                                                    wB.Invoke(new Action(() => { wB.Url = new Uri("file:///" + fInfo.FullName); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
 
@@ -231,7 +231,7 @@ namespace BelsaNor
                                                     }
 
                                                     System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
-                                                    wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
+                                                    wB.Invoke(new Action(() => { wB.Url = new Uri("file:///" + fInfo.FullName); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
 
@@ -260,7 +260,7 @@ namespace BelsaNor
                                                     }
 
                                                     System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
-                                                    wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
+                                                    wB.Invoke(new Action(() => { wB.Url = new Uri("file:///" + fInfo.FullName); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
 
@@ -289,7 +289,7 @@ namespace BelsaNor
                                                     }
 
                                                     System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
-                                                    wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
+                                                    wB.Invoke(new Action(() => { wB.Url = new Uri("file:///" + fInfo.FullName); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
 
@@ -320,7 +320,7 @@ namespace BelsaNor
                                                     }
 
                                                     System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
-                                                    wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
+                                                    wB.Invoke(new Action(() => { wB.Url = new Uri("file:///" + fInfo.FullName); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
 
@@ -349,7 +349,7 @@ namespace BelsaNor
                                                     }
 
                                                     System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
-                                                    wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
+                                                    wB.Invoke(new Action(() => { wB.Url = new Uri("file:///" + fInfo.FullName); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
 
@@ -378,7 +378,7 @@ namespace BelsaNor
                                                     }
 
                                                     System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
-                                                    wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
+                                                    wB.Invoke(new Action(() => { wB.Url = new Uri("file:///" + fInfo.FullName); }));
                                                     wB.Invoke(new Action(() => { wB.Refresh(); }));
                                                     wB.Invoke(new Action(() => { wB.Show(); }));
 
@@ -428,7 +428,7 @@ namespace BelsaNor
                                 }
 
                                 System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
-                                wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
+                                wB.Invoke(new Action(() => { wB.Url = new Uri("file:///" + fInfo.FullName); }));
                                 wB.Invoke(new Action(() => { wB.Refresh(); }));
                                 wB.Invoke(new Action(() => { wB.Show(); }));
 
@@ -478,7 +478,7 @@ namespace BelsaNor
                             }
 
                             System.IO.FileInfo fInfo = new System.IO.FileInfo(_path);
-                            wB.Invoke(new Action(() => { wB.Url = new Uri(string.Concat("file:///" + fInfo.FullName)); }));
+                            wB.Invoke(new Action(() => { wB.Url = new Uri("file:///" + fInfo.FullName); }));
                             wB.Invoke(new Action(() => { wB.Refresh(); }));
                             wB.Invoke(new Action(() => { wB.Show(); }));
 
